@@ -1,0 +1,1019 @@
+using System;
+using System.Collections.Generic;
+using System.Collections;
+using System.Management;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml;
+using System.Xml.Serialization;
+using System.Text.RegularExpressions;
+using System.Web;
+using System.Threading.Tasks;
+using System.Net.NetworkInformation;
+using Microsoft.Web.WebView2.Core;
+using HtmlAgilityPack;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
+using NPOI.Util;
+using Microsoft.Web.WebView2.WinForms;
+
+
+namespace KaimonoToExcel
+{
+    /// <summary>
+    /// Amazonから注文履歴を読み込み
+    /// 購入リストに可能な限り転載
+    /// </summary>
+    public partial class Form1 : Form
+    {
+        /// <summary>
+        /// Parses the order detail text pasted from the clipboard and writes it into the grid
+        /// starting at currentRow. When the order has several items, rows are inserted below the
+        /// first one. On exit, currentRow points one past the last row written for the order, and
+        /// the running total boxes include this order.
+        /// </summary>
+        private async Task ReadOrderDetailsAsync(string url)
+        {
+            string
+                s1 = "";
+
+            int
+                n1 = 0,
+                n2 = 0;
+
+            // ************************************
+            // Amazonで、自分のアカウントを押して、注文履歴を押す。
+            // ログインしていて、画面に注文履歴が表示されているのが見えているとしたうえで、
+
+            // AmazonからのUrl取得
+            if (topLinkMode && chTopLink.Visible && chTopLink.Checked)
+            {
+                // Takes the text between "itemId=" and "&orderId=", accepting either the
+                // HTML-escaped or the plain ampersand. If orderId is missing, n2 is -1, Substring
+                // throws, and the id is cleared.
+                n1 = url.IndexOf("itemId=");
+                if (n1 == -1)
+                {
+                    topLinkItemId = "";
+                }
+                else
+                {
+                    n2 = url.IndexOf("&amp;orderId=", n1 + 7);
+                    if (n2 == -1)
+                    {
+                        n2 = url.IndexOf("&orderId=", n1 + 7);
+                    }
+
+                    try
+                    {
+                        topLinkItemId = url.Substring(n1 + "itemId=".Length, n2 - n1 - "itemId=".Length);
+                    }
+                    catch
+                    {
+                        topLinkItemId = "";
+                    }
+                }
+            }
+
+            // ***************************************
+            textBox1.Text = "";
+            // 現在のデータをクリップボードにコピー
+            await CopyPageToClipboardAsync();
+
+            // 宅配などの注文コードの修正
+            if (dataGridView1["注文番号", currentRow].Value.ToString() == "123-4567890-1234567")
+            {
+                dataGridView1["注文番号", currentRow].Value = "123-4567890-1234567";
+            }
+            if (dataGridView1["注文番号", currentRow].Value.ToString() == "987-6543210-9876543")
+            {
+                dataGridView1["注文番号", currentRow].Value = "987-6543210-9876543";
+            }
+
+            // 以下データをコピー＆貼付でデータを作り表とデータを合わせる
+            textBox1.Paste();
+
+
+            string s;
+            s = this.textBox1.Text;
+
+
+
+            StringReader sr;
+            sr = new StringReader(s);
+
+
+            // Resets the shared page state before parsing.
+            new OrderPageInfo().Initialize();
+
+            DateTime dt3;
+            dt3 = DateTime.Now;
+
+
+            List<double> prc_list;
+            prc_list = new List<double>();
+
+            List<double> fee_list;
+            fee_list = new List<double>();
+
+            List<double> point_list;
+            point_list = new List<double>();
+
+            List<double> gifts_list;
+            gifts_list = new List<double>();
+
+            List<double> coupon_list;
+            coupon_list = new List<double>();
+
+            // -1 means "not found yet". Later branches test for it before falling back to other
+            // figures.
+            double product_price;
+            product_price = -1;
+
+            double num;
+            num = -1;
+
+            double GiftCardNum;
+            GiftCardNum = -1;
+
+            double unit_product_price;
+            unit_product_price = -1;
+
+            double product_price_sum0;
+            product_price_sum0 = -1;
+
+            double getDigitPrice;
+            getDigitPrice = -1;
+
+            double subtotal;
+            subtotal = 0;
+
+
+            string tender;
+            tender = "";
+
+            string getCardCode;
+            getCardCode = "";
+
+            double dDiscount;
+            dDiscount = 0;
+            double dPoint1;
+            dPoint1 = 0;
+            double dPoint2;
+            dPoint2 = 0;
+            double dPoint3;
+            dPoint3 = 0;
+
+            string s3;
+            s3 = "";
+
+
+            int nSeq;
+            nSeq = 0;
+            int nLine;
+            nLine = 0;
+            int n0_1;
+            n0_1 = -1;
+            int n0_2;
+            n0_2 = -1;
+            int nHaitaSonota;
+            nHaitaSonota = -1;
+            int nCrpnIkari;
+            // Markers are counted only when they appear after the first "注文番号". This ignores
+            // matches in page headers or menus above the order.
+            nCrpnIkari = s.IndexOf("注文番号");
+
+            // 定期おトク便
+            bool bTeiki;
+            bTeiki = false;
+            n0_1 = s.IndexOf("定期おトク便を表示する");
+            if (n0_1 > nCrpnIkari)
+            {
+                bTeiki = true;
+            }
+
+            // ギフト券・ショッピングカード
+            n0_1 = s.IndexOf("Amazonギフト券・Amazonショッピングカードの金額");
+            // A shopping card is reported only when its name appears after the order number and
+            // before the combined balance label. Otherwise a gift card is assumed.
+            nHaitaSonota = s.IndexOf("Amazonショッピングカード");
+            if (n0_1 > nCrpnIkari)
+            {
+                if (nHaitaSonota > nCrpnIkari && n0_1 > nHaitaSonota)
+                {
+                    tender += "Amazonショッピングカード";
+                }
+                else
+                {
+                    tender += "Amazonギフト券";
+                }
+            }
+
+            // パートナーポイント
+            n0_1 = s.IndexOf("パートナーポイント：");
+            if (n0_1 > nCrpnIkari)
+            {
+                if (tender != "")
+                {
+                    tender += ",";
+                }
+                tender += "パートナーポイント";
+            }
+
+            // Amazonポイント
+            n0_1 = s.IndexOf("Amazonポイント:");
+            n0_2 = s.IndexOf("Amazonポイント：");
+            if (n0_1 > nCrpnIkari || n0_2 > nCrpnIkari)
+            {
+                if (tender != "")
+                {
+                    tender += ",";
+                }
+                tender += "Amazonポイント";
+            }
+
+            // Remembers the first row of this order so multi-item rows can be laid out from it.
+            int startRow;
+            startRow = currentRow;
+
+
+
+            // Reads line by line until the recommendations heading, which ends the receipt part of
+            // the page.
+            while (sr.Peek() >= 0)
+            {
+                Match m;
+
+                s = sr.ReadLine();
+
+                // おすすめ商品が出てきたら、そこが領収書の終わり
+                if (s == "おすすめ商品")
+                {
+                    break;
+                }
+
+
+
+                // The order number line also carries the order date. Rows for this order are found
+                // by walking down from currentRow while the order number stays the same.
+                if (s.IndexOf("注文 #") >= 0 || s.IndexOf("注文番号") >= 0)
+                {
+
+                    if ((m = Regex.Match(s, "([D0-9]{3}-[0-9]{7}-[0-9]{7})")) != Match.Empty)
+                    {
+                        s3 = m.Groups[0].Value;
+
+                        int rw;
+                        // currentRow moves to the last row still holding this order number. If the
+                        // grid ends first, it moves to the last grid row.
+                        for (rw = currentRow; rw < dataGridView1.Rows.Count; rw++)
+                        {
+                            if (dataGridView1["注文番号", rw].Value.ToString() != s3)
+                            {
+                                // 新規
+                                currentRow = rw - 1;
+                                break;
+                            }
+                        }
+                        if (rw >= dataGridView1.Rows.Count)
+                        {
+                            currentRow = dataGridView1.Rows.Count - 1;
+                        }
+
+                    }
+
+                    // The date is written as year, month, day digits with kanji separators. An
+                    // invalid combination such as month 13 makes new DateTime throw.
+                    if ((m = Regex.Match(s, "([0-9]+)年([0-9]+)月([0-9]+)日")) != Match.Empty)
+                    {
+                        int y1 = int.Parse(m.Groups[1].Value);
+                        int m1 = int.Parse(m.Groups[2].Value);
+                        int d1 = int.Parse(m.Groups[3].Value);
+                        dt3 = new DateTime(y1, m1, d1);
+                    }
+                }
+
+                // Every line before the order number is skipped, so page headers are never parsed
+                // as amounts.
+                if (s3 == "")
+                    continue;
+
+
+                if (s.IndexOf("支払い方法") >= 0)
+                {
+                    // Reads up to 5 lines after the payment method heading. It stops at the
+                    // receipt link, the gift balance option or the change link.
+                    for (int i4 = 0; i4 < 5; i4++)
+                    {
+                        s = sr.ReadLine();
+                        if (s.IndexOf("領収書/購入明細書") != -1 || s.IndexOf("Amazonギフト券残高を使用する") != -1 || s.IndexOf("変更") != -1)
+                            break;
+                        if (s.Trim() == "")
+                            continue;
+
+                        // 「クレジットカード (VISA) 下4桁 5690」パターン
+                        int k4ketaIndex = s.IndexOf("****");
+                        if (k4ketaIndex != -1)
+                        {
+                            // 「****」の5文字後から4桁取り出す
+                            try
+                            {
+                                // Substring throws when fewer than 4 characters follow the mask,
+                                // so the card digits are left empty.
+                                getCardCode = s.Substring(k4ketaIndex + 5, 4);
+                            }
+                            catch
+                            {
+                                getCardCode = "";
+                            }
+
+                            if (tender != "")
+                            {
+                                tender += ",";
+                            }
+
+                            // 「クレジットカード (」から「****」の1文字前までを取り出す
+                            try
+                            {
+                                tender += "クレジットカード(" + s.Substring(0, k4ketaIndex - 1) + ")";
+                            }
+                            catch
+                            {
+                                ;
+                            }
+
+                            // 次の行、決済方法名
+                            s = sr.ReadLine();
+                        }
+
+                        // 後半、下4桁にあたるもので、かつ、「****」が含まれない場合…クレカ以外
+                        if (tender == "")
+                        {
+                            tender = GetSingleMatch(s, 5);
+                            if ((m = Regex.Match(tender, "([^<]*)下4桁 ([0-9]+)")) != Match.Empty)
+                            {
+                                tender = ToHybridBracketString(m.Groups[1].Value.Trim());
+                                getCardCode = m.Groups[2].Value;
+                            }
+                        }
+                        else
+                        {
+                            // 既に支払方法に入っている名称は行から除いておく
+
+                            if (tender.IndexOf("Amazonギフト券") >= 0)
+                            {
+                                s = s.Replace("Amazonギフト券", "");
+                            }
+                            if (tender.IndexOf("Amazonショッピングカード") >= 0)
+                            {
+                                s = s.Replace("Amazonショッピングカード", "");
+                            }
+                            if (tender.IndexOf("パートナーポイント") >= 0)
+                            {
+                                s = s.Replace("パートナーポイント", "");
+                            }
+                            if (tender.IndexOf("Amazonポイント") >= 0)
+                            {
+                                s = s.Replace("Amazonポイント", "");
+                            }
+
+                            s.Replace(",,", "");
+                            s.Replace(",,", "");
+                            s.Replace(",,", "");
+                            if (tender != "" && s != "")
+                            {
+                                tender += ",";
+                            }
+
+
+                            string NonSind;
+                            NonSind = s;
+                            string s2;
+                            s2 = GetSingleMatch(NonSind, 5);
+
+                            if ((m = Regex.Match(s2, "([^<]*)下4桁 ([0-9]+)")) != Match.Empty)
+                            {
+                                tender += ToHybridBracketString(m.Groups[1].Value.Trim());
+                                getCardCode = m.Groups[2].Value;
+                                continue;
+                            }
+                            tender += s2;
+                        }
+
+                    }
+
+                }
+
+
+
+                // The amount can sit on the heading line or on one of the next few lines, so up to
+                // 5 lines are tried. Spaces are stripped first so that "￥ 1,234" still matches.
+                if (s.IndexOf("商品の小計：") >= 0 || s.IndexOf("商品の小計:") >= 0)
+                {
+                    for (int i4 = 0; i4 < 5; i4++)
+                    {
+                        if ((m = Regex.Match(s.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
+                        {
+                            product_price_sum0 = Convert.ToDouble(m.Groups[1].Value);
+                            unit_product_price = Convert.ToDouble(m.Groups[1].Value);
+                            if (product_price_sum0 != 1072)
+                            {
+                                break;
+                            }
+                            else
+                            {
+                                product_price_sum0 = 1072;
+                                break;
+                            }
+                        }
+                        s = sr.ReadLine();
+                    }
+                }
+
+
+
+                if (s.IndexOf("配送料・手数料：") >= 0 || s.IndexOf("配送料・手数料:") >= 0)
+                {
+                    for (int i4 = 0; i4 < 5; i4++)
+                    {
+                        if ((m = Regex.Match(s.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
+                        {
+                            subtotal = Convert.ToDouble(m.Groups[1].Value);
+                            break;
+                        }
+                        s = sr.ReadLine();
+                    }
+                }
+
+
+                // 申し込み合計
+                if (s.IndexOf("ご請求額：") >= 0 || s.IndexOf("ご請求額:") >= 0)
+                {
+                    for (int i4 = 0; i4 < 5; i4++)
+                    {
+                        if ((m = Regex.Match(s.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
+                        {
+                            getDigitPrice = Convert.ToDouble(m.Groups[1].Value);
+                            break;
+                        }
+                        s = sr.ReadLine();
+                    }
+                }
+
+
+                //割引-パートナーポイント
+                if (tender.IndexOf("") >= 0 && s.IndexOf("パートナーポイント: ") >= 0 || s.IndexOf("パートナーポイント:") >= 0)
+                {
+                    for (int i4 = 0; i4 < 5; i4++)
+                    {
+                        if ((m = Regex.Match(s.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
+                        {
+                            dPoint2 = Convert.ToDouble(m.Groups[1].Value);
+                            break;
+                        }
+                        s = sr.ReadLine();
+                    }
+                }
+
+                //割引-Amazonポイント
+                if (tender.IndexOf("") >= 0 && s.IndexOf("Amazonポイント: ") >= 0 || (s.IndexOf("Amazonポイント:") >= 0 || s.IndexOf("Amazonポイント") >= 0))
+                {
+                    for (int i4 = 0; i4 < 5; i4++)
+                    {
+                        if ((m = Regex.Match(s.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
+                        {
+                            dPoint3 = Convert.ToDouble(m.Groups[1].Value);
+                            break;
+                        }
+                        s = sr.ReadLine();
+                    }
+                }
+
+
+                //割引-ギフト券
+                if (s.IndexOf("Amazonギフト券・Amazonショッピングカードの金額：") >= 0 || s.IndexOf("Amazonギフト券・Amazonショッピングカードの金額:") >= 0)
+                {
+                    for (int i4 = 0; i4 < 5; i4++)
+                    {
+                        if ((m = Regex.Match(s.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
+                        {
+                            dPoint1 = Convert.ToDouble(m.Groups[1].Value);
+                            break;
+                        }
+                        s = sr.ReadLine();
+                    }
+                }
+
+
+                //割引-クーポン
+                if (dataGridView1["割引", currentRow].Value == null)
+                {
+                    if (s.IndexOf("割引：") >= 0 || s.IndexOf("割引:") >= 0)
+                    {
+                        for (int i4 = 0; i4 < 5; i4++)
+                        {
+                            if ((m = Regex.Match(s.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
+                            {
+                                dDiscount = Convert.ToDouble(m.Groups[1].Value);
+                                break;
+                            }
+                            s = sr.ReadLine();
+                        }
+                    }
+                }
+
+
+                // The billed amount is the last order-level figure. Once it has been read, the
+                // rest of the text holds the item list, so it is read in one go and handled below.
+                if (getDigitPrice != -1)
+                {
+                    string ss;
+                    ss = sr.ReadToEnd();
+
+                    StringReader sr1;
+                    sr1 = new StringReader(ss);
+
+                    Hashtable ht;
+                    ht = new Hashtable();
+
+                    // Gift card rows keep a quantity of 1 and skip the search for image quantity
+                    // labels.
+                    if (dataGridView1["商品名", currentRow].Value != null && ((string)dataGridView1["商品名", currentRow].Value).Contains("Amazonギフト"))
+                    {
+                        GiftCardNum = 1;
+                    }
+
+
+                    else if (GiftCardNum < 2 && dataGridView1["商品名", currentRow].Value != null)
+                    {
+                        string sm;
+                        sm = dataGridView1["商品名", currentRow].Value.ToString();
+
+                        if (sm.Contains("U2C-JE30BK"))
+                        {
+                            GiftCardNum = 1;
+                        }
+                        else
+                        {
+                            GiftCardNum = 1;
+                        }
+
+                        // Looks for a line starting with the same 6 characters as the grid's item
+                        // name. It then looks for a line "name+digits" followed by the bare name,
+                        // which is how the page shows an image quantity label. For example,
+                        // "Cable3" followed by "Cable" gives a count of 3.
+                        while (true)
+                        {
+                            string s4;
+                            s4 = sr1.ReadLine();
+                            if (s4 == null)
+                                break;
+                            // Both strings need at least 6 characters before Substring(0, 6),
+                            // otherwise it would throw.
+                            if (s4.Length >= 6 && sm.Length >= 6 && s4.Substring(0, 6) == sm.Substring(0, 6))
+                            {
+                                // stack
+                                string prevLine;
+                                prevLine = null;
+                                string matchedName;
+                                matchedName = null;
+
+                                string nextLine;
+                                nextLine = s4;
+                                string pattern;
+                                pattern = @"^(.+?)(\d+)$";
+
+                                while (nextLine != null)
+                                {
+
+                                    if (prevLine == null)
+                                    {
+                                        prevLine = nextLine;
+                                        nextLine = sr1.ReadLine();
+                                    }
+
+                                    else
+                                    {
+                                        Match numMatch;
+                                        numMatch = Regex.Match(prevLine, pattern);
+
+                                        if (numMatch.Success)
+                                        {
+                                            string baseName;
+                                            baseName = numMatch.Groups[1].Value.TrimEnd();
+
+                                            if (nextLine == baseName)
+                                            {
+                                                matchedName = nextLine;
+                                                GiftCardNum = int.Parse(numMatch.Groups[2].Value);
+                                                // Hashtable.Add throws on a duplicate key, so the
+                                                // same name must appear with a label only once.
+                                                ht.Add(matchedName, GiftCardNum);
+                                                break;
+                                            }
+                                        }
+                                        prevLine = nextLine;
+                                        nextLine = sr1.ReadLine();
+                                    }
+                                }
+                                if (matchedName == null)
+                                {
+                                    GiftCardNum = 1;
+                                }
+                            }
+
+                            // These markers end an item block, so the search stops at the first
+                            // item.
+                            if (s4.Contains("再度購入") || s4.Contains("コンディション"))
+                            {
+                                break;
+                            }
+                        }
+                    }
+
+                    // The item pass reads the remaining text again from its start, because the
+                    // search above used a separate reader.
+                    sr = new StringReader(ss);
+
+                    int zz;
+                    zz = startRow;
+
+                    bool continuationRow;
+                    continuationRow = false;
+
+                    while (true)
+                    {
+                        s1 = "";
+                        nLine = 0;
+                        for (; nLine < 10000; nLine++)
+                        {
+                            // Stops at the first row whose order number differs from s3. This
+                            // keeps item lines from spilling into the next order's rows.
+                            if (dataGridView1["注文番号", zz].Value.ToString() != s3)
+                            {
+                                break;
+                            }
+
+                            s = HttpUtility.HtmlDecode(s);
+                            if (s == null)
+                            {
+                                break;
+                            }
+
+                            // An empty item name marks a continuation row for the same order. Once
+                            // continuation rows have started, the next named row ends the scan,
+                            // because it belongs to another block.
+                            if (dataGridView1["商品名", zz].Value == null)
+                            {
+                                continuationRow = true;
+                            }
+                            else
+                            {
+                                if (continuationRow)
+                                {
+                                    break;
+                                }
+                                continuationRow = false;
+                            }
+
+
+
+
+                            if (s.Contains("ご請求額：") || s.Contains("再度購入") || s.Contains("コンディション"))
+                            {
+                                string lineBefore;
+                                lineBefore = "";
+                                string lastLine;
+                                lastLine = "";
+
+
+                                GiftCardNum = -1;
+
+                                // Keeps the two lines before the seller line. The line just before
+                                // "販売:" is the item name. The one before that, if it is an
+                                // integer, is the quantity shown on the item image.
+                                for (int i = 0; i < 10; i++)
+                                {
+                                    lineBefore = lastLine;
+                                    lastLine = s;
+                                    s = sr.ReadLine();
+                                    if (s.Contains("販売:"))
+                                    {
+                                        // Removes half-width spaces, tabs and full-width spaces so
+                                        // the name matches the compact form used in the grid.
+                                        s1 = lastLine.Replace(" ", "").Replace("\t", "").Replace("　", "");
+
+                                        if (GiftCardNum >= 2)
+                                        {
+                                            break;
+                                        }
+                                        int qty;
+                                        // A quantity of 0 or 1, or a non-numeric line, gives 1.
+                                        // For example, "3" above the name sets GiftCardNum to 3
+                                        // and leaves the loop.
+                                        if (int.TryParse(lineBefore, out qty))
+                                        {
+                                            if (qty >= 2)
+                                            {
+                                                GiftCardNum = qty;
+                                                break;
+                                            }
+                                            else
+                                            {
+                                                GiftCardNum = 1;
+                                                break;
+                                            }
+                                        }
+                                        else
+                                        {
+                                            GiftCardNum = 1;
+                                            break;
+                                        }
+                                    }
+                                }
+
+                                if (dataGridView1["商品名", zz].Value == null || !((string)dataGridView1["商品名", zz].Value).Contains("Amazonギフト"))
+                                {
+                                    dataGridView1["商品名", zz].Value = s1;
+                                }
+
+                                num = 1;
+                                product_price = -1;
+
+                                // Scans at most 20 lines after the item. The first yen amount is
+                                // the price and later ones go to unit_product_price. The scan
+                                // stops early at the next item's "コンディション" or "再度購入" marker.
+                                for (int i = 0; i < 20; i++)
+                                {
+                                    if (s.Contains("コンディション") || s.Contains("再度購入"))
+                                    {
+                                        break;
+                                    }
+
+
+                                    // 単価
+                                    if ((m = Regex.Match(s, "￥([,0-9]+)")) != Match.Empty)
+                                    {
+                                        if (product_price == -1)
+                                        {
+                                            product_price = Convert.ToDouble(m.Groups[1].Value);
+                                        }
+                                        else
+                                        {
+                                            unit_product_price = Convert.ToDouble(m.Groups[1].Value);
+                                        }
+
+                                    }
+
+                                    // 数量
+                                    if ((m = Regex.Match(s.Replace(" ", ""), "数量:([,0-9]+)")) != Match.Empty)
+                                    {
+                                        num = Convert.ToDouble(m.Groups[1].Value);
+                                    }
+
+                                    s = sr.ReadLine();
+                                }
+
+                                // With only one amount found, the unit price falls back to the
+                                // item price.
+                                if (unit_product_price == -1)
+                                    unit_product_price = product_price;
+
+
+                                if (product_price != -1)
+                                {
+                                    dataGridView1["単価", zz].Value = product_price;
+                                    // GiftCardNum of -1 means no quantity came from the image
+                                    // label, so the "数量:" value is used instead. For example,
+                                    // price 1,200 with 数量:2 gives a subtotal of 2,400.
+                                    dataGridView1["数量", zz].Value = (GiftCardNum == -1) ? num : GiftCardNum;
+                                    dataGridView1["小計", zz].Value = product_price * ((GiftCardNum == -1) ? num : GiftCardNum);
+                                }
+                                else
+                                {
+                                    // No price was found next to the item, so the subtotal read
+                                    // earlier stands in as the unit price. It is divided by num so
+                                    // that the subtotal comes out at the same amount.
+                                    if (product_price_sum0 >= 0)
+                                    {
+                                        dataGridView1["単価", zz].Value = product_price_sum0;
+                                    }
+                                    unit_product_price = Convert.ToInt32(dataGridView1["単価", zz].Value);
+                                    product_price = Convert.ToInt32(dataGridView1["単価", zz].Value) / num;
+                                    dataGridView1["数量", zz].Value = (GiftCardNum == -1) ? num : GiftCardNum;
+                                    dataGridView1["小計", zz].Value = product_price * ((GiftCardNum == -1) ? num : GiftCardNum);
+                                }
+
+                                // Moves down only while the next row is an empty continuation row
+                                // of this order. Otherwise the item loop ends.
+                                if (continuationRow && dataGridView1.RowCount > zz + 1 && dataGridView1["商品名", zz + 1].Value == null)
+                                {
+                                    zz++;
+                                }
+                                else
+                                {
+                                    break;
+                                }
+
+
+                            }
+                            else
+                            {
+                                s = sr.ReadLine();
+                            }
+                        }
+
+
+                        // Ends the outer loop once the row belongs to another order or no item
+                        // name was found.
+                        if (dataGridView1["注文番号", zz].Value.ToString() != s3 || s1 == "")
+                        {
+                            break;
+                        }
+
+
+                        // Single-item order: the values go onto the existing row, and no new row
+                        // is inserted.
+                        if (zz == currentRow)
+                        {
+                            dataGridView1["単価", zz].Value = product_price;
+                            dataGridView1["数量", zz].Value = (GiftCardNum == -1) ? num : GiftCardNum;
+                            dataGridView1["小計", zz].Value = product_price * ((GiftCardNum == -1) ? num : GiftCardNum);
+                            GiftCardNum = -1;
+
+                            break;
+                        }
+
+                        if (zz > currentRow)
+                        {
+                            nSeq++;
+
+                            // For each extra item a row is inserted, numbered from the first row's
+                            // No plus "-1", "-2" and so on. The order number and date are copied
+                            // onto it.
+                            dataGridView1.Rows.Insert(zz, 1);
+                            string rowNo = dataGridView1["No", currentRow].Value.ToString() + "-" + nSeq.ToString();
+                            dataGridView1["No", zz].Value = rowNo;
+                            dataGridView1["注文番号", zz].Value = s3;
+                            dataGridView1["注文日", zz].Value = dt3;
+                            if (dataGridView1["商品名", zz].Value == null || !((string)dataGridView1["商品名", zz].Value).Contains("Amazonギフト"))
+                            {
+                                dataGridView1["商品名", zz].Value = s1;
+                            }
+
+
+
+                            // Quantities above 1 are taken from the name-to-count table built
+                            // earlier. Items not in the table count as 1.
+                            if (GiftCardNum > 1)
+                            {
+                                if (ht[dataGridView1["商品名", zz].Value.ToString()] == null)
+                                {
+                                    GiftCardNum = 1;
+                                }
+                                else
+                                {
+                                    GiftCardNum = (double)ht[dataGridView1["商品名", zz].Value];
+                                }
+                            }
+
+
+                            if (product_price >= 0)
+                            {
+                                dataGridView1["単価", zz].Value = product_price;
+                            }
+
+
+                            dataGridView1["数量", zz].Value = (GiftCardNum == -1) ? num : GiftCardNum;
+                            dataGridView1["小計", zz].Value = product_price * ((GiftCardNum == -1) ? num : GiftCardNum);
+
+                            GiftCardNum = -1;
+
+
+
+
+                            // Later order-level columns are written to the last inserted row,
+                            // because currentRow now points to it.
+                            currentRow = zz;
+                        }
+
+                        zz++;
+                    }
+                    // No item price was parsed at all, so the whole order is recorded as one unit
+                    // at the subtotal.
+                    if (product_price == -1)
+                    {
+                        dataGridView1["単価", currentRow].Value = product_price_sum0;
+                        dataGridView1["数量", currentRow].Value = 1;
+                        dataGridView1["小計", currentRow].Value = product_price_sum0;
+                    }
+
+                    //送料・手数料
+                    dataGridView1["配送料_手数料", currentRow].Value = subtotal;
+                    fee_list.Add(subtotal);
+
+                    // Partner points and the other points are added together into one used-points
+                    // value.
+                    if (dPoint3 > 0 || dPoint2 > 0)
+                    {
+                        double dPoint4;
+                        dPoint4 = dPoint3 + dPoint2;
+                        dataGridView1["利用ポイント", currentRow].Value = dPoint4;
+                        point_list.Add(dPoint4);
+                    }
+
+
+                    //ギフト券
+                    if (dPoint1 > 0)
+                    {
+                        dataGridView1["ギフト券", currentRow].Value = dPoint1;
+                        gifts_list.Add(dPoint1);
+                    }
+
+
+
+                    //クーポン割引
+                    if (dDiscount > 0)
+                    {
+                        dataGridView1["割引", currentRow].Value = dDiscount;
+                        // Subscription orders label the discount as a subscription discount. A row
+                        // already marked as a sale gets the discount added back onto its unit
+                        // price and subtotal. Anything else is labelled a coupon.
+                        if (bTeiki)
+                        {
+                            dataGridView1["割引種類", currentRow].Value = "定期便";
+                        }
+                        else if (Convert.ToString(dataGridView1["割引種類", currentRow].Value) == "セール")
+                        {
+                            double unitPrice;
+                            unitPrice = Convert.ToDouble(dataGridView1["単価", currentRow].Value);
+                            double quantity;
+                            quantity = Convert.ToDouble(dataGridView1["数量", currentRow].Value);
+                            dataGridView1["単価", currentRow].Value = unitPrice + dDiscount;
+                            dataGridView1["小計", currentRow].Value = (unitPrice + dDiscount) * quantity;
+                        }
+                        else
+                        {
+                            dataGridView1["割引種類", currentRow].Value = "クーポン";
+                        }
+
+                        coupon_list.Add(dDiscount);
+                    }
+
+                    dataGridView1["請求金額", currentRow].Value = getDigitPrice;
+                    prc_list.Add(getDigitPrice);
+
+                    dataGridView1["カード番号の一部", currentRow].Value = getCardCode;
+
+                    // Drops a trailing comma left when a payment line was reduced to nothing.
+                    if (tender.EndsWith(","))
+                    {
+                        try
+                        {
+                            tender = tender.Substring(0, tender.Length - 1);
+                        }
+                        catch
+                        {
+                            ;
+                        }
+                    }
+                    dataGridView1["支払方法", currentRow].Value = tender;
+                    dataGridView1["領収証URL", currentRow].Value = "https://www.amazon.co.jp/gp/css/summary/print.html/ref=oh_aui_ajax_invoice?ie=UTF8&orderID=" + s3;
+
+                    // The running totals add only this order's values. Each list holds at most one
+                    // entry per call, because the method exits right after.
+                    tbSubtotal.Text = (Convert.ToDouble(tbSubtotal.Text) + prc_list[0]).ToString("N0");
+                    if (fee_list.Count > 0)
+                    {
+                        tb_fee.Text = (Convert.ToDouble(tb_fee.Text) + fee_list[fee_list.Count - 1]).ToString("N0");
+                    }
+                    if (point_list.Count > 0)
+                    {
+                        tbPoints.Text = (Convert.ToDouble(tbPoints.Text) + point_list[point_list.Count - 1]).ToString("N0");
+                    }
+                    if (gifts_list.Count > 0)
+                    {
+                        tbGift.Text = (Convert.ToDouble(tbGift.Text) + gifts_list[gifts_list.Count - 1]).ToString("N0");
+                    }
+                    if (coupon_list.Count > 0)
+                    {
+                        tbDiscount.Text = (Convert.ToDouble(tbDiscount.Text) + coupon_list[coupon_list.Count - 1]).ToString("N0");
+                    }
+                    // Moves on to the next grid row, ready for the next order page, and stops
+                    // reading this page.
+                    currentRow++;
+                    break;
+                }
+            }
+
+            // Runs after the grid update so the saved data and the selection refresh both see the
+            // new rows.
+            Xml(url);
+            SelectionChanged(null, null);
+
+        }
+
+
+    }
+}

@@ -1,0 +1,405 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Google.Apis.Auth.OAuth2;
+using Google.Apis.Sheets.v4;
+using Google.Apis.Sheets.v4.Data;
+using Google.Apis.Services;
+using Google.Apis.Util.Store;
+using System.Text.RegularExpressions;
+using Microsoft.Web.WebView2.WinForms;
+using Microsoft.Web.WebView2.Core;
+
+namespace KaimonoToExcel
+{
+ public partial class Form1 : Form
+ {
+  private async Task ParseRakutenOrderDetailAsync(string html, string orderType)
+  {
+   StringReader reader = new StringReader(html);
+   new ParsePreparation().Run();
+   double unitPrice = 0.0;
+   double quantity = 0.0;
+   double shippingFee = 0.0;
+   double pointsUsed = 0.0;
+   double coupon = 0.0;
+   string cardLast4 = "";
+   string payment = "";
+   string carrier = "";
+   string trackingNumber = "";
+   DateTime paidDate = new DateTime(1900, 1, 1);
+   int itemCount = 0;
+   // Counts consecutive grid rows, starting at currentRow, that share this order number. The
+   // double negation means "still equal", so itemCount is at least 1 and is the number of rows
+   // this order owns.
+   string firstOrderNumber = orderGrid["注文番号", currentRow + itemCount].Value.ToString();
+   do
+   {
+    itemCount++;
+   }
+   while (currentRow + itemCount < orderGrid.RowCount && !(orderGrid["注文番号", currentRow + itemCount].Value.ToString() != firstOrderNumber));
+   int startRow = currentRow;
+   Match match;
+
+   // A cancelled order marks only its first row and moves on by one row, without reading items or
+   // totals.
+   if (html.IndexOf("キャンセルされています") >= 0)
+   {
+    orderGrid["支払方法", currentRow].Value = "キャンセル";
+    currentRow++;
+    orderGrid_CellValueChanged((object)null, (DataGridViewCellEventArgs)null);
+    return;
+   }
+
+   bool isBooks = false;
+   if (html.IndexOf("楽天ブックス</a>") >= 0)
+   {
+    isBooks = true;
+   }
+
+   // Shipping info is read only when the feature is on and the box is visible and ticked. It is
+   // not read for 楽天ブックス orders.
+   if (fetchShippingEnabled && shippingInfoCheckBox.Visible && shippingInfoCheckBox.Checked && !isBooks)
+   {
+    ForrmRakutenWait waitForm = null;
+    if (html.IndexOf(">配送状況を確認する<") >= 0)
+    {
+     waitForm = new ForrmRakutenWait();
+     waitForm.Show();
+     waitForm.Top = this.Top + 20;
+     waitForm.Left = this.Left + 20;
+    }
+    // Polls every 500 ms until the page no longer shows the "check delivery status" link. The wait
+    // form exists only if that link was present on entry.
+    while (html.IndexOf(">配送状況を確認する<") >= 0)
+    {
+     waitForm.TopMost = false;
+     await Task.Delay(500);
+     await RefreshPageHtmlAsync();
+     html = pageHtml;
+    }
+    if (waitForm != null)
+    {
+     waitForm.Close();
+    }
+    // Clears the box first so that text left from an earlier order cannot be parsed. DoEvents lets
+    // the paste land before the text is read.
+    clipboardTextBox.Text = "";
+    await Task.Delay(300);
+    await CopyPageTextAsync();
+    clipboardTextBox.Paste();
+    System.Windows.Forms.Application.DoEvents();
+    StringReader textReader = new StringReader(clipboardTextBox.Text);
+    while (textReader.Peek() >= 0)
+    {
+     string text = textReader.ReadLine();
+     // This looks for the item table header line, which must contain all six column captions on
+     // one line.
+     if (text.IndexOf("送付先") >= 0 && text.IndexOf("商品") >= 0 && text.IndexOf("単価") >= 0 && text.IndexOf("個数") >= 0 && text.IndexOf("税率") >= 0 && text.IndexOf("送料") >= 0)
+     {
+      // Searches at most 7 lines for the phone line. The third line after it is taken as a status
+      // text only if it mentions an order, shipment or delivery.
+      for (int i = 0; i < 7; i++)
+      {
+       text = textReader.ReadLine();
+       if (text.IndexOf("電話：") >= 0)
+       {
+        text = textReader.ReadLine();
+        text = textReader.ReadLine();
+        text = textReader.ReadLine();
+        if (text.IndexOf("ご注文") >= 0 || text.IndexOf("発送") >= 0 || text.IndexOf("配送") >= 0 || text.IndexOf("配達") >= 0)
+        {
+         orderGrid["追跡番号", currentRow].Value = text;
+        }
+        break;
+       }
+      }
+      // Searches at most 25 further lines. Carrier and tracking number are each taken once, and
+      // the scan stops as soon as a tracking number is found.
+      for (int j = 0; j < 25; j++)
+      {
+       text = textReader.ReadLine();
+       if (carrier == "" && (match = Regex.Match(text.ToLower(), "配送業者([^<]*)")) != Match.Empty)
+       {
+        carrier = match.Groups[1].Value.Trim();
+        if (carrier.IndexOf("配送ステータス詳細を提供しておりません") >= 0)
+        {
+         carrier = "その他";
+        }
+        orderGrid["配送会社", currentRow].Value = carrier;
+       }
+       if (trackingNumber == "" && (match = Regex.Match(text.ToLower(), "伝票番号([^<]*)")) != Match.Empty)
+       {
+        trackingNumber = match.Groups[1].Value.Trim();
+        orderGrid["追跡番号", currentRow].Value = trackingNumber;
+        break;
+       }
+      }
+      break;
+     }
+    }
+   }
+
+   while (reader.Peek() >= 0)
+   {
+    string line = reader.ReadLine();
+    if (line.IndexOf("order-info__number") >= 0 && (match = Regex.Match(line.Trim().ToLower(), "order-info__number\">([^<]*)<")) != Match.Empty)
+    {
+     string orderNumber = match.Groups[1].Value;
+     try
+     {
+      // Dictionary.Add throws on a duplicate key. That exception is swallowed, so an order number
+      // keeps the type it was first given.
+      orderTypes.Add(orderNumber, orderType);
+     }
+     catch
+     {
+     }
+    }
+    if (line.IndexOf("item-detail__order-num") >= 0 && (match = Regex.Match(line.Trim().ToLower(), "item-detail__order-num\">([,0-9]+)<")) != Match.Empty)
+    {
+     quantity = Convert.ToDouble(match.Groups[1].Value);
+    }
+    if (line.IndexOf("item-detail__price-num") >= 0 && (match = Regex.Match(line.Trim().ToLower(), "item-detail__price-num\">([,0-9]+)円<")) != Match.Empty)
+    {
+     unitPrice = Convert.ToDouble(match.Groups[1].Value);
+    }
+    // The line total closes one item. Quantity and unit price come from the last lines seen before
+    // it, and the row advances so the next item lands on the next row.
+    if (line.IndexOf("item-detail__totalprice-num") >= 0 && (match = Regex.Match(line.Trim().ToLower(), "item-detail__totalprice-num\">([,0-9]+)円<")) != Match.Empty)
+    {
+     double itemTotal = Convert.ToDouble(match.Groups[1].Value);
+     orderGrid["数量", currentRow].Value = quantity;
+     orderGrid["単価", currentRow].Value = unitPrice;
+     orderGrid["小計", currentRow].Value = itemTotal;
+     subtotalLabel.Text = (Convert.ToDouble(subtotalLabel.Text) + itemTotal).ToString("N0");
+     currentRow++;
+    }
+    if (line.IndexOf("item-detail__price-tax") >= 0 && (match = Regex.Match(line.Trim().ToLower(), "item-detail__price-tax\">([^<]*)<")) != Match.Empty && match.Groups[1].Value.IndexOf("税込") == -1)
+    {
+     orderGrid["税別", currentRow].Value = "税別";
+     orderGrid["消費税", currentRow].Value = 10;
+    }
+    if (line.IndexOf("receipt-table__heading\">お支払い方法<") >= 0)
+    {
+     string cardBrand = "";
+     // Reads at most 10 lines after the payment heading. The "continue" skips the extra ReadLine
+     // because the brand line has already been consumed.
+     for (int i = 0; i < 10; i++)
+     {
+      payment = "";
+      if (line.IndexOf("クレジットカード決済") >= 0)
+      {
+       line = reader.ReadLine();
+       cardBrand = line.Trim().Replace("(", "").Replace(")", "");
+       continue;
+      }
+      if ((match = Regex.Match(line.Trim(), "<div>([^<]*)</div>")) != Match.Empty || (match = Regex.Match(line.Trim(), "<DIV>([^<]*)</DIV>")) != Match.Empty)
+      {
+       if (match.Groups[1].Value.ToString().IndexOf("カード番号") >= 0)
+       {
+        payment = match.Groups[1].Value.ToString().Trim();
+        try
+        {
+         // Substring throws when the text is shorter than 4 characters. In that case cardLast4
+         // stays empty.
+         cardLast4 = payment.Substring(payment.Length - 4);
+        }
+        catch
+        {
+        }
+        // For example, "XXXX-XXXX-XXXX-1234" with brand "VISA" becomes "VISA下4桁 1234".
+        payment = payment.Replace("XXXX-XXXX-XXXX-", cardBrand + "下4桁 ");
+        break;
+       }
+      }
+      line = reader.ReadLine();
+     }
+    }
+    if (line.Contains("【お支払い確定済み】"))
+    {
+     // The paid date is taken only from the line marked as payment confirmed.
+     Match dateMatch = new Regex("(\\d{4})年(\\d{1,2})月(\\d{1,2})日").Match(line);
+     if (dateMatch.Success)
+     {
+      int year = int.Parse(dateMatch.Groups[1].Value);
+      int month = int.Parse(dateMatch.Groups[2].Value);
+      int day = int.Parse(dateMatch.Groups[3].Value);
+      paidDate = new DateTime(year, month, day);
+     }
+    }
+    if (line.IndexOf("receipt-table__row") >= 0 && line.IndexOf("送料") >= 0 && (match = Regex.Match(line.Trim().ToLower(), "price\">([,0-9]+)円<")) != Match.Empty)
+    {
+     shippingFee = Convert.ToDouble(match.Groups[1].Value);
+    }
+    if (line.IndexOf("receipt-table__row") >= 0 && line.IndexOf("ポイント") >= 0 && (match = Regex.Match(line.Trim().ToLower(), "price note\">-([,0-9]+)円<")) != Match.Empty)
+    {
+     pointsUsed = Convert.ToDouble(match.Groups[1].Value);
+    }
+    if (line.IndexOf("receipt-table__row") >= 0 && line.IndexOf("クーポン") >= 0 && (match = Regex.Match(line.Trim().ToLower(), "price point\">-([,0-9]+)円<")) != Match.Empty)
+    {
+     coupon = Convert.ToDouble(match.Groups[1].Value);
+    }
+    // The sum row comes after the last item. currentRow has already moved past that item, so it
+    // steps back one, and the order-level values go on the order's last item row. The break ends
+    // parsing of this page.
+    if (line.IndexOf("receipt-table__row row-sum") >= 0 && (match = Regex.Match(line.Trim().ToLower(), "price sum\">([,0-9]+)円<")) != Match.Empty)
+    {
+     double billed = Convert.ToDouble(match.Groups[1].Value);
+     currentRow--;
+     orderGrid["配送料_手数料", currentRow].Value = shippingFee;
+     orderGrid["請求金額", currentRow].Value = billed;
+     orderGrid["利用ポイント", currentRow].Value = pointsUsed;
+     if (coupon > 0.0)
+     {
+      orderGrid["割引種類", currentRow].Value = "クーポン";
+      orderGrid["割引", currentRow].Value = coupon;
+     }
+     if (payment == "")
+     {
+      orderGrid["支払方法", currentRow].Value = "クレジットカード以外";
+     }
+     else
+     {
+      orderGrid["支払方法", currentRow].Value = payment;
+     }
+     orderGrid["カード番号の一部", currentRow].Value = cardLast4;
+     // Year 1900 is the initial value, meaning no confirmed payment date was found. In that case
+     // the order date is used as the billing date.
+     if (paidDate.Year == 1900)
+     {
+      orderGrid["請求日", currentRow].Value = orderGrid["注文日", currentRow].Value;
+     }
+     else
+     {
+      orderGrid["請求日", currentRow].Value = paidDate;
+     }
+     // Totals are kept as N0-formatted label text and re-parsed on each add. For example, "1,234"
+     // plus 500 gives "1,734".
+     shippingTotalLabel.Text = (Convert.ToDouble(shippingTotalLabel.Text) + shippingFee).ToString("N0");
+     billedTotalLabel.Text = (Convert.ToDouble(billedTotalLabel.Text) + billed).ToString("N0");
+     pointsTotalLabel.Text = (Convert.ToDouble(pointsTotalLabel.Text) + pointsUsed).ToString("N0");
+     discountTotalLabel.Text = (Convert.ToDouble(discountTotalLabel.Text) + coupon).ToString("N0");
+     lastOrderRow = currentRow;
+     break;
+    }
+   }
+   // Always leaves currentRow just past this order's rows, however many item totals were actually
+   // parsed.
+   currentRow = startRow + itemCount;
+   orderGrid_CellValueChanged((object)null, (DataGridViewCellEventArgs)null);
+  }
+
+  private async Task SelectSearchYearAsync(int year)
+  {
+   try
+   {
+    // Braces are doubled because the script goes through string.Format. The change event bubbles
+    // so that page handlers see it.
+    await webView.ExecuteScriptAsync(string.Format("\r\n            // ドロップダウンを取得\r\n            var dropdown = document.getElementById('searchYear');\r\n\r\n            // 値を変更\r\n            dropdown.value = '{0}';\r\n\r\n            // イベントを発火させる\r\n            dropdown.dispatchEvent(new Event('change', {{ 'bubbles': true }}));\r\n\r\n            // 検索ボタンを明示的にクリック（必要に応じて）\r\n            var searchButton = document.querySelector('label.bkBtn');\r\n            if (searchButton) {{\r\n                searchButton.click();\r\n            }}\r\n        ", year));
+   }
+   catch (Exception ex)
+   {
+    Console.WriteLine("年度選択中にエラーが発生しました: " + ex.Message);
+    // The exception is rethrown, so callers must handle a failed year selection.
+    throw;
+   }
+  }
+
+  private async Task<bool> ShowLoginAsync()
+  {
+   FormLogin loginForm = new FormLogin(loginId, loginPassword, loginSetting, siteNames[siteIndex] + " - ログイン画面");
+   await FormDialogExtensions.ShowDialogAsync(loginForm);
+   if (!loginForm.Accepted)
+   {
+    return false;
+   }
+   loginId = loginForm.UserId;
+   loginPassword = loginForm.Password;
+   // Login details are saved only after the dialog is accepted.
+   SaveLogin(siteNameBox.Text, loginId, loginPassword);
+   return true;
+  }
+
+  /// <summary>
+  /// This is async void, so callers cannot await it. isNavigating is set even when the browser is
+  /// not ready and nothing is loaded.
+  /// </summary>
+  private async void NavigateAndWait(string url)
+  {
+   NavigationWaiter waiter = new NavigationWaiter();
+   waiter.Owner = this;
+   isNavigating = true;
+   try
+   {
+    if (!webViewReady)
+    {
+     return;
+    }
+    waiter.Html = "";
+    webView.CoreWebView2.Navigate(url);
+    // Wait blocks, so it runs on a pool thread to keep the UI thread free for WebView2 events.
+    await Task.Run(new Action(waiter.Wait));
+   }
+   catch
+   {
+   }
+  }
+
+  private async void ExportToGoogleSheets()
+  {
+   try
+   {
+    string secretsPath = FindClientSecretsPath();
+    if (secretsPath == null)
+    {
+     MessageBox.Show("client_secrets.json が見つかりません。\n実行ファイルと同じフォルダに配置してください。", "Google Sheets エラー", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+     return;
+    }
+    string title = siteNameBox.Text + "_" + fromDateBox.Text + "～" + toDateBox.Text;
+    this.Cursor = Cursors.WaitCursor;
+    this.Text = "Google Sheets に出力中...";
+    // The OAuth token is cached under LocalApplicationData, so later exports skip the browser
+    // consent step. fullPath makes tokenFolder an absolute path.
+    string tokenFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "KaimonoToExcel", "GoogleAuth");
+    UserCredential credential;
+    using (FileStream stream = new FileStream(secretsPath, FileMode.Open, FileAccess.Read))
+    {
+     // "user" is the key the cached token is stored under.
+     credential = await GoogleWebAuthorizationBroker.AuthorizeAsync(GoogleClientSecrets.FromStream(stream).Secrets, new string[1] { SheetsService.Scope.Spreadsheets }, "user", CancellationToken.None, new FileDataStore(tokenFolder, fullPath: true));
+    }
+    BaseClientService.Initializer initializer = new BaseClientService.Initializer();
+    initializer.HttpClientInitializer = credential;
+    initializer.ApplicationName = "KaimonoToExcel";
+    SheetsService service = new SheetsService(initializer);
+    Spreadsheet request = new Spreadsheet
+    {
+     Properties = new SpreadsheetProperties
+     {
+      Title = title
+     }
+    };
+    // Every export creates a new spreadsheet titled with the site name and the date range.
+    Spreadsheet spreadsheet = await service.Spreadsheets.Create(request).ExecuteAsync();
+    await WriteOrdersToSheetAsync(service, spreadsheet.SpreadsheetId);
+    await FormatSheetAsync(service, spreadsheet.SpreadsheetId);
+    this.Cursor = Cursors.Default;
+    this.Text = "KaimonoToExcel";
+    if (MessageBox.Show("スプレッドシートへの出力が完了しました。\n\nURL: " + spreadsheet.SpreadsheetUrl + "\n\nブラウザで開きますか？", "Google Sheets 出力完了", MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk) == DialogResult.Yes)
+    {
+     Process.Start(spreadsheet.SpreadsheetUrl);
+    }
+   }
+   catch (Exception ex)
+   {
+    this.Cursor = Cursors.Default;
+    this.Text = "KaimonoToExcel";
+    MessageBox.Show("Google Sheets 出力エラー:\n" + ex.Message, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+   }
+  }
+ }
+}

@@ -1,0 +1,199 @@
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using System.Web;
+using System.Windows.Forms;
+using Google.Apis.Sheets.v4;
+using Google.Apis.Sheets.v4.Data;
+
+namespace KaimonoToExcel
+{
+  public partial class Form1 : Form
+  {
+    private async Task UploadGridToSheetAsync(SheetsService service, string spreadsheetId)
+    {
+      // The first row holds the headers of the visible columns only, so the data cells must skip
+      // the same hidden columns to stay aligned.
+      List<IList<object>> values = new List<IList<object>>();
+      List<object> header = new List<object>();
+      for (int col = 0; col < this.lh.ColumnCount; ++col)
+      {
+        if (this.lh.Columns[col].Visible)
+          header.Add((object) this.lh.Columns[col].HeaderText);
+      }
+      values.Add((IList<object>) header);
+      for (int row = 0; row < this.lh.Rows.Count; ++row)
+      {
+        if (this.lh.Rows[row].Visible)
+        {
+          List<object> rowValues = new List<object>();
+          for (int col = 0; col < this.lh.ColumnCount; ++col)
+          {
+            if (this.lh.Columns[col].Visible)
+            {
+              object cellValue = this.lh[col, row].Value;
+              if (cellValue == null)
+              {
+                rowValues.Add((object) "");
+              }
+              else if (this.lh.Columns[col].HeaderText.EndsWith("日"))
+              {
+                DateTime date = Convert.ToDateTime(cellValue);
+                rowValues.Add((object) date.ToString("yyyy/MM/dd"));
+              }
+              else
+              {
+                rowValues.Add((object) cellValue.ToString());
+              }
+            }
+          }
+          values.Add((IList<object>) rowValues);
+        }
+      }
+      ValueRange body = new ValueRange()
+      {
+        Values = (IList<IList<object>>) values
+      };
+      // Writing starts at A1 and overwrites cells in place; cells beyond the new data keep their
+      // old values.
+      SpreadsheetsResource.ValuesResource.UpdateRequest request = service.Spreadsheets.Values.Update(body, spreadsheetId, "A1");
+      // USER_ENTERED makes Sheets parse the text as typed, so a cell such as 2024/01/05 becomes a
+      // date value.
+      request.ValueInputOption = new SpreadsheetsResource.ValuesResource.UpdateRequest.ValueInputOptionEnum?(SpreadsheetsResource.ValuesResource.UpdateRequest.ValueInputOptionEnum.USERENTERED);
+      await request.ExecuteAsync();
+    }
+
+    private async void LoadPageHtml()
+    {
+      // ExecuteScriptAsync returns the result JSON-encoded, so the HTML arrives quoted with escape
+      // sequences, and Regex.Unescape below turns them back into plain characters.
+      string str = await this.lg.ExecuteScriptAsync("document.documentElement.innerHTML;");
+      this.hu = str;
+      this.hu = Regex.Unescape(this.hu);
+    }
+
+    private async void ClickSubmitButton()
+    {
+      ((Control) this.lg).Focus();
+      await this.l();
+      string ba = this.hu;
+      // The submit button is pressed when the HTML could not be read or when the page shows the
+      // block-reason text; only the first submit input in document order is clicked.
+      if (ba == null || ba.IndexOf("ブロック理由") != -1)
+      {
+        string jsj = "function ElementClick()";
+        jsj = jsj + Environment.NewLine + "{";
+        jsj = jsj + Environment.NewLine + "  let items = document.getElementsByTagName(\"INPUT\");";
+        jsj = jsj + Environment.NewLine + "  for (let i = 0; i < items.length; i++)";
+        jsj = jsj + Environment.NewLine + "  {";
+        jsj = jsj + Environment.NewLine + "    if (items[i].type == \"submit\")";
+        jsj = jsj + Environment.NewLine + "    {";
+        jsj = jsj + Environment.NewLine + "      items[i].click();";
+        jsj = jsj + Environment.NewLine + "      break;";
+        jsj = jsj + Environment.NewLine + "    }";
+        jsj = jsj + Environment.NewLine + "  }";
+        jsj = jsj + Environment.NewLine + "}";
+        jsj = jsj + Environment.NewLine + "ElementClick();";
+        await this.lg.ExecuteScriptAsync(jsj);
+      }
+    }
+
+    private async Task<bool> AutoLoginAsync()
+    {
+      // For kg equal to 1 or 4 and above, no login is attempted; the browser is only shown and
+      // reported as a success.
+      if (this.kg == 1 || this.kg >= 4)
+      {
+        if (!this.lg.Visible)
+        {
+          this.lg.Visible = true;
+          // This leaves 600 pixels of the split panel for the browser.
+          this.lf.SplitterDistance = this.lf.Width - 600;
+          this.ls.Text = "サイト情報非表示";
+        }
+        return true;
+      }
+      await this.l();
+      string pageSource = this.hu;
+      int cmb2_index = this.lo.SelectedIndex;
+      this.kb = this.gk[cmb2_index].uid;
+      this.kc = this.gk[cmb2_index].pass;
+      // Only when the stored id or password is empty does aA decide whether to go on; a false
+      // result stops the login without touching the page.
+      if ((this.kb == "" || this.kc == "") && !await this.aA())
+        return false;
+      if (this.lo.Text.IndexOf("Amazon") >= 0 && (pageSource.IndexOf("Eメールまたは携帯電話番号") >= 0 || pageSource.IndexOf("ap-credential-autofill-hint") >= 0))
+      {
+        // JavaScriptStringEncode keeps quotes and backslashes in the stored values from ending the
+        // single-quoted script literal early.
+        await this.lg.ExecuteScriptAsync("document.getElementById('ap_email').value = '" + HttpUtility.JavaScriptStringEncode(this.kb) + "';");
+        await this.lg.ExecuteScriptAsync("document.getElementById('ap-credential-autofill-hint').value = '" + HttpUtility.JavaScriptStringEncode(this.kc) + "';");
+        // The form is sent only when the page asks for no typed characters, so a page that needs
+        // the user's input is left for the user to finish.
+        if (pageSource.IndexOf("文字列を入力") == -1)
+          await this.lg.ExecuteScriptAsync("document.signIn.submit();");
+      }
+      else if (this.lo.Text.IndexOf("Amazon") >= 0 && pageSource.IndexOf("ap_password") >= 0)
+      {
+        // On the password-only page aA is always consulted first, even when both stored values are
+        // filled in.
+        if (!await this.aA())
+          return false;
+        await this.lg.ExecuteScriptAsync("document.getElementById('ap_password').value = '" + HttpUtility.JavaScriptStringEncode(this.kc) + "';");
+        if (pageSource.IndexOf("文字列を入力") == -1)
+          await this.lg.ExecuteScriptAsync("document.signIn.submit();");
+      }
+      if (this.lo.Text.IndexOf("楽天") >= 0 && pageSource.IndexOf("loginInner_u") >= 0 && pageSource.IndexOf("loginInner_p") >= 0)
+      {
+        await this.lg.ExecuteScriptAsync("document.getElementById('loginInner_u').value = '" + HttpUtility.JavaScriptStringEncode(this.kb) + "';");
+        await this.lg.ExecuteScriptAsync("document.getElementById('loginInner_p').value = '" + HttpUtility.JavaScriptStringEncode(this.kc) + "';");
+        // The short pause lets the page take in the filled values before keys are sent; the TAB
+        // then Enter sequence depends on where the page's focus order puts the focus.
+        await Task.Delay(500);
+        ((Control) this.lg).Focus();
+        SendKeys.SendWait("{TAB}");
+        SendKeys.SendWait("{Enter}");
+      }
+      if (this.lo.Text.IndexOf("ヨドバシ") >= 0 && pageSource.IndexOf("ヨドバシ") >= 0 && pageSource.IndexOf("js_i_login") >= 0)
+      {
+        await this.lg.ExecuteScriptAsync("document.getElementById('memberId').value = '" + HttpUtility.JavaScriptStringEncode(this.kb) + "';");
+        await this.lg.ExecuteScriptAsync("document.getElementById('password').value = '" + HttpUtility.JavaScriptStringEncode(this.kc) + "';");
+        if (pageSource.IndexOf("js_i_login0") >= 0)
+          await this.lg.ExecuteScriptAsync("document.getElementById('js_i_login0').click();");
+        if (pageSource.IndexOf("js_i_login2") >= 0)
+          await this.lg.ExecuteScriptAsync("document.getElementById('js_i_login1').click();");
+        if (pageSource.IndexOf("js_i_login2") >= 0)
+          await this.lg.ExecuteScriptAsync("document.getElementById('js_i_login2').click();");
+      }
+      if (this.lo.Text.IndexOf("ビックカメラ") >= 0 && pageSource.IndexOf("次回からメールアドレスの入力を省略する") >= 0)
+      {
+        ((Control) this.lg).Focus();
+        // These keystrokes go to whichever control has focus, so the number of TABs must match the
+        // page's field order or the id and password end up in the wrong fields.
+        SendKeys.SendWait("{TAB}");
+        SendKeys.SendWait("{TAB}");
+        SendKeys.SendWait(this.kb);
+        SendKeys.SendWait("{TAB}");
+        SendKeys.SendWait("{TAB}");
+        SendKeys.SendWait("{TAB}");
+        SendKeys.SendWait(this.kc);
+        // Enter is sent only on the first pass (ig is 0); every pass still increments ig, so later
+        // passes only refill the fields.
+        if (this.ig == 0)
+          SendKeys.SendWait("{Enter}");
+        ++this.ig;
+      }
+      if (this.lo.Text.IndexOf("モノタロウ") >= 0 && (pageSource.IndexOf("MonotaROにログインする") >= 0 || pageSource.IndexOf("login_button") >= 0))
+      {
+        ((Control) this.lg).Focus();
+        SendKeys.SendWait(this.kb);
+        SendKeys.SendWait("{TAB}");
+        SendKeys.SendWait(this.kc);
+        if (pageSource.IndexOf("セキュリティコード") == -1)
+          await this.lg.ExecuteScriptAsync("document.getElementById('login_button').click();");
+      }
+      return true;
+    }
+  }
+}

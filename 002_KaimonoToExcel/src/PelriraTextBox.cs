@@ -1,0 +1,110 @@
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace KaimonoToExcel
+{
+    class PelriraTextBox : TextBox
+    {
+        public bool IsNumber;
+        public string FormatString = "";
+
+        public PelriraTextBox()
+        {
+        }
+
+        /// <summary>
+        /// Set while this box holds the yellow highlight; OnEnter of another box clears it here.
+        /// </summary>
+        public bool PelriraFocused;
+        Control[] _textControls;
+        public Control[] TextControls
+        {
+            get { return _textControls; }
+            // Copies the array so later changes to the caller's array do not alter the group; null
+            // clears it.
+            set
+            {
+                if (value == null)
+                {
+                    _textControls = value;
+                    return;
+                }
+
+                _textControls = new Control[value.Length];
+                for (int i = 0; i < value.Length; i++)
+                {
+                    _textControls[i] = value[i];
+                }
+            }
+        }
+
+        protected override void OnKeyPress(System.Windows.Forms.KeyPressEventArgs e)
+        {
+            if (IsNumber)
+            {
+                // In number mode only digits and backspace (char 8) pass; pasted text is not
+                // filtered here.
+                if (e.KeyChar < '0' || e.KeyChar > '9')
+                {
+                    if (e.KeyChar != (char)8)
+                        e.Handled = true;
+                }
+            }
+            base.OnKeyPress(e);
+        }
+        protected override void OnTextChanged(System.EventArgs e)
+        {
+            base.OnTextChanged(e);
+        }
+
+
+
+        /// <summary>
+        /// Only boxes in TextControls get reset to white; with no group set, the highlight and base
+        /// OnEnter are skipped.
+        /// </summary>
+        protected override void OnEnter(System.EventArgs e)
+        {
+            //最後に入力使用としたTextBox以外のすべてをフォーカスを外し、白い背景にする
+            if (TextControls == null)
+                return;
+
+            foreach (Control _Control in TextControls)
+            {
+                if (_Control is PelriraTextBox)
+                {
+                    PelriraTextBox tmp = (PelriraTextBox)_Control;
+                    if (tmp.PelriraFocused)
+                    {
+                        tmp.PelriraFocused = false;
+                        tmp.BackColor = Color.White;
+                    }
+                }
+            }
+
+
+            PelriraFocused = true;
+
+            this.BackColor = Color.FromArgb(255, 255, 200);
+
+            base.OnEnter(e);
+        }
+        protected override void OnLeave(System.EventArgs e)
+        {
+            // Returning early here also skips base.OnLeave, so Leave handlers do not run for these
+            // boxes.
+            if (FormatString == "" || !IsNumber)
+                return;
+
+            try
+            {
+                // Text that does not parse as int, including empty text, is left as typed.
+                this.Text = int.Parse(this.Text).ToString(FormatString);
+            }
+            catch
+            {
+            }
+            base.OnLeave(e);
+        }
+    }
+}

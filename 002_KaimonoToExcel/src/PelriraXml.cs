@@ -1,0 +1,322 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
+using NPOI.HSSF.UserModel;
+using System.Drawing.Imaging;
+using System.Windows.Forms;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Xml;
+using System.Runtime.InteropServices;
+
+namespace KaimonoToExcel
+{
+    class PelriraXml
+    {
+        Control[] _Controls;
+
+        /// <summary>
+        /// Limits for picture extraction, filled by LoadUseSetting; they stay 0 if the file lacks
+        /// them.
+        /// </summary>
+        public int MaxWidth;             ///画像の取り出しの設定
+        public int MaxHeight;
+        public int Quality;
+
+        [DllImport("KERNEL32.DLL")]
+        public static extern
+        uint WritePrivateProfileString(
+        string lpAppName,
+        string lpKeyName,
+        string lpString,
+        string lpFileName);
+
+        /// <summary>
+        /// Relative path, so it resolves against the current directory; SaveSetting and SaveQ write
+        /// the same file, each overwriting the other.
+        /// </summary>
+        private string FNAME_SETTING_XML = "setting.txt";
+
+        public PelriraXml()
+        {
+            _Controls = null;
+        }
+
+        public PelriraXml(Form form)
+        {
+            // The control list is taken once at construction; controls added later are not saved
+            // or loaded.
+            _Controls = GetAllControls(form);
+        }
+
+        internal void SaveSetting()
+        {
+            string[] paragraph = { "\r\n" };
+            XmlTextWriter xtw = null;
+            try
+            {
+                xtw = new XmlTextWriter(FNAME_SETTING_XML, Encoding.Default);
+                xtw.Formatting = Formatting.Indented;
+                xtw.WriteStartDocument();
+                xtw.WriteStartElement("setting");
+
+                foreach (Control cnt in _Controls)
+                {
+                    // Element names are control names with "txt", "chk" or "cbo" removed
+                    // everywhere in the name, so names must stay valid XML names after removal and
+                    // unique per kind.
+                    if (cnt is TextBox || cnt is PelriraTextBox)
+                    {
+                        TextBox txt = ((TextBox)cnt);
+                        xtw.WriteElementString(txt.Name.Replace("txt", ""), txt.Text);
+                    }
+                    if (cnt is CheckBox)
+                    {
+                        CheckBox chk = ((CheckBox)cnt);
+                        xtw.WriteElementString(chk.Name.Replace("chk", ""), chk.Checked.ToString());
+                    }
+                    // A ComboBox-derived control such as the percent box is saved by its text, not
+                    // its selected index.
+                    if (cnt is ComboBox)
+                    {
+                        ComboBox cbo = ((ComboBox)cnt);
+                        xtw.WriteElementString(cbo.Name.Replace("cbo", ""), cbo.Text);
+                    }
+                }
+                xtw.WriteEndElement();
+                xtw.WriteEndDocument();
+                // On an exception the writer is never closed, leaving the file handle open until
+                // collected.
+                xtw.Close();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Save XML: " + ex.Message);
+            }
+        }
+
+        internal void LoadSetting()
+        {
+            if (!File.Exists(FNAME_SETTING_XML))
+                return;
+
+            XmlTextReader xtr = new XmlTextReader(FNAME_SETTING_XML);
+            xtr.XmlResolver = null;
+            while (xtr.Read())
+            {
+                if (xtr.NodeType == XmlNodeType.Element)
+                {
+                    foreach (Control cnt in _Controls)
+                    {
+                        if (cnt is TextBox || cnt is PelriraTextBox)
+                        {
+                            TextBox txt = ((TextBox)cnt);
+                            // Text boxes need an exact "txt" + element match, while check and
+                            // combo boxes match any name containing the element name, so short
+                            // element names can hit the wrong control.
+                            if (txt.Name == "txt" + xtr.LocalName)
+                            {
+                                // ReadString moves the reader past the element text; break stops
+                                // other controls from using the same element.
+                                txt.Text = xtr.ReadString();
+                                break;
+                            }
+                        }
+                        if (cnt is CheckBox)
+                        {
+                            CheckBox chk = ((CheckBox)cnt);
+                            if (chk.Name.IndexOf(xtr.LocalName) >= 0)
+                            {
+                                // Convert.ToBoolean throws on anything but "True"/"False" and
+                                // aborts the whole load.
+                                chk.Checked = Convert.ToBoolean(xtr.ReadString());
+                                break;
+                            }
+                        }
+                        if (cnt is ComboBox)
+                        {
+                            ComboBox cbo = ((ComboBox)cnt);
+                            if (cbo.Name.IndexOf(xtr.LocalName) >= 0)
+                            {
+                                cbo.Text = xtr.ReadString();
+                                break;
+                            }
+                        }
+                    }
+                }
+            }
+            xtr.Close();
+        }
+
+        internal void SaveQ(string sShop, string l, string q)
+        {
+            string[] paragraph = { "\r\n" };
+            try
+            {
+                XmlTextWriter xtw = new XmlTextWriter(FNAME_SETTING_XML, Encoding.Default);
+                xtw.Formatting = Formatting.Indented;
+                xtw.WriteStartDocument();
+                // The file holds a single shop entry, so saving one shop replaces every earlier
+                // one.
+                xtw.WriteStartElement("shops");
+
+                xtw.WriteElementString("shop", sShop);
+                xtw.WriteElementString("l", l);
+                xtw.WriteElementString("q", q);
+
+                xtw.WriteEndElement();
+                xtw.WriteEndDocument();
+                xtw.Close();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Save XML: " + ex.Message);
+            }
+        }
+
+        internal void LoadQ(string sShop, ref string l, ref string q)
+        {
+            if (!File.Exists(FNAME_SETTING_XML))
+                return;
+
+            XmlTextReader xtr = new XmlTextReader(FNAME_SETTING_XML);
+            xtr.XmlResolver = null;
+            bool bInvokeThisShops = false;
+            while (xtr.Read())
+            {
+                if (xtr.NodeType == XmlNodeType.Element)
+                {
+                    // Reading assumes the order shop, l, q; l is taken only after a matching shop
+                    // and the read stops at q.
+                    if (xtr.LocalName == "shop")
+                    {
+                        if (xtr.ReadString() == sShop)
+                            bInvokeThisShops = true;
+                    }
+                    else if (bInvokeThisShops && xtr.LocalName == "l")
+                    {
+                        l = xtr.ReadString();
+                    }
+                    else if (bInvokeThisShops && xtr.LocalName == "q")
+                    {
+                        q = xtr.ReadString();
+                        // The reader is closed only when q is found; otherwise it stays open after
+                        // the loop.
+                        xtr.Close();
+                        return;
+                    }
+                }
+            }
+        }
+
+        internal void LoadUseSetting()
+        {
+            string[] words = { "MaxWidth", "MaxHeight", "Quality" };
+            for (int i = 0; i < words.Length; i++)
+                words[i] = words[i].ToLower();
+
+            if (!File.Exists(FNAME_SETTING_XML))
+                return;
+
+            XmlTextReader xtr = new XmlTextReader(FNAME_SETTING_XML);
+            xtr.XmlResolver = null;
+            while (xtr.Read())
+            {
+                if (xtr.NodeType == XmlNodeType.Element)
+                {
+                    // Names compare case-insensitively, so "maxwidth" and "MaxWidth" both match.
+                    string loc = xtr.LocalName.ToLower();
+                    if (words[0] == loc)
+                    {
+                        try
+                        {
+                            // Unparsable values are ignored and the field keeps its previous
+                            // value.
+                            MaxWidth = Int32.Parse(xtr.ReadString());
+                        }
+                        catch
+                        {
+                        }
+                    }
+                    else if (words[1] == loc)
+                    {
+                        try
+                        {
+                            MaxHeight = Int32.Parse(xtr.ReadString());
+                        }
+                        catch
+                        {
+                        }
+                    }
+                    else if (words[2] == loc)
+                    {
+                        try
+                        {
+                            Quality = Int32.Parse(xtr.ReadString());
+                        }
+                        catch
+                        {
+                        }
+                    }
+                }
+            }
+            xtr.Close();
+        }
+
+        internal void SavePicno(string dir, DataGridView dgv)
+        {
+            string fsname = dir + "\\Temp\\picindex.ini";
+
+            // Deleting first stops numbered sections from an earlier save remaining after a
+            // shorter list; a missing file is no error, but a missing Temp folder throws outside
+            // the try.
+            File.Delete(fsname);
+
+            try
+            {
+                int ii = 0;
+                for (int i = 0; i < dgv.Rows.Count; i++)
+                {
+                    // Rows whose "sel" cell is null throw here and end the save, keeping only the
+                    // sections written so far.
+                    if (dgv["sel", i].Value.ToString() == "sel")
+                    {
+                        // Sections are renumbered pics0, pics1, … over selected rows only, so
+                        // section numbers need not match grid row indexes.
+                        WritePrivateProfileString("pics" + ii.ToString(), "no", dgv["no", i].Value.ToString(), fsname);
+                        WritePrivateProfileString("pics" + ii.ToString(), "img", dgv["ImageFileName", i].Value.ToString(), fsname);
+                        ii++;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Save INI: " + ex.Message);
+            }
+        }
+        #region Private Methods
+        /// <summary>
+        /// 指定したコントロールを再帰的に検索して、コントロール一覧を返す
+        /// </summary>
+        /// <param name="top">コントロール</param>
+        /// <returns>指定したコントロール以下のすべてのコントロール</returns>
+        private Control[] GetAllControls(Control top)
+        {
+            ArrayList confs = new ArrayList();
+            // Depth-first: each control comes before its children.
+            foreach (Control control in top.Controls)
+            {
+                //コントロールを配列に追加する
+                confs.Add(control);
+
+                //コントロール内のコントロールも追加する
+                confs.AddRange(GetAllControls(control));
+            }
+            return (Control[])confs.ToArray(typeof(Control));
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,35 @@
+using System.Collections;
+using System.Windows.Forms;
+using InputControls;
+
+namespace  KaimonoToExcel
+{
+	//引数に与えられたコントロールの全Textコントロールを返す
+	public class TextBoxInControls
+	{
+		private ArrayList _objArray;
+		//コントロールコレクションを列挙
+		private void getCSInControl(Control top)
+		{
+	    
+			// Only direct children of top and children of matched boxes are visited. Boxes inside
+			// panels or group boxes are not found.
+			foreach(Control ctl in top.Controls)
+			{
+				if (ctl is NumericTextBox)
+				{
+					this._objArray.Add(ctl);
+					this.getCSInControl(ctl);
+				}
+			}
+		}
+        //キャストオ書けーしてるやつ(PaoTextBox)全てを配列に格納して戻す
+		public Control[] GetPaoTextBoxControls(Control top)
+		{
+			this._objArray= new ArrayList();
+			this.getCSInControl(top)	;
+			return (Control[])this._objArray.ToArray(typeof(Control));
+		}
+	}
+
+}

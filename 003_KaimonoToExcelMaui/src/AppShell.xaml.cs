@@ -1,0 +1,11 @@
+using KaimonoToExcel.Maui;
+
+namespace KaimonoToExcel.Maui;
+
+public partial class AppShell : Shell
+{
+	public AppShell()
+	{
+		InitializeComponent();
+	}
+}

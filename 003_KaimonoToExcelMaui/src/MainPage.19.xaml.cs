@@ -1,0 +1,21 @@
+using System.Text.Json;
+using Microsoft.Maui.Controls;
+using Syncfusion.Maui.DataGrid;
+
+namespace KaimonoToExcel.Maui;
+
+public partial class MainPage : ContentPage
+{
+    public MainPage()
+    {
+        // Loads the XAML layout; named controls are null until this runs.
+        InitializeComponent();
+    }
+
+    private sealed class en
+    {
+        public en()
+        {
+        }
+    }
+}
