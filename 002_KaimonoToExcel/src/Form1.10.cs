@@ -173,7 +173,7 @@ namespace KaimonoToExcel
                 this.lh["小計", this.hb].Value = 0;
                 this.lh["支払方法", this.hb].Value = "キャンセル済み";
                 this.hb += 1;
-                this.A(null, null);
+                this.A(null, (DataGridViewCellEventArgs)null);
             }
             else
             {
@@ -683,13 +683,13 @@ namespace KaimonoToExcel
                     // 詳細情報取得失敗の場合の処理
                     this.lh["支払方法", this.hb].Value = "詳細取得失敗";
                     this.hb = this.hb + 1;
-                    this.A(null, null);
+                    this.A(null, (DataGridViewCellEventArgs)null);
                 }
                 else
                 {
                     // aE runs only for orders that were parsed successfully.
                     this.aE(detailLink);
-                    this.A(null, null);
+                    this.A(null, (DataGridViewCellEventArgs)null);
                 }
             }
         }

@@ -6,10 +6,6 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Web;
 using System.Windows.Forms;
-using Google.Apis.Auth.OAuth2;
-using Google.Apis.Services;
-using Google.Apis.Sheets.v4;
-using Google.Apis.Sheets.v4.Data;
 using HtmlAgilityPack;
 using Microsoft.VisualBasic.FileIO;
 using Microsoft.Web.WebView2.Core;
@@ -116,7 +112,7 @@ namespace KaimonoToExcel
                     this.lh["支払方法", row].Value = "キャンセル済み";
                 }
                 this.hb = lastRow + 1;
-                this.A(null, null);
+                this.A(null, (DataGridViewCellEventArgs)null);
                 return;
             }
 
@@ -410,7 +406,7 @@ namespace KaimonoToExcel
             {
                 this.lh["支払方法", this.hb].Value = "詳細取得失敗";
                 this.hb = lastRow + 1;
-                this.A(null, null);
+                this.A(null, (DataGridViewCellEventArgs)null);
                 return;
             }
 
@@ -611,7 +607,7 @@ namespace KaimonoToExcel
                 this.mb.Text = (Convert.ToDouble(this.mb.Text) + discount).ToString("N0");
             }
             this.hb = lastRow + 1;
-            this.A(null, null);
+            this.A(null, (DataGridViewCellEventArgs)null);
         }
     }
 }

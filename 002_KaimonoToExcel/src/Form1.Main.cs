@@ -1,0 +1,530 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using InputControls;
+using Microsoft.Web.WebView2.Core;
+using Microsoft.Web.WebView2.WinForms;
+using NullableDateTimePicker = KaimonoToExcel.PelriraDateTimePicker;
+
+namespace KaimonoToExcel
+{
+    /// <summary>
+    /// The start of the main window and the run that the other parts share: the designer's
+    /// handlers, the names the parts use for the designer's controls, and the step that runs after
+    /// each navigation while the status says 処理中.
+    /// </summary>
+    public partial class Form1 : Form
+    {
+        // The designer's controls under the names the other parts use for them.
+        private DataGridView lh => dgv;
+        private DataGridView dgvOrders => dgv;
+        private DataGridView ordersGrid => dgv;
+        private DataGridView orderGrid => dgv;
+        private WebView2 lg => webB;
+        private WebView2 mainWebView => webB;
+        private WebView2 navigationWebView => webB;
+        private WebView2 webView => webB;
+        private WebView2 siteInfoView => webB;
+        private WebView2 nd => webPic;
+        private NullableDateTimePicker md => dtFrom;
+        private NullableDateTimePicker mf => dtTo;
+        private DateTimePicker dtpFrom => dtFrom;
+        private DateTimePicker dtpTo => dtTo;
+        private NullableDateTimePicker startDatePicker => dtFrom;
+        private NullableDateTimePicker endDatePicker => dtTo;
+        private NullableDateTimePicker fromDateBox => dtFrom;
+        private NullableDateTimePicker toDateBox => dtTo;
+        private ComboBox cmbFromDay => cboDay1;
+        private ComboBox cmbToDay => cboDay2;
+        private ComboBox nh => cboDay1;
+        private ComboBox ng => cboDay2;
+        private ComboBox cmbSite => cboComp;
+        private ComboBox siteComboBox => cboComp;
+        private ComboBox lo => cboComp;
+        private ComboBox siteNameBox => cboComp;
+        private Button startButton => btnGetList;
+        private Button lblStatus => btnGetList;
+        private Button statusLabel => btnGetList;
+        private Button lr => btnGetList;
+        private ComboBox txtFilter1 => cbo検索;
+        private ComboBox txtFilter2 => cbo検索2;
+        private ComboBox cmbFreeFilter => cbo無料;
+        private ComboBox lp => cboSort;
+        private TextBox pj => txtURL;
+        private TextBox mq => txtHtml;
+        private TextBox clipboardText => txtHtml;
+        private TextBox clipboardTextBox => txtHtml;
+        private CheckBox chkShowShipping => chk追跡;
+        private CheckBox ni => chk追跡;
+        private CheckBox shippingInfoCheckBox => chk追跡;
+        private CheckBox chkShowStore => cbo店頭;
+        private CheckBox orderHistoryCheckBox => chkQ;
+        private CheckBox pg => chkReAmazon;
+        private CheckBox ph => chkQ;
+        private SplitContainer splitContainerMain => splitContainer;
+        private SplitContainer lf => splitContainer;
+        private Button btnSiteInfo => btnサイト情報表示;
+        private Button ls => btnサイト情報表示;
+        private NumericTextBox lz => num請求金額;
+        private NumericTextBox billedLabel => num請求金額;
+        private NumericTextBox billedTotalLabel => num請求金額;
+        private NumericTextBox ly => num利用ポイント;
+        private NumericTextBox pointsLabel => num利用ポイント;
+        private NumericTextBox pointsTotalLabel => num利用ポイント;
+        private NumericTextBox mb => num割引;
+        private NumericTextBox discountLabel => num割引;
+        private NumericTextBox discountTotalLabel => num割引;
+        private NumericTextBox mk => numギフト券;
+        private NumericTextBox giftCardLabel => numギフト券;
+        private NumericTextBox ma => num配送料_手数料;
+        private NumericTextBox shippingTotalLabel => num配送料_手数料;
+        private NumericTextBox subtotalLabel => num小計;
+        private Timer timerDatePicker => Timer9_2;
+        private IContainer ld => components;
+
+        // State of a run, shared by the shops' handlers.
+        private int hb;                         // row cursor: the grid row the detail pages are read into
+        private int currentRow { get => hb; set => hb = value; }
+        private int w3i4 { get => hb; set => hb = value; }
+        private string hu = "";                 // HTML of the current page
+        private string pageHtml { get => hu; set => hu = value; }
+        private string bodyHtml = "";
+        private string hs = "";                 // URL read from the page by GetCurrentUrl
+        private string kh = "";                 // next URL of the run
+        private string hy = "";                 // last URL navigated to, loaded again on a busy page
+        private string hz = "";                 // last status URL (NTT-Xストア)
+        private string kx { get => m51sMokuroku; set => m51sMokuroku = value; }
+        private string m51sMokuroku = "";       // order list URL
+        private string currentUrl = "";
+        private int hr;                         // pages in a row that were not history pages
+        private int io;                         // steps that went on to navigate
+        private int km;                         // history pages requested so far
+        private int jt;                         // visits of the sign-in page
+        private int pageProc = 1;               // list page number of the f5xx builders
+        private bool iy;                        // first pass of a run
+        private bool js;
+        private bool ju;                        // a navigation is pending; handling waits for it
+        private bool jv;
+        private bool iBackNavi;
+        private bool fw = true;                 // the shop's shipping information is fetched
+        private bool isShippingEnabled { get => fw; set => fw = value; }
+        private bool fetchShippingEnabled { get => fw; set => fw = value; }
+        private string jy = "";                 // item id of the detail link
+        private int jz = -1;                    // row read last, to tell a second read of the same row
+        private readonly List<object[]> ja = new List<object[]>();
+        private Hashtable gi = new Hashtable();  // item URL by row number
+        private Hashtable itemUrlTable { get => gi; set => gi = value; }
+        private Hashtable it = new Hashtable();  // order URL by order number
+        private Hashtable orderUrlTable { get => it; set => it = value; }
+        private Hashtable orderTypes { get => it; set => it = value; }
+        private Hashtable m51sDokiTama { get => it; set => it = value; }
+        private string kb = "";                 // login id
+        private string kc = "";                 // login password
+        private string loginId { get => kb; set => kb = value; }
+        private string loginPassword { get => kc; set => kc = value; }
+        private IList<userinfo> gk = new List<userinfo>();
+        private bool processingStarted;
+        private bool stopRequested;
+        private bool skipRequested;
+        private bool autoStart;
+        private DateTimePicker currentDatePicker;
+        private int pickerYear;
+        private bool isDatePickerOpen;
+        private bool isColorBlink;
+        private bool licenseAvailable = true;
+        private string appDirectory = AppDomain.CurrentDomain.BaseDirectory;
+        private string helpFilePath = "";
+        private string yahooAuthCode = "";
+
+        // State of the f5xx URL builders (Form1.cs).
+        private int frilPageProc;
+        private List<string> pPurchaserId = new List<string>();
+        private List<bool> pIsKnown = new List<bool>();
+        private Hashtable pKaimonoNo11No = new Hashtable();
+        private Hashtable pKaimonoNo11Ht = new Hashtable();
+        private int 年管理8;                     // year filter of the ビックカメラ history
+        private int ページング34;
+        private int kaimonoNoFirstNumber;        // page of the サンプル百貨店(dショッピング) list
+        private string kaimonoNoFirstNumberHash = "";
+
+        public Form1()
+        {
+            InitializeComponent();
+        }
+
+        private void Form1_Load(object sender, EventArgs e)
+        {
+            InitializeWebViews(null, null);
+            currentDatePicker = dtFrom;
+            dtFrom.Value = new DateTime(DateTime.Today.Year, 1, 1);
+            dtTo.Value = DateTime.Today;
+            dtp_ValueChanged(dtFrom, e);
+            dtp_ValueChanged(dtTo, e);
+            cboSort.SelectedIndex = 0;
+            cbo無料.SelectedIndex = 0;
+            foreach (object shop in cboComp.Items)
+            {
+                gk.Add(new userinfo { shop = shop.ToString(), uid = "", pass = "" });
+            }
+            cboComp.SelectedIndex = 0;
+        }
+
+        private void cboComp_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            B(ShopStartUrl(cboComp.Text));
+        }
+
+        /// <summary>
+        /// The page each shop's handler expects to start on: its order history, or the sign-in page
+        /// that leads there.
+        /// </summary>
+        private static string ShopStartUrl(string shop)
+        {
+            switch (shop)
+            {
+                case "Amazon": return "https://www.amazon.co.jp/your-orders/orders";
+                case "NTT-Xストア": return "https://nttxstore.jp/memberRegist/memberOrderHistory.asp";
+                default: return "about:blank";
+            }
+        }
+
+        // Designer handlers whose bodies stand under other names.
+        private void btnURL_Click(object sender, EventArgs e) => OnTextSubmit(sender, e);
+        private void btnクレジットカード_Click(object sender, EventArgs e) => btnCredit_Click(sender, e);
+        private void txtContinue_LinkClicked(object sender, LinkClickedEventArgs e) => richText_LinkClicked(sender, e);
+        private void btnGetList_Click(object sender, EventArgs e) => btnRun_Click(sender, e);
+        private void cbo店頭_CheckedChanged(object sender, EventArgs e) => chkShowStore_CheckedChanged(sender, e);
+        private void chk追跡_CheckedChanged(object sender, EventArgs e) => chkShowShipping_CheckedChanged(sender, e);
+        private void btnサイト情報表示_Click(object sender, EventArgs e) => btnSiteInfo_Click(sender, e);
+        private void btnClr_Click(object sender, EventArgs e) => btnSetting_Click(sender, e);
+        private void cbo検索_KeyPress(object sender, KeyPressEventArgs e) => txtFilter_KeyPress(sender, e);
+        private void btn全表示_Click(object sender, EventArgs e) => btnFilterReset_Click(sender, e);
+        private void btn絞り込み_Click(object sender, EventArgs e) => btnFilter_Click(sender, e);
+        private void dtFrom_DropDown(object sender, EventArgs e) => dtp_DropDown(sender, e);
+        private void dtFrom_CloseUp(object sender, EventArgs e) => dtp_CloseUp(sender, e);
+        private void dtFrom_ValueChanged(object sender, EventArgs e) => dtp_ValueChanged(sender, e);
+        private void timer1_Tick(object sender, EventArgs e) => timerColor_Tick(sender, e);
+        private void Timer9_2_Tick(object sender, EventArgs e) => timerDatePicker_Tick(sender, e);
+
+        // Designer handlers whose jobs come with later work.
+        private void Form1_FormClosing(object sender, FormClosingEventArgs e) { }
+        private void btnCaptureMap_Click(object sender, EventArgs e) { }
+        private void button1_Click(object sender, EventArgs e) { }
+        private void button2_Click(object sender, EventArgs e) { }
+        private void button3_Click(object sender, EventArgs e) { }
+        private void button4_Click(object sender, EventArgs e) { }
+        private void dgv_CellDoubleClick(object sender, DataGridViewCellEventArgs e) { }
+        private void dgv_RowEnter(object sender, DataGridViewCellEventArgs e) { }
+        private void lblギフト券計_Click(object sender, EventArgs e) { }
+        private void lbl請求金額_Click(object sender, EventArgs e) { }
+        private void num請求金額_TextChanged(object sender, EventArgs e) { }
+
+        private void RunAggregate() => Btn_SD10_Click_Webwindow();
+
+        // Each shop's step on the current page (the dispatcher Btn_SD10_Click_Webwindow picks one).
+        private Task Amazon_URL_Syori() => ProcessAmazonPage();
+        private void NTT_X_STORE__Syori() => NttxNavigationCompleted(null, null);
+        private void Yahoauction_Syori() => NotJoinedYet();
+        private void Yahoo_Shopping_Syori() => NotJoinedYet();
+        private Task Rakuten_URL_Syori() { NotJoinedYet(); return Task.CompletedTask; }
+        private void YodobashiCamera_Syori() => NotJoinedYet();
+        private void PonPare_Syori() => NotJoinedYet();
+        private void Au_PAY_Syori() => NotJoinedYet();
+        private void Qoo10_Syori() => NotJoinedYet();
+        private void Kumapon_Syori() => NotJoinedYet();
+        private Task Mercari_Syori() { NotJoinedYet(); return Task.CompletedTask; }
+        private void Biccamera_Syori() => NotJoinedYet();
+        private void D_shopping_Syori() => NotJoinedYet();
+        private void Sample_Hyakkaten_ddepartment_Syori() => NotJoinedYet();
+        private void Sample_Hyakkaten_Syori() => NotJoinedYet();
+        private void Monotaro_Syori() => NotJoinedYet();
+        private void Hikari_TV_Syori() => NotJoinedYet();
+        private void Rakuma_Syori() => NotJoinedYet();
+        private void TowerRecords_Syori() => NotJoinedYet();
+
+        private void NotJoinedYet()
+        {
+            I();
+            Text = cboComp.Text + " の購入履歴取得にはまだ対応していません";
+        }
+
+        /// <summary>
+        /// After each navigation of the main browser, the run's next step handles the new page while
+        /// the status says 処理中.
+        /// </summary>
+        private void A(object sender, CoreWebView2NavigationCompletedEventArgs e)
+        {
+            ju = false;
+            if (lblStatus.Text == "処理中")
+            {
+                RunAggregate();
+            }
+        }
+
+        /// <summary>
+        /// The load message that every document posts (InitializeWebViews) marks the page as ready.
+        /// </summary>
+        private void A(object sender, CoreWebView2WebMessageReceivedEventArgs e)
+        {
+            pageLoaded = true;
+        }
+
+        private bool pageLoaded;
+
+        /// <summary>
+        /// The picture browser shows itself once its page has loaded.
+        /// </summary>
+        private void a(object sender, CoreWebView2NavigationCompletedEventArgs e)
+        {
+            nd.Visible = true;
+        }
+
+        /// <summary>
+        /// Moves the grid's selection to the row cursor, so the row being read stays in view.
+        /// </summary>
+        private void A(object sender, DataGridViewCellEventArgs e)
+        {
+            if (hb >= 0 && hb < lh.Rows.Count && lh.Rows[hb].Visible)
+            {
+                lh.CurrentCell = lh[lh.FirstDisplayedCell?.ColumnIndex ?? 0, hb];
+            }
+        }
+
+        private void ProcessNextRow(object sender, DataGridViewCellEventArgs e) => A(sender, e);
+        private void orderGrid_CellValueChanged(object sender, DataGridViewCellEventArgs e) => A(sender, e);
+        private void SelectionChanged(object sender, DataGridViewCellEventArgs e) => A(sender, e);
+
+        /// <summary>
+        /// Navigates the main browser; false when the URL cannot be loaded.
+        /// </summary>
+        private bool B(string url)
+        {
+            try
+            {
+                hy = url;
+                lg.CoreWebView2.Navigate(url);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("Navigate failed: " + ex.Message);
+                return false;
+            }
+        }
+
+        private bool NavigateTo(string url) => B(url);
+
+        private Task l() => RotationVisibleban_Text_getNoAsync();
+        private Task RefreshPageHtmlAsync() => l();
+        private Task w() => Amazon_Select_Copy_GetInfo();
+        private Task CopyPageTextAsync() => w();
+        private Task CopyPageToClipboardAsync() => w();
+        private Task x() => ContextMenuCopied();
+
+        private async Task PrepareWebViewAsync()
+        {
+            await lg.EnsureCoreWebView2Async();
+            await l();
+        }
+
+        /// <summary>
+        /// Waits up to 30 seconds for the page to finish loading; false when it never does.
+        /// </summary>
+        private async Task<bool> IsPageReadyAsync()
+        {
+            for (int i = 0; i < 60; i++)
+            {
+                if (pageLoaded || await lg.ExecuteScriptAsync("document.readyState") == "\"complete\"")
+                {
+                    pageLoaded = false;
+                    return true;
+                }
+                await Task.Delay(500);
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The first step of a run starts from an empty grid and zero totals; later steps keep
+        /// the run's state.
+        /// </summary>
+        private void ResetProcessingState()
+        {
+            if (processingStarted)
+            {
+                return;
+            }
+            lh.Rows.Clear();
+            gi.Clear();
+            it.Clear();
+            ja.Clear();
+            hb = 0;
+            jz = -1;
+            km = 0;
+            hr = 0;
+            io = 0;
+            jt = 0;
+            pageProc = 1;
+            kh = "";
+            iy = true;
+            ju = false;
+            foreach (NumericTextBox total in new[] { num小計, num配送料_手数料, num利用ポイント, num割引, numギフト券, num消費税, num決済手数料, num請求金額 })
+            {
+                total.Text = "0";
+            }
+            timer1.Enabled = true;
+        }
+
+        /// <summary>
+        /// Ends the run: the status goes back to the start button's text and the totals are summed.
+        /// </summary>
+        private void I()
+        {
+            processingStarted = false;
+            timer1.Enabled = false;
+            lblStatus.ForeColor = SystemColors.ControlText;
+            lblStatus.BackColor = Color.PaleTurquoise;
+            lblStatus.Text = "購入履歴取得";
+            UpdateTotals();
+            if (chk色付.Checked)
+            {
+                ColorRowsByOrder();
+            }
+        }
+
+        private void FinishProcessing() => I();
+
+        /// <summary>
+        /// Sums the visible rows into the totals boxes.
+        /// </summary>
+        private void UpdateTotals()
+        {
+            string[] columns = { "小計", "配送料_手数料", "利用ポイント", "割引", "ギフト券", "消費税", "決済手数料", "請求金額" };
+            NumericTextBox[] totals = { num小計, num配送料_手数料, num利用ポイント, num割引, numギフト券, num消費税, num決済手数料, num請求金額 };
+            for (int c = 0; c < columns.Length; c++)
+            {
+                double sum = 0;
+                for (int r = 0; r < lh.Rows.Count; r++)
+                {
+                    if (lh.Rows[r].Visible && double.TryParse(Convert.ToString(lh[columns[c], r].Value), out double value))
+                    {
+                        sum += value;
+                    }
+                }
+                totals[c].Text = sum.ToString("N0");
+            }
+        }
+
+        private void RefreshHighlight()
+        {
+            lblStatus.Refresh();
+        }
+
+        /// <summary>
+        /// Cuts the period to the day lists: From's day and To's day replace the pickers' days.
+        /// </summary>
+        private void getOrderDate(ref DateTime fromDate, ref DateTime toDate)
+        {
+            fromDate = new DateTime(fromDate.Year, fromDate.Month, cboDay1.SelectedIndex + 1);
+            toDate = new DateTime(toDate.Year, toDate.Month, cboDay2.SelectedIndex + 1);
+        }
+
+        private void AdjustDateRange(ref DateTime fromDate, ref DateTime toDate) => getOrderDate(ref fromDate, ref toDate);
+
+        /// <summary>
+        /// Reads the page that is already loaded, for the builders that handle their first page in
+        /// place.
+        /// </summary>
+        private async void ReceiveOldPageProc()
+        {
+            await l();
+        }
+
+        private void MenuActionA() { }
+        private void MenuActionB() { }
+
+        /// <summary>
+        /// Orders the grid's rows by order date, then order number, keeping rows of one order in
+        /// their order.
+        /// </summary>
+        private class RowComparer : IComparer
+        {
+            private readonly int direction;
+
+            public RowComparer(SortOrder sortOrder)
+            {
+                direction = sortOrder == SortOrder.Descending ? -1 : 1;
+            }
+
+            public int Compare(object x, object y)
+            {
+                DataGridViewRow row1 = (DataGridViewRow)x;
+                DataGridViewRow row2 = (DataGridViewRow)y;
+                string date1 = Convert.ToString(row1.Cells["注文日"].Value);
+                string date2 = Convert.ToString(row2.Cells["注文日"].Value);
+                int result = DateTime.TryParse(date1, out DateTime d1) && DateTime.TryParse(date2, out DateTime d2) ? d1.CompareTo(d2) : string.CompareOrdinal(date1, date2);
+                if (result == 0)
+                {
+                    result = string.CompareOrdinal(Convert.ToString(row1.Cells["注文番号"].Value), Convert.ToString(row2.Cells["注文番号"].Value));
+                }
+                if (result == 0)
+                {
+                    return row1.Index.CompareTo(row2.Index);
+                }
+                return result * direction;
+            }
+        }
+
+        private class be : RowComparer
+        {
+            public be(SortOrder sortOrder) : base(sortOrder) { }
+        }
+
+        // One instance is made and reset before an order page is read.
+        private class ParseState
+        {
+            public void Reset() { }
+        }
+
+        private class bd : ParseState
+        {
+            public void A() => Reset();
+        }
+
+        private class ParsePreparation : ParseState
+        {
+            public void Run() => Reset();
+        }
+    }
+
+    /// <summary>
+    /// The auction item answer read by GetAuctionItemInfo.
+    /// </summary>
+    [XmlRoot("ResultSet", Namespace = "urn:yahoo:jp:auc:auctionItem")]
+    public class ResultSet
+    {
+        public ResultSetResult Result;
+    }
+
+    public class ResultSetResult
+    {
+        public string AuctionItemUrl;
+        public ResultSetImg Img;
+    }
+
+    public class ResultSetImg
+    {
+        public ResultSetImage Image1;
+    }
+
+    public class ResultSetImage
+    {
+        [XmlText]
+        public string Value;
+    }
+}
