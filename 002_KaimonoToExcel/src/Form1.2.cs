@@ -5,6 +5,10 @@ using System.Net.Http;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using HtmlAgilityPack;
+using Google.Apis.Auth.OAuth2;
+using Google.Apis.Services;
+using Google.Apis.Sheets.v4;
+using Google.Apis.Sheets.v4.Data;
 using Microsoft.Web.WebView2.WinForms;
 
 namespace KaimonoToExcel
