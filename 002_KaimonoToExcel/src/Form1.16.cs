@@ -313,7 +313,7 @@ namespace KaimonoToExcel
   private async Task<bool> ShowLoginAsync()
   {
    FormLogin loginForm = new FormLogin(loginId, loginPassword, loginSetting, siteNames[siteIndex] + " - ログイン画面");
-   await FormDialogExtensions.ShowDialogAsync(loginForm);
+   await DialogExt.ShowDialogAsync(loginForm);
    if (!loginForm.Accepted)
    {
     return false;

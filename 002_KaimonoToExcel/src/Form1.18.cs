@@ -109,7 +109,7 @@ namespace KaimonoToExcel
             // read.
             await Task.Delay(20000);
             await l();
-            km = true;
+            km = 1;
             return "";
         }
 
@@ -162,26 +162,6 @@ namespace KaimonoToExcel
             // string.
             await lg.ExecuteScriptAsync("document.getElementById('orderNo').value = '" + HttpUtility.JavaScriptStringEncode(orderNo) + "';");
             await lg.ExecuteScriptAsync("document.getElementById('js_i_detailSearch').click();");
-        }
-    }
-}
-
-namespace KaimonoToExcel
-{
-    internal static class FormExtensions
-    {
-        /// <summary>
-        /// Task.Yield lets the caller continue before the modal loop starts; a form disposed in the
-        /// meantime returns OK instead of being shown.
-        /// </summary>
-        public static async Task<DialogResult> ShowDialogAsync(this Form form)
-        {
-            await Task.Yield();
-            if (form.IsDisposed)
-            {
-                return DialogResult.OK;
-            }
-            return form.ShowDialog();
         }
     }
 }

@@ -96,7 +96,7 @@ namespace KaimonoToExcel
         private string bodyHtml = "";
         private string hs = "";                 // URL read from the page by GetCurrentUrl
         private string kh = "";                 // next URL of the run
-        private string hy = "";                 // last URL navigated to, loaded again on a busy page
+        private string hy = "";                 // the shop's start page, loaded again on a busy or stray page
         private string hz = "";                 // last status URL (NTT-Xストア)
         private string kx { get => m51sMokuroku; set => m51sMokuroku = value; }
         private string m51sMokuroku = "";       // order list URL
@@ -128,6 +128,20 @@ namespace KaimonoToExcel
         private string loginId { get => kb; set => kb = value; }
         private string loginPassword { get => kc; set => kc = value; }
         private IList<userinfo> gk = new List<userinfo>();
+        private string loginSetting = "";        // the sign-in dialog's remember-me state
+        private ComboBox.ObjectCollection siteNames => cboComp.Items;
+        private int siteIndex => cboComp.SelectedIndex;
+        private int kg;                          // sign-in kind: 1 and 4 up leave the sign-in to the user
+        private int ig;                          // sign-in passes (ビックカメラ)
+        private List<DateTime> kv = new List<DateTime>();  // period starts (Qoo10)
+        private List<DateTime> kw = new List<DateTime>();  // period ends
+        private int ku;                          // index into kv/kw
+        private int kt;                          // year being read
+        private int gt;                          // orders opened in this session (ヨドバシ.com)
+        private int je;                          // last row of the last order read
+        private int lastOrderRow { get => je; set => je = value; }
+        private bool webViewReady;
+        private bool isNavigating;
         private bool processingStarted;
         private bool stopRequested;
         private bool skipRequested;
@@ -176,7 +190,8 @@ namespace KaimonoToExcel
 
         private void cboComp_SelectedIndexChanged(object sender, EventArgs e)
         {
-            B(ShopStartUrl(cboComp.Text));
+            hy = ShopStartUrl(cboComp.Text);
+            B(hy);
         }
 
         /// <summary>
@@ -188,7 +203,19 @@ namespace KaimonoToExcel
             switch (shop)
             {
                 case "Amazon": return "https://www.amazon.co.jp/your-orders/orders";
+                case "ヤフオク": return "https://auctions.yahoo.co.jp/my/won";
+                case "Yahoo!ショッピング": return "https://odhistory.shopping.yahoo.co.jp/order-history/list";
+                case "ヨドバシ.com": return "https://order.yodobashi.com/yc/orderhistory/index.html";
+                case "Qoo10": return "https://www.qoo10.jp/gmkt.inc/My/OrderContractList.aspx";
                 case "NTT-Xストア": return "https://nttxstore.jp/memberRegist/memberOrderHistory.asp";
+                case "くまポン": return "https://kumapon.jp/member";
+                case "メルカリ": return "https://jp.mercari.com/mypage/purchases";
+                case "ビックカメラ": return "https://www.biccamera.com/bc/member/MemOrderHistory.jsp?p=1&filterDm=" + DateTime.Today.Year + "&filterRs=ALL&filterTp=ALL&#history";
+                case "dショッピング": return "https://dshopping.docomo.ne.jp/history/purchase";
+                case "サンプル百貨店(dショッピング)": return "https://dshopping-3ple.docomo.ne.jp/mypage/";
+                case "サンプル百貨店(本家)": return "https://www.3ple.jp/mypage/orderHistory/?page=1";
+                case "ラクマ": return "https://fril.jp/buy";
+                case "タワーレコード": return "https://tower.jp/ec/Customer/OrderList";
                 default: return "about:blank";
             }
         }
@@ -247,6 +274,60 @@ namespace KaimonoToExcel
         private void Rakuma_Syori() => NotJoinedYet();
         private void TowerRecords_Syori() => NotJoinedYet();
 
+        private Task<bool> aA() => ShowLoginAsync();
+        private Task C(int year) => SelectSearchYearAsync(year);
+        private Task WriteOrdersToSheetAsync(Google.Apis.Sheets.v4.SheetsService service, string spreadsheetId) => UploadGridToSheetAsync(service, spreadsheetId);
+
+        /// <summary>
+        /// Keeps the entered id and password for the shop, for the rest of the program's run.
+        /// </summary>
+        private void SaveLogin(string shop, string id, string password)
+        {
+            foreach (userinfo login in gk)
+            {
+                if (login.shop == shop)
+                {
+                    login.uid = id;
+                    login.pass = password;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The client secrets of the Google export, beside the program; null when missing.
+        /// </summary>
+        private string FindClientSecretsPath()
+        {
+            string path = System.IO.Path.Combine(appDirectory, "client_secrets.json");
+            return System.IO.File.Exists(path) ? path : null;
+        }
+
+        // PLACEHOLDER: the sheet's formatting comes with the export work.
+        private Task FormatSheetAsync(Google.Apis.Sheets.v4.SheetsService service, string spreadsheetId) => Task.CompletedTask;
+
+        // PLACEHOLDER: the restart batch of ヨドバシ.com comes with that shop's work.
+        private void am() { }
+
+        private void A(string message) => Console.WriteLine(message);
+        private void A(int count) => A(count + "件目の注文を開きます");
+
+        /// <summary>
+        /// Waits, off the UI thread, until the owner's navigation has completed (at most 30 seconds).
+        /// </summary>
+        private class NavigationWaiter
+        {
+            public Form1 Owner;
+            public string Html = "";
+
+            public void Wait()
+            {
+                for (int i = 0; i < 300 && Owner.isNavigating; i++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
+            }
+        }
+
         private void NotJoinedYet()
         {
             I();
@@ -260,6 +341,7 @@ namespace KaimonoToExcel
         private void A(object sender, CoreWebView2NavigationCompletedEventArgs e)
         {
             ju = false;
+            isNavigating = false;
             if (lblStatus.Text == "処理中")
             {
                 RunAggregate();
@@ -306,7 +388,6 @@ namespace KaimonoToExcel
         {
             try
             {
-                hy = url;
                 lg.CoreWebView2.Navigate(url);
                 return true;
             }
@@ -329,6 +410,7 @@ namespace KaimonoToExcel
         private async Task PrepareWebViewAsync()
         {
             await lg.EnsureCoreWebView2Async();
+            webViewReady = true;
             await l();
         }
 

@@ -16,6 +16,9 @@ namespace KaimonoToExcel
 	  internal string  password;
 	  internal string  rememberMeValue;
 	  internal  bool loginConfirmed;
+	  internal bool Accepted => loginConfirmed;
+	  internal string UserId => loginId;
+	  internal string Password => password;
 	  private System.ComponentModel.IContainer components;
       private System.Windows.Forms.Button cmdログイン;
       private System.Windows.Forms.Button cmdキャンセル;

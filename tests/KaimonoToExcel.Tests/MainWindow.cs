@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace KaimonoToExcel.Tests
+{
+    /// <summary>
+    /// Drives the program's main window on one UI thread, with pages served by the browser
+    /// stand-in from the pages folder beside the tests. Message boxes the program shows are
+    /// answered with OK and their texts kept.
+    /// </summary>
+    public sealed class MainWindow : IDisposable
+    {
+        static readonly Control marshal = StartUiThread();
+        public readonly Form Form;
+        public readonly List<string> Messages = new List<string>();
+
+        static Control StartUiThread()
+        {
+            Environment.SetEnvironmentVariable("WEBVIEW2_PAGES", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "pages"));
+            Control control = null;
+            var ready = new ManualResetEvent(false);
+            var thread = new Thread(() =>
+            {
+                control = new Control();
+                control.CreateControl();
+                ready.Set();
+                Application.Run();
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            ready.WaitOne();
+            return control;
+        }
+
+        public static T Ui<T>(Func<T> f) => (T)marshal.Invoke(f);
+        public static void Ui(Action a) => marshal.Invoke(a);
+
+        public MainWindow()
+        {
+            Form = Ui(() =>
+            {
+                var form = new Form1();
+                var timer = new System.Windows.Forms.Timer { Interval = 200 };
+                timer.Tick += (s, e) => AnswerMessageBoxes();
+                timer.Start();
+                form.FormClosed += (s, e) => timer.Dispose();
+                form.Show();
+                return (Form)form;
+            });
+        }
+
+        void AnswerMessageBoxes()
+        {
+            foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+            {
+                Messages.Add(string.Join(" ", box.Controls.Cast<Control>().Select(c => c.Text).Concat(new[] { box.Text })));
+                box.DialogResult = DialogResult.OK;
+                box.Close();
+            }
+        }
+
+        public T Find<T>(string name) where T : Control => Ui(() => (T)Form.Controls.Find(name, true).Single());
+
+        public string Url => Ui(() => Find<Control>("webB").GetType().GetProperty("Source").GetValue(Find<Control>("webB"))?.ToString() ?? "");
+
+        public DataGridView Grid => Find<DataGridView>("dgv");
+
+        /// <summary>Waits until the condition holds on the UI thread, failing after the timeout.</summary>
+        public void WaitFor(Func<bool> condition, int seconds, string what)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (!Ui(condition))
+            {
+                Assert.True(DateTime.Now < end, "timed out waiting for " + what + "; messages: " + string.Join(" | ", Messages));
+                Thread.Sleep(200);
+            }
+        }
+
+        /// <summary>Chooses the shop, waits for its start page, sets the period and runs 購入履歴取得 to its end.</summary>
+        public void Run(string shop, string startUrl, DateTime from, DateTime to, int seconds = 120)
+        {
+            Ui(() =>
+            {
+                var dtFrom = Find<DateTimePicker>("dtFrom");
+                var dtTo = Find<DateTimePicker>("dtTo");
+                dtFrom.Value = new DateTime(from.Year, from.Month, 1);
+                dtTo.Value = new DateTime(to.Year, to.Month, 1);
+                Find<ComboBox>("cboDay1").SelectedIndex = from.Day - 1;
+                Find<ComboBox>("cboDay2").SelectedIndex = to.Day - 1;
+                Find<ComboBox>("cboComp").SelectedItem = shop;
+            });
+            WaitFor(() => Url.StartsWith(startUrl), 60, "the start page " + startUrl);
+            Thread.Sleep(1000);
+            var button = Find<Button>("btnGetList");
+            Ui(() => button.PerformClick());
+            WaitFor(() => button.Text != "処理中", seconds, "the end of the run");
+        }
+
+        public string Cell(string column, int row) => Ui(() => Convert.ToString(Grid[column, row].Value));
+
+        public void Dispose()
+        {
+            Ui(() => Form.Close());
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace KaimonoToExcel.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void TheStartBuildsTheMainWindowWithItsGridAndShops()
+        {
+            using (var window = new MainWindow())
+            {
+                Assert.Equal(40, MainWindow.Ui(() => window.Grid.Columns.Count));
+                Assert.Contains("注文日", MainWindow.Ui(() => window.Grid.Columns.Cast<DataGridViewColumn>().Select(c => c.Name).ToList()));
+                var shops = window.Find<ComboBox>("cboComp");
+                Assert.Equal(19, MainWindow.Ui(() => shops.Items.Count));
+                Assert.Equal("Amazon", MainWindow.Ui(() => shops.Text));
+                Assert.Equal("購入履歴取得", MainWindow.Ui(() => window.Find<Button>("btnGetList").Text));
+                Assert.Equal("1日", MainWindow.Ui(() => window.Find<ComboBox>("cboDay1").Text));
+            }
+        }
+    }
+}
