@@ -171,7 +171,7 @@ namespace KaimonoToExcel
             InitializeComponent();
         }
 
-        private void Form1_Load(object sender, EventArgs e)
+        private async void Form1_Load(object sender, EventArgs e)
         {
             InitializeWebViews(null, null);
             currentDatePicker = dtFrom;
@@ -185,6 +185,7 @@ namespace KaimonoToExcel
             {
                 gk.Add(new userinfo { shop = shop.ToString(), uid = "", pass = "" });
             }
+            await lg.EnsureCoreWebView2Async();
             cboComp.SelectedIndex = 0;
         }
 

@@ -15,7 +15,7 @@ namespace KaimonoToExcel.Tests
                 Assert.Contains("注文日", MainWindow.Ui(() => window.Grid.Columns.Cast<DataGridViewColumn>().Select(c => c.Name).ToList()));
                 var shops = window.Find<ComboBox>("cboComp");
                 Assert.Equal(19, MainWindow.Ui(() => shops.Items.Count));
-                Assert.Equal("Amazon", MainWindow.Ui(() => shops.Text));
+                window.WaitFor(() => shops.Text == "Amazon" && window.Url == "https://www.amazon.co.jp/your-orders/orders", 60, "Amazon's order history");
                 Assert.Equal("購入履歴取得", MainWindow.Ui(() => window.Find<Button>("btnGetList").Text));
                 Assert.Equal("1日", MainWindow.Ui(() => window.Find<ComboBox>("cboDay1").Text));
             }
