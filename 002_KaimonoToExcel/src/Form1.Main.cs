@@ -141,6 +141,7 @@ namespace KaimonoToExcel
         private int je;                          // last row of the last order read
         private int lastOrderRow { get => je; set => je = value; }
         private bool webViewReady;
+        private bool iv;                         // the won list is empty (ヤフオク)
         private bool isNavigating;
         private bool processingStarted;
         private bool stopRequested;
@@ -518,6 +519,13 @@ namespace KaimonoToExcel
         }
 
         private void AdjustDateRange(ref DateTime fromDate, ref DateTime toDate) => getOrderDate(ref fromDate, ref toDate);
+        private void A(ref DateTime fromDate, ref DateTime toDate) => getOrderDate(ref fromDate, ref toDate);
+
+        private string H(string url) => NormalizeUrl(url);
+        private string g(string text) => DecodeEntities(text);
+
+        // PLACEHOLDER: the won item's record comes with the ヤフオク work (ME, Form1.15).
+        private void A(string itemId, string address, double shipping, DateTime tradeDate) { }
 
         /// <summary>
         /// Reads the page that is already loaded, for the builders that handle their first page in
