@@ -1,17 +1,10 @@
 #pragma warning disable CS0105
-using Google.Apis.Sheets.v4;
-using Google.Apis.Sheets.v4.Data;
 using HtmlAgilityPack;
 using System.Security.Cryptography;
 using System.Text.Json;
 using System.Web;
 using ClosedXML.Excel;
-using Google.Apis.Auth.OAuth2;
-using Google.Apis.Services;
-using Google.Apis.Sheets.v4;
-using Google.Apis.Sheets.v4.Data;
 using HtmlAgilityPack;
-using KaimonoToExcel.Hotspot;
 
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;

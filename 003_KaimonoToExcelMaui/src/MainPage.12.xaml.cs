@@ -1,16 +1,7 @@
 using System.Runtime.CompilerServices;
 using System.Text.Json;
 using ClosedXML.Excel;
-using Google.Apis.Auth.OAuth2;
-using Google.Apis.Auth.OAuth2.Flows;
-using Google.Apis.Http;
-using Google.Apis.Sheets.v4;
-using Google.Apis.Sheets.v4.Data;
-using Google.Apis.Services;
-using Google.Apis.Util.Store;
 using HtmlAgilityPack;
-using Pelrira.MauiLicense;
-using Syncfusion.Maui.DataGrid;
 
 namespace KaimonoToExcel.Maui;
 

@@ -1,11 +1,7 @@
-using KaimonoToExcel.Core;
 using KaimonoToExcel.Maui.Models;
 using System.Net.Http;
 using System.Web;
-using CommunityToolkit.Maui.Alerts;
-using CommunityToolkit.Maui.Core;
 using KaimonoToExcel.Maui.Services;
-using KaimonoToExcel.Cli;
 using ClosedXML.Excel;
 
 namespace KaimonoToExcel.Maui;

@@ -1,6 +1,5 @@
 using System.Text.Json;
 using Microsoft.Maui.Controls;
-using Syncfusion.Maui.DataGrid;
 
 namespace KaimonoToExcel.Maui;
 

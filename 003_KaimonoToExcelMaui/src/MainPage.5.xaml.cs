@@ -4,9 +4,6 @@ using HtmlAgilityPack;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
-using Pao.License;
-using Syncfusion.Maui.Core;
-using Syncfusion.Maui.DataGrid;
 #if ANDROID
 using Android.Content;
 using Android.Provider;
