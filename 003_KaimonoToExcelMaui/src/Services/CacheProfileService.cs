@@ -70,8 +70,8 @@ namespace KaimonoToExcel.Maui.Services
             // Timestamp-versioned profiles
             if (Directory.Exists(basePath))
             {
-                // The pattern needs a dot after the active name, so the active folder itself is
-                // never listed as an archive.
+                // EBWebView itself also matches EBWebView.* (a trailing .* matches a name with no
+                // extension), so it is skipped below; it is listed above as the active cache.
                 var oldDirs = Directory.GetDirectories(basePath, activeDirName + ".*");
                 // Sorting is ordinal, so digit-only timestamp suffixes end up in time order.
                 Array.Sort(oldDirs); // Ensure chronological oldest first
@@ -79,7 +79,9 @@ namespace KaimonoToExcel.Maui.Services
                 foreach (var dir in oldDirs)
                 {
                     var name = Path.GetFileName(dir);
-                    var suffix = name.Substring(activeDirName.Length + 1);
+                    if (name == activeDirName) continue;
+                    // The batches write the stamp as yyyyMMdd.HHmmss; its dots are removed first.
+                    var suffix = name.Substring(activeDirName.Length + 1).Replace(".", "");
                     var profile = new CacheProfile { DirectoryPath = dir, DirectoryName = name };
 
                     // Suffixes of 13 or more characters are read as timestamps by position.
