@@ -6,6 +6,9 @@ using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
+// One UI thread and one browser serve all tests, one window at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace KaimonoToExcel.Tests
 {
     /// <summary>
