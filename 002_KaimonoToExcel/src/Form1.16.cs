@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -13,6 +15,8 @@ using Google.Apis.Util.Store;
 using System.Text.RegularExpressions;
 using Microsoft.Web.WebView2.WinForms;
 using Microsoft.Web.WebView2.Core;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
 
 namespace KaimonoToExcel
 {
@@ -400,6 +404,142 @@ namespace KaimonoToExcel
     this.Text = "KaimonoToExcel";
     MessageBox.Show("Google Sheets 出力エラー:\n" + ex.Message, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Hand);
    }
+  }
+
+  private void btnCaptureMap_Click(object sender, EventArgs e)
+  {
+   if (optSpread.Checked)
+   {
+    ExportToGoogleSheets();
+    return;
+   }
+   ExportToFile(optExcel.Checked ? ".xlsx" : ".csv");
+  }
+
+  private void button3_Click(object sender, EventArgs e)
+  {
+   ExportToFile(".csv");
+  }
+
+  /// <summary>
+  /// Writes the grid (GridRows) to an Excel workbook or a CSV file named after the shop and the
+  /// period, on the desktop or in the folder the user picks.
+  /// </summary>
+  private void ExportToFile(string extension)
+  {
+   string folder = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+   if (!chkDeskTop.Checked)
+   {
+    FolderBrowserDialog folderDialog = new FolderBrowserDialog();
+    if (folderDialog.ShowDialog() != DialogResult.OK)
+    {
+     return;
+    }
+    folder = folderDialog.SelectedPath;
+   }
+   string path = Path.Combine(folder, siteNameBox.Text + "_" + fromDateBox.Text + "～" + toDateBox.Text + extension);
+   try
+   {
+    List<IList<object>> rows = GridRows();
+    if (extension == ".csv")
+    {
+     // UTF-8 with a BOM, so Excel reads the Japanese text; a field holding a comma, quote or line
+     // break is quoted.
+     Func<object, string> field = value => Regex.IsMatch(value.ToString(), "[,\"\r\n]") ? "\"" + value.ToString().Replace("\"", "\"\"") + "\"" : value.ToString();
+     File.WriteAllLines(path, rows.Select(row => string.Join(",", row.Select(field))), new UTF8Encoding(true));
+    }
+    else
+    {
+     DataGridViewColumn[] columns = orderGrid.Columns.Cast<DataGridViewColumn>().Where(column => column.Visible).ToArray();
+     IWorkbook workbook = new XSSFWorkbook();
+     ISheet sheet = workbook.CreateSheet("購入履歴");
+     ICellStyle dateStyle = workbook.CreateCellStyle();
+     dateStyle.DataFormat = workbook.CreateDataFormat().GetFormat("yyyy/mm/dd");
+     for (int r = 0; r < rows.Count; r++)
+     {
+      IRow sheetRow = sheet.CreateRow(r);
+      for (int c = 0; c < rows[r].Count; c++)
+      {
+       // The header row stays text; dates become date cells and amounts numbers.
+       object value = r == 0 ? rows[r][c] : CellValueOf(columns[c], rows[r][c].ToString());
+       ICell cell = sheetRow.CreateCell(c);
+       if (value is DateTime date)
+       {
+        cell.SetCellValue(date);
+        cell.CellStyle = dateStyle;
+       }
+       else if (value is double amount)
+       {
+        cell.SetCellValue(amount);
+       }
+       else
+       {
+        cell.SetCellValue(Convert.ToString(value));
+       }
+      }
+     }
+     using (FileStream stream = new FileStream(path, FileMode.Create, FileAccess.Write))
+     {
+      workbook.Write(stream);
+     }
+    }
+    MessageBox.Show("ファイルへの出力が完了しました。\n\n" + path, "出力完了", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+   }
+   catch (Exception ex)
+   {
+    MessageBox.Show("ファイル出力エラー:\n" + ex.Message, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+   }
+  }
+
+  /// <summary>
+  /// Reads a CSV written by To CSV back into the grid; each field goes to the column with its
+  /// header text.
+  /// </summary>
+  private void button4_Click(object sender, EventArgs e)
+  {
+   openFileDialog1.FileName = "";
+   openFileDialog1.Filter = "CSV|*.csv";
+   if (openFileDialog1.ShowDialog() != DialogResult.OK)
+   {
+    return;
+   }
+   using (Microsoft.VisualBasic.FileIO.TextFieldParser parser = new Microsoft.VisualBasic.FileIO.TextFieldParser(openFileDialog1.FileName, Encoding.UTF8))
+   {
+    parser.SetDelimiters(",");
+    DataGridViewColumn[] columns = parser.ReadFields().Select(header => orderGrid.Columns.Cast<DataGridViewColumn>().First(column => column.HeaderText == header)).ToArray();
+    orderGrid.Rows.Clear();
+    while (!parser.EndOfData)
+    {
+     string[] fields = parser.ReadFields();
+     int row = orderGrid.Rows.Add();
+     for (int c = 0; c < columns.Length; c++)
+     {
+      orderGrid[columns[c].Index, row].Value = CellValueOf(columns[c], fields[c]);
+     }
+    }
+   }
+   UpdateTotals();
+  }
+
+  /// <summary>
+  /// A cell's text as the grid holds it: empty is no value, a date column (header ending in 日, as
+  /// GridRows writes them) a date, a right-aligned amount column a number.
+  /// </summary>
+  private object CellValueOf(DataGridViewColumn column, string text)
+  {
+   if (text == "")
+   {
+    return null;
+   }
+   if (column.HeaderText.EndsWith("日"))
+   {
+    return DateTime.Parse(text);
+   }
+   if (column.DefaultCellStyle.Alignment == DataGridViewContentAlignment.MiddleRight && double.TryParse(text, out double amount))
+   {
+    return amount;
+   }
+   return text;
   }
  }
 }

@@ -13,6 +13,44 @@ namespace KaimonoToExcel
   {
     private async Task UploadGridToSheetAsync(SheetsService service, string spreadsheetId)
     {
+      ValueRange body = new ValueRange()
+      {
+        Values = (IList<IList<object>>) this.GridRows()
+      };
+      // Writing starts at A1 and overwrites cells in place; cells beyond the new data keep their
+      // old values.
+      SpreadsheetsResource.ValuesResource.UpdateRequest request = service.Spreadsheets.Values.Update(body, spreadsheetId, "A1");
+      // USER_ENTERED makes Sheets parse the text as typed, so a cell such as 2024/01/05 becomes a
+      // date value.
+      request.ValueInputOption = new SpreadsheetsResource.ValuesResource.UpdateRequest.ValueInputOptionEnum?(SpreadsheetsResource.ValuesResource.UpdateRequest.ValueInputOptionEnum.USERENTERED);
+      await request.ExecuteAsync();
+    }
+
+    private async Task FormatSheetAsync(SheetsService service, string spreadsheetId)
+    {
+      // The header row stays in view while the orders scroll.
+      BatchUpdateSpreadsheetRequest body = new BatchUpdateSpreadsheetRequest()
+      {
+        Requests = (IList<Request>) new List<Request>()
+        {
+          new Request()
+          {
+            UpdateSheetProperties = new UpdateSheetPropertiesRequest()
+            {
+              Properties = new SheetProperties() { GridProperties = new GridProperties() { FrozenRowCount = 1 } },
+              Fields = "gridProperties.frozenRowCount"
+            }
+          }
+        }
+      };
+      await service.Spreadsheets.BatchUpdate(body, spreadsheetId).ExecuteAsync();
+    }
+
+    /// <summary>
+    /// The grid as the exports write it: the header texts, then each visible row as text.
+    /// </summary>
+    private List<IList<object>> GridRows()
+    {
       // The first row holds the headers of the visible columns only, so the data cells must skip
       // the same hidden columns to stay aligned.
       List<IList<object>> values = new List<IList<object>>();
@@ -51,17 +89,7 @@ namespace KaimonoToExcel
           values.Add((IList<object>) rowValues);
         }
       }
-      ValueRange body = new ValueRange()
-      {
-        Values = (IList<IList<object>>) values
-      };
-      // Writing starts at A1 and overwrites cells in place; cells beyond the new data keep their
-      // old values.
-      SpreadsheetsResource.ValuesResource.UpdateRequest request = service.Spreadsheets.Values.Update(body, spreadsheetId, "A1");
-      // USER_ENTERED makes Sheets parse the text as typed, so a cell such as 2024/01/05 becomes a
-      // date value.
-      request.ValueInputOption = new SpreadsheetsResource.ValuesResource.UpdateRequest.ValueInputOptionEnum?(SpreadsheetsResource.ValuesResource.UpdateRequest.ValueInputOptionEnum.USERENTERED);
-      await request.ExecuteAsync();
+      return values;
     }
 
     private async void LoadPageHtml()

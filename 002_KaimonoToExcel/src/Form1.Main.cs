@@ -242,11 +242,8 @@ namespace KaimonoToExcel
 
         // Designer handlers whose jobs come with later work.
         private void Form1_FormClosing(object sender, FormClosingEventArgs e) { }
-        private void btnCaptureMap_Click(object sender, EventArgs e) { }
         private void button1_Click(object sender, EventArgs e) { }
         private void button2_Click(object sender, EventArgs e) { }
-        private void button3_Click(object sender, EventArgs e) { }
-        private void button4_Click(object sender, EventArgs e) { }
         private void dgv_CellDoubleClick(object sender, DataGridViewCellEventArgs e) { }
         private void dgv_RowEnter(object sender, DataGridViewCellEventArgs e) { }
         private void lblギフト券計_Click(object sender, EventArgs e) { }
@@ -303,9 +300,6 @@ namespace KaimonoToExcel
             string path = System.IO.Path.Combine(appDirectory, "client_secrets.json");
             return System.IO.File.Exists(path) ? path : null;
         }
-
-        // PLACEHOLDER: the sheet's formatting comes with the export work.
-        private Task FormatSheetAsync(Google.Apis.Sheets.v4.SheetsService service, string spreadsheetId) => Task.CompletedTask;
 
         // PLACEHOLDER: the restart batch of ヨドバシ.com comes with that shop's work.
         private void am() { }

@@ -1,7 +1,7 @@
 // Stand-in for Google's Sheets library (Google.Apis.Sheets.v4): no network access.
 // Each spreadsheet is the file <id>.json in the folder named by the environment variable
 // GOOGLE_SHEETS_DIR (default: GoogleSheets under the temp folder), holding the title and the
-// cells row by row: {"Title": "...", "Values": [["A1", "B1"], ["A2", "B2"]]}.
+// cells row by row and the rows frozen at the top: {"Title": "...", "Values": [["A1", "B1"], ["A2", "B2"]], "FrozenRowCount": 1}.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -60,12 +60,45 @@ namespace Google.Apis.Sheets.v4
             return new CreateRequest(folder, body);
         }
 
+        public BatchUpdateRequest BatchUpdate(BatchUpdateSpreadsheetRequest body, string spreadsheetId)
+        {
+            return new BatchUpdateRequest(Path.Combine(folder, spreadsheetId + ".json"), body);
+        }
+
         /// <summary>The file's content.</summary>
         internal class SheetFile
         {
             public string Title { get; set; }
 
             public List<List<object>> Values { get; set; } = new List<List<object>>();
+
+            public int FrozenRowCount { get; set; }
+        }
+
+        public class BatchUpdateRequest
+        {
+            private readonly string path;
+            private readonly BatchUpdateSpreadsheetRequest body;
+
+            internal BatchUpdateRequest(string path, BatchUpdateSpreadsheetRequest body)
+            {
+                this.path = path;
+                this.body = body;
+            }
+
+            /// <summary>Applies the requests in order; of them only the frozen row count of the sheet's grid is kept.</summary>
+            public Task ExecuteAsync()
+            {
+                var sheet = JsonConvert.DeserializeObject<SheetFile>(File.ReadAllText(path), new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
+                foreach (Request request in body.Requests)
+                {
+                    int? frozen = request.UpdateSheetProperties?.Properties?.GridProperties?.FrozenRowCount;
+                    if (frozen != null && (request.UpdateSheetProperties.Fields ?? "").Contains("gridProperties.frozenRowCount"))
+                        sheet.FrozenRowCount = frozen.Value;
+                }
+                File.WriteAllText(path, JsonConvert.SerializeObject(sheet, Formatting.Indented));
+                return Task.CompletedTask;
+            }
         }
 
         public class CreateRequest
@@ -179,5 +212,32 @@ namespace Google.Apis.Sheets.v4.Data
     public class ValueRange
     {
         public IList<IList<object>> Values { get; set; }
+    }
+
+    public class BatchUpdateSpreadsheetRequest
+    {
+        public IList<Request> Requests { get; set; }
+    }
+
+    public class Request
+    {
+        public UpdateSheetPropertiesRequest UpdateSheetProperties { get; set; }
+    }
+
+    public class UpdateSheetPropertiesRequest
+    {
+        public SheetProperties Properties { get; set; }
+
+        public string Fields { get; set; }
+    }
+
+    public class SheetProperties
+    {
+        public GridProperties GridProperties { get; set; }
+    }
+
+    public class GridProperties
+    {
+        public int? FrozenRowCount { get; set; }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -61,7 +62,9 @@ namespace KaimonoToExcel.Tests
         {
             foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
             {
-                Messages.Add(string.Join(" ", box.Controls.Cast<Control>().Select(c => c.Text).Concat(new[] { box.Text })));
+                // Mono's message box draws its text itself: it is read from the form's field.
+                string text = (string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(box);
+                Messages.Add(string.Join(" ", box.Controls.Cast<Control>().Select(c => c.Text).Concat(new[] { box.Text, text })));
                 box.DialogResult = DialogResult.OK;
                 box.Close();
             }
@@ -79,7 +82,8 @@ namespace KaimonoToExcel.Tests
             DateTime end = DateTime.Now.AddSeconds(seconds);
             while (!Ui(condition))
             {
-                Assert.True(DateTime.Now < end, "timed out waiting for " + what + "; messages: " + string.Join(" | ", Messages));
+                if (DateTime.Now >= end)
+                    Assert.True(false, "timed out waiting for " + what + "; messages: " + Ui(() => string.Join(" | ", Messages)));
                 Thread.Sleep(200);
             }
         }
