@@ -318,6 +318,7 @@ namespace KaimonoToExcel
   {
    FormLogin loginForm = new FormLogin(loginId, loginPassword, loginSetting, siteNames[siteIndex] + " - ログイン画面");
    await DialogExt.ShowDialogAsync(loginForm);
+   loginForm.Dispose();
    if (!loginForm.Accepted)
    {
     return false;

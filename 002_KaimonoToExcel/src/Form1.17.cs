@@ -189,7 +189,7 @@ namespace KaimonoToExcel
         await this.lg.ExecuteScriptAsync("document.getElementById('password').value = '" + HttpUtility.JavaScriptStringEncode(this.kc) + "';");
         if (pageSource.IndexOf("js_i_login0") >= 0)
           await this.lg.ExecuteScriptAsync("document.getElementById('js_i_login0').click();");
-        if (pageSource.IndexOf("js_i_login2") >= 0)
+        if (pageSource.IndexOf("js_i_login1") >= 0)
           await this.lg.ExecuteScriptAsync("document.getElementById('js_i_login1').click();");
         if (pageSource.IndexOf("js_i_login2") >= 0)
           await this.lg.ExecuteScriptAsync("document.getElementById('js_i_login2').click();");

@@ -108,6 +108,16 @@ namespace KaimonoToExcel
             currentUrl = source;
 
             processingStarted = true;
+            // On a sign-in page the step is the sign-in (AutoLoginAsync); the page it leads to is
+            // the next step. A declined sign-in ends the run.
+            if (pageHtml.IndexOf("type=\"password\"") >= 0)
+            {
+                if (!await AutoLoginAsync())
+                {
+                    FinishProcessing();
+                }
+                return;
+            }
             // Matching is by substring, so the order of these branches decides which handler wins.
             // ヤフオク is tested before the general yahoo check. Names that contain both サンプル百貨店 and
             // dショッピング must be caught before the plain サンプル百貨店 branch. The short "au" test catches

@@ -447,6 +447,12 @@ namespace KaimonoToExcel
             hr = 0;
             io = 0;
             jt = 0;
+            ig = 0;
+            // ログインし直す: the shop's login is asked for again.
+            if (chkReLogin.Checked)
+            {
+                SaveLogin(cboComp.Text, "", "");
+            }
             pageProc = 1;
             kh = "";
             iy = true;

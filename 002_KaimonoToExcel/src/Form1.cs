@@ -828,6 +828,7 @@ namespace KaimonoToExcel{
 			NavigateTo("about:blank");
 			FormSetting formSetting=new FormSetting();
 			formSetting.ShowDialog();
+			formSetting.Dispose();
 		}
 
 		private void MoveWebViewCache(){//WebView2のキャッシュを移動して終了

@@ -116,6 +116,9 @@ namespace KaimonoToExcel
         private void GetCacheInfo()
         {
             dgv.Rows.Clear();
+            // Before the browser's first start there is no cache folder and nothing to list.
+            if (!Directory.Exists("./KaimonoToExcel.exe.WebView2/"))
+                return;
             //フォルダ、ファイルを含めた一覧を取得する
             foreach (string d in Directory.GetDirectories("./KaimonoToExcel.exe.WebView2/", "EBWebView.*"))
             {
@@ -147,13 +150,13 @@ namespace KaimonoToExcel
                 int index = dgv.Rows.Add();
                 dgv["k2e", index].Value = kname;                
                 dgv["キャッシュクリア日", index].Value = cname;                  
-                // pao.txt is read and written as Shift_JIS. ReadToEnd keeps the line break that
-                // WriteLine adds in button2_Click.
+                // pao.txt is read and written as Shift_JIS. The line break that WriteLine adds in
+                // button2_Click is dropped.
                 if (File.Exists(d + "/pao.txt"))
                 {
                     //キャッシュ名をpao.txt から取ってくる
                     StreamReader sr = new System.IO.StreamReader(d + "/pao.txt", Encoding.GetEncoding("Shift_JIS"));
-                    string name2 = sr.ReadToEnd();
+                    string name2 = sr.ReadToEnd().TrimEnd('\r', '\n');
                     sr.Close();
                     dgv["キャッシュ名", index].Value = name2;
                 }

@@ -23,6 +23,9 @@ namespace KaimonoToExcel
                 }
             }
 
+            // The program's relative paths (the browser's cache folder, its batch files) are
+            // beside the exe.
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Application.Run(new Form1());
