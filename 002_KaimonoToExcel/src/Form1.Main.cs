@@ -96,6 +96,8 @@ namespace KaimonoToExcel
         private string bodyHtml = "";
         private string hs = "";                 // URL read from the page by GetCurrentUrl
         private string kh = "";                 // next URL of the run
+        private string hv = "";                 // URL handled last, to tell a page loaded again
+        private bool hn;                        // the "no data in the period" message is left out
         private string hy = "";                 // the shop's start page, loaded again on a busy or stray page
         private string hz = "";                 // last status URL (NTT-Xストア)
         private string kx { get => m51sMokuroku; set => m51sMokuroku = value; }
@@ -207,7 +209,9 @@ namespace KaimonoToExcel
                 case "Amazon": return "https://www.amazon.co.jp/your-orders/orders";
                 case "ヤフオク": return "https://auctions.yahoo.co.jp/my/won";
                 case "Yahoo!ショッピング": return "https://odhistory.shopping.yahoo.co.jp/order-history/list";
+                case "楽天市場": return "https://order.my.rakuten.co.jp/?page=myorder";
                 case "ヨドバシ.com": return "https://order.yodobashi.com/yc/orderhistory/index.html";
+                case "au PAY マーケット": return "https://wowma.jp/orders?year=" + DateTime.Today.Year + "&page=1";
                 case "Qoo10": return "https://www.qoo10.jp/gmkt.inc/My/OrderContractList.aspx";
                 case "NTT-Xストア": return "https://nttxstore.jp/memberRegist/memberOrderHistory.asp";
                 case "くまポン": return "https://kumapon.jp/member";
@@ -260,11 +264,11 @@ namespace KaimonoToExcel
         private void NTT_X_STORE__Syori() => NttxNavigationCompleted(null, null);
         private void Yahoauction_Syori() => NotJoinedYet();
         private void Yahoo_Shopping_Syori() => NotJoinedYet();
-        private Task Rakuten_URL_Syori() { NotJoinedYet(); return Task.CompletedTask; }
+        private Task Rakuten_URL_Syori() => HandleOrderHistoryPageAsync();
         private void YodobashiCamera_Syori() => NotJoinedYet();
         private void PonPare_Syori() => NotJoinedYet();
-        private void Au_PAY_Syori() => NotJoinedYet();
-        private void Qoo10_Syori() => NotJoinedYet();
+        private void Au_PAY_Syori() => HandleWowmaPage();
+        private void Qoo10_Syori() => HandleQoo10Page();
         private void Kumapon_Syori() => NotJoinedYet();
         private Task Mercari_Syori() { NotJoinedYet(); return Task.CompletedTask; }
         private void Biccamera_Syori() => NotJoinedYet();
@@ -457,6 +461,24 @@ namespace KaimonoToExcel
             kh = "";
             iy = true;
             ju = false;
+            // Qoo10 starts with its first period; 楽天市場 with the list of the period's first month;
+            // au PAY マーケット is on page 1 of this year's list (its start page), ao goes on from page 2.
+            if (cboComp.Text == "Qoo10")
+            {
+                ku = 0;
+                km = 1;
+            }
+            if (cboComp.Text == "楽天市場")
+            {
+                km = 1;
+                kl = (DateTime)md.Value;
+                kh = b(kl);
+            }
+            if (cboComp.Text == "au PAY マーケット")
+            {
+                ga = DateTime.Today.Year;
+                km = 2;
+            }
             foreach (NumericTextBox total in new[] { num小計, num配送料_手数料, num利用ポイント, num割引, numギフト券, num消費税, num決済手数料, num請求金額 })
             {
                 total.Text = "0";

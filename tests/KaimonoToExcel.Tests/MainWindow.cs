@@ -84,8 +84,15 @@ namespace KaimonoToExcel.Tests
         /// <summary>Chooses the shop, waits for its start page, sets the period and runs 購入履歴取得 to its end.</summary>
         public void Run(string shop, string startUrl, DateTime from, DateTime to, int seconds = 120)
         {
+            WaitFor(() => Find<ComboBox>("cboComp").SelectedIndex >= 0, 60, "the browser to be ready");
+            bool loaded = false;
             Ui(() =>
             {
+                // The start page counts as there once the browser has told it loaded.
+                object core = Find<Control>("webB").GetType().GetProperty("CoreWebView2").GetValue(Find<Control>("webB"));
+                EventHandler completed = (s, e) => loaded = true;
+                var navigationCompleted = core.GetType().GetEvent("NavigationCompleted");
+                navigationCompleted.AddEventHandler(core, Delegate.CreateDelegate(navigationCompleted.EventHandlerType, completed.Target, completed.Method));
                 var dtFrom = Find<DateTimePicker>("dtFrom");
                 var dtTo = Find<DateTimePicker>("dtTo");
                 dtFrom.Value = new DateTime(from.Year, from.Month, 1);
@@ -94,7 +101,7 @@ namespace KaimonoToExcel.Tests
                 Find<ComboBox>("cboDay2").SelectedIndex = to.Day - 1;
                 Find<ComboBox>("cboComp").SelectedItem = shop;
             });
-            WaitFor(() => Url.StartsWith(startUrl), 60, "the start page " + startUrl);
+            WaitFor(() => loaded && Url.StartsWith(startUrl), 60, "the start page " + startUrl);
             Thread.Sleep(1000);
             var button = Find<Button>("btnGetList");
             Ui(() => button.PerformClick());
