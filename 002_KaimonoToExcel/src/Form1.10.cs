@@ -783,6 +783,7 @@ namespace KaimonoToExcel
                 }}
             }})();
             ", HttpUtility.UrlEncode(receiptLink));
+            await this.lg.ExecuteScriptAsync(script);
 
             if (this.fw && this.ni.Visible && this.ni.Checked)
             {

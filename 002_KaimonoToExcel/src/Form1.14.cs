@@ -424,6 +424,7 @@ namespace KaimonoToExcel
 			clipboardText.Paste();
 			await Task.Delay(300);
 			StringReader reader = new StringReader(clipboardText.Text);
+			string orderNo = ordersGrid["注文番号", currentRow].Value.ToString();
 			string line = reader.ReadLine();
 			// Items begin two lines after the "数量\t重量\t合計" header. Each item is a tab-separated
 			// line followed by optional stock-out and discount lines. It ends at a blank line or a
@@ -505,7 +506,6 @@ namespace KaimonoToExcel
 			// Item rows were written over the order's rows from currentRow on. Rows of this order
 			// still named with the placeholder are then removed from the bottom up. Removal stops
 			// at the first row with a real item name.
-			string orderNo = ordersGrid["注文番号", currentRow].Value.ToString();
 			for (int i = ordersGrid.Rows.Count - 1; i >= 0; i--)
 			{
 				if (!(orderNo == ordersGrid["注文番号", i].Value.ToString()))
@@ -643,6 +643,16 @@ namespace KaimonoToExcel
 				break;
 			}
 			ProcessNextRow(null, null);
+		}
+
+		private string DecodeEntities(string text) => System.Net.WebUtility.HtmlDecode(text);
+
+		/// <summary>
+		/// A link as written in the page, without the white space its markup may break it with.
+		/// </summary>
+		private string NormalizeUrl(string url)
+		{
+			return Regex.Replace(url, "\\s", "");
 		}
 	}
 }

@@ -104,6 +104,7 @@ namespace KaimonoToExcel
         private int hr;                         // pages in a row that were not history pages
         private int io;                         // steps that went on to navigate
         private int km;                         // history pages requested so far
+        private int ga;                         // year of the history list being read, from To's year down
         private int jt;                         // visits of the sign-in page
         private int pageProc = 1;               // list page number of the f5xx builders
         private bool iy;                        // first pass of a run
@@ -453,6 +454,8 @@ namespace KaimonoToExcel
             jt = 0;
             pageProc = 1;
             kh = "";
+            hz = "";
+            ga = ((DateTime)mf.Value).Year;
             iy = true;
             ju = false;
             foreach (NumericTextBox total in new[] { num小計, num配送料_手数料, num利用ポイント, num割引, numギフト券, num消費税, num決済手数料, num請求金額 })
