@@ -142,6 +142,7 @@ namespace KaimonoToExcel
         private int je;                          // last row of the last order read
         private int lastOrderRow { get => je; set => je = value; }
         private bool webViewReady;
+        private bool iv;                         // the won list is empty (ヤフオク)
         private bool isNavigating;
         private bool processingStarted;
         private bool stopRequested;
@@ -172,7 +173,7 @@ namespace KaimonoToExcel
             InitializeComponent();
         }
 
-        private void Form1_Load(object sender, EventArgs e)
+        private async void Form1_Load(object sender, EventArgs e)
         {
             InitializeWebViews(null, null);
             currentDatePicker = dtFrom;
@@ -186,6 +187,7 @@ namespace KaimonoToExcel
             {
                 gk.Add(new userinfo { shop = shop.ToString(), uid = "", pass = "" });
             }
+            await lg.EnsureCoreWebView2Async();
             cboComp.SelectedIndex = 0;
         }
 
@@ -520,6 +522,13 @@ namespace KaimonoToExcel
         }
 
         private void AdjustDateRange(ref DateTime fromDate, ref DateTime toDate) => getOrderDate(ref fromDate, ref toDate);
+        private void A(ref DateTime fromDate, ref DateTime toDate) => getOrderDate(ref fromDate, ref toDate);
+
+        private string H(string url) => NormalizeUrl(url);
+        private string g(string text) => DecodeEntities(text);
+
+        // PLACEHOLDER: the won item's record comes with the ヤフオク work (ME, Form1.15).
+        private void A(string itemId, string address, double shipping, DateTime tradeDate) { }
 
         /// <summary>
         /// Reads the page that is already loaded, for the builders that handle their first page in
