@@ -233,7 +233,7 @@ namespace Microsoft.Web.WebView2.Core
             string folder = Environment.GetEnvironmentVariable("WEBVIEW2_PAGES");
             string path = Uri.UnescapeDataString(url.AbsolutePath) + (url.AbsolutePath.EndsWith("/") ? "index.html" : "");
             type = MimeMapping.GetMimeMapping(path);
-            if (type == "application/octet-stream")
+            if (type == "application/octet-stream" || type == "text/asp")
                 type = "text/html"; // order pages have no extension or a server one (.jsp, .php ...)
             if (string.IsNullOrEmpty(folder))
                 return null;
