@@ -544,7 +544,7 @@ namespace KaimonoToExcel{
 								isMatch[k][r]=false;
 							}
 							break;
-						case "デジタル販売製品(KINDLE書籍/Amazonアプリ)":
+						case "デジタル販売製品(kindle書籍/amazonアプリ)":
 							if(cmbSite.Text.ToLower().IndexOf("amazon") == -1){
 								MessageBox.Show("Amazon製品以外でデジタル販売製品の絞り込みには対応しておりません。");
 								return;
@@ -679,7 +679,7 @@ namespace KaimonoToExcel{
 
 		private void ColorRowsByOrder(){//注文番号ごとに背景色を交互に変える
 			Color colorA=Color.White;
-			Color colorB=Color.FromArgb(211, 237, 251);
+			Color colorB=chk色付.Checked ? Color.FromArgb(211, 237, 251) : Color.White;
 			bool isColorA=false;
 			string prevOrderNo="";
 			for(int r=0; r<dgvOrders.Rows.Count; r++){
