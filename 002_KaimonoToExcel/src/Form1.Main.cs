@@ -240,15 +240,50 @@ namespace KaimonoToExcel
         private void timer1_Tick(object sender, EventArgs e) => timerColor_Tick(sender, e);
         private void Timer9_2_Tick(object sender, EventArgs e) => timerDatePicker_Tick(sender, e);
 
-        // Designer handlers whose jobs come with later work.
+        // Designer handlers whose jobs come with later work, or that the files give no job.
         private void Form1_FormClosing(object sender, FormClosingEventArgs e) { }
         private void btnCaptureMap_Click(object sender, EventArgs e) { }
-        private void button1_Click(object sender, EventArgs e) { }
+        private void button1_Click(object sender, EventArgs e) => btnSetting_Click(sender, e);
         private void button2_Click(object sender, EventArgs e) { }
         private void button3_Click(object sender, EventArgs e) { }
         private void button4_Click(object sender, EventArgs e) { }
-        private void dgv_CellDoubleClick(object sender, DataGridViewCellEventArgs e) { }
-        private void dgv_RowEnter(object sender, DataGridViewCellEventArgs e) { }
+
+        /// <summary>
+        /// Opens the row's page in the site pane: the item's page, else the receipt, else the trade page.
+        /// </summary>
+        private void dgv_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.RowIndex < 0 || lblStatus.Text == "処理中")
+            {
+                return;
+            }
+            foreach (string url in new[] { Convert.ToString(lh["ItemUrl", e.RowIndex].Value), Convert.ToString(gi[Convert.ToString(lh["No", e.RowIndex].Value)]), Convert.ToString(lh["領収証URL", e.RowIndex].Value), Convert.ToString(lh["取引ナビURL", e.RowIndex].Value) })
+            {
+                if (url != "")
+                {
+                    if (!siteInfoView.Visible)
+                    {
+                        btnSiteInfo_Click(sender, e);
+                    }
+                    B(url);
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The row's picture: the picture browser loads ImageUrl and shows itself once loaded (a); a row
+        /// without one hides it.
+        /// </summary>
+        private void dgv_RowEnter(object sender, DataGridViewCellEventArgs e)
+        {
+            nd.Visible = false;
+            if (Uri.TryCreate(Convert.ToString(lh["ImageUrl", e.RowIndex].Value), UriKind.Absolute, out Uri url))
+            {
+                nd.Source = url;
+            }
+        }
+
         private void lblギフト券計_Click(object sender, EventArgs e) { }
         private void lbl請求金額_Click(object sender, EventArgs e) { }
         private void num請求金額_TextChanged(object sender, EventArgs e) { }
