@@ -61,7 +61,9 @@ namespace KaimonoToExcel.Tests
         {
             foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
             {
-                Messages.Add(string.Join(" ", box.Controls.Cast<Control>().Select(c => c.Text).Concat(new[] { box.Text })));
+                // Mono's box draws its text itself: it is kept in the box's msgbox_text.
+                string text = Convert.ToString(box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(box));
+                Messages.Add(string.Join(" ", new[] { text }.Concat(box.Controls.Cast<Control>().Select(c => c.Text)).Concat(new[] { box.Text })));
                 box.DialogResult = DialogResult.OK;
                 box.Close();
             }
