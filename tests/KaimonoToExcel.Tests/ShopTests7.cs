@@ -22,14 +22,15 @@ namespace KaimonoToExcel.Tests
         {
             using (var window = Ready(new MainWindow()))
             {
-                window.Run("Amazon", "https://www.amazon.co.jp/your-orders/orders", new DateTime(2025, 2, 1), new DateTime(2025, 6, 30), 240);
+                MainWindow.Ui(() => window.Find<ComboBox>("cboSort").SelectedIndex = 1); // 降順: the Amazonフレッシュ order is read last
+                window.Run("Amazon", "https://www.amazon.co.jp/your-orders/orders", new DateTime(2025, 2, 1), new DateTime(2025, 6, 30));
                 Assert.Equal(string.Join("\n",
-                    "2025/02/10|250-5555555-5555555|たまご 10個|298|2|596|||",
-                    "2025/02/10|250-5555555-5555555|バナナ|1280|1|1280|2266|Amazonギフト券|",
-                    "2025/03/15|250-3333333-3333333|モバイルバッテリー|2980|1|2980|2680|Amazonポイント,Mastercard|4444-5555-6666",
-                    "2025/04/02|D01-2222222-2222222|Kindle本 サンプル|550|1|550|550|クレジットカード(Visa)|",
                     "2025/05/20|250-1111111-1111111|USBケーブル 1m|800|2|1600|||",
-                    "2025/05/20|250-1111111-1111111|ワイヤレスマウス|1400|1|1400|3400|Visa|1111-2222-3333"),
+                    "2025/05/20|250-1111111-1111111|ワイヤレスマウス|1400|1|1400|3400|Visa|1111-2222-3333",
+                    "2025/04/02|D01-2222222-2222222|Kindle本 サンプル|550|1|550|550|クレジットカード(Visa)|",
+                    "2025/03/15|250-3333333-3333333|モバイルバッテリー|2980|1|2980|2680|Amazonポイント,Mastercard|4444-5555-6666",
+                    "2025/02/10|250-5555555-5555555|たまご 10個|298|2|596|||",
+                    "2025/02/10|250-5555555-5555555|バナナ|1280|1|1280|2266|Amazonギフト券|"),
                     Rows(window, "注文日", "注文番号", "商品名", "単価", "数量", "小計", "請求金額", "支払方法", "追跡番号"));
                 Assert.Equal("8,896", MainWindow.Ui(() => window.Find<Control>("num請求金額").Text));
                 Assert.Empty(window.Messages);
