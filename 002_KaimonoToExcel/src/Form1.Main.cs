@@ -147,6 +147,7 @@ namespace KaimonoToExcel
         private bool stopRequested;
         private bool skipRequested;
         private bool autoStart;
+        private bool hn => autoStart;            // started by itself: no message that waits for the user
         private DateTimePicker currentDatePicker;
         private int pickerYear;
         private bool isDatePickerOpen;
@@ -208,6 +209,7 @@ namespace KaimonoToExcel
                 case "ヤフオク": return "https://auctions.yahoo.co.jp/my/won";
                 case "Yahoo!ショッピング": return "https://odhistory.shopping.yahoo.co.jp/order-history/list";
                 case "ヨドバシ.com": return "https://order.yodobashi.com/yc/orderhistory/index.html";
+                case "ポンパレモール": return "https://www.ponparemall.com/mypage/history/list/";
                 case "Qoo10": return "https://www.qoo10.jp/gmkt.inc/My/OrderContractList.aspx";
                 case "NTT-Xストア": return "https://nttxstore.jp/memberRegist/memberOrderHistory.asp";
                 case "くまポン": return "https://kumapon.jp/member";
@@ -262,11 +264,11 @@ namespace KaimonoToExcel
         private void Yahoo_Shopping_Syori() => NotJoinedYet();
         private Task Rakuten_URL_Syori() { NotJoinedYet(); return Task.CompletedTask; }
         private void YodobashiCamera_Syori() => NotJoinedYet();
-        private void PonPare_Syori() => NotJoinedYet();
+        private void PonPare_Syori() => OnHistoryPageLoaded();
         private void Au_PAY_Syori() => NotJoinedYet();
         private void Qoo10_Syori() => NotJoinedYet();
         private void Kumapon_Syori() => NotJoinedYet();
-        private Task Mercari_Syori() { NotJoinedYet(); return Task.CompletedTask; }
+        private Task Mercari_Syori() => RunPendingStepAsync();
         private void Biccamera_Syori() => NotJoinedYet();
         private void D_shopping_Syori() => NotJoinedYet();
         private void Sample_Hyakkaten_ddepartment_Syori() => NotJoinedYet();
@@ -454,6 +456,10 @@ namespace KaimonoToExcel
             io = 0;
             jt = 0;
             pageProc = 1;
+            if (cboComp.Text == "ポンパレモール")
+            {
+                km = 11;                         // the first list page counts its orders from 1 (OnHistoryPageLoaded)
+            }
             kh = "";
             iy = true;
             ju = false;

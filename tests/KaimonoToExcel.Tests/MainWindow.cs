@@ -87,8 +87,15 @@ namespace KaimonoToExcel.Tests
         /// <summary>Chooses the shop, waits for its start page, sets the period and runs 購入履歴取得 to its end.</summary>
         public void Run(string shop, string startUrl, DateTime from, DateTime to, int seconds = 120)
         {
+            WaitFor(() => Find<ComboBox>("cboComp").SelectedIndex >= 0, 60, "the browser (the first shop is chosen once it is ready)");
+            // The start page counts as there once its load has completed: a run started before would
+            // be started again by that completion.
+            var web = Find<Microsoft.Web.WebView2.WinForms.WebView2>("webB");
+            bool loaded = false;
+            EventHandler<Microsoft.Web.WebView2.Core.CoreWebView2NavigationCompletedEventArgs> done = (s, e) => loaded |= Url.StartsWith(startUrl);
             Ui(() =>
             {
+                web.CoreWebView2.NavigationCompleted += done;
                 var dtFrom = Find<DateTimePicker>("dtFrom");
                 var dtTo = Find<DateTimePicker>("dtTo");
                 dtFrom.Value = new DateTime(from.Year, from.Month, 1);
@@ -97,7 +104,8 @@ namespace KaimonoToExcel.Tests
                 Find<ComboBox>("cboDay2").SelectedIndex = to.Day - 1;
                 Find<ComboBox>("cboComp").SelectedItem = shop;
             });
-            WaitFor(() => Url.StartsWith(startUrl), 60, "the start page " + startUrl);
+            WaitFor(() => loaded, 60, "the start page " + startUrl);
+            Ui(() => web.CoreWebView2.NavigationCompleted -= done);
             Thread.Sleep(1000);
             var button = Find<Button>("btnGetList");
             Ui(() => button.PerformClick());
