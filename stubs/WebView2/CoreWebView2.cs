@@ -164,6 +164,7 @@ namespace Microsoft.Web.WebView2.Core
         static Browser()
         {
             AppDomain.CurrentDomain.ProcessExit += (s, e) => Quit();
+            AppDomain.CurrentDomain.DomainUnload += (s, e) => Quit();
             AppDomain.CurrentDomain.UnhandledException += (s, e) => Quit();
         }
 
