@@ -10,18 +10,19 @@ namespace KaimonoToExcel.Tests
         static string Rows(MainWindow window, params string[] columns) => MainWindow.Ui(() => string.Join("\n",
             window.Grid.Rows.Cast<DataGridViewRow>().Select(r => string.Join("|", columns.Select(c => Convert.ToString(r.Cells[c].Value))))));
 
-        // The window chooses its first shop once its browser is ready; a shop chosen before would not be loaded.
-        static MainWindow Ready(MainWindow window)
-        {
-            window.WaitFor(() => window.Url == "https://www.amazon.co.jp/your-orders/orders", 60, "the browser");
-            return window;
-        }
-
         [Fact]
         public void AmazonReadsTheListPagesOfThePeriodThenEachOrdersDetailAndTrackingPages()
         {
-            using (var window = Ready(new MainWindow()))
+            using (var window = new MainWindow())
             {
+                // Amazon is chosen at the start: another shop's page first, so that choosing Amazon loads its page.
+                window.WaitFor(() => window.Url == "https://www.amazon.co.jp/your-orders/orders", 60, "the browser");
+                var web = window.Find<Microsoft.Web.WebView2.WinForms.WebView2>("webB");
+                bool loaded = false;
+                EventHandler<Microsoft.Web.WebView2.Core.CoreWebView2NavigationCompletedEventArgs> done = (s, e) => loaded = true;
+                MainWindow.Ui(() => { web.CoreWebView2.NavigationCompleted += done; window.Find<ComboBox>("cboComp").SelectedItem = "NTT-Xストア"; });
+                window.WaitFor(() => loaded, 60, "another shop's page");
+                MainWindow.Ui(() => web.CoreWebView2.NavigationCompleted -= done);
                 MainWindow.Ui(() => window.Find<ComboBox>("cboSort").SelectedIndex = 1); // 降順: the Amazonフレッシュ order is read last
                 window.Run("Amazon", "https://www.amazon.co.jp/your-orders/orders", new DateTime(2025, 2, 1), new DateTime(2025, 6, 30));
                 Assert.Equal(string.Join("\n",
@@ -40,7 +41,7 @@ namespace KaimonoToExcel.Tests
         [Fact]
         public void NttxReadsTheListThenEachOrdersMailAndStatusPages()
         {
-            using (var window = Ready(new MainWindow()))
+            using (var window = new MainWindow())
             {
                 window.Run("NTT-Xストア", "https://nttxstore.jp/memberRegist/memberOrderHistory.asp", new DateTime(2025, 2, 1), new DateTime(2025, 6, 30));
                 Assert.Equal(string.Join("\n",
