@@ -157,11 +157,27 @@ namespace KaimonoToExcel
                 // Exits right after starting the batch file, which restarts the tool for the
                 // remaining orders.
                 Application.Exit();
+                return;
             }
             // The order number is JavaScript-escaped because it is placed inside a quoted script
             // string.
             await lg.ExecuteScriptAsync("document.getElementById('orderNo').value = '" + HttpUtility.JavaScriptStringEncode(orderNo) + "';");
             await lg.ExecuteScriptAsync("document.getElementById('js_i_detailSearch').click();");
+        }
+
+        /// <summary>
+        /// Writes Yodobashi.bat: once the program has ended it moves the browser cache aside (as
+        /// EBWebView.YYYYMMDDhhmm, the name the cache screen lists) and starts the program again
+        /// with the arguments it is given.
+        /// </summary>
+        private void am()
+        {
+            string bat = "@echo off\r\n";
+            bat += "timeout /t 3 > nul\r\n";
+            bat += "set time2=%time: =0%\r\n";
+            bat += "if exist KaimonoToExcel.exe.WebView2\\EBWebView move KaimonoToExcel.exe.WebView2\\EBWebView KaimonoToExcel.exe.WebView2\\EBWebView.%date:~0,4%%date:~5,2%%date:~8,2%%time2:~0,2%%time2:~3,2%\r\n";
+            bat += "start \"\" KaimonoToExcel.exe %*\r\n";
+            System.IO.File.WriteAllText("Yodobashi.bat", bat, System.Text.Encoding.ASCII);
         }
     }
 }

@@ -98,6 +98,7 @@ namespace KaimonoToExcel
         private string kh = "";                 // next URL of the run
         private string hy = "";                 // the shop's start page, loaded again on a busy or stray page
         private string hz = "";                 // last status URL (NTT-Xストア)
+        private string hv = "";                 // URL of the page handled last, to tell a reload of the same page
         private string kx { get => m51sMokuroku; set => m51sMokuroku = value; }
         private string m51sMokuroku = "";       // order list URL
         private string currentUrl = "";
@@ -216,6 +217,7 @@ namespace KaimonoToExcel
                 case "dショッピング": return "https://dshopping.docomo.ne.jp/history/purchase";
                 case "サンプル百貨店(dショッピング)": return "https://dshopping-3ple.docomo.ne.jp/mypage/";
                 case "サンプル百貨店(本家)": return "https://www.3ple.jp/mypage/orderHistory/?page=1";
+                case "モノタロウ": return "https://www.monotaro.com/order-history/";
                 case "ラクマ": return "https://fril.jp/buy";
                 case "タワーレコード": return "https://tower.jp/ec/Customer/OrderList";
                 default: return "about:blank";
@@ -261,7 +263,7 @@ namespace KaimonoToExcel
         private void Yahoauction_Syori() => NotJoinedYet();
         private void Yahoo_Shopping_Syori() => NotJoinedYet();
         private Task Rakuten_URL_Syori() { NotJoinedYet(); return Task.CompletedTask; }
-        private void YodobashiCamera_Syori() => NotJoinedYet();
+        private void YodobashiCamera_Syori() => TimerYodobashi_Tick(null, null);
         private void PonPare_Syori() => NotJoinedYet();
         private void Au_PAY_Syori() => NotJoinedYet();
         private void Qoo10_Syori() => NotJoinedYet();
@@ -271,9 +273,9 @@ namespace KaimonoToExcel
         private void D_shopping_Syori() => NotJoinedYet();
         private void Sample_Hyakkaten_ddepartment_Syori() => NotJoinedYet();
         private void Sample_Hyakkaten_Syori() => NotJoinedYet();
-        private void Monotaro_Syori() => NotJoinedYet();
+        private void Monotaro_Syori() => TimerMonotaro_Tick(null, null);
         private void Hikari_TV_Syori() => NotJoinedYet();
-        private void Rakuma_Syori() => NotJoinedYet();
+        private void Rakuma_Syori() => TimerRakuten_Tick(null, null);
         private void TowerRecords_Syori() => NotJoinedYet();
 
         private Task<bool> aA() => ShowLoginAsync();
@@ -306,9 +308,6 @@ namespace KaimonoToExcel
 
         // PLACEHOLDER: the sheet's formatting comes with the export work.
         private Task FormatSheetAsync(Google.Apis.Sheets.v4.SheetsService service, string spreadsheetId) => Task.CompletedTask;
-
-        // PLACEHOLDER: the restart batch of ヨドバシ.com comes with that shop's work.
-        private void am() { }
 
         private void A(string message) => Console.WriteLine(message);
         private void A(int count) => A(count + "件目の注文を開きます");
@@ -457,6 +456,9 @@ namespace KaimonoToExcel
             kh = "";
             iy = true;
             ju = false;
+            if (cboComp.Text == "モノタロウ") { ij = -1; il = ""; }
+            if (cboComp.Text == "ヨドバシ.com") { kr = false; hv = ""; }
+            if (cboComp.Text == "ラクマ") { f537(); }
             foreach (NumericTextBox total in new[] { num小計, num配送料_手数料, num利用ポイント, num割引, numギフト券, num消費税, num決済手数料, num請求金額 })
             {
                 total.Text = "0";

@@ -87,6 +87,7 @@ namespace KaimonoToExcel.Tests
         /// <summary>Chooses the shop, waits for its start page, sets the period and runs 購入履歴取得 to its end.</summary>
         public void Run(string shop, string startUrl, DateTime from, DateTime to, int seconds = 120)
         {
+            WaitFor(() => Url != "about:blank", 60, "the browser (the program chooses its first shop once it is ready)");
             Ui(() =>
             {
                 var dtFrom = Find<DateTimePicker>("dtFrom");
