@@ -51,11 +51,11 @@ namespace KaimonoToExcel.Tests
             using (var window = new MainWindow())
             {
                 window.Run("ラクマ", "https://fril.jp/buy", From, To);
-                string[] columns = { "注文日", "注文番号", "商品名", "単価", "数量", "配送料_手数料", "請求金額", "支払方法", "出品者" };
+                string[] columns = { "注文日", "注文番号", "商品名", "単価", "数量", "小計", "配送料_手数料", "請求金額", "支払方法", "出品者" };
                 Assert.Equal(3, MainWindow.Ui(() => window.Grid.Rows.Count));
-                Assert.Equal(new[] { "2024/12/01", "100001", "ニットカーディガン", "2800", "1", "0", "2800", "クレジットカード", "hanako" }, Row(window, 0, columns));
-                Assert.Equal(new[] { "2024/09/15", "100002", "文庫本 5冊セット", "1200", "1", "210", "1410", "楽天ペイ", "books_taro" }, Row(window, 1, columns));
-                Assert.Equal(new[] { "2024/04/04", "100003", "スニーカー", "5000", "1", "0", "5000", "コンビニ払い", "shoes_k" }, Row(window, 2, columns));
+                Assert.Equal(new[] { "2024/12/01", "100001", "ニットカーディガン", "2800", "1", "2800", "0", "2800", "クレジットカード", "hanako" }, Row(window, 0, columns));
+                Assert.Equal(new[] { "2024/09/15", "100002", "文庫本 5冊セット", "1200", "1", "1200", "210", "1410", "楽天ペイ", "books_taro" }, Row(window, 1, columns));
+                Assert.Equal(new[] { "2024/04/04", "100003", "スニーカー", "5000", "1", "5000", "0", "5000", "コンビニ払い", "shoes_k" }, Row(window, 2, columns));
                 Assert.Equal("9,210", MainWindow.Ui(() => window.Find<System.Windows.Forms.Control>("num請求金額").Text));
             }
         }
