@@ -104,7 +104,12 @@ namespace KaimonoToExcel.Tests
                 dtTo.Value = new DateTime(to.Year, to.Month, 1);
                 Find<ComboBox>("cboDay1").SelectedIndex = from.Day - 1;
                 Find<ComboBox>("cboDay2").SelectedIndex = to.Day - 1;
-                Find<ComboBox>("cboComp").SelectedItem = shop;
+                var shops = Find<ComboBox>("cboComp");
+                if ((string)shops.SelectedItem == shop)
+                {
+                    shops.SelectedIndex = -1; // choosing the shop again loads its start page again
+                }
+                shops.SelectedItem = shop;
             });
             WaitFor(() => loaded, 60, "the start page " + startUrl);
             Ui(() => web.CoreWebView2.NavigationCompleted -= done);

@@ -26,7 +26,7 @@ namespace KaimonoToExcel.Tests
 
         // ParseHistoryPage (the detail reader) calls NormalizeUrl and DecodeEntities, still temporary
         // declarations in Form1.Pending.cs: the test runs once the Amazon work lands them.
-        [Fact(Skip = "needs NormalizeUrl and DecodeEntities (Form1.Pending.cs)")]
+        [Fact]
         public void PonPareReadsTheListPagesOfThePeriodAndEachOrdersDetailPage()
         {
             using (var window = new MainWindow())

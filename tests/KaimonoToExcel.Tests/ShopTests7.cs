@@ -15,14 +15,6 @@ namespace KaimonoToExcel.Tests
         {
             using (var window = new MainWindow())
             {
-                // Amazon is chosen at the start: another shop's page first, so that choosing Amazon loads its page.
-                window.WaitFor(() => window.Url == "https://www.amazon.co.jp/your-orders/orders", 60, "the browser");
-                var web = window.Find<Microsoft.Web.WebView2.WinForms.WebView2>("webB");
-                bool loaded = false;
-                EventHandler<Microsoft.Web.WebView2.Core.CoreWebView2NavigationCompletedEventArgs> done = (s, e) => loaded = true;
-                MainWindow.Ui(() => { web.CoreWebView2.NavigationCompleted += done; window.Find<ComboBox>("cboComp").SelectedItem = "NTT-Xストア"; });
-                window.WaitFor(() => loaded, 60, "another shop's page");
-                MainWindow.Ui(() => web.CoreWebView2.NavigationCompleted -= done);
                 MainWindow.Ui(() => window.Find<ComboBox>("cboSort").SelectedIndex = 1); // 降順: the Amazonフレッシュ order is read last
                 window.Run("Amazon", "https://www.amazon.co.jp/your-orders/orders", new DateTime(2025, 2, 1), new DateTime(2025, 6, 30));
                 Assert.Equal(string.Join("\n",
