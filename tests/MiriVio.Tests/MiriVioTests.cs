@@ -42,6 +42,7 @@ namespace MiriVio.Tests
             RunMiriVio("'\"" + folder + trailing + "\"'");
             Assert.Equal("sixty-four", File.ReadAllText(Path.Combine(folder, "x64", "a.dll")));
             Assert.Equal("eighty-six", File.ReadAllText(Path.Combine(folder, "x86", "b.dll")));
+            Directory.Delete(folder, true);
         }
 
         [Fact]
@@ -51,6 +52,8 @@ namespace MiriVio.Tests
             Directory.SetCurrentDirectory(folder);
             RunMiriVio("");
             Assert.Equal(new[] { Path.Combine(folder, "x64_x86.zip") }, Directory.GetFileSystemEntries(folder));
+            Directory.SetCurrentDirectory(Path.GetTempPath());
+            Directory.Delete(folder, true);
         }
     }
 }
