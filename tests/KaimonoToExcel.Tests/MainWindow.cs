@@ -87,8 +87,12 @@ namespace KaimonoToExcel.Tests
         /// <summary>Chooses the shop, waits for its start page, sets the period and runs 購入履歴取得 to its end.</summary>
         public void Run(string shop, string startUrl, DateTime from, DateTime to, int seconds = 120)
         {
+            WaitFor(() => Find<ComboBox>("cboComp").SelectedIndex >= 0, 60, "the browser (the first shop is chosen once it is ready)");
+            var web = Find<Microsoft.Web.WebView2.WinForms.WebView2>("webB");
+            bool loaded = false;
             Ui(() =>
             {
+                web.CoreWebView2.NavigationCompleted += (s, e) => loaded |= web.Source.ToString().StartsWith(startUrl);
                 var dtFrom = Find<DateTimePicker>("dtFrom");
                 var dtTo = Find<DateTimePicker>("dtTo");
                 dtFrom.Value = new DateTime(from.Year, from.Month, 1);
@@ -97,7 +101,7 @@ namespace KaimonoToExcel.Tests
                 Find<ComboBox>("cboDay2").SelectedIndex = to.Day - 1;
                 Find<ComboBox>("cboComp").SelectedItem = shop;
             });
-            WaitFor(() => Url.StartsWith(startUrl), 60, "the start page " + startUrl);
+            WaitFor(() => loaded, 60, "the start page " + startUrl);
             Thread.Sleep(1000);
             var button = Find<Button>("btnGetList");
             Ui(() => button.PerformClick());
@@ -105,6 +109,9 @@ namespace KaimonoToExcel.Tests
         }
 
         public string Cell(string column, int row) => Ui(() => Convert.ToString(Grid[column, row].Value));
+
+        /// <summary>The row's cells in the given columns, joined by spaces.</summary>
+        public string Row(int row, params string[] columns) => string.Join(" ", columns.Select(c => Cell(c, row)));
 
         public void Dispose()
         {
