@@ -193,6 +193,7 @@ namespace KaimonoToExcel
         private void cboComp_SelectedIndexChanged(object sender, EventArgs e)
         {
             hy = ShopStartUrl(cboComp.Text);
+            cbo店頭.Visible = cboComp.Text == "ビックカメラ";
             B(hy);
         }
 
@@ -216,6 +217,7 @@ namespace KaimonoToExcel
                 case "dショッピング": return "https://dshopping.docomo.ne.jp/history/purchase";
                 case "サンプル百貨店(dショッピング)": return "https://dshopping-3ple.docomo.ne.jp/mypage/";
                 case "サンプル百貨店(本家)": return "https://www.3ple.jp/mypage/orderHistory/?page=1";
+                case "ひかりTVショッピング": return "https://shop.hikaritv.net/mypage/order_history";
                 case "ラクマ": return "https://fril.jp/buy";
                 case "タワーレコード": return "https://tower.jp/ec/Customer/OrderList";
                 default: return "about:blank";
@@ -265,14 +267,14 @@ namespace KaimonoToExcel
         private void PonPare_Syori() => NotJoinedYet();
         private void Au_PAY_Syori() => NotJoinedYet();
         private void Qoo10_Syori() => NotJoinedYet();
-        private void Kumapon_Syori() => NotJoinedYet();
+        private void Kumapon_Syori() => ProcessKumaponPage();
         private Task Mercari_Syori() { NotJoinedYet(); return Task.CompletedTask; }
-        private void Biccamera_Syori() => NotJoinedYet();
+        private void Biccamera_Syori() => ProcessJspOrderHistoryPage();
         private void D_shopping_Syori() => NotJoinedYet();
-        private void Sample_Hyakkaten_ddepartment_Syori() => NotJoinedYet();
-        private void Sample_Hyakkaten_Syori() => NotJoinedYet();
+        private void Sample_Hyakkaten_ddepartment_Syori() => ProcessDocomoShoppingPage();
+        private void Sample_Hyakkaten_Syori() => ProcessThreepleOrderPage();
         private void Monotaro_Syori() => NotJoinedYet();
-        private void Hikari_TV_Syori() => NotJoinedYet();
+        private void Hikari_TV_Syori() => ProcessOrderHistoryPage();
         private void Rakuma_Syori() => NotJoinedYet();
         private void TowerRecords_Syori() => NotJoinedYet();
 
@@ -457,6 +459,11 @@ namespace KaimonoToExcel
             kh = "";
             iy = true;
             ju = false;
+            if (cboComp.Text == "ビックカメラ")
+            {
+                ga = DateTime.Today.Year;       // the start page is page 1 of this year's list
+                pageProc = 2;
+            }
             foreach (NumericTextBox total in new[] { num小計, num配送料_手数料, num利用ポイント, num割引, numギフト券, num消費税, num決済手数料, num請求金額 })
             {
                 total.Text = "0";
