@@ -276,7 +276,7 @@ namespace KaimonoToExcel
         private void Monotaro_Syori() => NotJoinedYet();
         private void Hikari_TV_Syori() => ProcessOrderHistoryPage();
         private void Rakuma_Syori() => NotJoinedYet();
-        private void TowerRecords_Syori() => NotJoinedYet();
+        private void TowerRecords_Syori() => CollectDayOrders();
 
         private Task<bool> aA() => ShowLoginAsync();
         private Task C(int year) => SelectSearchYearAsync(year);
@@ -459,6 +459,7 @@ namespace KaimonoToExcel
             kh = "";
             iy = true;
             ju = false;
+            ic = 0;
             if (cboComp.Text == "ビックカメラ")
             {
                 ga = DateTime.Today.Year;       // the start page is page 1 of this year's list
