@@ -98,12 +98,14 @@ namespace KaimonoToExcel
         private string kh = "";                 // next URL of the run
         private string hy = "";                 // the shop's start page, loaded again on a busy or stray page
         private string hz = "";                 // last status URL (NTT-Xストア)
+        private string hv = "";                 // URL of the page handled last, to tell a reload of the same page
         private string kx { get => m51sMokuroku; set => m51sMokuroku = value; }
         private string m51sMokuroku = "";       // order list URL
         private string currentUrl = "";
         private int hr;                         // pages in a row that were not history pages
         private int io;                         // steps that went on to navigate
         private int km;                         // history pages requested so far
+        private int ga;                         // year of the history list being read, from To's year down
         private int jt;                         // visits of the sign-in page
         private int pageProc = 1;               // list page number of the f5xx builders
         private bool iy;                        // first pass of a run
@@ -147,6 +149,7 @@ namespace KaimonoToExcel
         private bool stopRequested;
         private bool skipRequested;
         private bool autoStart;
+        private bool hn => autoStart;            // started by itself: no message that waits for the user
         private DateTimePicker currentDatePicker;
         private int pickerYear;
         private bool isDatePickerOpen;
@@ -209,6 +212,7 @@ namespace KaimonoToExcel
                 case "ヤフオク": return "https://auctions.yahoo.co.jp/my/won";
                 case "Yahoo!ショッピング": return "https://odhistory.shopping.yahoo.co.jp/order-history/list";
                 case "ヨドバシ.com": return "https://order.yodobashi.com/yc/orderhistory/index.html";
+                case "ポンパレモール": return "https://www.ponparemall.com/mypage/history/list/";
                 case "Qoo10": return "https://www.qoo10.jp/gmkt.inc/My/OrderContractList.aspx";
                 case "NTT-Xストア": return "https://nttxstore.jp/memberRegist/memberOrderHistory.asp";
                 case "くまポン": return "https://kumapon.jp/member";
@@ -218,6 +222,7 @@ namespace KaimonoToExcel
                 case "サンプル百貨店(dショッピング)": return "https://dshopping-3ple.docomo.ne.jp/mypage/";
                 case "サンプル百貨店(本家)": return "https://www.3ple.jp/mypage/orderHistory/?page=1";
                 case "ひかりTVショッピング": return "https://shop.hikaritv.net/mypage/order_history";
+                case "モノタロウ": return "https://www.monotaro.com/order-history/";
                 case "ラクマ": return "https://fril.jp/buy";
                 case "タワーレコード": return "https://tower.jp/ec/Customer/OrderList";
                 default: return "about:blank";
@@ -242,15 +247,50 @@ namespace KaimonoToExcel
         private void timer1_Tick(object sender, EventArgs e) => timerColor_Tick(sender, e);
         private void Timer9_2_Tick(object sender, EventArgs e) => timerDatePicker_Tick(sender, e);
 
-        // Designer handlers whose jobs come with later work.
+        // Designer handlers whose jobs come with later work, or that the files give no job.
         private void Form1_FormClosing(object sender, FormClosingEventArgs e) { }
         private void btnCaptureMap_Click(object sender, EventArgs e) { }
-        private void button1_Click(object sender, EventArgs e) { }
+        private void button1_Click(object sender, EventArgs e) => btnSetting_Click(sender, e);
         private void button2_Click(object sender, EventArgs e) { }
         private void button3_Click(object sender, EventArgs e) { }
         private void button4_Click(object sender, EventArgs e) { }
-        private void dgv_CellDoubleClick(object sender, DataGridViewCellEventArgs e) { }
-        private void dgv_RowEnter(object sender, DataGridViewCellEventArgs e) { }
+
+        /// <summary>
+        /// Opens the row's page in the site pane: the item's page, else the receipt, else the trade page.
+        /// </summary>
+        private void dgv_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.RowIndex < 0 || lblStatus.Text == "処理中")
+            {
+                return;
+            }
+            foreach (string url in new[] { Convert.ToString(lh["ItemUrl", e.RowIndex].Value), Convert.ToString(gi[Convert.ToString(lh["No", e.RowIndex].Value)]), Convert.ToString(lh["領収証URL", e.RowIndex].Value), Convert.ToString(lh["取引ナビURL", e.RowIndex].Value) })
+            {
+                if (url != "")
+                {
+                    if (!siteInfoView.Visible)
+                    {
+                        btnSiteInfo_Click(sender, e);
+                    }
+                    B(url);
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The row's picture: the picture browser loads ImageUrl and shows itself once loaded (a); a row
+        /// without one hides it.
+        /// </summary>
+        private void dgv_RowEnter(object sender, DataGridViewCellEventArgs e)
+        {
+            nd.Visible = false;
+            if (Uri.TryCreate(Convert.ToString(lh["ImageUrl", e.RowIndex].Value), UriKind.Absolute, out Uri url))
+            {
+                nd.Source = url;
+            }
+        }
+
         private void lblギフト券計_Click(object sender, EventArgs e) { }
         private void lbl請求金額_Click(object sender, EventArgs e) { }
         private void num請求金額_TextChanged(object sender, EventArgs e) { }
@@ -263,19 +303,19 @@ namespace KaimonoToExcel
         private void Yahoauction_Syori() => NotJoinedYet();
         private void Yahoo_Shopping_Syori() => NotJoinedYet();
         private Task Rakuten_URL_Syori() { NotJoinedYet(); return Task.CompletedTask; }
-        private void YodobashiCamera_Syori() => NotJoinedYet();
-        private void PonPare_Syori() => NotJoinedYet();
+        private void YodobashiCamera_Syori() => TimerYodobashi_Tick(null, null);
+        private void PonPare_Syori() => OnHistoryPageLoaded();
         private void Au_PAY_Syori() => NotJoinedYet();
         private void Qoo10_Syori() => NotJoinedYet();
         private void Kumapon_Syori() => ProcessKumaponPage();
-        private Task Mercari_Syori() { NotJoinedYet(); return Task.CompletedTask; }
+        private Task Mercari_Syori() => RunPendingStepAsync();
         private void Biccamera_Syori() => ProcessJspOrderHistoryPage();
         private void D_shopping_Syori() => NotJoinedYet();
         private void Sample_Hyakkaten_ddepartment_Syori() => ProcessDocomoShoppingPage();
         private void Sample_Hyakkaten_Syori() => ProcessThreepleOrderPage();
-        private void Monotaro_Syori() => NotJoinedYet();
+        private void Monotaro_Syori() => TimerMonotaro_Tick(null, null);
         private void Hikari_TV_Syori() => ProcessOrderHistoryPage();
-        private void Rakuma_Syori() => NotJoinedYet();
+        private void Rakuma_Syori() => TimerRakuten_Tick(null, null);
         private void TowerRecords_Syori() => CollectDayOrders();
 
         private Task<bool> aA() => ShowLoginAsync();
@@ -308,9 +348,6 @@ namespace KaimonoToExcel
 
         // PLACEHOLDER: the sheet's formatting comes with the export work.
         private Task FormatSheetAsync(Google.Apis.Sheets.v4.SheetsService service, string spreadsheetId) => Task.CompletedTask;
-
-        // PLACEHOLDER: the restart batch of ヨドバシ.com comes with that shop's work.
-        private void am() { }
 
         private void A(string message) => Console.WriteLine(message);
         private void A(int count) => A(count + "件目の注文を開きます");
@@ -456,9 +493,18 @@ namespace KaimonoToExcel
             io = 0;
             jt = 0;
             pageProc = 1;
+            if (cboComp.Text == "ポンパレモール")
+            {
+                km = 11;                         // the first list page counts its orders from 1 (OnHistoryPageLoaded)
+            }
             kh = "";
+            hz = "";
+            ga = ((DateTime)mf.Value).Year;
             iy = true;
             ju = false;
+            if (cboComp.Text == "モノタロウ") { ij = -1; il = ""; }
+            if (cboComp.Text == "ヨドバシ.com") { kr = false; hv = ""; }
+            if (cboComp.Text == "ラクマ") { f537(); }
             ic = 0;
             if (cboComp.Text == "ビックカメラ")
             {

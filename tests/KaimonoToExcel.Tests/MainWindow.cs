@@ -61,7 +61,9 @@ namespace KaimonoToExcel.Tests
         {
             foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
             {
-                Messages.Add(string.Join(" ", box.Controls.Cast<Control>().Select(c => c.Text).Concat(new[] { box.Text })));
+                // Mono's box draws its text itself: it is kept in the box's msgbox_text.
+                string text = Convert.ToString(box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(box));
+                Messages.Add(string.Join(" ", new[] { text }.Concat(box.Controls.Cast<Control>().Select(c => c.Text)).Concat(new[] { box.Text })));
                 box.DialogResult = DialogResult.OK;
                 box.Close();
             }
@@ -88,20 +90,29 @@ namespace KaimonoToExcel.Tests
         public void Run(string shop, string startUrl, DateTime from, DateTime to, int seconds = 120)
         {
             WaitFor(() => Find<ComboBox>("cboComp").SelectedIndex >= 0, 60, "the browser (the first shop is chosen once it is ready)");
+            // The start page counts as there once its load has completed: a run started before would
+            // be started again by that completion.
             var web = Find<Microsoft.Web.WebView2.WinForms.WebView2>("webB");
             bool loaded = false;
+            EventHandler<Microsoft.Web.WebView2.Core.CoreWebView2NavigationCompletedEventArgs> done = (s, e) => loaded |= Url.StartsWith(startUrl);
             Ui(() =>
             {
-                web.CoreWebView2.NavigationCompleted += (s, e) => loaded |= web.Source.ToString().StartsWith(startUrl);
+                web.CoreWebView2.NavigationCompleted += done;
                 var dtFrom = Find<DateTimePicker>("dtFrom");
                 var dtTo = Find<DateTimePicker>("dtTo");
                 dtFrom.Value = new DateTime(from.Year, from.Month, 1);
                 dtTo.Value = new DateTime(to.Year, to.Month, 1);
                 Find<ComboBox>("cboDay1").SelectedIndex = from.Day - 1;
                 Find<ComboBox>("cboDay2").SelectedIndex = to.Day - 1;
-                Find<ComboBox>("cboComp").SelectedItem = shop;
+                var shops = Find<ComboBox>("cboComp");
+                if ((string)shops.SelectedItem == shop)
+                {
+                    shops.SelectedIndex = -1; // choosing the shop again loads its start page again
+                }
+                shops.SelectedItem = shop;
             });
             WaitFor(() => loaded, 60, "the start page " + startUrl);
+            Ui(() => web.CoreWebView2.NavigationCompleted -= done);
             Thread.Sleep(1000);
             var button = Find<Button>("btnGetList");
             Ui(() => button.PerformClick());
