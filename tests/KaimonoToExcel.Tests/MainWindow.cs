@@ -121,6 +121,9 @@ namespace KaimonoToExcel.Tests
 
         public string Cell(string column, int row) => Ui(() => Convert.ToString(Grid[column, row].Value));
 
+        /// <summary>The row's cells in the given columns, joined by spaces.</summary>
+        public string Row(int row, params string[] columns) => string.Join(" ", columns.Select(c => Cell(c, row)));
+
         public void Dispose()
         {
             Ui(() => Form.Close());
