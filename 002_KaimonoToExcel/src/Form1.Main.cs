@@ -96,16 +96,16 @@ namespace KaimonoToExcel
         private string bodyHtml = "";
         private string hs = "";                 // URL read from the page by GetCurrentUrl
         private string kh = "";                 // next URL of the run
-        private string hv = "";                 // URL handled last, to tell a page loaded again
-        private bool hn;                        // the "no data in the period" message is left out
         private string hy = "";                 // the shop's start page, loaded again on a busy or stray page
         private string hz = "";                 // last status URL (NTT-Xストア)
+        private string hv = "";                 // URL of the page handled last, to tell a reload of the same page
         private string kx { get => m51sMokuroku; set => m51sMokuroku = value; }
         private string m51sMokuroku = "";       // order list URL
         private string currentUrl = "";
         private int hr;                         // pages in a row that were not history pages
         private int io;                         // steps that went on to navigate
         private int km;                         // history pages requested so far
+        private int ga;                         // year of the history list being read, from To's year down
         private int jt;                         // visits of the sign-in page
         private int pageProc = 1;               // list page number of the f5xx builders
         private bool iy;                        // first pass of a run
@@ -149,6 +149,7 @@ namespace KaimonoToExcel
         private bool stopRequested;
         private bool skipRequested;
         private bool autoStart;
+        private bool hn => autoStart;            // started by itself: no message that waits for the user
         private DateTimePicker currentDatePicker;
         private int pickerYear;
         private bool isDatePickerOpen;
@@ -195,6 +196,7 @@ namespace KaimonoToExcel
         private void cboComp_SelectedIndexChanged(object sender, EventArgs e)
         {
             hy = ShopStartUrl(cboComp.Text);
+            cbo店頭.Visible = cboComp.Text == "ビックカメラ";
             B(hy);
         }
 
@@ -211,6 +213,7 @@ namespace KaimonoToExcel
                 case "Yahoo!ショッピング": return "https://odhistory.shopping.yahoo.co.jp/order-history/list";
                 case "楽天市場": return "https://order.my.rakuten.co.jp/?page=myorder";
                 case "ヨドバシ.com": return "https://order.yodobashi.com/yc/orderhistory/index.html";
+                case "ポンパレモール": return "https://www.ponparemall.com/mypage/history/list/";
                 case "au PAY マーケット": return "https://wowma.jp/orders?year=" + DateTime.Today.Year + "&page=1";
                 case "Qoo10": return "https://www.qoo10.jp/gmkt.inc/My/OrderContractList.aspx";
                 case "NTT-Xストア": return "https://nttxstore.jp/memberRegist/memberOrderHistory.asp";
@@ -220,6 +223,8 @@ namespace KaimonoToExcel
                 case "dショッピング": return "https://dshopping.docomo.ne.jp/history/purchase";
                 case "サンプル百貨店(dショッピング)": return "https://dshopping-3ple.docomo.ne.jp/mypage/";
                 case "サンプル百貨店(本家)": return "https://www.3ple.jp/mypage/orderHistory/?page=1";
+                case "ひかりTVショッピング": return "https://shop.hikaritv.net/mypage/order_history";
+                case "モノタロウ": return "https://www.monotaro.com/order-history/";
                 case "ラクマ": return "https://fril.jp/buy";
                 case "タワーレコード": return "https://tower.jp/ec/Customer/OrderList";
                 default: return "about:blank";
@@ -244,15 +249,50 @@ namespace KaimonoToExcel
         private void timer1_Tick(object sender, EventArgs e) => timerColor_Tick(sender, e);
         private void Timer9_2_Tick(object sender, EventArgs e) => timerDatePicker_Tick(sender, e);
 
-        // Designer handlers whose jobs come with later work.
+        // Designer handlers whose jobs come with later work, or that the files give no job.
         private void Form1_FormClosing(object sender, FormClosingEventArgs e) { }
         private void btnCaptureMap_Click(object sender, EventArgs e) { }
-        private void button1_Click(object sender, EventArgs e) { }
+        private void button1_Click(object sender, EventArgs e) => btnSetting_Click(sender, e);
         private void button2_Click(object sender, EventArgs e) { }
         private void button3_Click(object sender, EventArgs e) { }
         private void button4_Click(object sender, EventArgs e) { }
-        private void dgv_CellDoubleClick(object sender, DataGridViewCellEventArgs e) { }
-        private void dgv_RowEnter(object sender, DataGridViewCellEventArgs e) { }
+
+        /// <summary>
+        /// Opens the row's page in the site pane: the item's page, else the receipt, else the trade page.
+        /// </summary>
+        private void dgv_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.RowIndex < 0 || lblStatus.Text == "処理中")
+            {
+                return;
+            }
+            foreach (string url in new[] { Convert.ToString(lh["ItemUrl", e.RowIndex].Value), Convert.ToString(gi[Convert.ToString(lh["No", e.RowIndex].Value)]), Convert.ToString(lh["領収証URL", e.RowIndex].Value), Convert.ToString(lh["取引ナビURL", e.RowIndex].Value) })
+            {
+                if (url != "")
+                {
+                    if (!siteInfoView.Visible)
+                    {
+                        btnSiteInfo_Click(sender, e);
+                    }
+                    B(url);
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The row's picture: the picture browser loads ImageUrl and shows itself once loaded (a); a row
+        /// without one hides it.
+        /// </summary>
+        private void dgv_RowEnter(object sender, DataGridViewCellEventArgs e)
+        {
+            nd.Visible = false;
+            if (Uri.TryCreate(Convert.ToString(lh["ImageUrl", e.RowIndex].Value), UriKind.Absolute, out Uri url))
+            {
+                nd.Source = url;
+            }
+        }
+
         private void lblギフト券計_Click(object sender, EventArgs e) { }
         private void lbl請求金額_Click(object sender, EventArgs e) { }
         private void num請求金額_TextChanged(object sender, EventArgs e) { }
@@ -265,20 +305,20 @@ namespace KaimonoToExcel
         private void Yahoauction_Syori() => NotJoinedYet();
         private void Yahoo_Shopping_Syori() => NotJoinedYet();
         private Task Rakuten_URL_Syori() => HandleOrderHistoryPageAsync();
-        private void YodobashiCamera_Syori() => NotJoinedYet();
-        private void PonPare_Syori() => NotJoinedYet();
+        private void YodobashiCamera_Syori() => TimerYodobashi_Tick(null, null);
+        private void PonPare_Syori() => OnHistoryPageLoaded();
         private void Au_PAY_Syori() => HandleWowmaPage();
         private void Qoo10_Syori() => HandleQoo10Page();
-        private void Kumapon_Syori() => NotJoinedYet();
-        private Task Mercari_Syori() { NotJoinedYet(); return Task.CompletedTask; }
-        private void Biccamera_Syori() => NotJoinedYet();
+        private void Kumapon_Syori() => ProcessKumaponPage();
+        private Task Mercari_Syori() => RunPendingStepAsync();
+        private void Biccamera_Syori() => ProcessJspOrderHistoryPage();
         private void D_shopping_Syori() => NotJoinedYet();
-        private void Sample_Hyakkaten_ddepartment_Syori() => NotJoinedYet();
-        private void Sample_Hyakkaten_Syori() => NotJoinedYet();
-        private void Monotaro_Syori() => NotJoinedYet();
-        private void Hikari_TV_Syori() => NotJoinedYet();
-        private void Rakuma_Syori() => NotJoinedYet();
-        private void TowerRecords_Syori() => NotJoinedYet();
+        private void Sample_Hyakkaten_ddepartment_Syori() => ProcessDocomoShoppingPage();
+        private void Sample_Hyakkaten_Syori() => ProcessThreepleOrderPage();
+        private void Monotaro_Syori() => TimerMonotaro_Tick(null, null);
+        private void Hikari_TV_Syori() => ProcessOrderHistoryPage();
+        private void Rakuma_Syori() => TimerRakuten_Tick(null, null);
+        private void TowerRecords_Syori() => CollectDayOrders();
 
         private Task<bool> aA() => ShowLoginAsync();
         private Task C(int year) => SelectSearchYearAsync(year);
@@ -310,9 +350,6 @@ namespace KaimonoToExcel
 
         // PLACEHOLDER: the sheet's formatting comes with the export work.
         private Task FormatSheetAsync(Google.Apis.Sheets.v4.SheetsService service, string spreadsheetId) => Task.CompletedTask;
-
-        // PLACEHOLDER: the restart batch of ヨドバシ.com comes with that shop's work.
-        private void am() { }
 
         private void A(string message) => Console.WriteLine(message);
         private void A(int count) => A(count + "件目の注文を開きます");
@@ -458,7 +495,13 @@ namespace KaimonoToExcel
             io = 0;
             jt = 0;
             pageProc = 1;
+            if (cboComp.Text == "ポンパレモール")
+            {
+                km = 11;                         // the first list page counts its orders from 1 (OnHistoryPageLoaded)
+            }
             kh = "";
+            hz = "";
+            ga = ((DateTime)mf.Value).Year;
             iy = true;
             ju = false;
             // Qoo10 starts with its first period; 楽天市場 with the list of the period's first month;
@@ -467,6 +510,7 @@ namespace KaimonoToExcel
             {
                 ku = 0;
                 km = 1;
+                hv = "";
             }
             if (cboComp.Text == "楽天市場")
             {
@@ -478,6 +522,15 @@ namespace KaimonoToExcel
             {
                 ga = DateTime.Today.Year;
                 km = 2;
+            }
+            if (cboComp.Text == "モノタロウ") { ij = -1; il = ""; }
+            if (cboComp.Text == "ヨドバシ.com") { kr = false; hv = ""; }
+            if (cboComp.Text == "ラクマ") { f537(); }
+            ic = 0;
+            if (cboComp.Text == "ビックカメラ")
+            {
+                ga = DateTime.Today.Year;       // the start page is page 1 of this year's list
+                pageProc = 2;
             }
             foreach (NumericTextBox total in new[] { num小計, num配送料_手数料, num利用ポイント, num割引, numギフト券, num消費税, num決済手数料, num請求金額 })
             {

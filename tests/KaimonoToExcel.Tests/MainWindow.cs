@@ -6,6 +6,9 @@ using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
+// One UI thread and one browser serve all tests, one window at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace KaimonoToExcel.Tests
 {
     /// <summary>
@@ -58,7 +61,9 @@ namespace KaimonoToExcel.Tests
         {
             foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
             {
-                Messages.Add(string.Join(" ", box.Controls.Cast<Control>().Select(c => c.Text).Concat(new[] { box.Text })));
+                // Mono's box draws its text itself: it is kept in the box's msgbox_text.
+                string text = Convert.ToString(box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(box));
+                Messages.Add(string.Join(" ", new[] { text }.Concat(box.Controls.Cast<Control>().Select(c => c.Text)).Concat(new[] { box.Text })));
                 box.DialogResult = DialogResult.OK;
                 box.Close();
             }
@@ -84,24 +89,30 @@ namespace KaimonoToExcel.Tests
         /// <summary>Chooses the shop, waits for its start page, sets the period and runs 購入履歴取得 to its end.</summary>
         public void Run(string shop, string startUrl, DateTime from, DateTime to, int seconds = 120)
         {
-            WaitFor(() => Find<ComboBox>("cboComp").SelectedIndex >= 0, 60, "the browser to be ready");
+            WaitFor(() => Find<ComboBox>("cboComp").SelectedIndex >= 0, 60, "the browser (the first shop is chosen once it is ready)");
+            // The start page counts as there once its load has completed: a run started before would
+            // be started again by that completion.
+            var web = Find<Microsoft.Web.WebView2.WinForms.WebView2>("webB");
             bool loaded = false;
+            EventHandler<Microsoft.Web.WebView2.Core.CoreWebView2NavigationCompletedEventArgs> done = (s, e) => loaded |= Url.StartsWith(startUrl);
             Ui(() =>
             {
-                // The start page counts as there once the browser has told it loaded.
-                object core = Find<Control>("webB").GetType().GetProperty("CoreWebView2").GetValue(Find<Control>("webB"));
-                EventHandler completed = (s, e) => loaded = true;
-                var navigationCompleted = core.GetType().GetEvent("NavigationCompleted");
-                navigationCompleted.AddEventHandler(core, Delegate.CreateDelegate(navigationCompleted.EventHandlerType, completed.Target, completed.Method));
+                web.CoreWebView2.NavigationCompleted += done;
                 var dtFrom = Find<DateTimePicker>("dtFrom");
                 var dtTo = Find<DateTimePicker>("dtTo");
                 dtFrom.Value = new DateTime(from.Year, from.Month, 1);
                 dtTo.Value = new DateTime(to.Year, to.Month, 1);
                 Find<ComboBox>("cboDay1").SelectedIndex = from.Day - 1;
                 Find<ComboBox>("cboDay2").SelectedIndex = to.Day - 1;
-                Find<ComboBox>("cboComp").SelectedItem = shop;
+                var shops = Find<ComboBox>("cboComp");
+                if ((string)shops.SelectedItem == shop)
+                {
+                    shops.SelectedIndex = -1; // choosing the shop again loads its start page again
+                }
+                shops.SelectedItem = shop;
             });
-            WaitFor(() => loaded && Url.StartsWith(startUrl), 60, "the start page " + startUrl);
+            WaitFor(() => loaded, 60, "the start page " + startUrl);
+            Ui(() => web.CoreWebView2.NavigationCompleted -= done);
             Thread.Sleep(1000);
             var button = Find<Button>("btnGetList");
             Ui(() => button.PerformClick());
@@ -109,6 +120,9 @@ namespace KaimonoToExcel.Tests
         }
 
         public string Cell(string column, int row) => Ui(() => Convert.ToString(Grid[column, row].Value));
+
+        /// <summary>The row's cells in the given columns, joined by spaces.</summary>
+        public string Row(int row, params string[] columns) => string.Join(" ", columns.Select(c => Cell(c, row)));
 
         public void Dispose()
         {
