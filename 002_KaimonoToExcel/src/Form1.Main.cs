@@ -213,7 +213,7 @@ namespace KaimonoToExcel
                 case "くまポン": return "https://kumapon.jp/member";
                 case "メルカリ": return "https://jp.mercari.com/mypage/purchases";
                 case "ビックカメラ": return "https://www.biccamera.com/bc/member/MemOrderHistory.jsp?p=1&filterDm=" + DateTime.Today.Year + "&filterRs=ALL&filterTp=ALL&#history";
-                case "dショッピング": return "https://dshopping.docomo.ne.jp/history/purchase";
+                case "dショッピング": return "https://dshopping.docomo.ne.jp/history/purchase?page=1";
                 case "サンプル百貨店(dショッピング)": return "https://dshopping-3ple.docomo.ne.jp/mypage/";
                 case "サンプル百貨店(本家)": return "https://www.3ple.jp/mypage/orderHistory/?page=1";
                 case "ラクマ": return "https://fril.jp/buy";
@@ -258,8 +258,8 @@ namespace KaimonoToExcel
         // Each shop's step on the current page (the dispatcher Btn_SD10_Click_Webwindow picks one).
         private Task Amazon_URL_Syori() => ProcessAmazonPage();
         private void NTT_X_STORE__Syori() => NttxNavigationCompleted(null, null);
-        private void Yahoauction_Syori() => NotJoinedYet();
-        private void Yahoo_Shopping_Syori() => NotJoinedYet();
+        private void Yahoauction_Syori() => l(null, (KeyPressEventArgs)null);
+        private void Yahoo_Shopping_Syori() => d(null, (KeyPressEventArgs)null);
         private Task Rakuten_URL_Syori() { NotJoinedYet(); return Task.CompletedTask; }
         private void YodobashiCamera_Syori() => NotJoinedYet();
         private void PonPare_Syori() => NotJoinedYet();
@@ -268,7 +268,7 @@ namespace KaimonoToExcel
         private void Kumapon_Syori() => NotJoinedYet();
         private Task Mercari_Syori() { NotJoinedYet(); return Task.CompletedTask; }
         private void Biccamera_Syori() => NotJoinedYet();
-        private void D_shopping_Syori() => NotJoinedYet();
+        private void D_shopping_Syori() => i(null, (KeyPressEventArgs)null);
         private void Sample_Hyakkaten_ddepartment_Syori() => NotJoinedYet();
         private void Sample_Hyakkaten_Syori() => NotJoinedYet();
         private void Monotaro_Syori() => NotJoinedYet();
@@ -457,6 +457,9 @@ namespace KaimonoToExcel
             kh = "";
             iy = true;
             ju = false;
+            hp = 1;                              // ヤフオク: the won list starts on its first page
+            if (cboComp.Text == "Yahoo!ショッピング") { ga = ((DateTime)mf.Value).Year; km = 1; }
+            if (cboComp.Text == "dショッピング") pageProc = 2;   // the start page is list page 1
             foreach (NumericTextBox total in new[] { num小計, num配送料_手数料, num利用ポイント, num割引, numギフト券, num消費税, num決済手数料, num請求金額 })
             {
                 total.Text = "0";
@@ -523,9 +526,6 @@ namespace KaimonoToExcel
 
         private string H(string url) => NormalizeUrl(url);
         private string g(string text) => DecodeEntities(text);
-
-        // PLACEHOLDER: the won item's record comes with the ヤフオク work (ME, Form1.15).
-        private void A(string itemId, string address, double shipping, DateTime tradeDate) { }
 
         /// <summary>
         /// Reads the page that is already loaded, for the builders that handle their first page in

@@ -87,8 +87,13 @@ namespace KaimonoToExcel.Tests
         /// <summary>Chooses the shop, waits for its start page, sets the period and runs 購入履歴取得 to its end.</summary>
         public void Run(string shop, string startUrl, DateTime from, DateTime to, int seconds = 120)
         {
+            // The program chooses its first shop once the browser is ready; a choice before that is lost.
+            WaitFor(() => Find<ComboBox>("cboComp").SelectedIndex >= 0, 60, "the browser");
+            string loaded = "";
             Ui(() =>
             {
+                var web = (Microsoft.Web.WebView2.WinForms.WebView2)Find<Control>("webB");
+                web.CoreWebView2.NavigationCompleted += (s, e) => loaded = web.Source.ToString();
                 var dtFrom = Find<DateTimePicker>("dtFrom");
                 var dtTo = Find<DateTimePicker>("dtTo");
                 dtFrom.Value = new DateTime(from.Year, from.Month, 1);
@@ -97,7 +102,7 @@ namespace KaimonoToExcel.Tests
                 Find<ComboBox>("cboDay2").SelectedIndex = to.Day - 1;
                 Find<ComboBox>("cboComp").SelectedItem = shop;
             });
-            WaitFor(() => Url.StartsWith(startUrl), 60, "the start page " + startUrl);
+            WaitFor(() => loaded.StartsWith(startUrl), 60, "the start page " + startUrl);
             Thread.Sleep(1000);
             var button = Find<Button>("btnGetList");
             Ui(() => button.PerformClick());
