@@ -47,6 +47,7 @@ namespace KaimonoToExcel.Tests
             {
                 window.Run("ヤフオク", "https://auctions.yahoo.co.jp/my/won", new DateTime(2020, 1, 1), new DateTime(2020, 1, 31));
                 Assert.Equal(0, MainWindow.Ui(() => window.Grid.Rows.Count));
+                Assert.Contains(window.Messages, m => m.Contains("対象期間のデータがありません"));
             }
         }
 
