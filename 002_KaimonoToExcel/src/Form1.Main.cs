@@ -220,7 +220,7 @@ namespace KaimonoToExcel
                 case "くまポン": return "https://kumapon.jp/member";
                 case "メルカリ": return "https://jp.mercari.com/mypage/purchases";
                 case "ビックカメラ": return "https://www.biccamera.com/bc/member/MemOrderHistory.jsp?p=1&filterDm=" + DateTime.Today.Year + "&filterRs=ALL&filterTp=ALL&#history";
-                case "dショッピング": return "https://dshopping.docomo.ne.jp/history/purchase";
+                case "dショッピング": return "https://dshopping.docomo.ne.jp/history/purchase?page=1";
                 case "サンプル百貨店(dショッピング)": return "https://dshopping-3ple.docomo.ne.jp/mypage/";
                 case "サンプル百貨店(本家)": return "https://www.3ple.jp/mypage/orderHistory/?page=1";
                 case "ひかりTVショッピング": return "https://shop.hikaritv.net/mypage/order_history";
@@ -302,8 +302,8 @@ namespace KaimonoToExcel
         // Each shop's step on the current page (the dispatcher Btn_SD10_Click_Webwindow picks one).
         private Task Amazon_URL_Syori() => ProcessAmazonPage();
         private void NTT_X_STORE__Syori() => NttxNavigationCompleted(null, null);
-        private void Yahoauction_Syori() => NotJoinedYet();
-        private void Yahoo_Shopping_Syori() => NotJoinedYet();
+        private void Yahoauction_Syori() => l(null, (KeyPressEventArgs)null);
+        private void Yahoo_Shopping_Syori() => d(null, (KeyPressEventArgs)null);
         private Task Rakuten_URL_Syori() => HandleOrderHistoryPageAsync();
         private void YodobashiCamera_Syori() => TimerYodobashi_Tick(null, null);
         private void PonPare_Syori() => OnHistoryPageLoaded();
@@ -312,7 +312,7 @@ namespace KaimonoToExcel
         private void Kumapon_Syori() => ProcessKumaponPage();
         private Task Mercari_Syori() => RunPendingStepAsync();
         private void Biccamera_Syori() => ProcessJspOrderHistoryPage();
-        private void D_shopping_Syori() => NotJoinedYet();
+        private void D_shopping_Syori() => i(null, (KeyPressEventArgs)null);
         private void Sample_Hyakkaten_ddepartment_Syori() => ProcessDocomoShoppingPage();
         private void Sample_Hyakkaten_Syori() => ProcessThreepleOrderPage();
         private void Monotaro_Syori() => TimerMonotaro_Tick(null, null);
@@ -369,12 +369,6 @@ namespace KaimonoToExcel
                     System.Threading.Thread.Sleep(100);
                 }
             }
-        }
-
-        private void NotJoinedYet()
-        {
-            I();
-            Text = cboComp.Text + " の購入履歴取得にはまだ対応していません";
         }
 
         /// <summary>
@@ -506,23 +500,12 @@ namespace KaimonoToExcel
             ju = false;
             // Qoo10 starts with its first period; 楽天市場 with the list of the period's first month;
             // au PAY マーケット is on page 1 of this year's list (its start page), ao goes on from page 2.
-            if (cboComp.Text == "Qoo10")
-            {
-                ku = 0;
-                km = 1;
-                hv = "";
-            }
-            if (cboComp.Text == "楽天市場")
-            {
-                km = 1;
-                kl = (DateTime)md.Value;
-                kh = b(kl);
-            }
-            if (cboComp.Text == "au PAY マーケット")
-            {
-                ga = DateTime.Today.Year;
-                km = 2;
-            }
+            if (cboComp.Text == "Qoo10") { ku = 0; km = 1; hv = ""; }
+            if (cboComp.Text == "楽天市場") { km = 1; kl = (DateTime)md.Value; kh = b(kl); }
+            if (cboComp.Text == "au PAY マーケット") { ga = DateTime.Today.Year; km = 2; }
+            hp = 1;                              // ヤフオク: the won list starts on its first page
+            if (cboComp.Text == "Yahoo!ショッピング") km = 1;   // ag() asks for list page km of year ga
+            if (cboComp.Text == "dショッピング") pageProc = 2;   // the start page is list page 1
             if (cboComp.Text == "モノタロウ") { ij = -1; il = ""; }
             if (cboComp.Text == "ヨドバシ.com") { kr = false; hv = ""; }
             if (cboComp.Text == "ラクマ") { f537(); }
@@ -598,9 +581,6 @@ namespace KaimonoToExcel
 
         private string H(string url) => NormalizeUrl(url);
         private string g(string text) => DecodeEntities(text);
-
-        // PLACEHOLDER: the won item's record comes with the ヤフオク work (ME, Form1.15).
-        private void A(string itemId, string address, double shipping, DateTime tradeDate) { }
 
         /// <summary>
         /// Reads the page that is already loaded, for the builders that handle their first page in
