@@ -416,7 +416,6 @@ namespace KaimonoToExcel
 
         private void ProcessNextRow(object sender, DataGridViewCellEventArgs e) => A(sender, e);
         private void orderGrid_CellValueChanged(object sender, DataGridViewCellEventArgs e) => A(sender, e);
-        private void SelectionChanged(object sender, DataGridViewCellEventArgs e) => A(sender, e);
 
         /// <summary>
         /// Navigates the main browser; false when the URL cannot be loaded.
@@ -441,7 +440,6 @@ namespace KaimonoToExcel
         private Task RefreshPageHtmlAsync() => l();
         private Task w() => Amazon_Select_Copy_GetInfo();
         private Task CopyPageTextAsync() => w();
-        private Task CopyPageToClipboardAsync() => w();
         private Task x() => ContextMenuCopied();
 
         private async Task PrepareWebViewAsync()
