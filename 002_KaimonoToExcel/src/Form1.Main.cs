@@ -98,12 +98,14 @@ namespace KaimonoToExcel
         private string kh = "";                 // next URL of the run
         private string hy = "";                 // the shop's start page, loaded again on a busy or stray page
         private string hz = "";                 // last status URL (NTT-Xストア)
+        private string hv = "";                 // URL of the page handled last, to tell a reload of the same page
         private string kx { get => m51sMokuroku; set => m51sMokuroku = value; }
         private string m51sMokuroku = "";       // order list URL
         private string currentUrl = "";
         private int hr;                         // pages in a row that were not history pages
         private int io;                         // steps that went on to navigate
         private int km;                         // history pages requested so far
+        private int ga;                         // year of the history list being read, from To's year down
         private int jt;                         // visits of the sign-in page
         private int pageProc = 1;               // list page number of the f5xx builders
         private bool iy;                        // first pass of a run
@@ -147,6 +149,7 @@ namespace KaimonoToExcel
         private bool stopRequested;
         private bool skipRequested;
         private bool autoStart;
+        private bool hn => autoStart;            // started by itself: no message that waits for the user
         private DateTimePicker currentDatePicker;
         private int pickerYear;
         private bool isDatePickerOpen;
@@ -193,6 +196,7 @@ namespace KaimonoToExcel
         private void cboComp_SelectedIndexChanged(object sender, EventArgs e)
         {
             hy = ShopStartUrl(cboComp.Text);
+            cbo店頭.Visible = cboComp.Text == "ビックカメラ";
             B(hy);
         }
 
@@ -207,15 +211,20 @@ namespace KaimonoToExcel
                 case "Amazon": return "https://www.amazon.co.jp/your-orders/orders";
                 case "ヤフオク": return "https://auctions.yahoo.co.jp/my/won";
                 case "Yahoo!ショッピング": return "https://odhistory.shopping.yahoo.co.jp/order-history/list";
+                case "楽天市場": return "https://order.my.rakuten.co.jp/?page=myorder";
                 case "ヨドバシ.com": return "https://order.yodobashi.com/yc/orderhistory/index.html";
+                case "ポンパレモール": return "https://www.ponparemall.com/mypage/history/list/";
+                case "au PAY マーケット": return "https://wowma.jp/orders?year=" + DateTime.Today.Year + "&page=1";
                 case "Qoo10": return "https://www.qoo10.jp/gmkt.inc/My/OrderContractList.aspx";
                 case "NTT-Xストア": return "https://nttxstore.jp/memberRegist/memberOrderHistory.asp";
                 case "くまポン": return "https://kumapon.jp/member";
                 case "メルカリ": return "https://jp.mercari.com/mypage/purchases";
                 case "ビックカメラ": return "https://www.biccamera.com/bc/member/MemOrderHistory.jsp?p=1&filterDm=" + DateTime.Today.Year + "&filterRs=ALL&filterTp=ALL&#history";
-                case "dショッピング": return "https://dshopping.docomo.ne.jp/history/purchase";
+                case "dショッピング": return "https://dshopping.docomo.ne.jp/history/purchase?page=1";
                 case "サンプル百貨店(dショッピング)": return "https://dshopping-3ple.docomo.ne.jp/mypage/";
                 case "サンプル百貨店(本家)": return "https://www.3ple.jp/mypage/orderHistory/?page=1";
+                case "ひかりTVショッピング": return "https://shop.hikaritv.net/mypage/order_history";
+                case "モノタロウ": return "https://www.monotaro.com/order-history/";
                 case "ラクマ": return "https://fril.jp/buy";
                 case "タワーレコード": return "https://tower.jp/ec/Customer/OrderList";
                 default: return "about:blank";
@@ -240,12 +249,47 @@ namespace KaimonoToExcel
         private void timer1_Tick(object sender, EventArgs e) => timerColor_Tick(sender, e);
         private void Timer9_2_Tick(object sender, EventArgs e) => timerDatePicker_Tick(sender, e);
 
-        // Designer handlers whose jobs come with later work.
+        // Designer handlers whose jobs come with later work, or that the files give no job.
         private void Form1_FormClosing(object sender, FormClosingEventArgs e) { }
-        private void button1_Click(object sender, EventArgs e) { }
+        private void button1_Click(object sender, EventArgs e) => btnSetting_Click(sender, e);
         private void button2_Click(object sender, EventArgs e) { }
-        private void dgv_CellDoubleClick(object sender, DataGridViewCellEventArgs e) { }
-        private void dgv_RowEnter(object sender, DataGridViewCellEventArgs e) { }
+
+        /// <summary>
+        /// Opens the row's page in the site pane: the item's page, else the receipt, else the trade page.
+        /// </summary>
+        private void dgv_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.RowIndex < 0 || lblStatus.Text == "処理中")
+            {
+                return;
+            }
+            foreach (string url in new[] { Convert.ToString(lh["ItemUrl", e.RowIndex].Value), Convert.ToString(gi[Convert.ToString(lh["No", e.RowIndex].Value)]), Convert.ToString(lh["領収証URL", e.RowIndex].Value), Convert.ToString(lh["取引ナビURL", e.RowIndex].Value) })
+            {
+                if (url != "")
+                {
+                    if (!siteInfoView.Visible)
+                    {
+                        btnSiteInfo_Click(sender, e);
+                    }
+                    B(url);
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The row's picture: the picture browser loads ImageUrl and shows itself once loaded (a); a row
+        /// without one hides it.
+        /// </summary>
+        private void dgv_RowEnter(object sender, DataGridViewCellEventArgs e)
+        {
+            nd.Visible = false;
+            if (Uri.TryCreate(Convert.ToString(lh["ImageUrl", e.RowIndex].Value), UriKind.Absolute, out Uri url))
+            {
+                nd.Source = url;
+            }
+        }
+
         private void lblギフト券計_Click(object sender, EventArgs e) { }
         private void lbl請求金額_Click(object sender, EventArgs e) { }
         private void num請求金額_TextChanged(object sender, EventArgs e) { }
@@ -255,23 +299,23 @@ namespace KaimonoToExcel
         // Each shop's step on the current page (the dispatcher Btn_SD10_Click_Webwindow picks one).
         private Task Amazon_URL_Syori() => ProcessAmazonPage();
         private void NTT_X_STORE__Syori() => NttxNavigationCompleted(null, null);
-        private void Yahoauction_Syori() => NotJoinedYet();
-        private void Yahoo_Shopping_Syori() => NotJoinedYet();
-        private Task Rakuten_URL_Syori() { NotJoinedYet(); return Task.CompletedTask; }
-        private void YodobashiCamera_Syori() => NotJoinedYet();
-        private void PonPare_Syori() => NotJoinedYet();
-        private void Au_PAY_Syori() => NotJoinedYet();
-        private void Qoo10_Syori() => NotJoinedYet();
-        private void Kumapon_Syori() => NotJoinedYet();
-        private Task Mercari_Syori() { NotJoinedYet(); return Task.CompletedTask; }
-        private void Biccamera_Syori() => NotJoinedYet();
-        private void D_shopping_Syori() => NotJoinedYet();
-        private void Sample_Hyakkaten_ddepartment_Syori() => NotJoinedYet();
-        private void Sample_Hyakkaten_Syori() => NotJoinedYet();
-        private void Monotaro_Syori() => NotJoinedYet();
-        private void Hikari_TV_Syori() => NotJoinedYet();
-        private void Rakuma_Syori() => NotJoinedYet();
-        private void TowerRecords_Syori() => NotJoinedYet();
+        private void Yahoauction_Syori() => l(null, (KeyPressEventArgs)null);
+        private void Yahoo_Shopping_Syori() => d(null, (KeyPressEventArgs)null);
+        private Task Rakuten_URL_Syori() => HandleOrderHistoryPageAsync();
+        private void YodobashiCamera_Syori() => TimerYodobashi_Tick(null, null);
+        private void PonPare_Syori() => OnHistoryPageLoaded();
+        private void Au_PAY_Syori() => HandleWowmaPage();
+        private void Qoo10_Syori() => HandleQoo10Page();
+        private void Kumapon_Syori() => ProcessKumaponPage();
+        private Task Mercari_Syori() => RunPendingStepAsync();
+        private void Biccamera_Syori() => ProcessJspOrderHistoryPage();
+        private void D_shopping_Syori() => i(null, (KeyPressEventArgs)null);
+        private void Sample_Hyakkaten_ddepartment_Syori() => ProcessDocomoShoppingPage();
+        private void Sample_Hyakkaten_Syori() => ProcessThreepleOrderPage();
+        private void Monotaro_Syori() => TimerMonotaro_Tick(null, null);
+        private void Hikari_TV_Syori() => ProcessOrderHistoryPage();
+        private void Rakuma_Syori() => TimerRakuten_Tick(null, null);
+        private void TowerRecords_Syori() => CollectDayOrders();
 
         private Task<bool> aA() => ShowLoginAsync();
         private Task C(int year) => SelectSearchYearAsync(year);
@@ -301,9 +345,6 @@ namespace KaimonoToExcel
             return System.IO.File.Exists(path) ? path : null;
         }
 
-        // PLACEHOLDER: the restart batch of ヨドバシ.com comes with that shop's work.
-        private void am() { }
-
         private void A(string message) => Console.WriteLine(message);
         private void A(int count) => A(count + "件目の注文を開きます");
 
@@ -322,12 +363,6 @@ namespace KaimonoToExcel
                     System.Threading.Thread.Sleep(100);
                 }
             }
-        }
-
-        private void NotJoinedYet()
-        {
-            I();
-            Text = cboComp.Text + " の購入履歴取得にはまだ対応していません";
         }
 
         /// <summary>
@@ -375,7 +410,6 @@ namespace KaimonoToExcel
 
         private void ProcessNextRow(object sender, DataGridViewCellEventArgs e) => A(sender, e);
         private void orderGrid_CellValueChanged(object sender, DataGridViewCellEventArgs e) => A(sender, e);
-        private void SelectionChanged(object sender, DataGridViewCellEventArgs e) => A(sender, e);
 
         /// <summary>
         /// Navigates the main browser; false when the URL cannot be loaded.
@@ -400,7 +434,6 @@ namespace KaimonoToExcel
         private Task RefreshPageHtmlAsync() => l();
         private Task w() => Amazon_Select_Copy_GetInfo();
         private Task CopyPageTextAsync() => w();
-        private Task CopyPageToClipboardAsync() => w();
         private Task x() => ContextMenuCopied();
 
         private async Task PrepareWebViewAsync()
@@ -454,9 +487,32 @@ namespace KaimonoToExcel
                 SaveLogin(cboComp.Text, "", "");
             }
             pageProc = 1;
+            if (cboComp.Text == "ポンパレモール")
+            {
+                km = 11;                         // the first list page counts its orders from 1 (OnHistoryPageLoaded)
+            }
             kh = "";
+            hz = "";
+            ga = ((DateTime)mf.Value).Year;
             iy = true;
             ju = false;
+            // Qoo10 starts with its first period; 楽天市場 with the list of the period's first month;
+            // au PAY マーケット is on page 1 of this year's list (its start page), ao goes on from page 2.
+            if (cboComp.Text == "Qoo10") { ku = 0; km = 1; hv = ""; }
+            if (cboComp.Text == "楽天市場") { km = 1; kl = (DateTime)md.Value; kh = b(kl); }
+            if (cboComp.Text == "au PAY マーケット") { ga = DateTime.Today.Year; km = 2; }
+            hp = 1;                              // ヤフオク: the won list starts on its first page
+            if (cboComp.Text == "Yahoo!ショッピング") km = 1;   // ag() asks for list page km of year ga
+            if (cboComp.Text == "dショッピング") pageProc = 2;   // the start page is list page 1
+            if (cboComp.Text == "モノタロウ") { ij = -1; il = ""; }
+            if (cboComp.Text == "ヨドバシ.com") { kr = false; hv = ""; }
+            if (cboComp.Text == "ラクマ") { f537(); }
+            ic = 0;
+            if (cboComp.Text == "ビックカメラ")
+            {
+                ga = DateTime.Today.Year;       // the start page is page 1 of this year's list
+                pageProc = 2;
+            }
             foreach (NumericTextBox total in new[] { num小計, num配送料_手数料, num利用ポイント, num割引, numギフト券, num消費税, num決済手数料, num請求金額 })
             {
                 total.Text = "0";
@@ -523,9 +579,6 @@ namespace KaimonoToExcel
 
         private string H(string url) => NormalizeUrl(url);
         private string g(string text) => DecodeEntities(text);
-
-        // PLACEHOLDER: the won item's record comes with the ヤフオク work (ME, Form1.15).
-        private void A(string itemId, string address, double shipping, DateTime tradeDate) { }
 
         /// <summary>
         /// Reads the page that is already loaded, for the builders that handle their first page in
