@@ -108,9 +108,9 @@ namespace KaimonoToExcel
             currentUrl = source;
 
             processingStarted = true;
-            // On a sign-in page the step is the sign-in (AutoLoginAsync); the page it leads to is
-            // the next step. A declined sign-in ends the run.
-            if (pageHtml.IndexOf("type=\"password\"") >= 0)
+            // On a sign-in page of a shop whose form AutoLoginAsync fills, the step is the sign-in;
+            // the page it leads to is the next step. A declined sign-in ends the run.
+            if (pageHtml.IndexOf("type=\"password\"") >= 0 && Array.Exists(new[] { "Amazon", "楽天", "ヨドバシ", "ビックカメラ", "モノタロウ" }, shop => siteComboBox.Text.Contains(shop)))
             {
                 if (!await AutoLoginAsync())
                 {
