@@ -41,6 +41,20 @@ namespace KaimonoToExcel.Tests
         }
 
         [Fact]
+        public void YahooAuctionGoesOnToTheTradeAndItemPagesWhenEveryItemIsPaid()
+        {
+            int y = DateTime.Now.Month >= 11 ? DateTime.Now.Year : DateTime.Now.Year - 1;
+            using (var window = new MainWindow())
+            {
+                window.Run("ヤフオク", "https://auctions.yahoo.co.jp/my/won", new DateTime(y, 11, 15), new DateTime(y, 11, 30), 240);
+                Assert.Equal(new[] { "x100000001", "x100000002" }, Column(window, "注文番号"));
+                Assert.Equal(new[] { "ヤマト運輸", "日本郵便" }, Column(window, "配送会社"));
+                Assert.Equal(new[] { "1234-5678-9012", "EJ123456789JP" }, Column(window, "追跡番号"));
+                Assert.Equal(new[] { "https://auctions.c.yimg.jp/images/x100000001.jpg", "https://auctions.c.yimg.jp/images/x100000002.jpg" }, Column(window, "ImageUrl"));
+            }
+        }
+
+        [Fact]
         public void YahooAuctionEndsARunWithoutWonItemsInThePeriod()
         {
             using (var window = new MainWindow())
