@@ -5,7 +5,7 @@ set -u
 cd "$(dirname "$0")"
 
 missing=()
-for p in mono-complete xvfb xauth chromium chromium-driver; do
+for p in mono-complete xvfb xauth xdotool chromium chromium-driver; do
   dpkg -s "$p" >/dev/null 2>&1 || missing+=("$p")
 done
 if [ ${#missing[@]} -gt 0 ]; then

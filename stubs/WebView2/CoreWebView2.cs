@@ -27,6 +27,8 @@ namespace Microsoft.Web.WebView2.Core
         readonly WinForms.WebView2 owner;
         readonly DevToolsSession cdp;
         readonly string target, session, binding;
+        bool newDocument;
+        Task typing = Task.CompletedTask;
 
         public event EventHandler<CoreWebView2NavigationCompletedEventArgs> NavigationCompleted;
         public event EventHandler<CoreWebView2WebMessageReceivedEventArgs> WebMessageReceived;
@@ -70,10 +72,29 @@ namespace Microsoft.Web.WebView2.Core
             _ = Send("Page.navigate", new JsonObject { ["url"] = url });
         }
 
+        // A key the control received, pressed in the page after the keys before it (text: what it types).
+        internal void Press(string key, int code, string text)
+        {
+            Task before = typing;
+            typing = PressAsync();
+            async Task PressAsync()
+            {
+                await before;
+                try
+                {
+                    await Send("Input.dispatchKeyEvent", new JsonObject { ["type"] = text == "" ? "rawKeyDown" : "keyDown", ["key"] = key, ["code"] = code == 0 ? "" : key, ["windowsVirtualKeyCode"] = code, ["text"] = text });
+                    await Send("Input.dispatchKeyEvent", new JsonObject { ["type"] = "keyUp", ["key"] = key, ["code"] = code == 0 ? "" : key, ["windowsVirtualKeyCode"] = code });
+                }
+                catch (Exception) { } // the tab was closed meanwhile
+            }
+        }
+
         // Answers the JSON of the script's completion value ("null" for none or an exception), as the real
-        // control does; the text a "Copy" put aside in the page goes to the system clipboard.
+        // control does, once the keys typed before it are in; the text a "Copy" put aside in the page goes to
+        // the system clipboard.
         public async Task<string> ExecuteScriptAsync(string javaScript)
         {
+            await typing;
             string expression = "(function (s) { var r, c; try { r = JSON.stringify((0, eval)(s)); } catch (e) { }" +
                 " c = window.webview2Copied; window.webview2Copied = undefined; return [r === undefined ? 'null' : r, c === undefined ? null : c]; })(" +
                 JsonSerializer.Serialize(javaScript) + ")";
@@ -87,7 +108,8 @@ namespace Microsoft.Web.WebView2.Core
         public async Task<string> AddScriptToExecuteOnDocumentCreatedAsync(string javaScript) =>
             (await Send("Page.addScriptToEvaluateOnNewDocument", new JsonObject { ["source"] = javaScript })).Value.GetProperty("identifier").GetString();
 
-        // A finished load first takes the URL from the tab's history (right for back/forward and error pages too,
+        // A finished load of a new document (none for a #fragment or pushState within it, as with the real
+        // control) first takes the URL from the tab's history (right for back/forward and error pages too,
         // however the events came in), then is told on the UI thread.
         async void OnEvent(object sender, DevToolsEventReceivedEventArgs e)
         {
@@ -98,9 +120,14 @@ namespace Microsoft.Web.WebView2.Core
                     if (data.GetProperty("frameId").GetString() == target)
                         owner.SetSource(data.GetProperty("url").GetString());
                     break;
+                case "Page.frameNavigated":
+                    if (data.GetProperty("frame").GetProperty("id").GetString() == target)
+                        newDocument = true;
+                    break;
                 case "Page.frameStoppedLoading":
-                    if (data.GetProperty("frameId").GetString() != target)
+                    if (data.GetProperty("frameId").GetString() != target || !newDocument)
                         break;
+                    newDocument = false;
                     try
                     {
                         JsonElement history = (await Send("Page.getNavigationHistory", new JsonObject())).Value;

@@ -65,6 +65,24 @@ namespace Microsoft.Web.WebView2.WinForms
                 ui.Post(_ => action(), null);
         }
 
+        // Keys the control receives are typed into the page's focused element, as in a browser: Tab and Enter
+        // too, which the form would otherwise take for focus moves and default buttons.
+        protected override bool IsInputKey(Keys keyData) => true;
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            base.OnKeyDown(e);
+            if (e.KeyCode == Keys.Tab || e.KeyCode == Keys.Enter)
+                CoreWebView2?.Press(e.KeyCode.ToString(), (int)e.KeyCode, e.KeyCode == Keys.Enter ? "\r" : "");
+        }
+
+        protected override void OnKeyPress(KeyPressEventArgs e)
+        {
+            base.OnKeyPress(e);
+            if (!char.IsControl(e.KeyChar))
+                CoreWebView2?.Press(e.KeyChar.ToString(), 0, e.KeyChar.ToString());
+        }
+
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);

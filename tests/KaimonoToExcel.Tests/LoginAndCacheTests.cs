@@ -62,6 +62,27 @@ namespace KaimonoToExcel.Tests
             }
         }
 
+        [Fact]
+        public void AKeyTypedSignInSendsTheDialogsLoginAndTheRunReadsTheOrders()
+        {
+            using (var window = new MainWindow())
+            {
+                // Keys go to the window that has the keyboard focus: a window manager would give it on a click.
+                System.Diagnostics.Process.Start("xdotool", "windowfocus --sync " + MainWindow.Ui(() => window.Form.Handle)).WaitForExit();
+                var run = Task.Run(() => window.Run("モノタロウ", "https://www.monotaro.com/order-history/", new DateTime(2024, 1, 10), new DateTime(2024, 12, 20), 120, "https://www.monotaro.com/login/"));
+                window.WaitFor(() => Open("FormLogin")?.Visible == true, 60, "the sign-in dialog");
+                MainWindow.Ui(() =>
+                {
+                    Form login = Open("FormLogin");
+                    In(login, "txtID").Text = "taro-1";
+                    In(login, "txtPass").Text = "Pass-2024";
+                    ((Button)In(login, "cmdログイン")).PerformClick();
+                });
+                run.Wait();
+                Assert.Equal(4, MainWindow.Ui(() => window.Grid.Rows.Count));
+            }
+        }
+
         static string[][] Profiles(Form setting) =>
             ((DataGridView)In(setting, "dgv")).Rows.Cast<DataGridViewRow>().Select(r => new[] { Convert.ToString(r.Cells["キャッシュクリア日"].Value), Convert.ToString(r.Cells["キャッシュ名"].Value) }).OrderBy(r => r[0]).ToArray();
 

@@ -87,8 +87,11 @@ namespace KaimonoToExcel.Tests
             }
         }
 
-        /// <summary>Chooses the shop, waits for its start page, sets the period and runs 購入履歴取得 to its end.</summary>
-        public void Run(string shop, string startUrl, DateTime from, DateTime to, int seconds = 120)
+        /// <summary>
+        /// Chooses the shop, waits for its start page (then the sign-in page, when one is given), sets the period
+        /// and runs 購入履歴取得 to its end.
+        /// </summary>
+        public void Run(string shop, string startUrl, DateTime from, DateTime to, int seconds = 120, string signIn = null)
         {
             WaitFor(() => Find<ComboBox>("cboComp").SelectedIndex >= 0, 60, "the browser (the first shop is chosen once it is ready)");
             // The start page counts as there once its load has completed: a run started before would
@@ -113,6 +116,13 @@ namespace KaimonoToExcel.Tests
                 shops.SelectedItem = shop;
             });
             WaitFor(() => loaded, 60, "the start page " + startUrl);
+            if (signIn != null)
+            {
+                loaded = false;
+                startUrl = signIn;
+                Ui(() => web.Source = new Uri(signIn));
+                WaitFor(() => loaded, 60, "the sign-in page " + signIn);
+            }
             Ui(() => web.CoreWebView2.NavigationCompleted -= done);
             Thread.Sleep(1000);
             var button = Find<Button>("btnGetList");
