@@ -24,13 +24,14 @@ namespace MiriVio
             }
             try
             {
-                // Any failure is swallowed, including files that already exist, so extraction
-                // stops partway without notice.
                 ZipFile.ExtractToDirectory(path2, path);
             }
-            catch
+            catch (Exception ex)
             {
-
+                // A missing archive, a file that already exists or a full disk ends the
+                // extraction: the message and the exit code tell of it.
+                Console.Error.WriteLine(ex.Message);
+                Environment.ExitCode = 1;
             }
         }
     }

@@ -21,14 +21,17 @@ namespace MiriVio.Tests
             return folder;
         }
 
-        static void RunMiriVio(string arguments)
+        static int RunMiriVio(string arguments)
         {
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MiriVio.exe");
-            var info = new ProcessStartInfo("mono", "\"" + exe + "\" " + arguments) { UseShellExecute = false };
+            var info = new ProcessStartInfo("mono", "\"" + exe + "\" " + arguments) { UseShellExecute = false, RedirectStandardError = true };
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
             using (var process = Process.Start(info))
             {
+                string error = process.StandardError.ReadToEnd();
                 process.WaitForExit();
+                Assert.Equal(process.ExitCode != 0, error != "");
+                return process.ExitCode;
             }
         }
 
@@ -39,9 +42,19 @@ namespace MiriVio.Tests
         {
             string folder = MakeFolderWithZip();
             // The quotes are part of the argument, as Windows hands over a quoted path that ends in a backslash.
-            RunMiriVio("'\"" + folder + trailing + "\"'");
+            Assert.Equal(0, RunMiriVio("'\"" + folder + trailing + "\"'"));
             Assert.Equal("sixty-four", File.ReadAllText(Path.Combine(folder, "x64", "a.dll")));
             Assert.Equal("eighty-six", File.ReadAllText(Path.Combine(folder, "x86", "b.dll")));
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void AFailedExtractionEndsWithAMessageAndExitCode()
+        {
+            string folder = MakeFolderWithZip();
+            Assert.Equal(0, RunMiriVio(folder));
+            // The files are there from the first run, so the second cannot extract them again.
+            Assert.Equal(1, RunMiriVio(folder));
             Directory.Delete(folder, true);
         }
 
