@@ -470,7 +470,7 @@ namespace KaimonoToExcel
                             }
                         }
 
-                        if (0 <= targetPeyer.IndexOf("") && line.IndexOf("パートナーポイント: ") >= 0 || line.IndexOf("パートナーポイント:") >= 0)
+                        if (0 <= targetPeyer.IndexOf("") && line.IndexOf("パートナーポイント: ") >= 0 || line.IndexOf("パートナーポイント:") >= 0 || line.IndexOf("パートナーポイント：") >= 0)
                         {
                             for (int i5 = 0; i5 < 5; i5++)
                             {
@@ -484,7 +484,7 @@ namespace KaimonoToExcel
                             }
                         }
 
-                        if (0 <= targetPeyer.IndexOf("") && line.IndexOf("Amazonポイント: ") >= 0 || line.IndexOf("Amazonポイント:") >= 0 || line.IndexOf("Amazonポイント") >= 0)
+                        if (0 <= targetPeyer.IndexOf("") && line.IndexOf("Amazonポイント: ") >= 0 || line.IndexOf("Amazonポイント:") >= 0 || line.IndexOf("Amazonポイント：") >= 0)
                         {
                             for (int i6 = 0; i6 < 5; i6++)
                             {

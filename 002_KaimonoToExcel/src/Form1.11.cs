@@ -378,9 +378,9 @@ namespace KaimonoToExcel
                                 s = s.Replace("Amazonポイント", "");
                             }
 
-                            s.Replace(",,", "");
-                            s.Replace(",,", "");
-                            s.Replace(",,", "");
+                            s = s.Replace(",,", ",");
+                            s = s.Replace(",,", ",");
+                            s = s.Replace(",,", ",");
                             if (tender != "" && s != "")
                             {
                                 tender += ",";
@@ -463,7 +463,7 @@ namespace KaimonoToExcel
 
 
                 //割引-パートナーポイント
-                if (tender.IndexOf("") >= 0 && s.IndexOf("パートナーポイント: ") >= 0 || s.IndexOf("パートナーポイント:") >= 0)
+                if (tender.IndexOf("") >= 0 && s.IndexOf("パートナーポイント: ") >= 0 || s.IndexOf("パートナーポイント:") >= 0 || s.IndexOf("パートナーポイント：") >= 0)
                 {
                     for (int i4 = 0; i4 < 5; i4++)
                     {
@@ -477,7 +477,7 @@ namespace KaimonoToExcel
                 }
 
                 //割引-Amazonポイント
-                if (tender.IndexOf("") >= 0 && s.IndexOf("Amazonポイント: ") >= 0 || (s.IndexOf("Amazonポイント:") >= 0 || s.IndexOf("Amazonポイント") >= 0))
+                if (tender.IndexOf("") >= 0 && s.IndexOf("Amazonポイント: ") >= 0 || (s.IndexOf("Amazonポイント:") >= 0 || s.IndexOf("Amazonポイント：") >= 0))
                 {
                     for (int i4 = 0; i4 < 5; i4++)
                     {
@@ -698,6 +698,10 @@ namespace KaimonoToExcel
                                     lineBefore = lastLine;
                                     lastLine = s;
                                     s = sr.ReadLine();
+                                    if (s == null)
+                                    {
+                                        break;
+                                    }
                                     if (s.Contains("販売:"))
                                     {
                                         // Removes half-width spaces, tabs and full-width spaces so
@@ -746,7 +750,7 @@ namespace KaimonoToExcel
                                 // stops early at the next item's "コンディション" or "再度購入" marker.
                                 for (int i = 0; i < 20; i++)
                                 {
-                                    if (s.Contains("コンディション") || s.Contains("再度購入"))
+                                    if (s == null || s.Contains("コンディション") || s.Contains("再度購入"))
                                     {
                                         break;
                                     }

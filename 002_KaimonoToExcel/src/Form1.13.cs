@@ -308,7 +308,7 @@ namespace KaimonoToExcel
 								line = reader.ReadLine();
 							}
 						}
-						if ((paymentMethod.IndexOf("") >= 0 && line.IndexOf("パートナーポイント: ") >= 0) || line.IndexOf("パートナーポイント:") >= 0)
+						if ((paymentMethod.IndexOf("") >= 0 && line.IndexOf("パートナーポイント: ") >= 0) || line.IndexOf("パートナーポイント:") >= 0 || line.IndexOf("パートナーポイント：") >= 0)
 						{
 							for (int attempt = 0; attempt < 5; attempt++)
 							{
@@ -320,7 +320,7 @@ namespace KaimonoToExcel
 								line = reader.ReadLine();
 							}
 						}
-						if ((paymentMethod.IndexOf("") >= 0 && line.IndexOf("Amazonポイント: ") >= 0) || line.IndexOf("Amazonポイント:") >= 0)
+						if ((paymentMethod.IndexOf("") >= 0 && line.IndexOf("Amazonポイント: ") >= 0) || line.IndexOf("Amazonポイント:") >= 0 || line.IndexOf("Amazonポイント：") >= 0)
 						{
 							for (int attempt = 0; attempt < 5; attempt++)
 							{
@@ -377,7 +377,7 @@ namespace KaimonoToExcel
 							{
 								// The item scan stays within rows of this order number and gives
 								// up after 10000 lines.
-								if (form.lh["注文番号", row].Value.ToString() != orderNumber)
+								if (row >= form.lh.Rows.Count || form.lh["注文番号", row].Value.ToString() != orderNumber)
 								{
 									break;
 								}
@@ -408,6 +408,10 @@ namespace KaimonoToExcel
 									{
 										previousLine = line;
 										line = reader.ReadLine();
+										if (line == null)
+										{
+											break;
+										}
 										if (line.Contains("販売:"))
 										{
 											// The item name is the line just before the first
@@ -432,7 +436,7 @@ namespace KaimonoToExcel
 								}
 								line = reader.ReadLine();
 							}
-							if (form.lh["注文番号", row].Value.ToString() != orderNumber || !(itemName != ""))
+							if (row >= form.lh.Rows.Count || form.lh["注文番号", row].Value.ToString() != orderNumber || !(itemName != ""))
 							{
 								break;
 							}
@@ -628,7 +632,7 @@ namespace KaimonoToExcel
 								// stops the filling.
 								while (true)
 								{
-									if (currentOrder != form.lh["注文番号", row].Value.ToString())
+									if (row >= form.lh.Rows.Count || currentOrder != form.lh["注文番号", row].Value.ToString())
 									{
 										break;
 									}
