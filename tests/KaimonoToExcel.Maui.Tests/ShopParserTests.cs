@@ -2,7 +2,7 @@ using KaimonoToExcel.Maui.Services;
 
 namespace KaimonoToExcel.Maui.Tests;
 
-// Each list page holds two orders inside the period and a third, older one outside it.
+// Each list page holds two orders inside the period and a third, older one outside it (the BicCamera page also a cancelled store order).
 public class ShopParserTests
 {
     static readonly DateTime From = new(2025, 10, 1), To = new(2025, 11, 30);

@@ -65,7 +65,7 @@ public class BicCameraScrapingService : IWebScrapingService
         // true = no next page found (last page); false = next page exists
         bool lastPageDetected = true;
 
-        using var reader = new System.IO.StringReader(html);
+        var reader = new System.IO.StringReader(html);
         string? line;
 
         // Parsing works line by line, so each label has to sit on the line just before its <dd>
@@ -131,16 +131,20 @@ public class BicCameraScrapingService : IWebScrapingService
                         {
                             // Search ahead for <dt>お支払い総額</dt> within 20 lines
                             int lookAhead = 0;
-                            // The look-ahead uses up to 20 lines. Any label inside them, such as
-                            // 現在の状況 or an item row, is never seen by the checks below.
-                            while (lookAhead < 20 && (line = reader.ReadLine()) != null)
+                            // The look-ahead reads a copy of the rest of the page, so the labels
+                            // inside it, such as 現在の状況 or an item row, are still seen below.
+                            var rest = reader.ReadToEnd();
+                            reader = new System.IO.StringReader(rest);
+                            using var ahead = new System.IO.StringReader(rest);
+                            string? next;
+                            while (lookAhead < 20 && (next = ahead.ReadLine()) != null)
                             {
-                                if (line.Contains("<dt>お支払い総額</dt>"))
+                                if (next.Contains("<dt>お支払い総額</dt>"))
                                 {
-                                    line = reader.ReadLine();
-                                    if (line != null)
+                                    next = ahead.ReadLine();
+                                    if (next != null)
                                     {
-                                        var utilAmountMatch = Regex.Match(line, @"([,\d]+)円");
+                                        var utilAmountMatch = Regex.Match(next, @"([,\d]+)円");
                                         if (utilAmountMatch.Success)
                                         {
                                             // A failed parse leaves BilledAmount at 0. The value
