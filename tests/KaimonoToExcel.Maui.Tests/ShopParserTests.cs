@@ -17,6 +17,9 @@ public class ShopParserTests
         Assert.Equal(["1001", "1001", "1002"], items.Select(i => i.OrderId));
         Assert.Equal(["USB & LAN Cable", "Battery", "Kettle"], items.Select(i => i.ProductName));
         Assert.Equal(("有楽町店", 5500m), (items[2].PaymentMethod, items[2].BilledAmount));
+        var paged = s.ParseOrderListHtml("<a href=\"?p=2\">次へ</a>\n" + Page("bic-list.html"), From, To, out more);
+        Assert.True(more);
+        Assert.Equal(items.Select(i => i.ProductName), paged.Select(i => i.ProductName));
 
         s.ParseOrderDetailHtml(Page("bic-detail.html"), items, "1001");
         Assert.Equal((1000m, 2, 500m, 1), (items[0].UnitPrice, items[0].Quantity, items[1].UnitPrice, items[1].Quantity));

@@ -76,9 +76,9 @@ public class BicCameraScrapingService : IWebScrapingService
             if (line.Contains("次へ") && line.Contains("<a href="))
             {
                 lastPageDetected = false; // Found next page link -> not the last page
-                // Stops the whole scan here, so nothing after the next-page link on this page is
+                // Only this line is skipped; the orders after the link on this page are still
                 // parsed.
-                break;
+                continue;
             }
 
             // Order date
@@ -242,7 +242,7 @@ public class BicCameraScrapingService : IWebScrapingService
             }
         }
 
-        // hasMore is true only when the next-page link was found before the end of the page.
+        // hasMore is true when a next-page link was found anywhere on the page.
         hasMore = !lastPageDetected;
         return orderItems;
     }
