@@ -28,7 +28,7 @@ public class ShopParserTests
     }
 
     [Fact]
-    public void DShopping()
+    public async Task DShopping()
     {
         var s = new DShoppingScrapingService();
         var (list, hasNext) = s.ParseOrderListHtml(Page("d-list.html"), From, To);
@@ -42,6 +42,7 @@ public class ShopParserTests
         var last = order[1];
         Assert.Equal((500m, 100m, 200m, 2900m, "クレジットカード"), (last.ShippingFee, last.UsedPoints, last.Discount, last.BilledAmount, last.PaymentMethod));
         Assert.Equal(0m, order[0].BilledAmount);
+        Assert.Null(await s.ParseOrderDetailAsync("<p>画面遷移に異常がありました</p>", null));
     }
 
     [Fact]

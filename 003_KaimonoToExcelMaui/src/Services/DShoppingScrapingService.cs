@@ -48,9 +48,9 @@ public class DShoppingScrapingService : IWebScrapingService
     
     public Task<OrderItem?> ParseOrderDetailAsync(string html, OrderItem? item)
     {
-        // A null item is passed through as a list element. When the detail page yields no products
-        // the list is left unchanged, so the same item comes back.
-        var orderItems = new List<OrderItem> { item! };
+        // A null item gives an empty list. When the detail page yields no products the list is
+        // left unchanged, so the same item comes back.
+        var orderItems = item == null ? new List<OrderItem>() : new List<OrderItem> { item };
         ParseOrderDetailHtml(html, orderItems);
         return Task.FromResult(orderItems.FirstOrDefault() ?? item);
     }
