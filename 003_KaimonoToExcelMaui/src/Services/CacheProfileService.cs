@@ -199,9 +199,11 @@ namespace KaimonoToExcel.Maui.Services
 
             // The batch waits 3 seconds so the app can exit and release WebView2 file locks before
             // the move. %time% has a leading space before 10 o'clock, so it is replaced with 0.
-            // The %date% offsets expect a yyyy/MM/dd style date.
+            // The %date% offsets expect a yyyy/MM/dd style date. The batch is UTF-8 and switches cmd
+            // to code page 65001 first, so non-ASCII folder names reach move and start intact.
             var batContent =
                 $"@echo off\r\n" +
+                $"chcp 65001 > nul\r\n" +
                 $"timeout /t 3 > nul\r\n" +
                 $"set time2=%time: =0%\r\n" +
                 $"move \"{activePath}\" \"{basePath}\\{activeDirName}.%date:~0,4%%date:~5,2%%date:~8,2%.%time2:~0,2%%time2:~3,2%%time2:~6,2%\"\r\n" +
@@ -209,7 +211,7 @@ namespace KaimonoToExcel.Maui.Services
                 $"start \"\" \"{exePath}\"\r\n" +
                 $"exit 0\r\n";
 
-            await File.WriteAllTextAsync(batPath, batContent, Encoding.ASCII);
+            await File.WriteAllTextAsync(batPath, batContent, new UTF8Encoding(false));
             // The batch must be started before Quit, because quitting ends this process.
             Process.Start(new System.Diagnostics.ProcessStartInfo { FileName = batPath, UseShellExecute = true, CreateNoWindow = true });
             Application.Current?.Quit();
@@ -236,6 +238,7 @@ namespace KaimonoToExcel.Maui.Services
             // is free for the chosen profile.
             var batContent =
                 $"@echo off\r\n" +
+                $"chcp 65001 > nul\r\n" +
                 $"timeout /t 3 > nul\r\n" +
                 $"set time2=%time: =0%\r\n" +
                 $"move \"{activePath}\" \"{basePath}\\{activeDirName}.%date:~0,4%%date:~5,2%%date:~8,2%.%time2:~0,2%%time2:~3,2%%time2:~6,2%\"\r\n" +
@@ -244,7 +247,7 @@ namespace KaimonoToExcel.Maui.Services
                 $"start \"\" \"{exePath}\"\r\n" +
                 $"exit 0\r\n";
 
-            await File.WriteAllTextAsync(batPath, batContent, Encoding.ASCII);
+            await File.WriteAllTextAsync(batPath, batContent, new UTF8Encoding(false));
             Process.Start(new System.Diagnostics.ProcessStartInfo { FileName = batPath, UseShellExecute = true, CreateNoWindow = true });
             Application.Current?.Quit();
         }
