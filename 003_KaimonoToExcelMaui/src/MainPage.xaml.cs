@@ -65,6 +65,7 @@ namespace KaimonoToExcel.Maui
                 // バッチ内でバッチファイル自身のファイルをDELETEしない
                 string batContent = 
                     "@echo off\r\n"+
+                    "chcp 65001 > nul\r\n"+
                     "timeout /t 3 > nul\r\n"+
                     "set time2=%time: =0%\r\n"+
                     $"if exist \"{ebDir}\\EBWebView\" (\r\n"+
@@ -74,7 +75,7 @@ namespace KaimonoToExcel.Maui
                     $"start \"\" \"{exeName}\" --auto --shop=yodobashi --from={fromStr} --to={toStr} --continue\r\n"+
                     "exit 0\r\n";
 
-                await File.WriteAllTextAsync(batPath, batContent, Encoding.ASCII);
+                await File.WriteAllTextAsync(batPath, batContent, new UTF8Encoding(false));
                 WriteLog($"[Yodobashi] バッチファイル作成: {batPath}");
 
                 // バッチを起動して即終了
