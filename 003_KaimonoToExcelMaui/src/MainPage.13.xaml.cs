@@ -56,7 +56,7 @@ namespace KaimonoToExcel.Maui
             public bool HasCredit { get; set; }
             public QuoteGroup(string name, bool isCredit, IEnumerable<OrderItem> items) : base(items) { Name = name; HasCredit = isCredit; }
             public string Name { get; set; }
-            public string Color { get => HasCredit ? "#FF0000" : ""; set => Color = value; }
+            public string Color { get => HasCredit ? "#FF0000" : ""; set => HasCredit = value == "#FF0000"; }
         }
     }
 }
