@@ -33,7 +33,7 @@ namespace KaimonoToExcel.Maui
         {
             public object Convert(object value, Type targetType, object? parameter, CultureInfo culture)
             {
-                ObservableCollection<OrderItem> items = value as ObservableCollection<OrderItem>;
+                IEnumerable<OrderItem> items = value as IEnumerable<OrderItem> ?? Enumerable.Empty<OrderItem>();
                 ObservableCollection<string> quotes = new ObservableCollection<string>();
                 foreach (OrderItem item in items) { if (!quotes.Contains(item.QuoteNumber)) { quotes.Add(item.QuoteNumber); } }
                 ObservableCollection<string> ordered = new ObservableCollection<string>(quotes.OrderByDescending((q) => { return q.ToString().Length > 5 ? int.TryParse(q.ToString().Substring(5, q.Length - 5), out int result) ? result : int.MaxValue : int.MaxValue; }));
