@@ -13,9 +13,9 @@ public partial class App : Microsoft.Maui.MauiWinUIApplication
     /// </summary>
     public App()
     {
-        // WebView2 のユーザーデータフォルダを書き込み可能な場所に設定
+        // WebView2 のユーザーデータフォルダを実行ファイルの隣（キャッシュ画面と再起動バッチが扱う場所）に設定
         // （MSIX パッケージの LocalCache が書き込み不可になる 0x80070005 エラーの回避）
-        var webView2Folder = "C:\\Work\\KaimonoToExcel\\KaimonoToExcel\\bin\\Debug\\KaimonoToExcel.exe.WebView2";
+        var webView2Folder = Path.Combine(AppContext.BaseDirectory, "KaimonoToExcel.Maui.exe.WebView2");
         // WebView2 reads this variable when its environment is created, so it must be set before
         // InitializeComponent and before any WebView starts.
         Environment.SetEnvironmentVariable("WEBVIEW2_USER_DATA_FOLDER", webView2Folder);
