@@ -65,7 +65,7 @@ public partial class MainPage : ContentPage
                 _replacementExamples.Add(item);
             }
             _configService.SaveDownloadFilePath(SaveDir);
-            _configService.SaveDownloadFilePath(LogDir);
+            _configService.SaveLogFilePath(LogDir);
             _configService.SaveSheetId(CurrentSpreadSheetId);
             _configService.SaveExamples(_replacementExamples);
             SaveConfig();
