@@ -11,7 +11,6 @@ using Color = Microsoft.Maui.Graphics.Color;
 
 namespace KaimonoToExcel.Maui;
 
-[ObservableObject]
 public partial class MainPage : ContentPage
 {
     private async void SelectSheetButton_Clicked(object? sender, EventArgs e)
