@@ -61,7 +61,7 @@ public partial class MainPage : ContentPage
         _logPath = DevicePaths.DefaultLogPath();
         LogPathSettings.Text = _logPath;
 
-        CategoryFilters.ItemsSource = _pending;
+        CategoryFilters.ItemsSource = Enum.GetValues<OrderType>();
         PendingList.ItemsSource = _pending;
         CompletedList.ItemsSource = _completed;
         ElseList.ItemsSource = _else;
