@@ -110,6 +110,7 @@ public class BicCameraScrapingService : IWebScrapingService
                     if (match.Success)
                     {
                         currentOrderId = match.Groups[1].Value;
+                        BilledAmountStr = ""; BilledAmount = 0; // nothing carries over from the previous order
                     }
                 }
             }
@@ -147,9 +148,8 @@ public class BicCameraScrapingService : IWebScrapingService
                                         var utilAmountMatch = Regex.Match(next, @"([,\d]+)円");
                                         if (utilAmountMatch.Success)
                                         {
-                                            // A failed parse leaves BilledAmount at 0. The value
-                                            // from the previous order stays only if no matching
-                                            // total line is found.
+                                            // A failed parse leaves BilledAmount at 0, as does a
+                                            // missing total line (it is reset at each 注文番号).
                                             decimal.TryParse(utilAmountMatch.Groups[1].Value.Replace(",", ""), out BilledAmount);
                                         }
                                     }
