@@ -30,9 +30,9 @@ public class BicCameraScrapingService : IWebScrapingService
     public bool IsLoginPage(string html) => html.Contains("パスワード") && html.Contains("ログイン");
     public bool IsPasswordPage(string html) => false; // BicCamera doesn't use wallet password
     /// <summary>
-    /// The link text and an anchor only have to appear somewhere in the page, not on the same line.
+    /// As in ParseOrderListHtml, the link text and an anchor have to be on the same line.
     /// </summary>
-    public bool HasNextPage(string html) => html.Contains("次へ") && html.Contains("<a href=");
+    public bool HasNextPage(string html) => html.Split('\n').Any(l => l.Contains("次へ") && l.Contains("<a href="));
 
     // Stub methods
     public Task<List<OrderItem>> ParseOrderListAsync(string html, DateTime fromDate, DateTime toDate)
