@@ -33,7 +33,7 @@ namespace KaimonoToExcel.Maui
         {
             public object Convert(object value, Type targetType, object? parameter, CultureInfo culture)
             {
-                ObservableCollection<OrderItem> items = value as ObservableCollection<OrderItem>;
+                IEnumerable<OrderItem> items = value as IEnumerable<OrderItem> ?? Enumerable.Empty<OrderItem>();
                 ObservableCollection<string> quotes = new ObservableCollection<string>();
                 foreach (OrderItem item in items) { if (!quotes.Contains(item.QuoteNumber)) { quotes.Add(item.QuoteNumber); } }
                 ObservableCollection<string> ordered = new ObservableCollection<string>(quotes.OrderByDescending((q) => { return q.ToString().Length > 5 ? int.TryParse(q.ToString().Substring(5, q.Length - 5), out int result) ? result : int.MaxValue : int.MaxValue; }));
@@ -56,7 +56,7 @@ namespace KaimonoToExcel.Maui
             public bool HasCredit { get; set; }
             public QuoteGroup(string name, bool isCredit, IEnumerable<OrderItem> items) : base(items) { Name = name; HasCredit = isCredit; }
             public string Name { get; set; }
-            public string Color { get => HasCredit ? "#FF0000" : ""; set => Color = value; }
+            public string Color { get => HasCredit ? "#FF0000" : ""; set => HasCredit = value == "#FF0000"; }
         }
     }
 }

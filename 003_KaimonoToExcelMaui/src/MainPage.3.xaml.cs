@@ -11,7 +11,6 @@ using Color = Microsoft.Maui.Graphics.Color;
 
 namespace KaimonoToExcel.Maui;
 
-[ObservableObject]
 public partial class MainPage : ContentPage
 {
     private async void SelectSheetButton_Clicked(object? sender, EventArgs e)
@@ -65,7 +64,7 @@ public partial class MainPage : ContentPage
                 _replacementExamples.Add(item);
             }
             _configService.SaveDownloadFilePath(SaveDir);
-            _configService.SaveDownloadFilePath(LogDir);
+            _configService.SaveLogFilePath(LogDir);
             _configService.SaveSheetId(CurrentSpreadSheetId);
             _configService.SaveExamples(_replacementExamples);
             SaveConfig();

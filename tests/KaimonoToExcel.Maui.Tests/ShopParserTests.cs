@@ -2,7 +2,7 @@ using KaimonoToExcel.Maui.Services;
 
 namespace KaimonoToExcel.Maui.Tests;
 
-// Each list page holds two orders inside the period and a third, older one outside it.
+// Each list page holds two orders inside the period and a third, older one outside it (the BicCamera page also a cancelled store order).
 public class ShopParserTests
 {
     static readonly DateTime From = new(2025, 10, 1), To = new(2025, 11, 30);
@@ -17,6 +17,9 @@ public class ShopParserTests
         Assert.Equal(["1001", "1001", "1002"], items.Select(i => i.OrderId));
         Assert.Equal(["USB & LAN Cable", "Battery", "Kettle"], items.Select(i => i.ProductName));
         Assert.Equal(("有楽町店", 5500m), (items[2].PaymentMethod, items[2].BilledAmount));
+        var paged = s.ParseOrderListHtml("<a href=\"?p=2\">次へ</a>\n" + Page("bic-list.html"), From, To, out more);
+        Assert.True(more);
+        Assert.Equal(items.Select(i => i.ProductName), paged.Select(i => i.ProductName));
 
         s.ParseOrderDetailHtml(Page("bic-detail.html"), items, "1001");
         Assert.Equal((1000m, 2, 500m, 1), (items[0].UnitPrice, items[0].Quantity, items[1].UnitPrice, items[1].Quantity));
@@ -25,7 +28,7 @@ public class ShopParserTests
     }
 
     [Fact]
-    public void DShopping()
+    public async Task DShopping()
     {
         var s = new DShoppingScrapingService();
         var (list, hasNext) = s.ParseOrderListHtml(Page("d-list.html"), From, To);
@@ -39,6 +42,7 @@ public class ShopParserTests
         var last = order[1];
         Assert.Equal((500m, 100m, 200m, 2900m, "クレジットカード"), (last.ShippingFee, last.UsedPoints, last.Discount, last.BilledAmount, last.PaymentMethod));
         Assert.Equal(0m, order[0].BilledAmount);
+        Assert.Null(await s.ParseOrderDetailAsync("<p>画面遷移に異常がありました</p>", null));
     }
 
     [Fact]

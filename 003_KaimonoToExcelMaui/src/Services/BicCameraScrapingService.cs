@@ -30,9 +30,9 @@ public class BicCameraScrapingService : IWebScrapingService
     public bool IsLoginPage(string html) => html.Contains("パスワード") && html.Contains("ログイン");
     public bool IsPasswordPage(string html) => false; // BicCamera doesn't use wallet password
     /// <summary>
-    /// The link text and an anchor only have to appear somewhere in the page, not on the same line.
+    /// As in ParseOrderListHtml, the link text and an anchor have to be on the same line.
     /// </summary>
-    public bool HasNextPage(string html) => html.Contains("次へ") && html.Contains("<a href=");
+    public bool HasNextPage(string html) => html.Split('\n').Any(l => l.Contains("次へ") && l.Contains("<a href="));
 
     // Stub methods
     public Task<List<OrderItem>> ParseOrderListAsync(string html, DateTime fromDate, DateTime toDate)
@@ -65,7 +65,7 @@ public class BicCameraScrapingService : IWebScrapingService
         // true = no next page found (last page); false = next page exists
         bool lastPageDetected = true;
 
-        using var reader = new System.IO.StringReader(html);
+        var reader = new System.IO.StringReader(html);
         string? line;
 
         // Parsing works line by line, so each label has to sit on the line just before its <dd>
@@ -76,9 +76,9 @@ public class BicCameraScrapingService : IWebScrapingService
             if (line.Contains("次へ") && line.Contains("<a href="))
             {
                 lastPageDetected = false; // Found next page link -> not the last page
-                // Stops the whole scan here, so nothing after the next-page link on this page is
+                // Only this line is skipped; the orders after the link on this page are still
                 // parsed.
-                break;
+                continue;
             }
 
             // Order date
@@ -110,6 +110,7 @@ public class BicCameraScrapingService : IWebScrapingService
                     if (match.Success)
                     {
                         currentOrderId = match.Groups[1].Value;
+                        BilledAmountStr = ""; BilledAmount = 0; // nothing carries over from the previous order
                     }
                 }
             }
@@ -131,21 +132,24 @@ public class BicCameraScrapingService : IWebScrapingService
                         {
                             // Search ahead for <dt>お支払い総額</dt> within 20 lines
                             int lookAhead = 0;
-                            // The look-ahead uses up to 20 lines. Any label inside them, such as
-                            // 現在の状況 or an item row, is never seen by the checks below.
-                            while (lookAhead < 20 && (line = reader.ReadLine()) != null)
+                            // The look-ahead reads a copy of the rest of the page, so the labels
+                            // inside it, such as 現在の状況 or an item row, are still seen below.
+                            var rest = reader.ReadToEnd();
+                            reader = new System.IO.StringReader(rest);
+                            using var ahead = new System.IO.StringReader(rest);
+                            string? next;
+                            while (lookAhead < 20 && (next = ahead.ReadLine()) != null)
                             {
-                                if (line.Contains("<dt>お支払い総額</dt>"))
+                                if (next.Contains("<dt>お支払い総額</dt>"))
                                 {
-                                    line = reader.ReadLine();
-                                    if (line != null)
+                                    next = ahead.ReadLine();
+                                    if (next != null)
                                     {
-                                        var utilAmountMatch = Regex.Match(line, @"([,\d]+)円");
+                                        var utilAmountMatch = Regex.Match(next, @"([,\d]+)円");
                                         if (utilAmountMatch.Success)
                                         {
-                                            // A failed parse leaves BilledAmount at 0. The value
-                                            // from the previous order stays only if no matching
-                                            // total line is found.
+                                            // A failed parse leaves BilledAmount at 0, as does a
+                                            // missing total line (it is reset at each 注文番号).
                                             decimal.TryParse(utilAmountMatch.Groups[1].Value.Replace(",", ""), out BilledAmount);
                                         }
                                     }
@@ -238,7 +242,7 @@ public class BicCameraScrapingService : IWebScrapingService
             }
         }
 
-        // hasMore is true only when the next-page link was found before the end of the page.
+        // hasMore is true when a next-page link was found anywhere on the page.
         hasMore = !lastPageDetected;
         return orderItems;
     }
