@@ -737,7 +737,7 @@ namespace KaimonoToExcel{
 					}
 				}
 			}
-			File.Delete(Path.GetFileNameWithoutExtension(filePath));
+			File.Delete(filePath);
 			return true;
 		}
 
