@@ -35,10 +35,11 @@ namespace KaimonoToExcel
         string lpFileName);
 
         /// <summary>
-        /// Relative path, so it resolves against the current directory; SaveSetting and SaveQ write
-        /// the same file, each overwriting the other.
+        /// Relative paths, so they resolve against the current directory; the settings and the shop
+        /// query are kept in files of their own, so that saving one keeps the other.
         /// </summary>
         private string FNAME_SETTING_XML = "setting.txt";
+        private string FNAME_SHOPS_XML = "shops.txt";
 
         public PelriraXml()
         {
@@ -156,7 +157,7 @@ namespace KaimonoToExcel
             string[] paragraph = { "\r\n" };
             try
             {
-                XmlTextWriter xtw = new XmlTextWriter(FNAME_SETTING_XML, Encoding.Default);
+                XmlTextWriter xtw = new XmlTextWriter(FNAME_SHOPS_XML, Encoding.Default);
                 xtw.Formatting = Formatting.Indented;
                 xtw.WriteStartDocument();
                 // The file holds a single shop entry, so saving one shop replaces every earlier
@@ -179,10 +180,10 @@ namespace KaimonoToExcel
 
         internal void LoadQ(string sShop, ref string l, ref string q)
         {
-            if (!File.Exists(FNAME_SETTING_XML))
+            if (!File.Exists(FNAME_SHOPS_XML))
                 return;
 
-            XmlTextReader xtr = new XmlTextReader(FNAME_SETTING_XML);
+            XmlTextReader xtr = new XmlTextReader(FNAME_SHOPS_XML);
             xtr.XmlResolver = null;
             bool bInvokeThisShops = false;
             while (xtr.Read())
