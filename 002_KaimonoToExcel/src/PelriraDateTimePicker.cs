@@ -278,17 +278,24 @@ namespace KaimonoToExcel
             // field.
             if (e.KeyCode != Keys.Delete && e.KeyCode != Keys.Escape && e.KeyCode != Keys.OemMinus && e.KeyCode != Keys.Subtract)
             {
+                // The key is replayed as SendKeys reads it: a digit key (D5, NumPad5) as its digit,
+                // an arrow, Home or End key in braces ({UP}); a letter key's name is its letter.
+                string key = e.KeyCode.ToString();
+                if ((e.KeyCode >= Keys.D0 && e.KeyCode <= Keys.D9) || (e.KeyCode >= Keys.NumPad0 && e.KeyCode <= Keys.NumPad9))
+                    key = key.Substring(key.Length - 1);
+                else if (e.KeyCode >= Keys.End && e.KeyCode <= Keys.Down)
+                    key = "{" + key.ToUpper() + "}";
                 if (this.Value == null || System.Convert.IsDBNull(this.Value))
                 {
                     this.Value = System.DateTime.Today;
                     SendKeys.SendWait("{RIGHT}");
-                    SendKeys.SendWait(e.KeyCode.ToString());
+                    SendKeys.SendWait(key);
                 }
                 else if (this.Value.ToString() == "1800/01/01 0:00:00")
                 {
                     this.Value = System.DateTime.Today;
                     SendKeys.SendWait("{RIGHT}");
-                    SendKeys.SendWait(e.KeyCode.ToString());
+                    SendKeys.SendWait(key);
                 }
             }
             // Every key press snaps the date to the first of its month, e.g. 2021/03/17 becomes
