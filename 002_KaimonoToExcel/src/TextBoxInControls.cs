@@ -12,15 +12,14 @@ namespace  KaimonoToExcel
 		private void getCSInControl(Control top)
 		{
 	    
-			// Only direct children of top and children of matched boxes are visited. Boxes inside
-			// panels or group boxes are not found.
+			// Every child is visited, so boxes inside panels or group boxes are found too.
 			foreach(Control ctl in top.Controls)
 			{
 				if (ctl is NumericTextBox)
 				{
 					this._objArray.Add(ctl);
-					this.getCSInControl(ctl);
 				}
+				this.getCSInControl(ctl);
 			}
 		}
         //キャストオ書けーしてるやつ(PaoTextBox)全てを配列に格納して戻す
