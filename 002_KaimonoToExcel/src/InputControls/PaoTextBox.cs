@@ -103,9 +103,10 @@ namespace InputControls
 		protected override void OnEnter(System.EventArgs e)
 		{
 			// Without a group, the box is never highlighted and so never becomes the keypad
-			// target.
+			// target; Enter handlers still run.
 			if( this.opTextControls == null )
 			{
+				base.OnEnter (e);
 				return;
 			}
 			//パオが選択している部分のテキストボックスを初期化
@@ -134,10 +135,11 @@ namespace InputControls
 		/// </summary>
 		protected override void OnLeave(System.EventArgs e)
 		{
-			// Returning here skips base.OnLeave, so Leave handlers run only for DigitsOnly boxes
-			// that have a format.
+			// Only DigitsOnly boxes that have a format are formatted; Leave handlers run for every
+			// box.
 			if( this.NumberFormat == "" || !this.DigitsOnly )
 			{
+				base.OnLeave (e);
 				return;
 			}
 			try
