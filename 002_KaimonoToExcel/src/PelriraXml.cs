@@ -183,7 +183,7 @@ namespace KaimonoToExcel
             if (!File.Exists(FNAME_SHOPS_XML))
                 return;
 
-            XmlTextReader xtr = new XmlTextReader(FNAME_SHOPS_XML);
+            using XmlTextReader xtr = new XmlTextReader(FNAME_SHOPS_XML);
             xtr.XmlResolver = null;
             bool bInvokeThisShops = false;
             while (xtr.Read())
@@ -204,8 +204,8 @@ namespace KaimonoToExcel
                     else if (bInvokeThisShops && xtr.LocalName == "q")
                     {
                         q = xtr.ReadString();
-                        // The reader is closed only when q is found; otherwise it stays open after
-                        // the loop.
+                        // The read stops at q; the using closes the reader on every way out,
+                        // also when the shop or its q is not in the file.
                         xtr.Close();
                         return;
                     }
