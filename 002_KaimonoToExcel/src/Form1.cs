@@ -660,13 +660,9 @@ namespace KaimonoToExcel{
 		}
 
 		private void btnFilterReset_Click(object sender, EventArgs e){//絞り込み解除
-			// Only the day list of the picker used last is reset. The other keeps its day, so the
-			// date filter can stay active.
-			if(currentDatePicker.Name.IndexOf("From") >= 0){
-				cmbFromDay.SelectedIndex=0;
-			}else{
-				cmbToDay.SelectedIndex=cmbToDay.Items.Count-1;
-			}
+			// Both day lists go back to the first and the last day, which turns the date filter off.
+			cmbFromDay.SelectedIndex=0;
+			cmbToDay.SelectedIndex=cmbToDay.Items.Count-1;
 			for(int r=0; r<dgvOrders.Rows.Count; r++){
 				dgvOrders.Rows[r].Visible=true;
 			}
