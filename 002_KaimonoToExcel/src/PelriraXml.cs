@@ -89,12 +89,13 @@ namespace KaimonoToExcel
                 }
                 xtw.WriteEndElement();
                 xtw.WriteEndDocument();
-                // On an exception the writer is never closed, leaving the file handle open until
-                // collected.
+                // On an exception the catch below closes the writer.
                 xtw.Close();
             }
             catch (Exception ex)
             {
+                if (xtw != null)
+                    xtw.Close();
                 MessageBox.Show("Save XML: " + ex.Message);
             }
         }
@@ -104,7 +105,7 @@ namespace KaimonoToExcel
             if (!File.Exists(FNAME_SETTING_XML))
                 return;
 
-            XmlTextReader xtr = new XmlTextReader(FNAME_SETTING_XML);
+            using XmlTextReader xtr = new XmlTextReader(FNAME_SETTING_XML);
             xtr.XmlResolver = null;
             while (xtr.Read())
             {
@@ -222,7 +223,7 @@ namespace KaimonoToExcel
             if (!File.Exists(FNAME_SETTING_XML))
                 return;
 
-            XmlTextReader xtr = new XmlTextReader(FNAME_SETTING_XML);
+            using XmlTextReader xtr = new XmlTextReader(FNAME_SETTING_XML);
             xtr.XmlResolver = null;
             while (xtr.Read())
             {
