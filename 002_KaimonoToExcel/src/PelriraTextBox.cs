@@ -60,14 +60,17 @@ namespace KaimonoToExcel
 
 
         /// <summary>
-        /// Only boxes in TextControls get reset to white; with no group set, the highlight and base
-        /// OnEnter are skipped.
+        /// Only boxes in TextControls get reset to white; with no group set, the highlight is
+        /// skipped and only the Enter handlers run.
         /// </summary>
         protected override void OnEnter(System.EventArgs e)
         {
             //最後に入力使用としたTextBox以外のすべてをフォーカスを外し、白い背景にする
             if (TextControls == null)
+            {
+                base.OnEnter(e);
                 return;
+            }
 
             foreach (Control _Control in TextControls)
             {
@@ -91,10 +94,12 @@ namespace KaimonoToExcel
         }
         protected override void OnLeave(System.EventArgs e)
         {
-            // Returning early here also skips base.OnLeave, so Leave handlers do not run for these
-            // boxes.
+            // Only number boxes that have a format are formatted; Leave handlers run for every box.
             if (FormatString == "" || !IsNumber)
+            {
+                base.OnLeave(e);
                 return;
+            }
 
             try
             {
