@@ -228,7 +228,7 @@ namespace KaimonoToExcel
                 colorMap[0].OldColor = SystemColors.Window;
                 colorMap[0].NewColor = this.BackColor;
                 //ImageAttributesを作成する
-                ImageAttributes ia = new ImageAttributes();
+                using ImageAttributes ia = new ImageAttributes();
                 // Redrawing through the remap table swaps the system window color for BackColor,
                 // since the native control paints its field in the window color.
                 ia.SetRemapTable(colorMap);
