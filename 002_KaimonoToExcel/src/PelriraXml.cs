@@ -35,10 +35,11 @@ namespace KaimonoToExcel
         string lpFileName);
 
         /// <summary>
-        /// Relative path, so it resolves against the current directory; SaveSetting and SaveQ write
-        /// the same file, each overwriting the other.
+        /// Relative paths, so they resolve against the current directory; the settings and the shop
+        /// query are kept in files of their own, so that saving one keeps the other.
         /// </summary>
         private string FNAME_SETTING_XML = "setting.txt";
+        private string FNAME_SHOPS_XML = "shops.txt";
 
         public PelriraXml()
         {
@@ -88,12 +89,13 @@ namespace KaimonoToExcel
                 }
                 xtw.WriteEndElement();
                 xtw.WriteEndDocument();
-                // On an exception the writer is never closed, leaving the file handle open until
-                // collected.
+                // On an exception the catch below closes the writer.
                 xtw.Close();
             }
             catch (Exception ex)
             {
+                if (xtw != null)
+                    xtw.Close();
                 MessageBox.Show("Save XML: " + ex.Message);
             }
         }
@@ -103,7 +105,7 @@ namespace KaimonoToExcel
             if (!File.Exists(FNAME_SETTING_XML))
                 return;
 
-            XmlTextReader xtr = new XmlTextReader(FNAME_SETTING_XML);
+            using XmlTextReader xtr = new XmlTextReader(FNAME_SETTING_XML);
             xtr.XmlResolver = null;
             while (xtr.Read())
             {
@@ -156,7 +158,7 @@ namespace KaimonoToExcel
             string[] paragraph = { "\r\n" };
             try
             {
-                XmlTextWriter xtw = new XmlTextWriter(FNAME_SETTING_XML, Encoding.Default);
+                XmlTextWriter xtw = new XmlTextWriter(FNAME_SHOPS_XML, Encoding.Default);
                 xtw.Formatting = Formatting.Indented;
                 xtw.WriteStartDocument();
                 // The file holds a single shop entry, so saving one shop replaces every earlier
@@ -179,10 +181,10 @@ namespace KaimonoToExcel
 
         internal void LoadQ(string sShop, ref string l, ref string q)
         {
-            if (!File.Exists(FNAME_SETTING_XML))
+            if (!File.Exists(FNAME_SHOPS_XML))
                 return;
 
-            XmlTextReader xtr = new XmlTextReader(FNAME_SETTING_XML);
+            using XmlTextReader xtr = new XmlTextReader(FNAME_SHOPS_XML);
             xtr.XmlResolver = null;
             bool bInvokeThisShops = false;
             while (xtr.Read())
@@ -203,8 +205,8 @@ namespace KaimonoToExcel
                     else if (bInvokeThisShops && xtr.LocalName == "q")
                     {
                         q = xtr.ReadString();
-                        // The reader is closed only when q is found; otherwise it stays open after
-                        // the loop.
+                        // The read stops at q; the using closes the reader on every way out,
+                        // also when the shop or its q is not in the file.
                         xtr.Close();
                         return;
                     }
@@ -221,7 +223,7 @@ namespace KaimonoToExcel
             if (!File.Exists(FNAME_SETTING_XML))
                 return;
 
-            XmlTextReader xtr = new XmlTextReader(FNAME_SETTING_XML);
+            using XmlTextReader xtr = new XmlTextReader(FNAME_SETTING_XML);
             xtr.XmlResolver = null;
             while (xtr.Read())
             {
