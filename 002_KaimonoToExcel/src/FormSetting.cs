@@ -212,16 +212,19 @@ namespace KaimonoToExcel
             }
             //フォルダの削除
             DirectoryInfo di = new System.IO.DirectoryInfo(this.dgv["path", this.dgv.SelectedRows[0].Index].Value.ToString());
-            // A folder that cannot be deleted keeps its row; a k2e file that cannot be deleted is
-            // ignored.
+            // A folder that cannot be deleted keeps its row (a folder already gone does not); a k2e
+            // file that cannot be deleted is ignored.
             try
             {
                 di.Delete(true);
             }
             catch (Exception ex)
             {
-                MessageBox.Show("選択行のキャッシュ履歴を削除できませんでした。" + Environment.NewLine + ex.Message);
-                return;
+                if (!(ex is DirectoryNotFoundException))
+                {
+                    MessageBox.Show("選択行のキャッシュ履歴を削除できませんでした。" + Environment.NewLine + ex.Message);
+                    return;
+                }
             }
             //kaimonoファイルの削除（同じ名前だけど拡張子消して）
             string KaimonoFile = this.dgv["k2e", this.dgv.SelectedRows[0].Index].Value.ToString();
