@@ -167,7 +167,7 @@ namespace KaimonoToExcel
             string content = this.mq.Text;
             // キャンセル注文かどうかを判定
             // キャンセル注文の場合の処理
-            if (content.Contains("この注文") && content.Contains("キャンセル"))
+            if (content.Contains("この注文はキャンセルされました"))
             {
                 this.lh["単価", this.hb].Value = 0;
                 this.lh["小計", this.hb].Value = 0;

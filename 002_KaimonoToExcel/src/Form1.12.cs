@@ -102,7 +102,7 @@ namespace KaimonoToExcel
             }
             // A cancelled order zeroes price and subtotal on every row of the group. It skips all
             // amount parsing, so no totals are added for it.
-            if (pageText.Contains("この注文") && pageText.Contains("キャンセル"))
+            if (pageText.Contains("この注文はキャンセルされました"))
             {
                 for (int row = firstRow; row <= lastRow; row++)
                 {

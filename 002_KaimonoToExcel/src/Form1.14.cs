@@ -53,7 +53,7 @@ namespace KaimonoToExcel
 			// A cancelled order zeroes price and subtotal on every row of its block and marks the
 			// payment method. Nothing else on the page is read, and processing moves to the row
 			// after the block.
-			if (pageText.Contains("この注文") && pageText.Contains("キャンセル"))
+			if (pageText.Contains("この注文はキャンセルされました"))
 			{
 				for (int i = firstRow; i <= lastRow; i++)
 				{
