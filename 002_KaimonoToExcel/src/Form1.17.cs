@@ -198,14 +198,15 @@ namespace KaimonoToExcel
       {
         ((Control) this.lg).Focus();
         // These keystrokes go to whichever control has focus, so the number of TABs must match the
-        // page's field order or the id and password end up in the wrong fields.
+        // page's field order or the id and password end up in the wrong fields. SendKeys' syntax
+        // characters in the id and password go in braces, so they are typed as themselves.
         SendKeys.SendWait("{TAB}");
         SendKeys.SendWait("{TAB}");
-        SendKeys.SendWait(this.kb);
+        SendKeys.SendWait(Regex.Replace(this.kb, "[+^%~(){}\\[\\]]", "{$0}"));
         SendKeys.SendWait("{TAB}");
         SendKeys.SendWait("{TAB}");
         SendKeys.SendWait("{TAB}");
-        SendKeys.SendWait(this.kc);
+        SendKeys.SendWait(Regex.Replace(this.kc, "[+^%~(){}\\[\\]]", "{$0}"));
         // Enter is sent only on the first pass (ig is 0); every pass still increments ig, so later
         // passes only refill the fields.
         if (this.ig == 0)
@@ -215,9 +216,9 @@ namespace KaimonoToExcel
       if (this.lo.Text.IndexOf("モノタロウ") >= 0 && (pageSource.IndexOf("MonotaROにログインする") >= 0 || pageSource.IndexOf("login_button") >= 0))
       {
         ((Control) this.lg).Focus();
-        SendKeys.SendWait(this.kb);
+        SendKeys.SendWait(Regex.Replace(this.kb, "[+^%~(){}\\[\\]]", "{$0}"));
         SendKeys.SendWait("{TAB}");
-        SendKeys.SendWait(this.kc);
+        SendKeys.SendWait(Regex.Replace(this.kc, "[+^%~(){}\\[\\]]", "{$0}"));
         if (pageSource.IndexOf("セキュリティコード") == -1)
           await this.lg.ExecuteScriptAsync("document.getElementById('login_button').click();");
       }
