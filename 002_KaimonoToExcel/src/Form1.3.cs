@@ -205,15 +205,15 @@ namespace KaimonoToExcel
             }
         }
         /// <summary>
-        /// Polls once a second with no upper bound until the script returns the JSON literal true,
-        /// then reads the whole document.
+        /// Polls once a second with no upper bound until the page holds 注文履歴 (the script returns
+        /// the JSON literal true), then reads the whole document.
         /// </summary>
         private async Task RotationVisibleban_Text_getbeforuCopyNoAsync()
         {
             bool found = false;
             while (!found)
             {
-                string haniengetme = "document.querySelector('注文履歴').length > 0;";
+                string haniengetme = "document.documentElement.outerHTML.indexOf('注文履歴') >= 0;";
                 string hanierT = await mainWebView.ExecuteScriptAsync(haniengetme);
                 found = hanierT == "true";
                 if (!found)
