@@ -406,9 +406,9 @@ namespace KaimonoToExcel
                                             line = line.Replace("Amazonポイント", "");
                                         }
 
-                                        // After removals, leftover double commas are dropped, and
-                                        // a separator is added only when something follows.
-                                        line = line.Replace(",,", "");
+                                        // After removals, leftover double commas are collapsed to
+                                        // one, and a separator is added only when something follows.
+                                        line = line.Replace(",,", ",");
                                         if (targetPeyer != "" && line != "" && !targetPeyer.EndsWith(","))
                                         {
                                             targetPeyer = targetPeyer + ",";
