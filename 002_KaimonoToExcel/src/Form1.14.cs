@@ -587,7 +587,7 @@ namespace KaimonoToExcel
 					for (int l = 0; l < 4; l++)
 					{
 						text = reader.ReadLine();
-						if ((match = Regex.Match(text, "([^<]*)</div>")) == Match.Empty && (match = Regex.Match(text, ">([^<]*)</div>")) == Match.Empty)
+						if ((match = Regex.Match(text, ">([^<]*)</div>")) == Match.Empty && (match = Regex.Match(text, "([^<]*)</div>")) == Match.Empty)
 						{
 							continue;
 						}
