@@ -70,6 +70,7 @@ namespace KaimonoToExcel{
 					if(!(dgvOrders["商品名",w3i4].Value?.ToString()??"").StartsWith("×キャンセル×")){
 						break;
 					} else{
+						SaveisbnNumber = "";
 						continue;
 					}
 				} else{
@@ -299,14 +300,16 @@ namespace KaimonoToExcel{
 			try{
 				WebRequest request=WebRequest.Create(requestUrl);
 				request.Proxy=WebProxy.GetDefaultProxy();
-				StreamReader reader=new StreamReader(request.GetResponse().GetResponseStream());
-				System.Xml.Serialization.XmlSerializer serializer=new System.Xml.Serialization.XmlSerializer(typeof(ResultSet));
-				ResultSet resultSet=(ResultSet)serializer.Deserialize(reader);
-				// On any failure both ref values stay as they were passed in. imageUrl changes
-				// only when Image1 exists.
-				itemUrl=resultSet.Result.AuctionItemUrl;
-				if(resultSet.Result.Img.Image1 != null){
-					imageUrl=resultSet.Result.Img.Image1.Value;
+				using(WebResponse response=request.GetResponse())
+				using(StreamReader reader=new StreamReader(response.GetResponseStream())){
+					System.Xml.Serialization.XmlSerializer serializer=new System.Xml.Serialization.XmlSerializer(typeof(ResultSet));
+					ResultSet resultSet=(ResultSet)serializer.Deserialize(reader);
+					// On any failure both ref values stay as they were passed in. imageUrl changes
+					// only when Image1 exists.
+					itemUrl=resultSet.Result.AuctionItemUrl;
+					if(resultSet.Result.Img.Image1 != null){
+						imageUrl=resultSet.Result.Img.Image1.Value;
+					}
 				}
 			}catch{
 			}
