@@ -53,7 +53,7 @@ namespace KaimonoToExcel
 			// A cancelled order zeroes price and subtotal on every row of its block and marks the
 			// payment method. Nothing else on the page is read, and processing moves to the row
 			// after the block.
-			if (pageText.Contains("この注文") && pageText.Contains("キャンセル"))
+			if (pageText.Contains("この注文はキャンセルされました"))
 			{
 				for (int i = firstRow; i <= lastRow; i++)
 				{
@@ -587,7 +587,7 @@ namespace KaimonoToExcel
 					for (int l = 0; l < 4; l++)
 					{
 						text = reader.ReadLine();
-						if ((match = Regex.Match(text, "([^<]*)</div>")) == Match.Empty && (match = Regex.Match(text, ">([^<]*)</div>")) == Match.Empty)
+						if ((match = Regex.Match(text, ">([^<]*)</div>")) == Match.Empty && (match = Regex.Match(text, "([^<]*)</div>")) == Match.Empty)
 						{
 							continue;
 						}
