@@ -194,19 +194,20 @@ namespace KaimonoToExcel
         if (pageSource.IndexOf("js_i_login2") >= 0)
           await this.lg.ExecuteScriptAsync("document.getElementById('js_i_login2').click();");
       }
+      // SendKeys' syntax characters in the id and password go in braces, so they are typed as themselves.
+      string typed(string text) => Regex.Replace(text, "[+^%~(){}\\[\\]]", "{$0}");
       if (this.lo.Text.IndexOf("ビックカメラ") >= 0 && pageSource.IndexOf("次回からメールアドレスの入力を省略する") >= 0)
       {
         ((Control) this.lg).Focus();
         // These keystrokes go to whichever control has focus, so the number of TABs must match the
-        // page's field order or the id and password end up in the wrong fields. SendKeys' syntax
-        // characters in the id and password go in braces, so they are typed as themselves.
+        // page's field order or the id and password end up in the wrong fields.
         SendKeys.SendWait("{TAB}");
         SendKeys.SendWait("{TAB}");
-        SendKeys.SendWait(Regex.Replace(this.kb, "[+^%~(){}\\[\\]]", "{$0}"));
+        SendKeys.SendWait(typed(this.kb));
         SendKeys.SendWait("{TAB}");
         SendKeys.SendWait("{TAB}");
         SendKeys.SendWait("{TAB}");
-        SendKeys.SendWait(Regex.Replace(this.kc, "[+^%~(){}\\[\\]]", "{$0}"));
+        SendKeys.SendWait(typed(this.kc));
         // Enter is sent only on the first pass (ig is 0); every pass still increments ig, so later
         // passes only refill the fields.
         if (this.ig == 0)
@@ -216,9 +217,9 @@ namespace KaimonoToExcel
       if (this.lo.Text.IndexOf("モノタロウ") >= 0 && (pageSource.IndexOf("MonotaROにログインする") >= 0 || pageSource.IndexOf("login_button") >= 0))
       {
         ((Control) this.lg).Focus();
-        SendKeys.SendWait(Regex.Replace(this.kb, "[+^%~(){}\\[\\]]", "{$0}"));
+        SendKeys.SendWait(typed(this.kb));
         SendKeys.SendWait("{TAB}");
-        SendKeys.SendWait(Regex.Replace(this.kc, "[+^%~(){}\\[\\]]", "{$0}"));
+        SendKeys.SendWait(typed(this.kc));
         if (pageSource.IndexOf("セキュリティコード") == -1)
           await this.lg.ExecuteScriptAsync("document.getElementById('login_button').click();");
       }
