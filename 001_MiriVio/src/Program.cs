@@ -12,19 +12,19 @@ namespace MiriVio
             // Quote characters are removed anywhere in the argument, since a quote is not valid
             // inside a Windows path.
             path = path.Replace("\"", "");
-            string path2 = null;
+            string zipPath;
             // Adds a separator only when one is missing.
             if (!path.EndsWith(@"\"))
             {
-                path2 = path + @"\" + "x64_x86.zip";
+                zipPath = path + @"\" + "x64_x86.zip";
             }
             else
             {
-                path2 = path + "x64_x86.zip";
+                zipPath = path + "x64_x86.zip";
             }
             try
             {
-                ZipFile.ExtractToDirectory(path2, path);
+                ZipFile.ExtractToDirectory(zipPath, path);
             }
             catch (Exception ex)
             {
