@@ -17,33 +17,33 @@ namespace KaimonoToExcel
         /// of four reasons: no HTML, no parsable dates, dates older than the start, or no more
         /// button. Any exception also returns false.
         /// </summary>
-        private async Task<bool> LoadMoreOrdersAsync(DateTime today)
+        private async Task<bool> LoadMoreOrdersAsync(DateTime targetDate)
         {
             try
             {
                 // HTMLを取得
-                await this.l();
+                await this.RefreshPageHtmlAsync();
                 // this.l() is expected to refresh hu with the current page HTML. An empty result
                 // stops paging rather than clicking blindly.
-                if (string.IsNullOrEmpty(hu))
+                if (string.IsNullOrEmpty(pageHtml))
                 {
                     Console.WriteLine("HTML取得に失敗しました");
                     return false;
                 }
 
                 // 現在の期間をチェック
-                DateTime selectedDate = (DateTime)md.Value;
+                DateTime selectedDate = (DateTime)dtFrom.Value;
                 // The start day is the combo index plus one, so index 0 means day 1. An index
                 // beyond the month's length makes the DateTime constructor throw, which the catch
                 // below turns into false.
-                DateTime startDate = new DateTime(selectedDate.Year, selectedDate.Month, nh.SelectedIndex + 1);
+                DateTime startDate = new DateTime(selectedDate.Year, selectedDate.Month, cboDay1.SelectedIndex + 1);
 
                 // 注文日の要素を正規表現で検索
                 var targetOrderDates = new List<DateTime>();
                 // The date group stops at the first whitespace or closing td, so a value such as
                 // "2024/01/05 (金)" yields only the date part. Both the 注文日 and 購入日 labels are
                 // accepted.
-                var orderDateMatches = Regex.Matches(hu, @"<td class=""ttl"">(?:注文日|購入日)</td><td>：([^<]*?)(?:\s|</td>)");
+                var orderDateMatches = Regex.Matches(pageHtml, @"<td class=""ttl"">(?:注文日|購入日)</td><td>：([^<]*?)(?:\s|</td>)");
                 foreach (Match match in orderDateMatches)
                 {
                     // Only dates that DateTime.TryParse accepts under the current culture are
@@ -78,7 +78,7 @@ namespace KaimonoToExcel
 
 
                 // 「もっと見る」ボタンをクリックするかどうかを確認
-                if (!hu.Contains("class=\"display-more\"") || !hu.Contains("もっと見る"))
+                if (!pageHtml.Contains("class=\"display-more\"") || !pageHtml.Contains("もっと見る"))
                 {
                     Console.WriteLine("「もっと見る」ボタンがありません。すべて読み込み完了");
                     return false;
@@ -88,7 +88,7 @@ namespace KaimonoToExcel
                 Console.WriteLine("「もっと見る」ボタンをクリックして続きを読み込みます");
                 // The script clicks the first label.display-more. If the selector finds nothing,
                 // the script throws inside the page and control still reaches the fixed wait.
-                await this.lg.ExecuteScriptAsync(@"
+                await this.webB.ExecuteScriptAsync(@"
             document.querySelector('label.display-more').click();
         ");
 
@@ -113,12 +113,12 @@ namespace KaimonoToExcel
         {
             // jy is set only when fw holds and ni is both visible and checked. Otherwise it keeps
             // its previous value.
-            if (this.fw && this.ni.Visible && this.ni.Checked)
+            if (this.fetchShippingEnabled && this.chk追跡.Visible && this.chk追跡.Checked)
             {
                 int indexItem = detailLink.IndexOf("itemId=");
                 if (indexItem == -1)
                 {
-                    this.jy = "";
+                    this.detailItemId = "";
                 }
                 else
                 {
@@ -136,69 +136,69 @@ namespace KaimonoToExcel
                         // If neither separator is found, indexOrder is -1, the length turns
                         // negative and Substring throws, so jy is cleared. For
                         // "itemId=ABC&orderId=…", this extracts "ABC".
-                        this.jy = detailLink.Substring(indexItem + "itemId=".Length, (indexOrder - indexItem - "itemId=".Length));
+                        this.detailItemId = detailLink.Substring(indexItem + "itemId=".Length, (indexOrder - indexItem - "itemId=".Length));
                     }
                     catch
                     {
-                        this.jy = "";
+                        this.detailItemId = "";
                     }
                 }
             }
 
             // When hb has not moved since the last read, the same row is being read again. The
             // path waits 3 seconds and uses x() instead of w() before pasting.
-            if (this.hb == this.jz)
+            if (this.currentRow == this.lastReadRow)
             {
                 await Task.Delay(3000);
-                this.mq.Text = "";
-                await this.x();
-                this.mq.Paste();
+                this.txtHtml.Text = "";
+                await this.CopyPageThreeTimesAsync();
+                this.txtHtml.Paste();
             }
             else
             {
-                this.mq.Text = "";
-                await this.w();
-                this.mq.Paste();
+                this.txtHtml.Text = "";
+                await this.CopyPageTextAsync();
+                this.txtHtml.Paste();
             }
 
 
             // Recording hb here is what lets the next call detect a repeat of the same row.
-            this.jz = this.hb;
-            string content = this.mq.Text;
+            this.lastReadRow = this.currentRow;
+            string content = this.txtHtml.Text;
             // キャンセル注文かどうかを判定
             // キャンセル注文の場合の処理
             if (content.Contains("この注文はキャンセルされました"))
             {
-                this.lh["単価", this.hb].Value = 0;
-                this.lh["小計", this.hb].Value = 0;
-                this.lh["支払方法", this.hb].Value = "キャンセル済み";
-                this.hb += 1;
-                this.A(null, (DataGridViewCellEventArgs)null);
+                this.dgv["単価", this.currentRow].Value = 0;
+                this.dgv["小計", this.currentRow].Value = 0;
+                this.dgv["支払方法", this.currentRow].Value = "キャンセル済み";
+                this.currentRow += 1;
+                this.ShowCurrentRow(null, (DataGridViewCellEventArgs)null);
             }
             else
             {
                 // 通常の注文の処理
                 var reader = new StringReader(content);
-                bd cg = new bd();
-                cg.A();
-                var unitCosts = new List<double>();
+                ParseState state = new ParseState();
+                state.Reset();
+                var shippingAmounts = new List<double>();
                 var chargeAmounts = new List<double>();
                 var pointAmounts = new List<double>();
                 var giftCardAmounts = new List<double>();
                 var discountAmounts = new List<double>();
                 double giftWrappingCost = -1;
                 double chargeAmount = -1;
-                double discountAmount = 0;
-                var targetPeyer = "";
-                var targetNumber = "";
-                double gifTSTCost = 0;
-                double targetPoint = 0;
-                double targetPoint2 = 0;
+                double shippingAmount = 0;
+                var paymentMethod = "";
+                var cardDigits = "";
+                double giftCardAmount = 0;
+                double amazonPoints = 0;
+                double partnerPoints = 0;
                 double couponDiscount = 0;
                 string orderId = "";
                 int index = -1;
-                int index2 = -1;
-                int index3 = -1;
+                int amazonPointIndex = -1;
+                int shoppingCardIndex = -1;
                 // Payment markers are only trusted when they appear after the order number
                 // heading, or after 注文の詳細 if the number heading is missing. If both are missing,
                 // the start is -1, and any marker found anywhere counts.
@@ -218,41 +218,41 @@ namespace KaimonoToExcel
                 }
 
                 index = content.IndexOf("Amazonギフト券・Amazonショッピングカードの金額");
-                index3 = content.IndexOf("Amazonショッピングカード");
+                shoppingCardIndex = content.IndexOf("Amazonショッピングカード");
                 // The card label is counted only when it sits between the heading and the gift
                 // card amount line, so a card name elsewhere on the page is ignored.
-                if (indexStartLine < index && indexStartLine < index3 && index3 < index)
+                if (indexStartLine < index && indexStartLine < shoppingCardIndex && shoppingCardIndex < index)
                 {
-                    targetPeyer = targetPeyer + "Amazonショッピングカード";
+                    paymentMethod = paymentMethod + "Amazonショッピングカード";
                 }
 
                 index = content.IndexOf("パートナーポイント：");
                 if (indexStartLine < index)
                 {
-                    if (targetPeyer != "")
+                    if (paymentMethod != "")
                     {
-                        targetPeyer = targetPeyer + ",";
+                        paymentMethod = paymentMethod + ",";
                     }
 
-                    targetPeyer = targetPeyer + "パートナーポイント";
+                    paymentMethod = paymentMethod + "パートナーポイント";
                 }
 
                 index = content.IndexOf("Amazonポイント:");
-                index2 = content.IndexOf("Amazonポイント：");
+                amazonPointIndex = content.IndexOf("Amazonポイント：");
                 // Both the half-width and the full-width colon forms are checked.
-                if (indexStartLine < index || indexStartLine < index2)
+                if (indexStartLine < index || indexStartLine < amazonPointIndex)
                 {
-                    if (targetPeyer != "")
+                    if (paymentMethod != "")
                     {
-                        targetPeyer = targetPeyer + ",";
+                        paymentMethod = paymentMethod + ",";
                     }
 
-                    targetPeyer = targetPeyer + "Amazonポイント";
+                    paymentMethod = paymentMethod + "Amazonポイント";
                 }
 
                 // basePoint keeps the first row of this order. Unit prices are later written to
                 // every row from basePoint up to the row hb settles on.
-                var basePoint = this.hb;
+                var firstRow = this.currentRow;
                 while (reader.Peek() >= 0)
                 {
                     Match numberMatch;
@@ -275,21 +275,21 @@ namespace KaimonoToExcel
                         {
                             // 注文番号を取得した際に、注文番号の一致する行数から1行前を基準行に設定
                             orderId = numberMatch.Groups[0].Value;
-                            int i = this.hb;
-                            for (; i < this.lh.Rows.Count; i++)
+                            int i = this.currentRow;
+                            for (; i < this.dgv.Rows.Count; i++)
                             {
                                 // A null 注文番号 cell would throw on ToString here.
-                                if (this.lh["注文番号", i].Value.ToString() != orderId)
+                                if (this.dgv["注文番号", i].Value.ToString() != orderId)
                                 {
-                                    this.hb = (i - 1);
+                                    this.currentRow = (i - 1);
                                     break;
                                 }
                             }
 
                             // If every remaining row matches, the last grid row becomes hb.
-                            if (i >= this.lh.Rows.Count)
+                            if (i >= this.dgv.Rows.Count)
                             {
-                                this.hb = (this.lh.Rows.Count - 1);
+                                this.currentRow = (this.dgv.Rows.Count - 1);
                             }
                         }
                         numberMatch = Regex.Match(line, "([0-9]+)年([0-9]+)月([0-9]+)日");
@@ -297,10 +297,10 @@ namespace KaimonoToExcel
                         {
                             // A Japanese-style date on the heading line is parsed, but the result
                             // is not stored.
-                            int yyyy1 = int.Parse(numberMatch.Groups[1].Value);
-                            int yy1 = int.Parse(numberMatch.Groups[2].Value);
-                            int dd1 = int.Parse(numberMatch.Groups[3].Value);
-                            DateTime orderDate = new DateTime(yyyy1, yy1, dd1);
+                            int year = int.Parse(numberMatch.Groups[1].Value);
+                            int month = int.Parse(numberMatch.Groups[2].Value);
+                            int day = int.Parse(numberMatch.Groups[3].Value);
+                            DateTime orderDate = new DateTime(year, month, day);
                         }
                     }
 
@@ -323,24 +323,24 @@ namespace KaimonoToExcel
 
                                 if (!(line.Trim() == "") && !line.StartsWith("￥"))
                                 {
-                                    int index5 = line.IndexOf("****");
-                                    if (index5 != -1)
+                                    int maskIndex = line.IndexOf("****");
+                                    if (maskIndex != -1)
                                     {
                                         try
                                         {
                                             // This takes the 4 characters that follow "****" plus
                                             // one separator. A short line makes Substring throw
                                             // and clears the digits.
-                                            targetNumber = line.Substring(index5 + 5, 4);
+                                            cardDigits = line.Substring(maskIndex + 5, 4);
                                         }
                                         catch
                                         {
-                                            targetNumber = "";
+                                            cardDigits = "";
                                         }
 
-                                        if (targetPeyer != "")
+                                        if (paymentMethod != "")
                                         {
-                                            targetPeyer = targetPeyer + ",";
+                                            paymentMethod = paymentMethod + ",";
                                         }
 
                                         try
@@ -349,7 +349,7 @@ namespace KaimonoToExcel
                                             // separator character. If the mask is at position 0,
                                             // the length is -1, Substring throws, and the name is
                                             // skipped.
-                                            targetPeyer = targetPeyer + "クレジットカード(" + line.Substring(0, index5 - 1) + ")";
+                                            paymentMethod = paymentMethod + "クレジットカード(" + line.Substring(0, maskIndex - 1) + ")";
                                         }
                                         catch
                                         {
@@ -366,19 +366,19 @@ namespace KaimonoToExcel
                                     // text. A "•" split gives the name before the first bullet and
                                     // the digits after the last one. A "下4桁 NNNN" form is the
                                     // other accepted layout.
-                                    if (targetPeyer == "")
+                                    if (paymentMethod == "")
                                     {
-                                        targetPeyer = b(line, 5);
-                                        var tiles = targetPeyer.Split('•');
-                                        if (tiles.Length >= 2)
+                                        paymentMethod = AmazonToHalfWidthWords(line, 5);
+                                        var parts = paymentMethod.Split('•');
+                                        if (parts.Length >= 2)
                                         {
-                                            targetPeyer = tiles[0];
-                                            targetNumber = tiles[tiles.Length - 1];
+                                            paymentMethod = parts[0];
+                                            cardDigits = parts[parts.Length - 1];
                                         }
-                                        else if ((numberMatch = Regex.Match(targetPeyer, "([^<]*)下4桁 ([0-9]+)")) != Match.Empty)
+                                        else if ((numberMatch = Regex.Match(paymentMethod, "([^<]*)下4桁 ([0-9]+)")) != Match.Empty)
                                         {
-                                            targetPeyer = this.aI(numberMatch.Groups[1].Value.Trim());
-                                            targetNumber = numberMatch.Groups[2].Value;
+                                            paymentMethod = this.AmazonNormalizeCardName(numberMatch.Groups[1].Value.Trim());
+                                            cardDigits = numberMatch.Groups[2].Value;
                                         }
                                     }
                                     else
@@ -386,22 +386,22 @@ namespace KaimonoToExcel
                                         // Methods already recorded from the page-level checks are
                                         // removed from this line so that they are not listed
                                         // twice.
-                                        if (targetPeyer.IndexOf("Amazonギフト券") >= 0)
+                                        if (paymentMethod.IndexOf("Amazonギフト券") >= 0)
                                         {
                                             line = line.Replace("Amazonギフト券", "");
                                         }
 
-                                        if (targetPeyer.IndexOf("Amazonショッピングカード") >= 0)
+                                        if (paymentMethod.IndexOf("Amazonショッピングカード") >= 0)
                                         {
                                             line = line.Replace("Amazonショッピングカード", "");
                                         }
 
-                                        if (targetPeyer.IndexOf("パートナーポイント") >= 0)
+                                        if (paymentMethod.IndexOf("パートナーポイント") >= 0)
                                         {
                                             line = line.Replace("パートナーポイント", "");
                                         }
 
-                                        if (targetPeyer.IndexOf("Amazonポイント") >= 0)
+                                        if (paymentMethod.IndexOf("Amazonポイント") >= 0)
                                         {
                                             line = line.Replace("Amazonポイント", "");
                                         }
@@ -409,26 +409,26 @@ namespace KaimonoToExcel
                                         // After removals, leftover double commas are collapsed to
                                         // one, and a separator is added only when something follows.
                                         line = line.Replace(",,", ",");
-                                        if (targetPeyer != "" && line != "" && !targetPeyer.EndsWith(","))
+                                        if (paymentMethod != "" && line != "" && !paymentMethod.EndsWith(","))
                                         {
-                                            targetPeyer = targetPeyer + ",";
+                                            paymentMethod = paymentMethod + ",";
                                         }
 
-                                        var value = b(line, 5);
-                                        var tiles2 = value.Split('•');
-                                        if (tiles2.Length >= 2)
+                                        var paymentText = AmazonToHalfWidthWords(line, 5);
+                                        var paymentTextParts = paymentText.Split('•');
+                                        if (paymentTextParts.Length >= 2)
                                         {
-                                            targetPeyer = targetPeyer + tiles2[0];
-                                            targetNumber = tiles2[tiles2.Length - 1];
+                                            paymentMethod = paymentMethod + paymentTextParts[0];
+                                            cardDigits = paymentTextParts[paymentTextParts.Length - 1];
                                         }
-                                        else if ((numberMatch = Regex.Match(value, "([^<]*)下4桁 ([0-9]+)")) != Match.Empty)
+                                        else if ((numberMatch = Regex.Match(paymentText, "([^<]*)下4桁 ([0-9]+)")) != Match.Empty)
                                         {
-                                            targetPeyer = targetPeyer + this.aI(numberMatch.Groups[1].Value.Trim());
-                                            targetNumber = numberMatch.Groups[2].Value;
+                                            paymentMethod = paymentMethod + this.AmazonNormalizeCardName(numberMatch.Groups[1].Value.Trim());
+                                            cardDigits = numberMatch.Groups[2].Value;
                                         }
                                         else
                                         {
-                                            targetPeyer = targetPeyer + value;
+                                            paymentMethod = paymentMethod + paymentText;
                                         }
                                     }
                                 }
@@ -441,7 +441,7 @@ namespace KaimonoToExcel
                             {
                                 if ((numberMatch = Regex.Match(line.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
                                 {
-                                    discountAmount = Convert.ToDouble(numberMatch.Groups[1].Value);
+                                    shippingAmount = Convert.ToDouble(numberMatch.Groups[1].Value);
                                     break;
                                 }
 
@@ -470,13 +470,13 @@ namespace KaimonoToExcel
                             }
                         }
 
-                        if (0 <= targetPeyer.IndexOf("") && line.IndexOf("パートナーポイント: ") >= 0 || line.IndexOf("パートナーポイント:") >= 0 || line.IndexOf("パートナーポイント：") >= 0)
+                        if (0 <= paymentMethod.IndexOf("") && line.IndexOf("パートナーポイント: ") >= 0 || line.IndexOf("パートナーポイント:") >= 0 || line.IndexOf("パートナーポイント：") >= 0)
                         {
                             for (int i5 = 0; i5 < 5; i5++)
                             {
                                 if ((numberMatch = Regex.Match(line.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
                                 {
-                                    targetPoint2 = Convert.ToDouble(numberMatch.Groups[1].Value);
+                                    partnerPoints = Convert.ToDouble(numberMatch.Groups[1].Value);
                                     break;
                                 }
 
@@ -484,13 +484,13 @@ namespace KaimonoToExcel
                             }
                         }
 
-                        if (0 <= targetPeyer.IndexOf("") && line.IndexOf("Amazonポイント: ") >= 0 || line.IndexOf("Amazonポイント:") >= 0 || line.IndexOf("Amazonポイント：") >= 0)
+                        if (0 <= paymentMethod.IndexOf("") && line.IndexOf("Amazonポイント: ") >= 0 || line.IndexOf("Amazonポイント:") >= 0 || line.IndexOf("Amazonポイント：") >= 0)
                         {
                             for (int i6 = 0; i6 < 5; i6++)
                             {
                                 if ((numberMatch = Regex.Match(line.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
                                 {
-                                    targetPoint = Convert.ToDouble(numberMatch.Groups[1].Value);
+                                    amazonPoints = Convert.ToDouble(numberMatch.Groups[1].Value);
                                     break;
                                 }
 
@@ -504,7 +504,7 @@ namespace KaimonoToExcel
                             {
                                 if ((numberMatch = Regex.Match(line.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
                                 {
-                                    gifTSTCost = Convert.ToDouble(numberMatch.Groups[1].Value);
+                                    giftCardAmount = Convert.ToDouble(numberMatch.Groups[1].Value);
                                     break;
                                 }
 
@@ -514,7 +514,7 @@ namespace KaimonoToExcel
 
                         // The coupon discount is read only when the row has no 割引 value yet. A
                         // value set earlier, for example a sale discount, is not overwritten.
-                        if (this.lh["割引", this.hb].Value == null)
+                        if (this.dgv["割引", this.currentRow].Value == null)
                         {
                             if (line.IndexOf("割引：") >= 0 || line.IndexOf("割引:") >= 0)
                             {
@@ -539,15 +539,15 @@ namespace KaimonoToExcel
                             // are searched only after the totals block.
                             reader = new StringReader(reader.ReadToEnd());
 
-                            for (int ii = basePoint; ii <= this.hb; ii++)
+                            for (int row = firstRow; row <= this.currentRow; row++)
                             {
                                 double unitCost = -1;
-                                int j = 0;
+                                int scannedLines = 0;
                                 // For each row, the last yen amount seen before a 再度購入 or 商品を表示
                                 // line becomes its unit price. A gift wrapping amount is added to
                                 // that price and noted in the payment text. The 10000-line cap
                                 // bounds the scan.
-                                while (j < 10000)
+                                while (scannedLines < 10000)
                                 {
                                     if (line == null)
                                     {
@@ -560,7 +560,7 @@ namespace KaimonoToExcel
                                         {
                                             var cost = Convert.ToDouble(numberMatch.Groups[1].Value);
                                             unitCost += cost;
-                                            targetPeyer = "ラッピング" + cost.ToString() + "円含む / " + targetPeyer;
+                                            paymentMethod = "ラッピング" + cost.ToString() + "円含む / " + paymentMethod;
                                         }
                                         else
                                         {
@@ -574,7 +574,7 @@ namespace KaimonoToExcel
                                         // and the search continues for this row.
                                         if (unitCost != -1)
                                         {
-                                            this.lh["単価", ii].Value = unitCost;
+                                            this.dgv["単価", row].Value = unitCost;
                                             break;
                                         }
                                     }
@@ -585,92 +585,92 @@ namespace KaimonoToExcel
                                         break;
                                     }
 
-                                    j++;
+                                    scannedLines++;
                                 }
                             }
 
-                            this.lh["配送料_手数料", this.hb].Value = discountAmount;
-                            unitCosts.Add(discountAmount);
+                            this.dgv["配送料_手数料", this.currentRow].Value = shippingAmount;
+                            shippingAmounts.Add(shippingAmount);
                             // giftWrappingCost starts at -1 and is not assigned above, so this
                             // block does not run.
                             if (0d < giftWrappingCost)
                             {
-                                this.lh.Columns["ギフトラッピング"].Visible = true;
-                                this.lh["ギフトラッピング", this.hb].Value = giftWrappingCost;
+                                this.dgv.Columns["ギフトラッピング"].Visible = true;
+                                this.dgv["ギフトラッピング", this.currentRow].Value = giftWrappingCost;
                             }
 
                             // Both point kinds are summed into one cell. Zero or negative values
                             // leave the cell untouched.
-                            if (0d < targetPoint || 0d < targetPoint2)
+                            if (0d < amazonPoints || 0d < partnerPoints)
                             {
-                                var sumPoints = targetPoint + targetPoint2;
-                                this.lh["利用ポイント", this.hb].Value = sumPoints;
+                                var sumPoints = amazonPoints + partnerPoints;
+                                this.dgv["利用ポイント", this.currentRow].Value = sumPoints;
                                 pointAmounts.Add(sumPoints);
                             }
 
-                            if (0d < gifTSTCost)
+                            if (0d < giftCardAmount)
                             {
-                                this.lh["ギフト券", this.hb].Value = gifTSTCost;
-                                giftCardAmounts.Add(gifTSTCost);
+                                this.dgv["ギフト券", this.currentRow].Value = giftCardAmount;
+                                giftCardAmounts.Add(giftCardAmount);
                             }
 
                             if (0d < couponDiscount)
                             {
-                                this.lh["割引", this.hb].Value = couponDiscount;
+                                this.dgv["割引", this.currentRow].Value = couponDiscount;
                                 // A subscription order always labels the discount 定期便. Otherwise
                                 // an existing セール label is kept, and anything else becomes クーポン.
                                 if (isTeikiBinFlag)
                                 {
-                                    this.lh["割引種類", this.hb].Value = "定期便";
+                                    this.dgv["割引種類", this.currentRow].Value = "定期便";
                                 }
-                                else if (Convert.ToString(this.lh["割引種類", this.hb].Value) != "セール")
+                                else if (Convert.ToString(this.dgv["割引種類", this.currentRow].Value) != "セール")
                                 {
-                                    this.lh["割引種類", this.hb].Value = "クーポン";
+                                    this.dgv["割引種類", this.currentRow].Value = "クーポン";
                                 }
 
                                 discountAmounts.Add(couponDiscount);
                             }
 
-                            this.lh["請求金額", this.hb].Value = chargeAmount;
+                            this.dgv["請求金額", this.currentRow].Value = chargeAmount;
                             chargeAmounts.Add(chargeAmount);
-                            this.lh["カード番号の一部", this.hb].Value = targetNumber;
+                            this.dgv["カード番号の一部", this.currentRow].Value = cardDigits;
                             // A trailing separator left by the joins above is removed before the
                             // payment text is stored.
-                            if (targetPeyer.EndsWith(","))
+                            if (paymentMethod.EndsWith(","))
                             {
                                 try
                                 {
-                                    targetPeyer = targetPeyer.Substring(0, targetPeyer.Length - 1);
+                                    paymentMethod = paymentMethod.Substring(0, paymentMethod.Length - 1);
                                 }
                                 catch
                                 {
                                 }
                             }
 
-                            this.lh["支払方法", this.hb].Value = targetPeyer;
-                            this.lh["領収証URL", this.hb].Value = "https://www.amazon.co.jp/gp/css/summary/print.html/ref=oh_aui_ajax_invoice?ie=UTF8&orderID=" + orderId;
-                            this.lz.Text = (Convert.ToDouble(this.lz.Text) + chargeAmounts[0]).ToString("N0");
-                            if (0 < unitCosts.Count)
+                            this.dgv["支払方法", this.currentRow].Value = paymentMethod;
+                            this.dgv["領収証URL", this.currentRow].Value = "https://www.amazon.co.jp/gp/css/summary/print.html/ref=oh_aui_ajax_invoice?ie=UTF8&orderID=" + orderId;
+                            this.num請求金額.Text = (Convert.ToDouble(this.num請求金額.Text) + chargeAmounts[0]).ToString("N0");
+                            if (0 < shippingAmounts.Count)
                             {
-                                this.ma.Text = (Convert.ToDouble(this.ma.Text) + unitCosts[unitCosts.Count - 1]).ToString("N0");
+                                this.num配送料_手数料.Text = (Convert.ToDouble(this.num配送料_手数料.Text) + shippingAmounts[shippingAmounts.Count - 1]).ToString("N0");
                             }
 
                             if (0 < pointAmounts.Count)
                             {
-                                this.ly.Text = (Convert.ToDouble(this.ly.Text) + pointAmounts[pointAmounts.Count - 1]).ToString("N0");
+                                this.num利用ポイント.Text = (Convert.ToDouble(this.num利用ポイント.Text) + pointAmounts[pointAmounts.Count - 1]).ToString("N0");
                             }
 
                             if (0 < giftCardAmounts.Count)
                             {
-                                this.mk.Text = (Convert.ToDouble(this.mk.Text) + giftCardAmounts[giftCardAmounts.Count - 1]).ToString("N0");
+                                this.numギフト券.Text = (Convert.ToDouble(this.numギフト券.Text) + giftCardAmounts[giftCardAmounts.Count - 1]).ToString("N0");
                             }
 
                             if (0 < discountAmounts.Count)
                             {
-                                this.mb.Text = (Convert.ToDouble(this.mb.Text) + discountAmounts[discountAmounts.Count - 1]).ToString("N0");
+                                this.num割引.Text = (Convert.ToDouble(this.num割引.Text) + discountAmounts[discountAmounts.Count - 1]).ToString("N0");
                             }
 
-                            this.hb = (this.hb + 1);
+                            this.currentRow = (this.currentRow + 1);
                             break;
                         }
                     }
@@ -681,15 +681,15 @@ namespace KaimonoToExcel
                 if (chargeAmount == -1)
                 {
                     // 詳細情報取得失敗の場合の処理
-                    this.lh["支払方法", this.hb].Value = "詳細取得失敗";
-                    this.hb = this.hb + 1;
-                    this.A(null, (DataGridViewCellEventArgs)null);
+                    this.dgv["支払方法", this.currentRow].Value = "詳細取得失敗";
+                    this.currentRow = this.currentRow + 1;
+                    this.ShowCurrentRow(null, (DataGridViewCellEventArgs)null);
                 }
                 else
                 {
                     // aE runs only for orders that were parsed successfully.
-                    this.aE(detailLink);
-                    this.A(null, (DataGridViewCellEventArgs)null);
+                    this.AmazonKeepItemUrl(detailLink);
+                    this.ShowCurrentRow(null, (DataGridViewCellEventArgs)null);
                 }
             }
         }
@@ -783,52 +783,52 @@ namespace KaimonoToExcel
                 }}
             }})();
             ", HttpUtility.UrlEncode(receiptLink));
-            await this.lg.ExecuteScriptAsync(script);
+            await this.webB.ExecuteScriptAsync(script);
 
-            if (this.fw && this.ni.Visible && this.ni.Checked)
+            if (this.fetchShippingEnabled && this.chk追跡.Visible && this.chk追跡.Checked)
             {
-                int index = receiptLink.IndexOf("itemId=");
-                if (index == -1)
+                int itemIdStart = receiptLink.IndexOf("itemId=");
+                if (itemIdStart == -1)
                 {
-                    this.jy = "";
+                    this.detailItemId = "";
                 }
                 else
                 {
                     // まず&amp;orderId=を探して、なければ&orderId=を探す
-                    int index3 = receiptLink.IndexOf("&amp;orderId=", index + 7);
-                    if (index3 == -1)
+                    int itemIdEnd = receiptLink.IndexOf("&amp;orderId=", itemIdStart + 7);
+                    if (itemIdEnd == -1)
                     {
-                        index3 = receiptLink.IndexOf("&orderId=", index + 7);
+                        itemIdEnd = receiptLink.IndexOf("&orderId=", itemIdStart + 7);
                     }
 
                     try
                     {
-                        this.jy = receiptLink.Substring(index + "itemId=".Length, index3 - index - "itemId=".Length);
+                        this.detailItemId = receiptLink.Substring(itemIdStart + "itemId=".Length, itemIdEnd - itemIdStart - "itemId=".Length);
                     }
                     catch
                     {
-                        this.jy = "";
+                        this.detailItemId = "";
                     }
                 }
             }
 
             // This uses the same repeat-row check as ReadOrderDetailsAsync. jz is updated
             // afterward, but this method never moves hb.
-            if (this.hb == this.jz)
+            if (this.currentRow == this.lastReadRow)
             {
                 await Task.Delay(3000);
-                this.mq.Text = "";
-                await this.x();
-                this.mq.Paste();
+                this.txtHtml.Text = "";
+                await this.CopyPageThreeTimesAsync();
+                this.txtHtml.Paste();
             }
             else
             {
-                this.mq.Text = "";
-                await this.w();
-                this.mq.Paste();
+                this.txtHtml.Text = "";
+                await this.CopyPageTextAsync();
+                this.txtHtml.Paste();
             }
 
-            this.jz = this.hb;
+            this.lastReadRow = this.currentRow;
         }
         #endregion
     }

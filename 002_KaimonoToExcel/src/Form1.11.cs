@@ -36,11 +36,11 @@ namespace KaimonoToExcel
         private async Task ReadOrderDetailsAsync(string url)
         {
             string
-                s1 = "";
+                itemName = "";
 
             int
-                n1 = 0,
-                n2 = 0;
+                itemIdPosition = 0,
+                orderIdPosition = 0;
 
             // ************************************
             // Amazonで、自分のアカウントを押して、注文履歴を押す。
@@ -52,22 +52,22 @@ namespace KaimonoToExcel
                 // Takes the text between "itemId=" and "&orderId=", accepting either the
                 // HTML-escaped or the plain ampersand. If orderId is missing, n2 is -1, Substring
                 // throws, and the id is cleared.
-                n1 = url.IndexOf("itemId=");
-                if (n1 == -1)
+                itemIdPosition = url.IndexOf("itemId=");
+                if (itemIdPosition == -1)
                 {
                     topLinkItemId = "";
                 }
                 else
                 {
-                    n2 = url.IndexOf("&amp;orderId=", n1 + 7);
-                    if (n2 == -1)
+                    orderIdPosition = url.IndexOf("&amp;orderId=", itemIdPosition + 7);
+                    if (orderIdPosition == -1)
                     {
-                        n2 = url.IndexOf("&orderId=", n1 + 7);
+                        orderIdPosition = url.IndexOf("&orderId=", itemIdPosition + 7);
                     }
 
                     try
                     {
-                        topLinkItemId = url.Substring(n1 + "itemId=".Length, n2 - n1 - "itemId=".Length);
+                        topLinkItemId = url.Substring(itemIdPosition + "itemId=".Length, orderIdPosition - itemIdPosition - "itemId=".Length);
                     }
                     catch
                     {
@@ -95,24 +95,24 @@ namespace KaimonoToExcel
             textBox1.Paste();
 
 
-            string s;
-            s = this.textBox1.Text;
+            string text;
+            text = this.textBox1.Text;
 
 
 
             StringReader sr;
-            sr = new StringReader(s);
+            sr = new StringReader(text);
 
 
             // Resets the shared page state before parsing.
             new OrderPageInfo().Initialize();
 
-            DateTime dt3;
-            dt3 = DateTime.Now;
+            DateTime orderDate;
+            orderDate = DateTime.Now;
 
 
-            List<double> prc_list;
-            prc_list = new List<double>();
+            List<double> billedList;
+            billedList = new List<double>();
 
             List<double> fee_list;
             fee_list = new List<double>();
@@ -131,11 +131,11 @@ namespace KaimonoToExcel
             double product_price;
             product_price = -1;
 
-            double num;
-            num = -1;
+            double itemQuantity;
+            itemQuantity = -1;
 
-            double GiftCardNum;
-            GiftCardNum = -1;
+            double imageQuantity;
+            imageQuantity = -1;
 
             double unit_product_price;
             unit_product_price = -1;
@@ -143,64 +143,64 @@ namespace KaimonoToExcel
             double product_price_sum0;
             product_price_sum0 = -1;
 
-            double getDigitPrice;
-            getDigitPrice = -1;
+            double billedAmount;
+            billedAmount = -1;
 
-            double subtotal;
-            subtotal = 0;
+            double shippingFee;
+            shippingFee = 0;
 
 
             string tender;
             tender = "";
 
-            string getCardCode;
-            getCardCode = "";
+            string cardLastDigits;
+            cardLastDigits = "";
 
             double dDiscount;
             dDiscount = 0;
-            double dPoint1;
-            dPoint1 = 0;
-            double dPoint2;
-            dPoint2 = 0;
-            double dPoint3;
-            dPoint3 = 0;
+            double giftCardAmount;
+            giftCardAmount = 0;
+            double partnerPoints;
+            partnerPoints = 0;
+            double amazonPoints;
+            amazonPoints = 0;
 
-            string s3;
-            s3 = "";
+            string orderNumber;
+            orderNumber = "";
 
 
             int nSeq;
             nSeq = 0;
             int nLine;
             nLine = 0;
-            int n0_1;
-            n0_1 = -1;
-            int n0_2;
-            n0_2 = -1;
+            int markerPosition;
+            markerPosition = -1;
+            int fullWidthPointPosition;
+            fullWidthPointPosition = -1;
             int nHaitaSonota;
             nHaitaSonota = -1;
             int nCrpnIkari;
             // Markers are counted only when they appear after the first "注文番号". This ignores
             // matches in page headers or menus above the order.
-            nCrpnIkari = s.IndexOf("注文番号");
+            nCrpnIkari = text.IndexOf("注文番号");
 
             // 定期おトク便
             bool bTeiki;
             bTeiki = false;
-            n0_1 = s.IndexOf("定期おトク便を表示する");
-            if (n0_1 > nCrpnIkari)
+            markerPosition = text.IndexOf("定期おトク便を表示する");
+            if (markerPosition > nCrpnIkari)
             {
                 bTeiki = true;
             }
 
             // ギフト券・ショッピングカード
-            n0_1 = s.IndexOf("Amazonギフト券・Amazonショッピングカードの金額");
+            markerPosition = text.IndexOf("Amazonギフト券・Amazonショッピングカードの金額");
             // A shopping card is reported only when its name appears after the order number and
             // before the combined balance label. Otherwise a gift card is assumed.
-            nHaitaSonota = s.IndexOf("Amazonショッピングカード");
-            if (n0_1 > nCrpnIkari)
+            nHaitaSonota = text.IndexOf("Amazonショッピングカード");
+            if (markerPosition > nCrpnIkari)
             {
-                if (nHaitaSonota > nCrpnIkari && n0_1 > nHaitaSonota)
+                if (nHaitaSonota > nCrpnIkari && markerPosition > nHaitaSonota)
                 {
                     tender += "Amazonショッピングカード";
                 }
@@ -211,8 +211,8 @@ namespace KaimonoToExcel
             }
 
             // パートナーポイント
-            n0_1 = s.IndexOf("パートナーポイント：");
-            if (n0_1 > nCrpnIkari)
+            markerPosition = text.IndexOf("パートナーポイント：");
+            if (markerPosition > nCrpnIkari)
             {
                 if (tender != "")
                 {
@@ -222,9 +222,9 @@ namespace KaimonoToExcel
             }
 
             // Amazonポイント
-            n0_1 = s.IndexOf("Amazonポイント:");
-            n0_2 = s.IndexOf("Amazonポイント：");
-            if (n0_1 > nCrpnIkari || n0_2 > nCrpnIkari)
+            markerPosition = text.IndexOf("Amazonポイント:");
+            fullWidthPointPosition = text.IndexOf("Amazonポイント：");
+            if (markerPosition > nCrpnIkari || fullWidthPointPosition > nCrpnIkari)
             {
                 if (tender != "")
                 {
@@ -245,10 +245,10 @@ namespace KaimonoToExcel
             {
                 Match m;
 
-                s = sr.ReadLine();
+                text = sr.ReadLine();
 
                 // おすすめ商品が出てきたら、そこが領収書の終わり
-                if (s == "おすすめ商品")
+                if (text == "おすすめ商品")
                 {
                     break;
                 }
@@ -257,26 +257,26 @@ namespace KaimonoToExcel
 
                 // The order number line also carries the order date. Rows for this order are found
                 // by walking down from currentRow while the order number stays the same.
-                if (s.IndexOf("注文 #") >= 0 || s.IndexOf("注文番号") >= 0)
+                if (text.IndexOf("注文 #") >= 0 || text.IndexOf("注文番号") >= 0)
                 {
 
-                    if ((m = Regex.Match(s, "([D0-9]{3}-[0-9]{7}-[0-9]{7})")) != Match.Empty)
+                    if ((m = Regex.Match(text, "([D0-9]{3}-[0-9]{7}-[0-9]{7})")) != Match.Empty)
                     {
-                        s3 = m.Groups[0].Value;
+                        orderNumber = m.Groups[0].Value;
 
-                        int rw;
+                        int scanRow;
                         // currentRow moves to the last row still holding this order number. If the
                         // grid ends first, it moves to the last grid row.
-                        for (rw = currentRow; rw < dataGridView1.Rows.Count; rw++)
+                        for (scanRow = currentRow; scanRow < dataGridView1.Rows.Count; scanRow++)
                         {
-                            if (dataGridView1["注文番号", rw].Value.ToString() != s3)
+                            if (dataGridView1["注文番号", scanRow].Value.ToString() != orderNumber)
                             {
                                 // 新規
-                                currentRow = rw - 1;
+                                currentRow = scanRow - 1;
                                 break;
                             }
                         }
-                        if (rw >= dataGridView1.Rows.Count)
+                        if (scanRow >= dataGridView1.Rows.Count)
                         {
                             currentRow = dataGridView1.Rows.Count - 1;
                         }
@@ -285,35 +285,35 @@ namespace KaimonoToExcel
 
                     // The date is written as year, month, day digits with kanji separators. An
                     // invalid combination such as month 13 makes new DateTime throw.
-                    if ((m = Regex.Match(s, "([0-9]+)年([0-9]+)月([0-9]+)日")) != Match.Empty)
+                    if ((m = Regex.Match(text, "([0-9]+)年([0-9]+)月([0-9]+)日")) != Match.Empty)
                     {
-                        int y1 = int.Parse(m.Groups[1].Value);
-                        int m1 = int.Parse(m.Groups[2].Value);
-                        int d1 = int.Parse(m.Groups[3].Value);
-                        dt3 = new DateTime(y1, m1, d1);
+                        int year = int.Parse(m.Groups[1].Value);
+                        int month = int.Parse(m.Groups[2].Value);
+                        int day = int.Parse(m.Groups[3].Value);
+                        orderDate = new DateTime(year, month, day);
                     }
                 }
 
                 // Every line before the order number is skipped, so page headers are never parsed
                 // as amounts.
-                if (s3 == "")
+                if (orderNumber == "")
                     continue;
 
 
-                if (s.IndexOf("支払い方法") >= 0)
+                if (text.IndexOf("支払い方法") >= 0)
                 {
                     // Reads up to 5 lines after the payment method heading. It stops at the
                     // receipt link, the gift balance option or the change link.
                     for (int i4 = 0; i4 < 5; i4++)
                     {
-                        s = sr.ReadLine();
-                        if (s.IndexOf("領収書/購入明細書") != -1 || s.IndexOf("Amazonギフト券残高を使用する") != -1 || s.IndexOf("変更") != -1)
+                        text = sr.ReadLine();
+                        if (text.IndexOf("領収書/購入明細書") != -1 || text.IndexOf("Amazonギフト券残高を使用する") != -1 || text.IndexOf("変更") != -1)
                             break;
-                        if (s.Trim() == "")
+                        if (text.Trim() == "")
                             continue;
 
                         // 「クレジットカード (VISA) 下4桁 5690」パターン
-                        int k4ketaIndex = s.IndexOf("****");
+                        int k4ketaIndex = text.IndexOf("****");
                         if (k4ketaIndex != -1)
                         {
                             // 「****」の5文字後から4桁取り出す
@@ -321,11 +321,11 @@ namespace KaimonoToExcel
                             {
                                 // Substring throws when fewer than 4 characters follow the mask,
                                 // so the card digits are left empty.
-                                getCardCode = s.Substring(k4ketaIndex + 5, 4);
+                                cardLastDigits = text.Substring(k4ketaIndex + 5, 4);
                             }
                             catch
                             {
-                                getCardCode = "";
+                                cardLastDigits = "";
                             }
 
                             if (tender != "")
@@ -336,7 +336,7 @@ namespace KaimonoToExcel
                             // 「クレジットカード (」から「****」の1文字前までを取り出す
                             try
                             {
-                                tender += "クレジットカード(" + s.Substring(0, k4ketaIndex - 1) + ")";
+                                tender += "クレジットカード(" + text.Substring(0, k4ketaIndex - 1) + ")";
                             }
                             catch
                             {
@@ -344,17 +344,17 @@ namespace KaimonoToExcel
                             }
 
                             // 次の行、決済方法名
-                            s = sr.ReadLine();
+                            text = sr.ReadLine();
                         }
 
                         // 後半、下4桁にあたるもので、かつ、「****」が含まれない場合…クレカ以外
                         if (tender == "")
                         {
-                            tender = GetSingleMatch(s, 5);
+                            tender = GetSingleMatch(text, 5);
                             if ((m = Regex.Match(tender, "([^<]*)下4桁 ([0-9]+)")) != Match.Empty)
                             {
                                 tender = ToHybridBracketString(m.Groups[1].Value.Trim());
-                                getCardCode = m.Groups[2].Value;
+                                cardLastDigits = m.Groups[2].Value;
                             }
                         }
                         else
@@ -363,42 +363,42 @@ namespace KaimonoToExcel
 
                             if (tender.IndexOf("Amazonギフト券") >= 0)
                             {
-                                s = s.Replace("Amazonギフト券", "");
+                                text = text.Replace("Amazonギフト券", "");
                             }
                             if (tender.IndexOf("Amazonショッピングカード") >= 0)
                             {
-                                s = s.Replace("Amazonショッピングカード", "");
+                                text = text.Replace("Amazonショッピングカード", "");
                             }
                             if (tender.IndexOf("パートナーポイント") >= 0)
                             {
-                                s = s.Replace("パートナーポイント", "");
+                                text = text.Replace("パートナーポイント", "");
                             }
                             if (tender.IndexOf("Amazonポイント") >= 0)
                             {
-                                s = s.Replace("Amazonポイント", "");
+                                text = text.Replace("Amazonポイント", "");
                             }
 
-                            s = s.Replace(",,", ",");
-                            s = s.Replace(",,", ",");
-                            s = s.Replace(",,", ",");
-                            if (tender != "" && s != "")
+                            text = text.Replace(",,", ",");
+                            text = text.Replace(",,", ",");
+                            text = text.Replace(",,", ",");
+                            if (tender != "" && text != "")
                             {
                                 tender += ",";
                             }
 
 
                             string NonSind;
-                            NonSind = s;
-                            string s2;
-                            s2 = GetSingleMatch(NonSind, 5);
+                            NonSind = text;
+                            string paymentText;
+                            paymentText = GetSingleMatch(NonSind, 5);
 
-                            if ((m = Regex.Match(s2, "([^<]*)下4桁 ([0-9]+)")) != Match.Empty)
+                            if ((m = Regex.Match(paymentText, "([^<]*)下4桁 ([0-9]+)")) != Match.Empty)
                             {
                                 tender += ToHybridBracketString(m.Groups[1].Value.Trim());
-                                getCardCode = m.Groups[2].Value;
+                                cardLastDigits = m.Groups[2].Value;
                                 continue;
                             }
-                            tender += s2;
+                            tender += paymentText;
                         }
 
                     }
@@ -409,11 +409,11 @@ namespace KaimonoToExcel
 
                 // The amount can sit on the heading line or on one of the next few lines, so up to
                 // 5 lines are tried. Spaces are stripped first so that "￥ 1,234" still matches.
-                if (s.IndexOf("商品の小計：") >= 0 || s.IndexOf("商品の小計:") >= 0)
+                if (text.IndexOf("商品の小計：") >= 0 || text.IndexOf("商品の小計:") >= 0)
                 {
                     for (int i4 = 0; i4 < 5; i4++)
                     {
-                        if ((m = Regex.Match(s.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
+                        if ((m = Regex.Match(text.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
                         {
                             product_price_sum0 = Convert.ToDouble(m.Groups[1].Value);
                             unit_product_price = Convert.ToDouble(m.Groups[1].Value);
@@ -427,81 +427,81 @@ namespace KaimonoToExcel
                                 break;
                             }
                         }
-                        s = sr.ReadLine();
+                        text = sr.ReadLine();
                     }
                 }
 
 
 
-                if (s.IndexOf("配送料・手数料：") >= 0 || s.IndexOf("配送料・手数料:") >= 0)
+                if (text.IndexOf("配送料・手数料：") >= 0 || text.IndexOf("配送料・手数料:") >= 0)
                 {
                     for (int i4 = 0; i4 < 5; i4++)
                     {
-                        if ((m = Regex.Match(s.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
+                        if ((m = Regex.Match(text.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
                         {
-                            subtotal = Convert.ToDouble(m.Groups[1].Value);
+                            shippingFee = Convert.ToDouble(m.Groups[1].Value);
                             break;
                         }
-                        s = sr.ReadLine();
+                        text = sr.ReadLine();
                     }
                 }
 
 
                 // 申し込み合計
-                if (s.IndexOf("ご請求額：") >= 0 || s.IndexOf("ご請求額:") >= 0)
+                if (text.IndexOf("ご請求額：") >= 0 || text.IndexOf("ご請求額:") >= 0)
                 {
                     for (int i4 = 0; i4 < 5; i4++)
                     {
-                        if ((m = Regex.Match(s.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
+                        if ((m = Regex.Match(text.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
                         {
-                            getDigitPrice = Convert.ToDouble(m.Groups[1].Value);
+                            billedAmount = Convert.ToDouble(m.Groups[1].Value);
                             break;
                         }
-                        s = sr.ReadLine();
+                        text = sr.ReadLine();
                     }
                 }
 
 
                 //割引-パートナーポイント
-                if (tender.IndexOf("") >= 0 && s.IndexOf("パートナーポイント: ") >= 0 || s.IndexOf("パートナーポイント:") >= 0 || s.IndexOf("パートナーポイント：") >= 0)
+                if (tender.IndexOf("") >= 0 && text.IndexOf("パートナーポイント: ") >= 0 || text.IndexOf("パートナーポイント:") >= 0 || text.IndexOf("パートナーポイント：") >= 0)
                 {
                     for (int i4 = 0; i4 < 5; i4++)
                     {
-                        if ((m = Regex.Match(s.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
+                        if ((m = Regex.Match(text.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
                         {
-                            dPoint2 = Convert.ToDouble(m.Groups[1].Value);
+                            partnerPoints = Convert.ToDouble(m.Groups[1].Value);
                             break;
                         }
-                        s = sr.ReadLine();
+                        text = sr.ReadLine();
                     }
                 }
 
                 //割引-Amazonポイント
-                if (tender.IndexOf("") >= 0 && s.IndexOf("Amazonポイント: ") >= 0 || (s.IndexOf("Amazonポイント:") >= 0 || s.IndexOf("Amazonポイント：") >= 0))
+                if (tender.IndexOf("") >= 0 && text.IndexOf("Amazonポイント: ") >= 0 || (text.IndexOf("Amazonポイント:") >= 0 || text.IndexOf("Amazonポイント：") >= 0))
                 {
                     for (int i4 = 0; i4 < 5; i4++)
                     {
-                        if ((m = Regex.Match(s.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
+                        if ((m = Regex.Match(text.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
                         {
-                            dPoint3 = Convert.ToDouble(m.Groups[1].Value);
+                            amazonPoints = Convert.ToDouble(m.Groups[1].Value);
                             break;
                         }
-                        s = sr.ReadLine();
+                        text = sr.ReadLine();
                     }
                 }
 
 
                 //割引-ギフト券
-                if (s.IndexOf("Amazonギフト券・Amazonショッピングカードの金額：") >= 0 || s.IndexOf("Amazonギフト券・Amazonショッピングカードの金額:") >= 0)
+                if (text.IndexOf("Amazonギフト券・Amazonショッピングカードの金額：") >= 0 || text.IndexOf("Amazonギフト券・Amazonショッピングカードの金額:") >= 0)
                 {
                     for (int i4 = 0; i4 < 5; i4++)
                     {
-                        if ((m = Regex.Match(s.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
+                        if ((m = Regex.Match(text.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
                         {
-                            dPoint1 = Convert.ToDouble(m.Groups[1].Value);
+                            giftCardAmount = Convert.ToDouble(m.Groups[1].Value);
                             break;
                         }
-                        s = sr.ReadLine();
+                        text = sr.ReadLine();
                     }
                 }
 
@@ -509,16 +509,16 @@ namespace KaimonoToExcel
                 //割引-クーポン
                 if (dataGridView1["割引", currentRow].Value == null)
                 {
-                    if (s.IndexOf("割引：") >= 0 || s.IndexOf("割引:") >= 0)
+                    if (text.IndexOf("割引：") >= 0 || text.IndexOf("割引:") >= 0)
                     {
                         for (int i4 = 0; i4 < 5; i4++)
                         {
-                            if ((m = Regex.Match(s.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
+                            if ((m = Regex.Match(text.Replace(" ", ""), "￥([,0-9]+)")) != Match.Empty)
                             {
                                 dDiscount = Convert.ToDouble(m.Groups[1].Value);
                                 break;
                             }
-                            s = sr.ReadLine();
+                            text = sr.ReadLine();
                         }
                     }
                 }
@@ -526,37 +526,37 @@ namespace KaimonoToExcel
 
                 // The billed amount is the last order-level figure. Once it has been read, the
                 // rest of the text holds the item list, so it is read in one go and handled below.
-                if (getDigitPrice != -1)
+                if (billedAmount != -1)
                 {
-                    string ss;
-                    ss = sr.ReadToEnd();
+                    string remainingText;
+                    remainingText = sr.ReadToEnd();
 
-                    StringReader sr1;
-                    sr1 = new StringReader(ss);
+                    StringReader labelReader;
+                    labelReader = new StringReader(remainingText);
 
-                    Hashtable ht;
-                    ht = new Hashtable();
+                    Hashtable labelQuantities;
+                    labelQuantities = new Hashtable();
 
                     // Gift card rows keep a quantity of 1 and skip the search for image quantity
                     // labels.
                     if (dataGridView1["商品名", currentRow].Value != null && ((string)dataGridView1["商品名", currentRow].Value).Contains("Amazonギフト"))
                     {
-                        GiftCardNum = 1;
+                        imageQuantity = 1;
                     }
 
 
-                    else if (GiftCardNum < 2 && dataGridView1["商品名", currentRow].Value != null)
+                    else if (imageQuantity < 2 && dataGridView1["商品名", currentRow].Value != null)
                     {
-                        string sm;
-                        sm = dataGridView1["商品名", currentRow].Value.ToString();
+                        string gridItemName;
+                        gridItemName = dataGridView1["商品名", currentRow].Value.ToString();
 
-                        if (sm.Contains("U2C-JE30BK"))
+                        if (gridItemName.Contains("U2C-JE30BK"))
                         {
-                            GiftCardNum = 1;
+                            imageQuantity = 1;
                         }
                         else
                         {
-                            GiftCardNum = 1;
+                            imageQuantity = 1;
                         }
 
                         // Looks for a line starting with the same 6 characters as the grid's item
@@ -565,13 +565,13 @@ namespace KaimonoToExcel
                         // "Cable3" followed by "Cable" gives a count of 3.
                         while (true)
                         {
-                            string s4;
-                            s4 = sr1.ReadLine();
-                            if (s4 == null)
+                            string candidateLine;
+                            candidateLine = labelReader.ReadLine();
+                            if (candidateLine == null)
                                 break;
                             // Both strings need at least 6 characters before Substring(0, 6),
                             // otherwise it would throw.
-                            if (s4.Length >= 6 && sm.Length >= 6 && s4.Substring(0, 6) == sm.Substring(0, 6))
+                            if (candidateLine.Length >= 6 && gridItemName.Length >= 6 && candidateLine.Substring(0, 6) == gridItemName.Substring(0, 6))
                             {
                                 // stack
                                 string prevLine;
@@ -580,7 +580,7 @@ namespace KaimonoToExcel
                                 matchedName = null;
 
                                 string nextLine;
-                                nextLine = s4;
+                                nextLine = candidateLine;
                                 string pattern;
                                 pattern = @"^(.+?)(\d+)$";
 
@@ -590,7 +590,7 @@ namespace KaimonoToExcel
                                     if (prevLine == null)
                                     {
                                         prevLine = nextLine;
-                                        nextLine = sr1.ReadLine();
+                                        nextLine = labelReader.ReadLine();
                                     }
 
                                     else
@@ -606,26 +606,26 @@ namespace KaimonoToExcel
                                             if (nextLine == baseName)
                                             {
                                                 matchedName = nextLine;
-                                                GiftCardNum = int.Parse(numMatch.Groups[2].Value);
+                                                imageQuantity = int.Parse(numMatch.Groups[2].Value);
                                                 // Hashtable.Add throws on a duplicate key, so the
                                                 // same name must appear with a label only once.
-                                                ht.Add(matchedName, GiftCardNum);
+                                                labelQuantities.Add(matchedName, imageQuantity);
                                                 break;
                                             }
                                         }
                                         prevLine = nextLine;
-                                        nextLine = sr1.ReadLine();
+                                        nextLine = labelReader.ReadLine();
                                     }
                                 }
                                 if (matchedName == null)
                                 {
-                                    GiftCardNum = 1;
+                                    imageQuantity = 1;
                                 }
                             }
 
                             // These markers end an item block, so the search stops at the first
                             // item.
-                            if (s4.Contains("再度購入") || s4.Contains("コンディション"))
+                            if (candidateLine.Contains("再度購入") || candidateLine.Contains("コンディション"))
                             {
                                 break;
                             }
@@ -634,29 +634,29 @@ namespace KaimonoToExcel
 
                     // The item pass reads the remaining text again from its start, because the
                     // search above used a separate reader.
-                    sr = new StringReader(ss);
+                    sr = new StringReader(remainingText);
 
-                    int zz;
-                    zz = startRow;
+                    int itemRow;
+                    itemRow = startRow;
 
                     bool continuationRow;
                     continuationRow = false;
 
                     while (true)
                     {
-                        s1 = "";
+                        itemName = "";
                         nLine = 0;
                         for (; nLine < 10000; nLine++)
                         {
                             // Stops at the first row whose order number differs from s3. This
                             // keeps item lines from spilling into the next order's rows.
-                            if (dataGridView1["注文番号", zz].Value.ToString() != s3)
+                            if (dataGridView1["注文番号", itemRow].Value.ToString() != orderNumber)
                             {
                                 break;
                             }
 
-                            s = HttpUtility.HtmlDecode(s);
-                            if (s == null)
+                            text = HttpUtility.HtmlDecode(text);
+                            if (text == null)
                             {
                                 break;
                             }
@@ -664,7 +664,7 @@ namespace KaimonoToExcel
                             // An empty item name marks a continuation row for the same order. Once
                             // continuation rows have started, the next named row ends the scan,
                             // because it belongs to another block.
-                            if (dataGridView1["商品名", zz].Value == null)
+                            if (dataGridView1["商品名", itemRow].Value == null)
                             {
                                 continuationRow = true;
                             }
@@ -680,7 +680,7 @@ namespace KaimonoToExcel
 
 
 
-                            if (s.Contains("ご請求額：") || s.Contains("再度購入") || s.Contains("コンディション"))
+                            if (text.Contains("ご請求額：") || text.Contains("再度購入") || text.Contains("コンディション"))
                             {
                                 string lineBefore;
                                 lineBefore = "";
@@ -688,7 +688,7 @@ namespace KaimonoToExcel
                                 lastLine = "";
 
 
-                                GiftCardNum = -1;
+                                imageQuantity = -1;
 
                                 // Keeps the two lines before the seller line. The line just before
                                 // "販売:" is the item name. The one before that, if it is an
@@ -696,19 +696,19 @@ namespace KaimonoToExcel
                                 for (int i = 0; i < 10; i++)
                                 {
                                     lineBefore = lastLine;
-                                    lastLine = s;
-                                    s = sr.ReadLine();
-                                    if (s == null)
+                                    lastLine = text;
+                                    text = sr.ReadLine();
+                                    if (text == null)
                                     {
                                         break;
                                     }
-                                    if (s.Contains("販売:"))
+                                    if (text.Contains("販売:"))
                                     {
                                         // Removes half-width spaces, tabs and full-width spaces so
                                         // the name matches the compact form used in the grid.
-                                        s1 = lastLine.Replace(" ", "").Replace("\t", "").Replace("　", "");
+                                        itemName = lastLine.Replace(" ", "").Replace("\t", "").Replace("　", "");
 
-                                        if (GiftCardNum >= 2)
+                                        if (imageQuantity >= 2)
                                         {
                                             break;
                                         }
@@ -720,29 +720,29 @@ namespace KaimonoToExcel
                                         {
                                             if (qty >= 2)
                                             {
-                                                GiftCardNum = qty;
+                                                imageQuantity = qty;
                                                 break;
                                             }
                                             else
                                             {
-                                                GiftCardNum = 1;
+                                                imageQuantity = 1;
                                                 break;
                                             }
                                         }
                                         else
                                         {
-                                            GiftCardNum = 1;
+                                            imageQuantity = 1;
                                             break;
                                         }
                                     }
                                 }
 
-                                if (dataGridView1["商品名", zz].Value == null || !((string)dataGridView1["商品名", zz].Value).Contains("Amazonギフト"))
+                                if (dataGridView1["商品名", itemRow].Value == null || !((string)dataGridView1["商品名", itemRow].Value).Contains("Amazonギフト"))
                                 {
-                                    dataGridView1["商品名", zz].Value = s1;
+                                    dataGridView1["商品名", itemRow].Value = itemName;
                                 }
 
-                                num = 1;
+                                itemQuantity = 1;
                                 product_price = -1;
 
                                 // Scans at most 20 lines after the item. The first yen amount is
@@ -750,14 +750,14 @@ namespace KaimonoToExcel
                                 // stops early at the next item's "コンディション" or "再度購入" marker.
                                 for (int i = 0; i < 20; i++)
                                 {
-                                    if (s == null || s.Contains("コンディション") || s.Contains("再度購入"))
+                                    if (text == null || text.Contains("コンディション") || text.Contains("再度購入"))
                                     {
                                         break;
                                     }
 
 
                                     // 単価
-                                    if ((m = Regex.Match(s, "￥([,0-9]+)")) != Match.Empty)
+                                    if ((m = Regex.Match(text, "￥([,0-9]+)")) != Match.Empty)
                                     {
                                         if (product_price == -1)
                                         {
@@ -771,12 +771,12 @@ namespace KaimonoToExcel
                                     }
 
                                     // 数量
-                                    if ((m = Regex.Match(s.Replace(" ", ""), "数量:([,0-9]+)")) != Match.Empty)
+                                    if ((m = Regex.Match(text.Replace(" ", ""), "数量:([,0-9]+)")) != Match.Empty)
                                     {
-                                        num = Convert.ToDouble(m.Groups[1].Value);
+                                        itemQuantity = Convert.ToDouble(m.Groups[1].Value);
                                     }
 
-                                    s = sr.ReadLine();
+                                    text = sr.ReadLine();
                                 }
 
                                 // With only one amount found, the unit price falls back to the
@@ -787,12 +787,12 @@ namespace KaimonoToExcel
 
                                 if (product_price != -1)
                                 {
-                                    dataGridView1["単価", zz].Value = product_price;
+                                    dataGridView1["単価", itemRow].Value = product_price;
                                     // GiftCardNum of -1 means no quantity came from the image
                                     // label, so the "数量:" value is used instead. For example,
                                     // price 1,200 with 数量:2 gives a subtotal of 2,400.
-                                    dataGridView1["数量", zz].Value = (GiftCardNum == -1) ? num : GiftCardNum;
-                                    dataGridView1["小計", zz].Value = product_price * ((GiftCardNum == -1) ? num : GiftCardNum);
+                                    dataGridView1["数量", itemRow].Value = (imageQuantity == -1) ? itemQuantity : imageQuantity;
+                                    dataGridView1["小計", itemRow].Value = product_price * ((imageQuantity == -1) ? itemQuantity : imageQuantity);
                                 }
                                 else
                                 {
@@ -801,19 +801,19 @@ namespace KaimonoToExcel
                                     // that the subtotal comes out at the same amount.
                                     if (product_price_sum0 >= 0)
                                     {
-                                        dataGridView1["単価", zz].Value = product_price_sum0;
+                                        dataGridView1["単価", itemRow].Value = product_price_sum0;
                                     }
-                                    unit_product_price = Convert.ToInt32(dataGridView1["単価", zz].Value);
-                                    product_price = Convert.ToInt32(dataGridView1["単価", zz].Value) / num;
-                                    dataGridView1["数量", zz].Value = (GiftCardNum == -1) ? num : GiftCardNum;
-                                    dataGridView1["小計", zz].Value = product_price * ((GiftCardNum == -1) ? num : GiftCardNum);
+                                    unit_product_price = Convert.ToInt32(dataGridView1["単価", itemRow].Value);
+                                    product_price = Convert.ToInt32(dataGridView1["単価", itemRow].Value) / itemQuantity;
+                                    dataGridView1["数量", itemRow].Value = (imageQuantity == -1) ? itemQuantity : imageQuantity;
+                                    dataGridView1["小計", itemRow].Value = product_price * ((imageQuantity == -1) ? itemQuantity : imageQuantity);
                                 }
 
                                 // Moves down only while the next row is an empty continuation row
                                 // of this order. Otherwise the item loop ends.
-                                if (continuationRow && dataGridView1.RowCount > zz + 1 && dataGridView1["商品名", zz + 1].Value == null)
+                                if (continuationRow && dataGridView1.RowCount > itemRow + 1 && dataGridView1["商品名", itemRow + 1].Value == null)
                                 {
-                                    zz++;
+                                    itemRow++;
                                 }
                                 else
                                 {
@@ -824,14 +824,14 @@ namespace KaimonoToExcel
                             }
                             else
                             {
-                                s = sr.ReadLine();
+                                text = sr.ReadLine();
                             }
                         }
 
 
                         // Ends the outer loop once the row belongs to another order or no item
                         // name was found.
-                        if (dataGridView1["注文番号", zz].Value.ToString() != s3 || s1 == "")
+                        if (dataGridView1["注文番号", itemRow].Value.ToString() != orderNumber || itemName == "")
                         {
                             break;
                         }
@@ -839,70 +839,70 @@ namespace KaimonoToExcel
 
                         // Single-item order: the values go onto the existing row, and no new row
                         // is inserted.
-                        if (zz == currentRow)
+                        if (itemRow == currentRow)
                         {
-                            dataGridView1["単価", zz].Value = product_price;
-                            dataGridView1["数量", zz].Value = (GiftCardNum == -1) ? num : GiftCardNum;
-                            dataGridView1["小計", zz].Value = product_price * ((GiftCardNum == -1) ? num : GiftCardNum);
-                            GiftCardNum = -1;
+                            dataGridView1["単価", itemRow].Value = product_price;
+                            dataGridView1["数量", itemRow].Value = (imageQuantity == -1) ? itemQuantity : imageQuantity;
+                            dataGridView1["小計", itemRow].Value = product_price * ((imageQuantity == -1) ? itemQuantity : imageQuantity);
+                            imageQuantity = -1;
 
                             break;
                         }
 
-                        if (zz > currentRow)
+                        if (itemRow > currentRow)
                         {
                             nSeq++;
 
                             // For each extra item a row is inserted, numbered from the first row's
                             // No plus "-1", "-2" and so on. The order number and date are copied
                             // onto it.
-                            dataGridView1.Rows.Insert(zz, 1);
+                            dataGridView1.Rows.Insert(itemRow, 1);
                             string rowNo = dataGridView1["No", currentRow].Value.ToString() + "-" + nSeq.ToString();
-                            dataGridView1["No", zz].Value = rowNo;
-                            dataGridView1["注文番号", zz].Value = s3;
-                            dataGridView1["注文日", zz].Value = dt3;
-                            if (dataGridView1["商品名", zz].Value == null || !((string)dataGridView1["商品名", zz].Value).Contains("Amazonギフト"))
+                            dataGridView1["No", itemRow].Value = rowNo;
+                            dataGridView1["注文番号", itemRow].Value = orderNumber;
+                            dataGridView1["注文日", itemRow].Value = orderDate;
+                            if (dataGridView1["商品名", itemRow].Value == null || !((string)dataGridView1["商品名", itemRow].Value).Contains("Amazonギフト"))
                             {
-                                dataGridView1["商品名", zz].Value = s1;
+                                dataGridView1["商品名", itemRow].Value = itemName;
                             }
 
 
 
                             // Quantities above 1 are taken from the name-to-count table built
                             // earlier. Items not in the table count as 1.
-                            if (GiftCardNum > 1)
+                            if (imageQuantity > 1)
                             {
-                                if (ht[dataGridView1["商品名", zz].Value.ToString()] == null)
+                                if (labelQuantities[dataGridView1["商品名", itemRow].Value.ToString()] == null)
                                 {
-                                    GiftCardNum = 1;
+                                    imageQuantity = 1;
                                 }
                                 else
                                 {
-                                    GiftCardNum = (double)ht[dataGridView1["商品名", zz].Value];
+                                    imageQuantity = (double)labelQuantities[dataGridView1["商品名", itemRow].Value];
                                 }
                             }
 
 
                             if (product_price >= 0)
                             {
-                                dataGridView1["単価", zz].Value = product_price;
+                                dataGridView1["単価", itemRow].Value = product_price;
                             }
 
 
-                            dataGridView1["数量", zz].Value = (GiftCardNum == -1) ? num : GiftCardNum;
-                            dataGridView1["小計", zz].Value = product_price * ((GiftCardNum == -1) ? num : GiftCardNum);
+                            dataGridView1["数量", itemRow].Value = (imageQuantity == -1) ? itemQuantity : imageQuantity;
+                            dataGridView1["小計", itemRow].Value = product_price * ((imageQuantity == -1) ? itemQuantity : imageQuantity);
 
-                            GiftCardNum = -1;
+                            imageQuantity = -1;
 
 
 
 
                             // Later order-level columns are written to the last inserted row,
                             // because currentRow now points to it.
-                            currentRow = zz;
+                            currentRow = itemRow;
                         }
 
-                        zz++;
+                        itemRow++;
                     }
                     // No item price was parsed at all, so the whole order is recorded as one unit
                     // at the subtotal.
@@ -914,25 +914,25 @@ namespace KaimonoToExcel
                     }
 
                     //送料・手数料
-                    dataGridView1["配送料_手数料", currentRow].Value = subtotal;
-                    fee_list.Add(subtotal);
+                    dataGridView1["配送料_手数料", currentRow].Value = shippingFee;
+                    fee_list.Add(shippingFee);
 
                     // Partner points and the other points are added together into one used-points
                     // value.
-                    if (dPoint3 > 0 || dPoint2 > 0)
+                    if (amazonPoints > 0 || partnerPoints > 0)
                     {
-                        double dPoint4;
-                        dPoint4 = dPoint3 + dPoint2;
-                        dataGridView1["利用ポイント", currentRow].Value = dPoint4;
-                        point_list.Add(dPoint4);
+                        double pointsUsed;
+                        pointsUsed = amazonPoints + partnerPoints;
+                        dataGridView1["利用ポイント", currentRow].Value = pointsUsed;
+                        point_list.Add(pointsUsed);
                     }
 
 
                     //ギフト券
-                    if (dPoint1 > 0)
+                    if (giftCardAmount > 0)
                     {
-                        dataGridView1["ギフト券", currentRow].Value = dPoint1;
-                        gifts_list.Add(dPoint1);
+                        dataGridView1["ギフト券", currentRow].Value = giftCardAmount;
+                        gifts_list.Add(giftCardAmount);
                     }
 
 
@@ -965,10 +965,10 @@ namespace KaimonoToExcel
                         coupon_list.Add(dDiscount);
                     }
 
-                    dataGridView1["請求金額", currentRow].Value = getDigitPrice;
-                    prc_list.Add(getDigitPrice);
+                    dataGridView1["請求金額", currentRow].Value = billedAmount;
+                    billedList.Add(billedAmount);
 
-                    dataGridView1["カード番号の一部", currentRow].Value = getCardCode;
+                    dataGridView1["カード番号の一部", currentRow].Value = cardLastDigits;
 
                     // Drops a trailing comma left when a payment line was reduced to nothing.
                     if (tender.EndsWith(","))
@@ -983,11 +983,11 @@ namespace KaimonoToExcel
                         }
                     }
                     dataGridView1["支払方法", currentRow].Value = tender;
-                    dataGridView1["領収証URL", currentRow].Value = "https://www.amazon.co.jp/gp/css/summary/print.html/ref=oh_aui_ajax_invoice?ie=UTF8&orderID=" + s3;
+                    dataGridView1["領収証URL", currentRow].Value = "https://www.amazon.co.jp/gp/css/summary/print.html/ref=oh_aui_ajax_invoice?ie=UTF8&orderID=" + orderNumber;
 
                     // The running totals add only this order's values. Each list holds at most one
                     // entry per call, because the method exits right after.
-                    tbSubtotal.Text = (Convert.ToDouble(tbSubtotal.Text) + prc_list[0]).ToString("N0");
+                    tbSubtotal.Text = (Convert.ToDouble(tbSubtotal.Text) + billedList[0]).ToString("N0");
                     if (fee_list.Count > 0)
                     {
                         tb_fee.Text = (Convert.ToDouble(tb_fee.Text) + fee_list[fee_list.Count - 1]).ToString("N0");

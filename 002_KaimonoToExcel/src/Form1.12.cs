@@ -33,25 +33,25 @@ namespace KaimonoToExcel
         /// </summary>
         private async Task LoadOrderDetailsAsync(string html)
         {
-            string orderNumber = this.lh["注文番号", this.hb].Value?.ToString() ?? "";
-            int firstRow = this.hb;
-            int lastRow = this.hb;
+            string orderNumber = this.dgv["注文番号", this.currentRow].Value?.ToString() ?? "";
+            int firstRow = this.currentRow;
+            int lastRow = this.currentRow;
             // The group ends at the first row whose order number differs. Rows of one order must
             // be contiguous, or the later rows are left for a separate visit.
-            for (int i = this.hb; i < this.lh.Rows.Count; i++)
+            for (int i = this.currentRow; i < this.dgv.Rows.Count; i++)
             {
-                if (this.lh["注文番号", i].Value?.ToString() != orderNumber)
+                if (this.dgv["注文番号", i].Value?.ToString() != orderNumber)
                 {
                     break;
                 }
                 lastRow = i;
             }
-            if (this.fw && this.ni.Visible && this.ni.Checked)
+            if (this.fetchShippingEnabled && this.chk追跡.Visible && this.chk追跡.Checked)
             {
                 int itemIdStart = html.IndexOf("itemId=");
                 if (itemIdStart == -1)
                 {
-                    this.jy = "";
+                    this.detailItemId = "";
                 }
                 else
                 {
@@ -66,11 +66,11 @@ namespace KaimonoToExcel
                     // length. The catch turns that into an empty item id.
                     try
                     {
-                        this.jy = html.Substring(itemIdStart + "itemId=".Length, itemIdEnd - itemIdStart - "itemId=".Length);
+                        this.detailItemId = html.Substring(itemIdStart + "itemId=".Length, itemIdEnd - itemIdStart - "itemId=".Length);
                     }
                     catch
                     {
-                        this.jy = "";
+                        this.detailItemId = "";
                     }
                 }
             }
@@ -80,11 +80,11 @@ namespace KaimonoToExcel
                 // ExecuteScriptAsync returns the result as JSON, so the string arrives quoted and
                 // escaped and must be deserialized. A missing body comes back as the literal
                 // "null".
-                string json = await this.lg.ExecuteScriptAsync("document.body.innerText");
+                string json = await this.webB.ExecuteScriptAsync("document.body.innerText");
                 if (!string.IsNullOrEmpty(json) && json != "null")
                 {
-                    string text = JsonConvert.DeserializeObject<string>(json);
-                    pageText = ((text != null) ? text : "");
+                    string innerText = JsonConvert.DeserializeObject<string>(json);
+                    pageText = ((innerText != null) ? innerText : "");
                 }
             }
             catch (Exception)
@@ -95,10 +95,10 @@ namespace KaimonoToExcel
             // brings nothing.
             if (string.IsNullOrEmpty(pageText))
             {
-                this.mq.Text = "";
-                await this.w();
-                this.mq.Paste();
-                pageText = this.mq.Text;
+                this.txtHtml.Text = "";
+                await this.CopyPageTextAsync();
+                this.txtHtml.Paste();
+                pageText = this.txtHtml.Text;
             }
             // A cancelled order zeroes price and subtotal on every row of the group. It skips all
             // amount parsing, so no totals are added for it.
@@ -106,17 +106,17 @@ namespace KaimonoToExcel
             {
                 for (int row = firstRow; row <= lastRow; row++)
                 {
-                    object nameValue = this.lh["商品名", row].Value;
+                    object nameValue = this.dgv["商品名", row].Value;
                     if (nameValue != null && nameValue.ToString().Contains("詳細取得待ち"))
                     {
-                        this.lh["商品名", row].Value = "キャンセル";
+                        this.dgv["商品名", row].Value = "キャンセル";
                     }
-                    this.lh["単価", row].Value = 0;
-                    this.lh["小計", row].Value = 0;
-                    this.lh["支払方法", row].Value = "キャンセル済み";
+                    this.dgv["単価", row].Value = 0;
+                    this.dgv["小計", row].Value = 0;
+                    this.dgv["支払方法", row].Value = "キャンセル済み";
                 }
-                this.hb = lastRow + 1;
-                this.A(null, (DataGridViewCellEventArgs)null);
+                this.currentRow = lastRow + 1;
+                this.ShowCurrentRow(null, (DataGridViewCellEventArgs)null);
                 return;
             }
 
@@ -408,31 +408,31 @@ namespace KaimonoToExcel
             // and the totals are left untouched.
             if (billedAmount == -1.0)
             {
-                this.lh["支払方法", this.hb].Value = "詳細取得失敗";
-                this.hb = lastRow + 1;
-                this.A(null, (DataGridViewCellEventArgs)null);
+                this.dgv["支払方法", this.currentRow].Value = "詳細取得失敗";
+                this.currentRow = lastRow + 1;
+                this.ShowCurrentRow(null, (DataGridViewCellEventArgs)null);
                 return;
             }
 
-            object firstName = this.lh["商品名", firstRow].Value;
+            object firstName = this.dgv["商品名", firstRow].Value;
             bool isPending = firstName != null && firstName.ToString().Contains("詳細取得待ち");
             // A placeholder group has one row. It takes the first parsed item, and the rest are
             // queued in ja with order number and date for later insertion as new rows.
             if (isPending && itemNames.Count > 0)
             {
-                this.lh["商品名", firstRow].Value = itemNames[0];
-                this.lh["単価", firstRow].Value = ((itemPrices.Count > 0) ? itemPrices[0] : 0.0);
+                this.dgv["商品名", firstRow].Value = itemNames[0];
+                this.dgv["単価", firstRow].Value = ((itemPrices.Count > 0) ? itemPrices[0] : 0.0);
                 int firstQuantity = (itemQuantities.Count > 0) ? itemQuantities[0] : 1;
-                this.lh["数量", firstRow].Value = firstQuantity;
-                this.lh["小計", firstRow].Value = ((itemPrices.Count > 0) ? itemPrices[0] : 0.0) * (double)firstQuantity;
+                this.dgv["数量", firstRow].Value = firstQuantity;
+                this.dgv["小計", firstRow].Value = ((itemPrices.Count > 0) ? itemPrices[0] : 0.0) * (double)firstQuantity;
                 for (int idx = 1; idx < itemNames.Count; idx++)
                 {
                     double price = (idx < itemPrices.Count) ? itemPrices[idx] : 0.0;
                     int quantity = (idx < itemQuantities.Count) ? itemQuantities[idx] : 1;
-                    this.ja.Add(new object[]
+                    this.queuedRows.Add(new object[]
                     {
                         orderNumber,
-                        this.lh["注文日", firstRow].Value,
+                        this.dgv["注文日", firstRow].Value,
                         itemNames[idx],
                         price,
                         quantity
@@ -447,7 +447,7 @@ namespace KaimonoToExcel
                 HashSet<int> usedItems = new HashSet<int>();
                 for (int row = firstRow; row <= lastRow; row++)
                 {
-                    string rowName = Regex.Replace(this.lh["商品名", row].Value?.ToString() ?? "", "[\\s\\u00A0\\u3000]+", " ");
+                    string rowName = Regex.Replace(this.dgv["商品名", row].Value?.ToString() ?? "", "[\\s\\u00A0\\u3000]+", " ");
                     int bestIndex = -1;
                     int bestScore = 0;
                     for (int idx = 0; idx < itemNames.Count; idx++)
@@ -480,19 +480,19 @@ namespace KaimonoToExcel
                     if (bestIndex >= 0 && bestScore >= 100 && bestIndex < itemPrices.Count && itemPrices[bestIndex] > 0.0)
                     {
                         usedItems.Add(bestIndex);
-                        this.lh["単価", row].Value = itemPrices[bestIndex];
+                        this.dgv["単価", row].Value = itemPrices[bestIndex];
                         if (bestIndex < itemQuantities.Count)
                         {
-                            this.lh["数量", row].Value = itemQuantities[bestIndex];
+                            this.dgv["数量", row].Value = itemQuantities[bestIndex];
                         }
                         // A blank quantity cell counts as 1, and so does zero or a negative value,
                         // so the subtotal is never zero or negative from quantity alone.
-                        int quantity = Convert.ToInt32(this.lh["数量", row].Value ?? ((object)1));
+                        int quantity = Convert.ToInt32(this.dgv["数量", row].Value ?? ((object)1));
                         if (quantity <= 0)
                         {
                             quantity = 1;
                         }
-                        this.lh["小計", row].Value = itemPrices[bestIndex] * (double)quantity;
+                        this.dgv["小計", row].Value = itemPrices[bestIndex] * (double)quantity;
                     }
                 }
                 if (lastRow > firstRow)
@@ -500,7 +500,7 @@ namespace KaimonoToExcel
                     HashSet<int> matchedRows = new HashSet<int>();
                     for (int row = firstRow; row <= lastRow; row++)
                     {
-                        string rowName = Regex.Replace(this.lh["商品名", row].Value?.ToString() ?? "", "[\\s\\u00A0\\u3000]+", " ");
+                        string rowName = Regex.Replace(this.dgv["商品名", row].Value?.ToString() ?? "", "[\\s\\u00A0\\u3000]+", " ");
                         for (int idx = 0; idx < itemNames.Count; idx++)
                         {
                             if (usedItems.Contains(idx))
@@ -522,7 +522,7 @@ namespace KaimonoToExcel
                         {
                             // Rows with an empty name are neither unmatched nor matched, so they
                             // are skipped in the remainder calculation.
-                            if (this.lh["商品名", row].Value?.ToString()?.Length > 0)
+                            if (this.dgv["商品名", row].Value?.ToString()?.Length > 0)
                             {
                                 unmatchedRows.Add(row);
                                 continue;
@@ -530,12 +530,12 @@ namespace KaimonoToExcel
                         }
                         if (matchedRows.Contains(row))
                         {
-                            int quantity = Convert.ToInt32(this.lh["数量", row].Value ?? ((object)1));
+                            int quantity = Convert.ToInt32(this.dgv["数量", row].Value ?? ((object)1));
                             if (quantity <= 0)
                             {
                                 quantity = 1;
                             }
-                            matchedTotal += Convert.ToDouble(this.lh["単価", row].Value ?? ((object)0)) * (double)quantity;
+                            matchedTotal += Convert.ToDouble(this.dgv["単価", row].Value ?? ((object)0)) * (double)quantity;
                         }
                     }
                     // If exactly one named row stayed unmatched, its price is inferred as billed
@@ -548,37 +548,37 @@ namespace KaimonoToExcel
                         double remainder = billedAmount + amazonPoints + partnerPoints + giftCardAmount + discount - shipping - matchedTotal;
                         if (remainder > 0.0)
                         {
-                            this.lh["単価", remainingRow].Value = remainder;
-                            this.lh["数量", remainingRow].Value = 1;
-                            this.lh["小計", remainingRow].Value = remainder;
+                            this.dgv["単価", remainingRow].Value = remainder;
+                            this.dgv["数量", remainingRow].Value = 1;
+                            this.dgv["小計", remainingRow].Value = remainder;
                         }
                     }
                 }
             }
             // Order-level amounts go on the group's last row only, so summing the columns counts
             // each order once.
-            this.lh["配送料_手数料", lastRow].Value = shipping;
+            this.dgv["配送料_手数料", lastRow].Value = shipping;
             if (amazonPoints > 0.0 || partnerPoints > 0.0)
             {
-                this.lh["利用ポイント", lastRow].Value = amazonPoints + partnerPoints;
+                this.dgv["利用ポイント", lastRow].Value = amazonPoints + partnerPoints;
             }
             if (giftCardAmount > 0.0)
             {
-                this.lh["ギフト券", lastRow].Value = giftCardAmount;
+                this.dgv["ギフト券", lastRow].Value = giftCardAmount;
             }
             if (discount > 0.0)
             {
-                this.lh["割引", lastRow].Value = discount;
+                this.dgv["割引", lastRow].Value = discount;
                 if (isPromotion)
                 {
-                    this.lh["割引種類", lastRow].Value = "プロモーション";
+                    this.dgv["割引種類", lastRow].Value = "プロモーション";
                 }
                 else
                 {
-                    this.lh["割引種類", lastRow].Value = (isSubscription ? "定期便" : "クーポン");
+                    this.dgv["割引種類", lastRow].Value = (isSubscription ? "定期便" : "クーポン");
                 }
             }
-            this.lh["請求金額", lastRow].Value = billedAmount;
+            this.dgv["請求金額", lastRow].Value = billedAmount;
             // Earlier appends only add "," before a new entry, so this covers a trailing comma
             // from a name that itself ended in one.
             if (paymentMethod.EndsWith(","))
@@ -588,30 +588,30 @@ namespace KaimonoToExcel
                     ','
                 });
             }
-            this.lh["支払方法", lastRow].Value = paymentMethod;
-            this.lh["カード番号の一部", lastRow].Value = cardDigits;
-            this.lh["領収証URL", lastRow].Value = "https://www.amazon.co.jp/gp/css/summary/print.html/ref=oh_aui_ajax_invoice?ie=UTF8&orderID=" + orderNumber;
+            this.dgv["支払方法", lastRow].Value = paymentMethod;
+            this.dgv["カード番号の一部", lastRow].Value = cardDigits;
+            this.dgv["領収証URL", lastRow].Value = "https://www.amazon.co.jp/gp/css/summary/print.html/ref=oh_aui_ajax_invoice?ie=UTF8&orderID=" + orderNumber;
             // The running totals are parsed back from their "N0" display text. The culture used
             // must read the group separators written here.
-            this.lz.Text = (Convert.ToDouble(this.lz.Text) + billedAmount).ToString("N0");
+            this.num請求金額.Text = (Convert.ToDouble(this.num請求金額.Text) + billedAmount).ToString("N0");
             if (shipping > 0.0)
             {
-                this.ma.Text = (Convert.ToDouble(this.ma.Text) + shipping).ToString("N0");
+                this.num配送料_手数料.Text = (Convert.ToDouble(this.num配送料_手数料.Text) + shipping).ToString("N0");
             }
             if (amazonPoints + partnerPoints > 0.0)
             {
-                this.ly.Text = (Convert.ToDouble(this.ly.Text) + amazonPoints + partnerPoints).ToString("N0");
+                this.num利用ポイント.Text = (Convert.ToDouble(this.num利用ポイント.Text) + amazonPoints + partnerPoints).ToString("N0");
             }
             if (giftCardAmount > 0.0)
             {
-                this.mk.Text = (Convert.ToDouble(this.mk.Text) + giftCardAmount).ToString("N0");
+                this.numギフト券.Text = (Convert.ToDouble(this.numギフト券.Text) + giftCardAmount).ToString("N0");
             }
             if (discount > 0.0)
             {
-                this.mb.Text = (Convert.ToDouble(this.mb.Text) + discount).ToString("N0");
+                this.num割引.Text = (Convert.ToDouble(this.num割引.Text) + discount).ToString("N0");
             }
-            this.hb = lastRow + 1;
-            this.A(null, (DataGridViewCellEventArgs)null);
+            this.currentRow = lastRow + 1;
+            this.ShowCurrentRow(null, (DataGridViewCellEventArgs)null);
         }
     }
 }

@@ -11,26 +11,26 @@ namespace KaimonoToExcel
 {
 	public partial class Form1 : Form
 	{
-		private partial struct cx : IAsyncStateMachine
+		private partial struct AmazonOrderDetailsStateMachine : IAsyncStateMachine
 		{
 			void IAsyncStateMachine.MoveNext()
 			{
-				int state = this.A;
+				int entryState = this.A;
 				Form1 form = xd;
 				try
 				{
 					TaskAwaiter awaiter;
-					if (state != 0)
+					if (entryState != 0)
 					{
 						// The item id is read only when this option is shown and checked. It is
 						// the text between "itemId=" and the following orderId parameter, whether
 						// written "&amp;" or "&".
-						if (form.fw && form.ni.Visible && form.ni.Checked)
+						if (form.fetchShippingEnabled && form.chk追跡.Visible && form.chk追跡.Checked)
 						{
 							int itemIdPosition = xe.IndexOf("itemId=");
 							if (itemIdPosition == -1)
 							{
-								form.jy = "";
+								form.detailItemId = "";
 							}
 							else
 							{
@@ -43,18 +43,18 @@ namespace KaimonoToExcel
 								{
 									// If no orderId parameter follows, the length is negative,
 									// Substring throws and the id becomes empty.
-									form.jy = xe.Substring(itemIdPosition + "itemId=".Length, orderIdPosition - itemIdPosition - "itemId=".Length);
+									form.detailItemId = xe.Substring(itemIdPosition + "itemId=".Length, orderIdPosition - itemIdPosition - "itemId=".Length);
 								}
 								catch
 								{
-									form.jy = "";
+									form.detailItemId = "";
 								}
 							}
 						}
-						form.mq.Text = "";
+						form.txtHtml.Text = "";
 						// The text is pasted only after w's task completes. State 0 means
 						// execution resumes here after that wait.
-						awaiter = form.w().GetAwaiter();
+						awaiter = form.CopyPageTextAsync().GetAwaiter();
 						if (!awaiter.IsCompleted)
 						{
 							this.A = 0;
@@ -70,10 +70,10 @@ namespace KaimonoToExcel
 						this.A = -1;
 					}
 					awaiter.GetResult();
-					form.mq.Paste();
-					string pageText = form.mq.Text;
+					form.txtHtml.Paste();
+					string pageText = form.txtHtml.Text;
 					StringReader reader = new StringReader(pageText);
-					new bd().A();
+					new ParseState().Reset();
 					DateTime orderDate = DateTime.Now;
 					List<double> billedAmounts = new List<double>();
 					List<double> shippingFees = new List<double>();
@@ -146,7 +146,7 @@ namespace KaimonoToExcel
 						}
 						paymentMethod += "Amazonポイント";
 					}
-					int firstRow = form.hb;
+					int firstRow = form.currentRow;
 					while (reader.Peek() >= 0)
 					{
 						string line = reader.ReadLine();
@@ -160,22 +160,22 @@ namespace KaimonoToExcel
 							{
 								orderNumber = match.Groups[0].Value;
 								int i;
-								for (i = form.hb; i < form.lh.Rows.Count; i++)
+								for (i = form.currentRow; i < form.dgv.Rows.Count; i++)
 								{
-									if (form.lh["注文番号", i].Value.ToString() != orderNumber)
+									if (form.dgv["注文番号", i].Value.ToString() != orderNumber)
 									{
 										// hb is set to the last row whose 注文番号 still matches,
 										// scanning from hb. Example: rows 4 to 6 hold the order
 										// and row 7 holds another, so hb becomes 6.
-										form.hb = i - 1;
+										form.currentRow = i - 1;
 										break;
 									}
 								}
-								if (i >= form.lh.Rows.Count)
+								if (i >= form.dgv.Rows.Count)
 								{
 									// If every row to the end matches, hb becomes the last grid
 									// row.
-									form.hb = form.lh.Rows.Count - 1;
+									form.currentRow = form.dgv.Rows.Count - 1;
 								}
 							}
 							if ((match = Regex.Match(line, "([0-9]+)年([0-9]+)月([0-9]+)日")) != Match.Empty)
@@ -238,10 +238,10 @@ namespace KaimonoToExcel
 								{
 									// When no earlier label exists, this line becomes the method.
 									// A "下4桁 n" pattern is split into a label and digits.
-									paymentMethod = form.b(line, 5);
+									paymentMethod = form.AmazonToHalfWidthWords(line, 5);
 									if ((match = Regex.Match(paymentMethod, "([^<]*)下4桁 ([0-9]+)")) != Match.Empty)
 									{
-										paymentMethod = form.aI(match.Groups[1].Value.Trim());
+										paymentMethod = form.AmazonNormalizeCardName(match.Groups[1].Value.Trim());
 										cardLastDigits = match.Groups[2].Value;
 									}
 									continue;
@@ -268,10 +268,10 @@ namespace KaimonoToExcel
 								{
 									paymentMethod += ",";
 								}
-								string paymentText = form.b(line, 5);
+								string paymentText = form.AmazonToHalfWidthWords(line, 5);
 								if ((match = Regex.Match(paymentText, "([^<]*)下4桁 ([0-9]+)")) != Match.Empty)
 								{
-									paymentMethod += form.aI(match.Groups[1].Value.Trim());
+									paymentMethod += form.AmazonNormalizeCardName(match.Groups[1].Value.Trim());
 									cardLastDigits = match.Groups[2].Value;
 								}
 								else
@@ -346,7 +346,7 @@ namespace KaimonoToExcel
 						}
 						// A discount is read only while this row has none, so a value already set
 						// on the row is not replaced.
-						if (form.lh["割引", form.hb].Value == null && (line.IndexOf("割引：") >= 0 || line.IndexOf("割引:") >= 0))
+						if (form.dgv["割引", form.currentRow].Value == null && (line.IndexOf("割引：") >= 0 || line.IndexOf("割引:") >= 0))
 						{
 							for (int attempt = 0; attempt < 5; attempt++)
 							{
@@ -377,7 +377,7 @@ namespace KaimonoToExcel
 							{
 								// The item scan stays within rows of this order number and gives
 								// up after 10000 lines.
-								if (row >= form.lh.Rows.Count || form.lh["注文番号", row].Value.ToString() != orderNumber)
+								if (row >= form.dgv.Rows.Count || form.dgv["注文番号", row].Value.ToString() != orderNumber)
 								{
 									break;
 								}
@@ -389,7 +389,7 @@ namespace KaimonoToExcel
 								// Rows with an empty 商品名 are filled one after another. Once a
 								// filled row follows an empty one, the scan stops so it does not
 								// overwrite it.
-								if (form.lh["商品名", row].Value == null)
+								if (form.dgv["商品名", row].Value == null)
 								{
 									fillingEmptyRows = true;
 								}
@@ -423,11 +423,11 @@ namespace KaimonoToExcel
 									}
 									// A name already holding "Amazonギフト" is kept, not replaced by
 									// the page text.
-									if (form.lh["商品名", row].Value == null || !((string)form.lh["商品名", row].Value).Contains("Amazonギフト"))
+									if (form.dgv["商品名", row].Value == null || !((string)form.dgv["商品名", row].Value).Contains("Amazonギフト"))
 									{
-										form.lh["商品名", row].Value = itemName;
+										form.dgv["商品名", row].Value = itemName;
 									}
-									if (fillingEmptyRows && form.lh.RowCount > row + 1 && form.lh["商品名", row + 1].Value == null)
+									if (fillingEmptyRows && form.dgv.RowCount > row + 1 && form.dgv["商品名", row + 1].Value == null)
 									{
 										row++;
 										continue;
@@ -436,61 +436,61 @@ namespace KaimonoToExcel
 								}
 								line = reader.ReadLine();
 							}
-							if (row >= form.lh.Rows.Count || form.lh["注文番号", row].Value.ToString() != orderNumber || !(itemName != ""))
+							if (row >= form.dgv.Rows.Count || form.dgv["注文番号", row].Value.ToString() != orderNumber || !(itemName != ""))
 							{
 								break;
 							}
 							// Item rows past hb are inserted as sub-rows numbered from hb's No.
 							// Example: No "12" with two extra items gives "12-1" and "12-2".
-							if (row > form.hb)
+							if (row > form.currentRow)
 							{
 								subRowCount++;
-								form.lh.Rows.Insert(row, 1);
-								string rowNo = form.lh["No", form.hb].Value.ToString() + "-" + subRowCount.ToString();
-								form.lh["No", row].Value = rowNo;
-								form.lh["注文番号", row].Value = orderNumber;
-								form.lh["注文日", row].Value = orderDate;
-								if (form.lh["商品名", row].Value == null || !((string)form.lh["商品名", row].Value).Contains("Amazonギフト"))
+								form.dgv.Rows.Insert(row, 1);
+								string rowNo = form.dgv["No", form.currentRow].Value.ToString() + "-" + subRowCount.ToString();
+								form.dgv["No", row].Value = rowNo;
+								form.dgv["注文番号", row].Value = orderNumber;
+								form.dgv["注文日", row].Value = orderDate;
+								if (form.dgv["商品名", row].Value == null || !((string)form.dgv["商品名", row].Value).Contains("Amazonギフト"))
 								{
-									form.lh["商品名", row].Value = itemName;
+									form.dgv["商品名", row].Value = itemName;
 								}
 								// hb moves to the last inserted sub-row, so the order-level values
 								// below land on that row.
-								form.hb = row;
+								form.currentRow = row;
 							}
 							row++;
 						}
-						form.lh["配送料_手数料", form.hb].Value = shippingFee;
+						form.dgv["配送料_手数料", form.currentRow].Value = shippingFee;
 						shippingFees.Add(shippingFee);
 						if (amazonPoints > 0.0 || partnerPoints > 0.0)
 						{
 							double points = amazonPoints + partnerPoints;
-							form.lh["利用ポイント", form.hb].Value = points;
+							form.dgv["利用ポイント", form.currentRow].Value = points;
 							usedPoints.Add(points);
 						}
 						if (giftCardAmount > 0.0)
 						{
-							form.lh["ギフト券", form.hb].Value = giftCardAmount;
+							form.dgv["ギフト券", form.currentRow].Value = giftCardAmount;
 							giftCardAmounts.Add(giftCardAmount);
 						}
 						if (discount > 0.0)
 						{
-							form.lh["割引", form.hb].Value = discount;
+							form.dgv["割引", form.currentRow].Value = discount;
 							// Subscription orders are labeled 定期便. Otherwise an existing セール label
 							// is kept, and any other label becomes クーポン.
 							if (isSubscription)
 							{
-								form.lh["割引種類", form.hb].Value = "定期便";
+								form.dgv["割引種類", form.currentRow].Value = "定期便";
 							}
-							else if (Convert.ToString(form.lh["割引種類", form.hb].Value) != "セール")
+							else if (Convert.ToString(form.dgv["割引種類", form.currentRow].Value) != "セール")
 							{
-								form.lh["割引種類", form.hb].Value = "クーポン";
+								form.dgv["割引種類", form.currentRow].Value = "クーポン";
 							}
 							discounts.Add(discount);
 						}
-						form.lh["請求金額", form.hb].Value = billedAmount;
+						form.dgv["請求金額", form.currentRow].Value = billedAmount;
 						billedAmounts.Add(billedAmount);
-						form.lh["カード番号の一部", form.hb].Value = cardLastDigits;
+						form.dgv["カード番号の一部", form.currentRow].Value = cardLastDigits;
 						// One trailing comma left by the joining above is trimmed.
 						if (paymentMethod.EndsWith(","))
 						{
@@ -502,34 +502,34 @@ namespace KaimonoToExcel
 							{
 							}
 						}
-						form.lh["支払方法", form.hb].Value = paymentMethod;
-						form.lh["領収証URL", form.hb].Value = "https://www.amazon.co.jp/gp/css/summary/print.html/ref=oh_aui_ajax_invoice?ie=UTF8&orderID=" + orderNumber;
+						form.dgv["支払方法", form.currentRow].Value = paymentMethod;
+						form.dgv["領収証URL", form.currentRow].Value = "https://www.amazon.co.jp/gp/css/summary/print.html/ref=oh_aui_ajax_invoice?ie=UTF8&orderID=" + orderNumber;
 						// Only the first billed amount is ever added. The list gets one entry per
 						// run, so each run adds this order's amount once.
-						form.lz.Text = (Convert.ToDouble(form.lz.Text) + billedAmounts[0]).ToString("N0");
+						form.num請求金額.Text = (Convert.ToDouble(form.num請求金額.Text) + billedAmounts[0]).ToString("N0");
 						if (shippingFees.Count > 0)
 						{
-							form.ma.Text = (Convert.ToDouble(form.ma.Text) + shippingFees[shippingFees.Count - 1]).ToString("N0");
+							form.num配送料_手数料.Text = (Convert.ToDouble(form.num配送料_手数料.Text) + shippingFees[shippingFees.Count - 1]).ToString("N0");
 						}
 						if (usedPoints.Count > 0)
 						{
-							form.ly.Text = (Convert.ToDouble(form.ly.Text) + usedPoints[usedPoints.Count - 1]).ToString("N0");
+							form.num利用ポイント.Text = (Convert.ToDouble(form.num利用ポイント.Text) + usedPoints[usedPoints.Count - 1]).ToString("N0");
 						}
 						if (giftCardAmounts.Count > 0)
 						{
-							form.mk.Text = (Convert.ToDouble(form.mk.Text) + giftCardAmounts[giftCardAmounts.Count - 1]).ToString("N0");
+							form.numギフト券.Text = (Convert.ToDouble(form.numギフト券.Text) + giftCardAmounts[giftCardAmounts.Count - 1]).ToString("N0");
 						}
 						if (discounts.Count > 0)
 						{
-							form.mb.Text = (Convert.ToDouble(form.mb.Text) + discounts[discounts.Count - 1]).ToString("N0");
+							form.num割引.Text = (Convert.ToDouble(form.num割引.Text) + discounts[discounts.Count - 1]).ToString("N0");
 						}
 						// hb moves past this order, and the outer loop ends after the first
 						// complete order.
-						form.hb++;
+						form.currentRow++;
 						break;
 					}
-					form.aE(xe);
-					form.A(null, (DataGridViewCellEventArgs)null);
+					form.AmazonKeepItemUrl(xe);
+					form.ShowCurrentRow(null, (DataGridViewCellEventArgs)null);
 				}
 				catch (Exception exception)
 				{
@@ -542,54 +542,54 @@ namespace KaimonoToExcel
 			}
 
 			[DebuggerHidden]
-			void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine by)
+			void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
 			{
-				xc.SetStateMachine(by);
+				xc.SetStateMachine(stateMachine);
 			}
 		}
 
-		private struct cy : IAsyncStateMachine
+		private struct AmazonDigitalOrderStateMachine : IAsyncStateMachine
 		{
-			public int A;
+			public int state;
 
-			public AsyncTaskMethodBuilder xg;
+			public AsyncTaskMethodBuilder builder;
 
-			public Form1 xh;
+			public Form1 owner;
 
-			public string xi;
+			public string html;
 
-			private TaskAwaiter xj;
+			private TaskAwaiter pendingAwaiter;
 
 			void IAsyncStateMachine.MoveNext()
 			{
-				int state = this.A;
-				Form1 form = xh;
+				int entryState = this.state;
+				Form1 form = owner;
 				try
 				{
 					TaskAwaiter awaiter;
-					if (state != 0)
+					if (entryState != 0)
 					{
-						form.mq.Text = "";
-						awaiter = form.w().GetAwaiter();
+						form.txtHtml.Text = "";
+						awaiter = form.CopyPageTextAsync().GetAwaiter();
 						if (!awaiter.IsCompleted)
 						{
-							this.A = 0;
-							xj = awaiter;
-							xg.AwaitUnsafeOnCompleted(ref awaiter, ref this);
+							this.state = 0;
+							pendingAwaiter = awaiter;
+							builder.AwaitUnsafeOnCompleted(ref awaiter, ref this);
 							return;
 						}
 					}
 					else
 					{
-						awaiter = xj;
-						xj = default(TaskAwaiter);
-						this.A = -1;
+						awaiter = pendingAwaiter;
+						pendingAwaiter = default(TaskAwaiter);
+						this.state = -1;
 					}
 					awaiter.GetResult();
-					form.mq.Paste();
+					form.txtHtml.Paste();
 					Application.DoEvents();
-					StringReader reader = new StringReader(form.mq.Text);
-					new bd().A();
+					StringReader reader = new StringReader(form.txtHtml.Text);
+					new ParseState().Reset();
 					string orderNumber = "";
 					string productUrl = "";
 					bool itemsFilled = false;
@@ -601,28 +601,28 @@ namespace KaimonoToExcel
 						{
 							orderNumber = match.Groups[0].Value;
 							int i;
-							for (i = form.hb; i < form.lh.Rows.Count; i++)
+							for (i = form.currentRow; i < form.dgv.Rows.Count; i++)
 							{
-								if (form.lh["注文番号", i].Value.ToString() != orderNumber)
+								if (form.dgv["注文番号", i].Value.ToString() != orderNumber)
 								{
-									form.hb = i - 1;
+									form.currentRow = i - 1;
 									break;
 								}
 							}
-							if (i >= form.lh.Rows.Count)
+							if (i >= form.dgv.Rows.Count)
 							{
-								form.hb = form.lh.Rows.Count - 1;
+								form.currentRow = form.dgv.Rows.Count - 1;
 							}
 						}
 						if (!(orderNumber == ""))
 						{
-							if (line == "価格" && form.lh["商品名", form.hb].Value == null)
+							if (line == "価格" && form.dgv["商品名", form.currentRow].Value == null)
 							{
-								string currentOrder = form.lh["注文番号", form.hb].Value.ToString();
+								string currentOrder = form.dgv["注文番号", form.currentRow].Value.ToString();
 								int firstRow;
 								// The loop walks up to the first row of the current order.
 								// firstRow ends one above it and is then incremented.
-								for (firstRow = form.hb; firstRow >= 0 && !(currentOrder != form.lh["注文番号", firstRow].Value.ToString()); firstRow--)
+								for (firstRow = form.currentRow; firstRow >= 0 && !(currentOrder != form.dgv["注文番号", firstRow].Value.ToString()); firstRow--)
 								{
 								}
 								firstRow++;
@@ -632,13 +632,13 @@ namespace KaimonoToExcel
 								// stops the filling.
 								while (true)
 								{
-									if (row >= form.lh.Rows.Count || currentOrder != form.lh["注文番号", row].Value.ToString())
+									if (row >= form.dgv.Rows.Count || currentOrder != form.dgv["注文番号", row].Value.ToString())
 									{
 										break;
 									}
 									int quantity = 1;
 									string productName = reader.ReadLine();
-									form.lh["商品名", row].Value = productName;
+									form.dgv["商品名", row].Value = productName;
 									if (productName.Trim() == "")
 									{
 										break;
@@ -653,11 +653,11 @@ namespace KaimonoToExcel
 									}
 									while ((match = Regex.Match(line, "￥([0-9,]+)$")) == Match.Empty);
 									int subtotal = int.Parse(match.Groups[1].Value.Replace(",", ""));
-									form.lh["数量", row].Value = quantity;
+									form.dgv["数量", row].Value = quantity;
 									// The unit price uses integer division. Example: ￥1,000 for a
 									// quantity of 3 gives 333.
-									form.lh["単価", row].Value = subtotal / quantity;
-									form.lh["小計", row].Value = subtotal;
+									form.dgv["単価", row].Value = subtotal / quantity;
+									form.dgv["小計", row].Value = subtotal;
 									itemsFilled = true;
 									row++;
 								}
@@ -673,8 +673,8 @@ namespace KaimonoToExcel
 									if ((match = Regex.Match(line, "([,0-9]+)")) != Match.Empty)
 									{
 										double points = Convert.ToDouble(match.Groups[1].Value);
-										form.lh["利用ポイント", form.hb].Value = points;
-										form.ly.Text = (Convert.ToDouble(form.ly.Text) + points).ToString("N0");
+										form.dgv["利用ポイント", form.currentRow].Value = points;
+										form.num利用ポイント.Text = (Convert.ToDouble(form.num利用ポイント.Text) + points).ToString("N0");
 										break;
 									}
 									line = reader.ReadLine();
@@ -687,8 +687,8 @@ namespace KaimonoToExcel
 									if ((match = Regex.Match(line, "([,0-9]+)")) != Match.Empty)
 									{
 										double giftCardAmount = Convert.ToDouble(match.Groups[1].Value);
-										form.lh["ギフト券", form.hb].Value = giftCardAmount;
-										form.mk.Text = (Convert.ToDouble(form.mk.Text) + giftCardAmount).ToString("N0");
+										form.dgv["ギフト券", form.currentRow].Value = giftCardAmount;
+										form.numギフト券.Text = (Convert.ToDouble(form.numギフト券.Text) + giftCardAmount).ToString("N0");
 										break;
 									}
 									line = reader.ReadLine();
@@ -701,9 +701,9 @@ namespace KaimonoToExcel
 									if ((match = Regex.Match(line, "([,0-9]+)")) != Match.Empty)
 									{
 										double discount = Convert.ToDouble(match.Groups[1].Value);
-										form.lh["割引", form.hb].Value = discount;
-										form.lh["割引種類", form.hb].Value = "クーポン";
-										form.mb.Text = (Convert.ToDouble(form.mb.Text) + discount).ToString("N0");
+										form.dgv["割引", form.currentRow].Value = discount;
+										form.dgv["割引種類", form.currentRow].Value = "クーポン";
+										form.num割引.Text = (Convert.ToDouble(form.num割引.Text) + discount).ToString("N0");
 										break;
 									}
 									line = reader.ReadLine();
@@ -714,20 +714,20 @@ namespace KaimonoToExcel
 							if ((match = Regex.Match(line, "1 Audibleコイン: -￥ ([,0-9]+)")) != Match.Empty)
 							{
 								double coinPrice = Convert.ToDouble(match.Groups[1].Value);
-								form.lh["単価", form.hb].Value = coinPrice;
-								form.lh["数量", form.hb].Value = 1;
-								form.lh["小計", form.hb].Value = coinPrice;
-								form.lh["割引種類", form.hb].Value = "Audibleコイン";
-								form.lh["割引", form.hb].Value = coinPrice * -1.0;
+								form.dgv["単価", form.currentRow].Value = coinPrice;
+								form.dgv["数量", form.currentRow].Value = 1;
+								form.dgv["小計", form.currentRow].Value = coinPrice;
+								form.dgv["割引種類", form.currentRow].Value = "Audibleコイン";
+								form.dgv["割引", form.currentRow].Value = coinPrice * -1.0;
 							}
 							if ((match = Regex.Match(line, "1 Audibleコイン: -￥([,0-9]+)")) != Match.Empty)
 							{
 								double coinPrice = Convert.ToDouble(match.Groups[1].Value);
-								form.lh["単価", form.hb].Value = coinPrice;
-								form.lh["数量", form.hb].Value = 1;
-								form.lh["小計", form.hb].Value = coinPrice;
-								form.lh["割引種類", form.hb].Value = "Audibleコイン";
-								form.lh["割引", form.hb].Value = coinPrice * -1.0;
+								form.dgv["単価", form.currentRow].Value = coinPrice;
+								form.dgv["数量", form.currentRow].Value = 1;
+								form.dgv["小計", form.currentRow].Value = coinPrice;
+								form.dgv["割引種類", form.currentRow].Value = "Audibleコイン";
+								form.dgv["割引", form.currentRow].Value = coinPrice * -1.0;
 							}
 							if (line.Contains("注文の合計:"))
 							{
@@ -736,21 +736,21 @@ namespace KaimonoToExcel
 									if ((match = Regex.Match(line, "([,0-9]+)")) != Match.Empty)
 									{
 										double total = Convert.ToDouble(match.Groups[1].Value);
-										form.lh["請求金額", form.hb].Value = total;
-										form.lz.Text = (Convert.ToDouble(form.lz.Text) + total).ToString("N0");
+										form.dgv["請求金額", form.currentRow].Value = total;
+										form.num請求金額.Text = (Convert.ToDouble(form.num請求金額.Text) + total).ToString("N0");
 										// With no item lines parsed, the order total is used as
 										// the price for a quantity of 1.
 										if (!itemsFilled)
 										{
-											form.lh["数量", form.hb].Value = 1;
-											form.lh["単価", form.hb].Value = total;
-											form.lh["小計", form.hb].Value = total;
+											form.dgv["数量", form.currentRow].Value = 1;
+											form.dgv["単価", form.currentRow].Value = total;
+											form.dgv["小計", form.currentRow].Value = total;
 										}
 										break;
 									}
 									line = reader.ReadLine();
 								}
-								form.lh["領収証URL", form.hb].Value = "https://www.amazon.co.jp/gp/css/summary/print.html/ref=oh_aui_ajax_invoice?ie=UTF8&orderID=" + orderNumber;
+								form.dgv["領収証URL", form.currentRow].Value = "https://www.amazon.co.jp/gp/css/summary/print.html/ref=oh_aui_ajax_invoice?ie=UTF8&orderID=" + orderNumber;
 							}
 							if (line == "支払い方法")
 							{
@@ -759,8 +759,8 @@ namespace KaimonoToExcel
 								paymentText = line;
 								if ((match = Regex.Match(paymentText, "([^<]*)下4桁 ([0-9]+)")) != Match.Empty)
 								{
-									form.lh["支払方法", form.hb].Value = form.aI(match.Groups[1].Value.Trim());
-									form.lh["カード番号の一部", form.hb].Value = match.Groups[2].Value;
+									form.dgv["支払方法", form.currentRow].Value = form.AmazonNormalizeCardName(match.Groups[1].Value.Trim());
+									form.dgv["カード番号の一部", form.currentRow].Value = match.Groups[2].Value;
 								}
 								else if (paymentText.IndexOf("最後の4桁:") >= 0)
 								{
@@ -777,17 +777,17 @@ namespace KaimonoToExcel
 										{
 										}
 										paymentLabel = paymentLabel.Trim();
-										form.lh["支払方法", form.hb].Value = paymentLabel;
+										form.dgv["支払方法", form.currentRow].Value = paymentLabel;
 									}
 									if ((match = Regex.Match(paymentText, "最後の4桁: ([0-9]+)")) != Match.Empty)
 									{
-										form.lh["カード番号の一部", form.hb].Value = match.Groups[1].Value;
+										form.dgv["カード番号の一部", form.currentRow].Value = match.Groups[1].Value;
 									}
 								}
 								else
 								{
-									form.lh["支払方法", form.hb].Value = paymentText;
-									form.lh["カード番号の一部", form.hb].Value = "";
+									form.dgv["支払方法", form.currentRow].Value = paymentText;
+									form.dgv["カード番号の一部", form.currentRow].Value = "";
 								}
 							}
 							if (!line.Contains("Amazon.com, Inc.") || (!line.Contains("its affiliates") && !line.Contains("関連会社")))
@@ -796,45 +796,45 @@ namespace KaimonoToExcel
 							}
 							// The key is hb + 1 padded to eight digits. Example: hb 4 gives
 							// "00000005".
-							string rowKey = (form.hb + 1).ToString("00000000");
-							if (form.gi[rowKey] == null || form.gi[rowKey].ToString() == "")
+							string rowKey = (form.currentRow + 1).ToString("00000000");
+							if (form.itemUrlTable[rowKey] == null || form.itemUrlTable[rowKey].ToString() == "")
 							{
 								// The first product link found in xi is stored, with its trailing
 								// quote and bracket removed. An existing non-empty value is kept.
-								if ((match = Regex.Match(xi, "https://www.amazon.co.jp/dp/([^<]+)/([^<]+)\">")) != Match.Empty)
+								if ((match = Regex.Match(html, "https://www.amazon.co.jp/dp/([^<]+)/([^<]+)\">")) != Match.Empty)
 								{
 									productUrl = match.Groups[0].Value;
 									productUrl = productUrl.Replace("\">", "");
-									if (form.gi[rowKey] == null)
+									if (form.itemUrlTable[rowKey] == null)
 									{
-										form.gi.Add(rowKey, productUrl);
+										form.itemUrlTable.Add(rowKey, productUrl);
 									}
 									else
 									{
-										form.gi[rowKey] = productUrl;
+										form.itemUrlTable[rowKey] = productUrl;
 									}
 								}
 							}
-							form.hb++;
+							form.currentRow++;
 							break;
 						}
 					}
-					form.A(null, (DataGridViewCellEventArgs)null);
+					form.ShowCurrentRow(null, (DataGridViewCellEventArgs)null);
 				}
 				catch (Exception exception)
 				{
-					this.A = -2;
-					xg.SetException(exception);
+					this.state = -2;
+					builder.SetException(exception);
 					return;
 				}
-				this.A = -2;
-				xg.SetResult();
+				this.state = -2;
+				builder.SetResult();
 			}
 
 			[DebuggerHidden]
-			void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine by)
+			void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
 			{
-				xg.SetStateMachine(by);
+				builder.SetStateMachine(stateMachine);
 			}
 		}
 	}

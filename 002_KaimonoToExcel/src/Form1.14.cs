@@ -14,12 +14,12 @@ namespace KaimonoToExcel
 			// The rows of one order are taken to be adjacent in the grid. The scan stops at the
 			// first row with a different order number, so firstRow..lastRow is the block this page
 			// fills.
-			string orderNo = ordersGrid["注文番号", currentRow].Value?.ToString() ?? "";
+			string orderNo = dgv["注文番号", currentRow].Value?.ToString() ?? "";
 			int firstRow = currentRow;
 			int lastRow = currentRow;
-			for (int row = currentRow; row < ordersGrid.Rows.Count; row++)
+			for (int row = currentRow; row < dgv.Rows.Count; row++)
 			{
-				if (ordersGrid["注文番号", row].Value?.ToString() != orderNo)
+				if (dgv["注文番号", row].Value?.ToString() != orderNo)
 				{
 					break;
 				}
@@ -31,7 +31,7 @@ namespace KaimonoToExcel
 				// ExecuteScriptAsync returns its result as JSON, so the text comes back quoted and
 				// escaped. A missing body comes back as the literal "null". Deserializing as a
 				// string removes the quotes and escapes.
-				string result = await webView.ExecuteScriptAsync("document.body.innerText");
+				string result = await webB.ExecuteScriptAsync("document.body.innerText");
 				if (!string.IsNullOrEmpty(result) && result != "null")
 				{
 					pageText = JsonConvert.DeserializeObject<string>(result) ?? "";
@@ -44,11 +44,11 @@ namespace KaimonoToExcel
 			// a text box instead. DoEvents lets the paste finish before the text is read.
 			if (string.IsNullOrEmpty(pageText))
 			{
-				clipboardText.Text = "";
+				txtHtml.Text = "";
 				await CopyPageTextAsync();
-				clipboardText.Paste();
+				txtHtml.Paste();
 				Application.DoEvents();
-				pageText = clipboardText.Text;
+				pageText = txtHtml.Text;
 			}
 			// A cancelled order zeroes price and subtotal on every row of its block and marks the
 			// payment method. Nothing else on the page is read, and processing moves to the row
@@ -57,12 +57,12 @@ namespace KaimonoToExcel
 			{
 				for (int i = firstRow; i <= lastRow; i++)
 				{
-					ordersGrid["単価", i].Value = 0;
-					ordersGrid["小計", i].Value = 0;
-					ordersGrid["支払方法", i].Value = "キャンセル済み";
+					dgv["単価", i].Value = 0;
+					dgv["小計", i].Value = 0;
+					dgv["支払方法", i].Value = "キャンセル済み";
 				}
 				currentRow = lastRow + 1;
-				ProcessNextRow(null, null);
+				ShowCurrentRow(null, null);
 				return;
 			}
 			// Splitting on both '\r' and '\n' with RemoveEmptyEntries means CRLF pages give no
@@ -78,14 +78,14 @@ namespace KaimonoToExcel
 			string itemUrl = "";
 			for (int index = 0; index < lines.Length; index++)
 			{
-				string text = lines[index];
+				string line = lines[index];
 				// After the "価格" header, each row of the block takes one name line. Up to nine
 				// following lines are then searched for a quantity and a line ending in a yen
 				// amount. That amount is the line total.
-				if (text == "価格")
+				if (line == "価格")
 				{
 					int next = index + 1;
-					for (int j = firstRow; j <= lastRow; j++)
+					for (int row = firstRow; row <= lastRow; row++)
 					{
 						if (next >= lines.Length)
 						{
@@ -98,7 +98,7 @@ namespace KaimonoToExcel
 						{
 							break;
 						}
-						ordersGrid["商品名", j].Value = name;
+						dgv["商品名", row].Value = name;
 						for (int k = next + 1; k < Math.Min(next + 10, lines.Length); k++)
 						{
 							Match match;
@@ -116,18 +116,18 @@ namespace KaimonoToExcel
 								break;
 							}
 						}
-						ordersGrid["数量", j].Value = quantity;
+						dgv["数量", row].Value = quantity;
 						// Unit price uses integer division: ￥1,500 for quantity 2 gives 750, and
 						// ￥1,000 for 3 gives 333 while the subtotal keeps 1000.
-						ordersGrid["単価", j].Value = ((quantity > 0) ? (price / quantity) : price);
-						ordersGrid["小計", j].Value = price;
+						dgv["単価", row].Value = ((quantity > 0) ? (price / quantity) : price);
+						dgv["小計", row].Value = price;
 						itemsFound = true;
 					}
 				}
 				// This is used only when no price table has filled a row. The line before a seller
 				// line is taken as the item name, and the filters skip headings, review lines,
 				// links and bare numbers that can sit there.
-				if (!itemsFound && (text.Contains("販売:") || text.Contains("販売：")) && index > 0)
+				if (!itemsFound && (line.Contains("販売:") || line.Contains("販売：")) && index > 0)
 				{
 					string name = lines[index - 1].Replace("\t", " ").Trim();
 					if (!string.IsNullOrEmpty(name) && !name.StartsWith("注文") && !name.StartsWith("5つ星のうち") && !name.Contains("ギフトレシート") && !name.Contains("領収書") && !name.Contains("返品") && !name.Contains("返金") && !name.Contains("過去") && !Regex.IsMatch(name, "^\\d+$"))
@@ -149,16 +149,16 @@ namespace KaimonoToExcel
 						bool isDigitalOrder = orderNo.StartsWith("D01");
 						if (price > 0.0 || isDigitalOrder)
 						{
-							ordersGrid["商品名", firstRow].Value = name;
-							ordersGrid["単価", firstRow].Value = price;
-							ordersGrid["数量", firstRow].Value = quantity;
-							ordersGrid["小計", firstRow].Value = price * quantity;
+							dgv["商品名", firstRow].Value = name;
+							dgv["単価", firstRow].Value = price;
+							dgv["数量", firstRow].Value = quantity;
+							dgv["小計", firstRow].Value = price * quantity;
 							itemsFound = true;
 						}
 					}
 				}
-				Match match2;
-				if (text.Contains("Amazon ポイント:"))
+				Match valueMatch;
+				if (line.Contains("Amazon ポイント:"))
 				{
 					// These amounts apply to the whole order, so they go on the last row of the
 					// block. The first digit run within five lines of the label, counting the
@@ -166,79 +166,79 @@ namespace KaimonoToExcel
 					// "N0" text and then increased.
 					for (int m = index; m < Math.Min(index + 5, lines.Length); m++)
 					{
-						if ((match2 = Regex.Match(lines[m], "([,0-9]+)")) != Match.Empty)
+						if ((valueMatch = Regex.Match(lines[m], "([,0-9]+)")) != Match.Empty)
 						{
-							double points = double.Parse(match2.Groups[1].Value.Replace(",", ""));
-							ordersGrid["利用ポイント", lastRow].Value = points;
-							pointsLabel.Text = (Convert.ToDouble(pointsLabel.Text) + points).ToString("N0");
+							double points = double.Parse(valueMatch.Groups[1].Value.Replace(",", ""));
+							dgv["利用ポイント", lastRow].Value = points;
+							num利用ポイント.Text = (Convert.ToDouble(num利用ポイント.Text) + points).ToString("N0");
 							break;
 						}
 					}
 				}
-				if (text.Contains("Amazonギフト券・Amazonショッピングカードの金額:") || text.Contains("ギフトカードの金額：") || text.Contains("ギフトカードの金額:"))
+				if (line.Contains("Amazonギフト券・Amazonショッピングカードの金額:") || line.Contains("ギフトカードの金額：") || line.Contains("ギフトカードの金額:"))
 				{
 					for (int n = index; n < Math.Min(index + 5, lines.Length); n++)
 					{
-						if ((match2 = Regex.Match(lines[n], "([,0-9]+)")) != Match.Empty)
+						if ((valueMatch = Regex.Match(lines[n], "([,0-9]+)")) != Match.Empty)
 						{
-							double giftAmount = double.Parse(match2.Groups[1].Value.Replace(",", ""));
-							ordersGrid["ギフト券", lastRow].Value = giftAmount;
-							giftCardLabel.Text = (Convert.ToDouble(giftCardLabel.Text) + giftAmount).ToString("N0");
+							double giftAmount = double.Parse(valueMatch.Groups[1].Value.Replace(",", ""));
+							dgv["ギフト券", lastRow].Value = giftAmount;
+							numギフト券.Text = (Convert.ToDouble(numギフト券.Text) + giftAmount).ToString("N0");
 							break;
 						}
 					}
 				}
-				if (text.Contains("割引:") || text.Contains("割引：") || text.Contains("プロモーション：") || text.Contains("プロモーション:"))
+				if (line.Contains("割引:") || line.Contains("割引：") || line.Contains("プロモーション：") || line.Contains("プロモーション:"))
 				{
 					for (int i2 = index; i2 < Math.Min(index + 5, lines.Length); i2++)
 					{
-						if ((match2 = Regex.Match(lines[i2], "([,0-9]+)")) != Match.Empty)
+						if ((valueMatch = Regex.Match(lines[i2], "([,0-9]+)")) != Match.Empty)
 						{
-							double discount = double.Parse(match2.Groups[1].Value.Replace(",", ""));
-							ordersGrid["割引", lastRow].Value = discount;
-							if (text.Contains("プロモーション"))
+							double discount = double.Parse(valueMatch.Groups[1].Value.Replace(",", ""));
+							dgv["割引", lastRow].Value = discount;
+							if (line.Contains("プロモーション"))
 							{
-								ordersGrid["割引種類", lastRow].Value = "プロモーション";
+								dgv["割引種類", lastRow].Value = "プロモーション";
 							}
 							else
 							{
 								// A discount without "プロモーション" is called a subscription discount
 								// only when isSubscription is set. Otherwise it is called a
 								// coupon.
-								ordersGrid["割引種類", lastRow].Value = (isSubscription ? "定期便" : "クーポン");
+								dgv["割引種類", lastRow].Value = (isSubscription ? "定期便" : "クーポン");
 							}
-							discountLabel.Text = (Convert.ToDouble(discountLabel.Text) + discount).ToString("N0");
+							num割引.Text = (Convert.ToDouble(num割引.Text) + discount).ToString("N0");
 							break;
 						}
 					}
 				}
 				// A coin purchase records the coin's yen value as the price. It records the same
 				// value, negated, as the discount, so the two cancel.
-				if ((match2 = Regex.Match(text, "1 Audibleコイン: -￥\\s?([,0-9]+)")) != Match.Empty)
+				if ((valueMatch = Regex.Match(line, "1 Audibleコイン: -￥\\s?([,0-9]+)")) != Match.Empty)
 				{
-					double coinPrice = double.Parse(match2.Groups[1].Value.Replace(",", ""));
-					ordersGrid["単価", lastRow].Value = coinPrice;
-					ordersGrid["数量", lastRow].Value = 1;
-					ordersGrid["小計", lastRow].Value = coinPrice;
-					ordersGrid["割引種類", lastRow].Value = "Audibleコイン";
-					ordersGrid["割引", lastRow].Value = coinPrice * -1.0;
+					double coinPrice = double.Parse(valueMatch.Groups[1].Value.Replace(",", ""));
+					dgv["単価", lastRow].Value = coinPrice;
+					dgv["数量", lastRow].Value = 1;
+					dgv["小計", lastRow].Value = coinPrice;
+					dgv["割引種類", lastRow].Value = "Audibleコイン";
+					dgv["割引", lastRow].Value = coinPrice * -1.0;
 				}
-				if (text.Contains("注文の合計:") || text.Contains("この注文の合計：") || text.Contains("この注文の合計:"))
+				if (line.Contains("注文の合計:") || line.Contains("この注文の合計：") || line.Contains("この注文の合計:"))
 				{
 					for (int i3 = index; i3 < Math.Min(index + 5, lines.Length); i3++)
 					{
-						if ((match2 = Regex.Match(lines[i3], "([,0-9]+)")) != Match.Empty)
+						if ((valueMatch = Regex.Match(lines[i3], "([,0-9]+)")) != Match.Empty)
 						{
-							double billed = double.Parse(match2.Groups[1].Value.Replace(",", ""));
-							ordersGrid["請求金額", lastRow].Value = billed;
-							billedLabel.Text = (Convert.ToDouble(billedLabel.Text) + billed).ToString("N0");
+							double billed = double.Parse(valueMatch.Groups[1].Value.Replace(",", ""));
+							dgv["請求金額", lastRow].Value = billed;
+							num請求金額.Text = (Convert.ToDouble(num請求金額.Text) + billed).ToString("N0");
 							// With no item lines found, and the row not already a coin purchase,
 							// the billed total becomes a single item of quantity 1.
-							if ((ordersGrid["割引種類", lastRow].Value == null || !(ordersGrid["割引種類", lastRow].Value.ToString() == "Audibleコイン")) && !itemsFound)
+							if ((dgv["割引種類", lastRow].Value == null || !(dgv["割引種類", lastRow].Value.ToString() == "Audibleコイン")) && !itemsFound)
 							{
-								ordersGrid["数量", lastRow].Value = 1;
-								ordersGrid["単価", lastRow].Value = billed;
-								ordersGrid["小計", lastRow].Value = billed;
+								dgv["数量", lastRow].Value = 1;
+								dgv["単価", lastRow].Value = billed;
+								dgv["小計", lastRow].Value = billed;
 							}
 							break;
 						}
@@ -248,13 +248,13 @@ namespace KaimonoToExcel
 				// "下4桁" with four digits. The second has "| 最後の4桁:". The third has a masked run
 				// ("****", "••••" or "····") followed by four digits. Anything else is stored
 				// whole as the method.
-				if (text == "支払い方法" && index + 1 < lines.Length)
+				if (line == "支払い方法" && index + 1 < lines.Length)
 				{
 					string paymentLine = lines[index + 1];
-					if ((match2 = Regex.Match(paymentLine, "([^<]*)下4桁\\s*(\\d{4})")) != Match.Empty)
+					if ((valueMatch = Regex.Match(paymentLine, "([^<]*)下4桁\\s*(\\d{4})")) != Match.Empty)
 					{
-						ordersGrid["支払方法", lastRow].Value = NormalizePaymentMethod(match2.Groups[1].Value.Trim());
-						ordersGrid["カード番号の一部", lastRow].Value = match2.Groups[2].Value;
+						dgv["支払方法", lastRow].Value = NormalizePaymentMethod(valueMatch.Groups[1].Value.Trim());
+						dgv["カード番号の一部", lastRow].Value = valueMatch.Groups[2].Value;
 					}
 					else if (paymentLine.Contains("最後の4桁:"))
 					{
@@ -268,11 +268,11 @@ namespace KaimonoToExcel
 							catch
 							{
 							}
-							ordersGrid["支払方法", lastRow].Value = method;
+							dgv["支払方法", lastRow].Value = method;
 						}
-						if ((match2 = Regex.Match(paymentLine, "最後の4桁:\\s*(\\d{4})")) != Match.Empty)
+						if ((valueMatch = Regex.Match(paymentLine, "最後の4桁:\\s*(\\d{4})")) != Match.Empty)
 						{
-							ordersGrid["カード番号の一部", lastRow].Value = match2.Groups[1].Value;
+							dgv["カード番号の一部", lastRow].Value = valueMatch.Groups[1].Value;
 						}
 					}
 					else
@@ -290,22 +290,22 @@ namespace KaimonoToExcel
 						{
 							try
 							{
-								ordersGrid["カード番号の一部", lastRow].Value = paymentLine.Substring(maskIndex + 4, 4);
+								dgv["カード番号の一部", lastRow].Value = paymentLine.Substring(maskIndex + 4, 4);
 							}
 							catch
 							{
 							}
 							string method = paymentLine.Substring(0, maskIndex).Trim();
-							ordersGrid["支払方法", lastRow].Value = method;
+							dgv["支払方法", lastRow].Value = method;
 						}
 						else
 						{
-							ordersGrid["支払方法", lastRow].Value = paymentLine;
-							ordersGrid["カード番号の一部", lastRow].Value = "";
+							dgv["支払方法", lastRow].Value = paymentLine;
+							dgv["カード番号の一部", lastRow].Value = "";
 						}
 					}
 				}
-				if (text.Contains("Amazon.com, Inc.") && (text.Contains("its affiliates") || text.Contains("関連会社")))
+				if (line.Contains("Amazon.com, Inc.") && (line.Contains("its affiliates") || line.Contains("関連会社")))
 				{
 					// The URL table key is the 1-based row number padded to eight digits: row
 					// index 4 gives "00000005". Reaching the footer ends the line loop in every
@@ -317,11 +317,11 @@ namespace KaimonoToExcel
 					}
 					// The first product link in the raw HTML is stored for the row, with the
 					// closing quote and bracket removed.
-					if ((match2 = Regex.Match(html, "https://www.amazon.co.jp/dp/([^<]+)/([^<]+)\">")) == Match.Empty)
+					if ((valueMatch = Regex.Match(html, "https://www.amazon.co.jp/dp/([^<]+)/([^<]+)\">")) == Match.Empty)
 					{
 						break;
 					}
-					itemUrl = match2.Groups[0].Value.Replace("\">", "");
+					itemUrl = valueMatch.Groups[0].Value.Replace("\">", "");
 					if (itemUrlTable[key] == null)
 					{
 						itemUrlTable.Add(key, itemUrl);
@@ -334,15 +334,15 @@ namespace KaimonoToExcel
 				}
 			}
 			currentRow = lastRow + 1;
-			ProcessNextRow(null, null);
+			ShowCurrentRow(null, null);
 		}
 
 		private async Task ParseFreshOrderSummaryAsync()
 		{
-			clipboardText.Text = "";
+			txtHtml.Text = "";
 			await CopyPageTextAsync();
-			clipboardText.Paste();
-			StringReader reader = new StringReader(clipboardText.Text);
+			txtHtml.Paste();
+			StringReader reader = new StringReader(txtHtml.Text);
 			int row = -1;
 			int shipping = -1;
 			int giftAmount = -1;
@@ -353,40 +353,40 @@ namespace KaimonoToExcel
 			// "支払い方法" has been read as the payment method.
 			while (reader.Peek() >= 0)
 			{
-				string text = reader.ReadLine();
-				if (text.Contains("商品の小計"))
+				string line = reader.ReadLine();
+				if (line.Contains("商品の小計"))
 				{
 					inSummary = true;
 				}
 				if (paymentMethod == null & inSummary)
 				{
 					Match match;
-					if ((match = Regex.Match(text, "商品の小計\\s\\((\\d+)\\):\\s*￥([0-9,]+)")) != Match.Empty)
+					if ((match = Regex.Match(line, "商品の小計\\s\\((\\d+)\\):\\s*￥([0-9,]+)")) != Match.Empty)
 					{
 						int.Parse(match.Groups[1].Value);
 						int.Parse(match.Groups[2].Value.Replace(",", ""));
 					}
-					if ((match = Regex.Match(text, "配送料:\\s*￥([0-9,]+)")) != Match.Empty)
+					if ((match = Regex.Match(line, "配送料:\\s*￥([0-9,]+)")) != Match.Empty)
 					{
 						shipping = int.Parse(match.Groups[1].Value.Replace(",", ""));
 					}
-					if ((match = Regex.Match(text, "合計:\\s*￥([0-9,]+)")) != Match.Empty)
+					if ((match = Regex.Match(line, "合計:\\s*￥([0-9,]+)")) != Match.Empty)
 					{
 						int.Parse(match.Groups[1].Value.Replace(",", ""));
 					}
-					if ((match = Regex.Match(text, "割引:\\s*-￥([0-9,]+)")) != Match.Empty)
+					if ((match = Regex.Match(line, "割引:\\s*-￥([0-9,]+)")) != Match.Empty)
 					{
 						int.Parse(match.Groups[1].Value.Replace(",", ""));
 					}
-					if ((match = Regex.Match(text, "ギフト券額:\\s*-￥([0-9,]+)")) != Match.Empty)
+					if ((match = Regex.Match(line, "ギフト券額:\\s*-￥([0-9,]+)")) != Match.Empty)
 					{
 						giftAmount = int.Parse(match.Groups[1].Value.Replace(",", ""));
 					}
-					if ((match = Regex.Match(text, "総計:\\s*￥([0-9,]+)")) != Match.Empty)
+					if ((match = Regex.Match(line, "総計:\\s*￥([0-9,]+)")) != Match.Empty)
 					{
 						total = int.Parse(match.Groups[1].Value.Replace(",", ""));
 					}
-					if (text == "支払い方法")
+					if (line == "支払い方法")
 					{
 						paymentMethod = reader.ReadLine();
 					}
@@ -396,35 +396,35 @@ namespace KaimonoToExcel
 					break;
 				}
 			}
-			string orderNo = ordersGrid["注文番号", currentRow].Value.ToString();
+			string orderNo = dgv["注文番号", currentRow].Value.ToString();
 			row = currentRow;
 			// Every row of the order gets the placeholder name "ライフ・フレッシュ2". Order-level values go
 			// on the last of these rows.
-			while (ordersGrid.Rows.Count > row && ordersGrid["注文番号", row].Value.ToString() == orderNo)
+			while (dgv.Rows.Count > row && dgv["注文番号", row].Value.ToString() == orderNo)
 			{
-				ordersGrid["商品名", row].Value = "ライフ・フレッシュ2";
+				dgv["商品名", row].Value = "ライフ・フレッシュ2";
 				row++;
 			}
 			row--;
 			if (giftAmount > 0)
 			{
-				ordersGrid["ギフト券", row].Value = giftAmount;
+				dgv["ギフト券", row].Value = giftAmount;
 			}
-			ordersGrid["配送料_手数料", row].Value = shipping;
-			ordersGrid["請求金額", row].Value = total;
-			ordersGrid["支払方法", row].Value = paymentMethod;
-			ordersGrid["領収証URL", row].Value = "https://www.amazon.co.jp/gp/css/summary/print.html/ref=oh_aui_ajax_invoice?ie=UTF8&orderID=" + orderNo;
+			dgv["配送料_手数料", row].Value = shipping;
+			dgv["請求金額", row].Value = total;
+			dgv["支払方法", row].Value = paymentMethod;
+			dgv["領収証URL", row].Value = "https://www.amazon.co.jp/gp/css/summary/print.html/ref=oh_aui_ajax_invoice?ie=UTF8&orderID=" + orderNo;
 		}
 
 		private async Task ParseFreshOrderItemsAsync()
 		{
-			clipboardText.Text = "";
+			txtHtml.Text = "";
 			await CopyPageTextAsync();
 			await Task.Delay(300);
-			clipboardText.Paste();
+			txtHtml.Paste();
 			await Task.Delay(300);
-			StringReader reader = new StringReader(clipboardText.Text);
-			string orderNo = ordersGrid["注文番号", currentRow].Value.ToString();
+			StringReader reader = new StringReader(txtHtml.Text);
+			string orderNo = dgv["注文番号", currentRow].Value.ToString();
 			string line = reader.ReadLine();
 			// Items begin two lines after the "数量\t重量\t合計" header. Each item is a tab-separated
 			// line followed by optional stock-out and discount lines. It ends at a blank line or a
@@ -456,14 +456,14 @@ namespace KaimonoToExcel
 					string name = match.Groups[1].Value.Trim();
 					quantity = int.Parse(match.Groups[2].Value);
 					amount = int.Parse(match.Groups[3].Value.Replace(",", ""));
-					ordersGrid["商品名", currentRow].Value = name;
+					dgv["商品名", currentRow].Value = name;
 				}
 				else if ((match = Regex.Match(line, "^(.*?)\\t.*\\t￥([0-9,]+)$")) != Match.Empty)
 				{
 					string name = match.Groups[1].Value.Trim();
 					quantity = 1;
 					amount = int.Parse(match.Groups[2].Value.Replace(",", ""));
-					ordersGrid["商品名", currentRow].Value = name;
+					dgv["商品名", currentRow].Value = name;
 				}
 				line = reader.ReadLine();
 				if ((match = Regex.Match(line, "在庫切れ\\s\\((\\d+)\\)-￥([0-9,]+)")) != Match.Empty)
@@ -493,32 +493,32 @@ namespace KaimonoToExcel
 					line = reader.ReadLine();
 				}
 				// A quantity of zero or less divides by 1, so the unit price equals the amount.
-				ordersGrid["単価", currentRow].Value = amount / ((quantity > 0) ? quantity : 1);
-				ordersGrid["数量", currentRow].Value = quantity;
-				ordersGrid["小計", currentRow].Value = amount;
+				dgv["単価", currentRow].Value = amount / ((quantity > 0) ? quantity : 1);
+				dgv["数量", currentRow].Value = quantity;
+				dgv["小計", currentRow].Value = amount;
 				if (discount > 0)
 				{
-					ordersGrid["割引", currentRow].Value = discount;
-					ordersGrid["割引種類", currentRow].Value = "クーポン";
+					dgv["割引", currentRow].Value = discount;
+					dgv["割引種類", currentRow].Value = "クーポン";
 				}
 				currentRow = currentRow + 1;
 			}
 			// Item rows were written over the order's rows from currentRow on. Rows of this order
 			// still named with the placeholder are then removed from the bottom up. Removal stops
 			// at the first row with a real item name.
-			for (int i = ordersGrid.Rows.Count - 1; i >= 0; i--)
+			for (int i = dgv.Rows.Count - 1; i >= 0; i--)
 			{
-				if (!(orderNo == ordersGrid["注文番号", i].Value.ToString()))
+				if (!(orderNo == dgv["注文番号", i].Value.ToString()))
 				{
 					continue;
 				}
-				if (!ordersGrid["商品名", i].Value.ToString().Contains("ライフ・フレッシュ"))
+				if (!dgv["商品名", i].Value.ToString().Contains("ライフ・フレッシュ"))
 				{
 					break;
 				}
-				ordersGrid.Rows.RemoveAt(i);
+				dgv.Rows.RemoveAt(i);
 			}
-			ProcessNextRow(null, null);
+			ShowCurrentRow(null, null);
 		}
 
 		/// <summary>
@@ -527,8 +527,8 @@ namespace KaimonoToExcel
 		/// </summary>
 		private async void ParseHistoryPage(string html)
 		{
-			DateTime from = (DateTime)startDatePicker.Value;
-			DateTime to = (DateTime)endDatePicker.Value;
+			DateTime from = (DateTime)dtFrom.Value;
+			DateTime to = (DateTime)dtTo.Value;
 			AdjustDateRange(ref from, ref to);
 			string itemUrl = "";
 			double couponDiscount = 0.0;
@@ -540,14 +540,14 @@ namespace KaimonoToExcel
 			while (reader.Peek() >= 0)
 			{
 				Match match;
-				string text = reader.ReadLine();
-				if (text.IndexOf("mypage-history-item-name") >= 0)
+				string line = reader.ReadLine();
+				if (line.IndexOf("mypage-history-item-name") >= 0)
 				{
 					// Each marker looks ahead only a few lines for its value, and consumes them. A
 					// later marker on those lines is therefore not seen in the same pass.
 					for (int i = 0; i < 4; i++)
 					{
-						if ((match = Regex.Match(text, "<a href=\"//([^<]*)\">([^<]*)</a>")) != Match.Empty)
+						if ((match = Regex.Match(line, "<a href=\"//([^<]*)\">([^<]*)</a>")) != Match.Empty)
 						{
 							// A new item link resets the amount to -1, so an item without "お支払い金額"
 							// is written with -1.
@@ -555,39 +555,39 @@ namespace KaimonoToExcel
 							itemUrl = "https://" + NormalizeUrl(DecodeEntities(match.Groups[1].Value));
 							break;
 						}
-						text = reader.ReadLine();
+						line = reader.ReadLine();
 					}
 				}
-				if (text.IndexOf("お支払い金額") >= 0)
+				if (line.IndexOf("お支払い金額") >= 0)
 				{
 					for (int j = 0; j < 3; j++)
 					{
-						if ((match = Regex.Match(text, "([,0-9]+)円")) != Match.Empty)
+						if ((match = Regex.Match(line, "([,0-9]+)円")) != Match.Empty)
 						{
 							amount = double.Parse(match.Groups[1].Value);
 							break;
 						}
-						text = reader.ReadLine();
+						line = reader.ReadLine();
 					}
 				}
-				if (text.IndexOf("クーポン割引額") >= 0)
+				if (line.IndexOf("クーポン割引額") >= 0)
 				{
 					for (int k = 0; k < 3; k++)
 					{
-						if ((match = Regex.Match(text, ">([,0-9]+)円<")) != Match.Empty)
+						if ((match = Regex.Match(line, ">([,0-9]+)円<")) != Match.Empty)
 						{
 							couponDiscount = double.Parse(match.Groups[1].Value);
 							break;
 						}
-						text = reader.ReadLine();
+						line = reader.ReadLine();
 					}
 				}
-				if (text.IndexOf("支払方法") >= 0)
+				if (line.IndexOf("支払方法") >= 0)
 				{
 					for (int l = 0; l < 4; l++)
 					{
-						text = reader.ReadLine();
-						if ((match = Regex.Match(text, ">([^<]*)</div>")) == Match.Empty && (match = Regex.Match(text, "([^<]*)</div>")) == Match.Empty)
+						line = reader.ReadLine();
+						if ((match = Regex.Match(line, ">([^<]*)</div>")) == Match.Empty && (match = Regex.Match(line, "([^<]*)</div>")) == Match.Empty)
 						{
 							continue;
 						}
@@ -595,11 +595,11 @@ namespace KaimonoToExcel
 						break;
 					}
 				}
-				if (text.IndexOf("お問い合わせ番号") < 0)
+				if (line.IndexOf("お問い合わせ番号") < 0)
 				{
 					continue;
 				}
-				string key = ordersGrid["No", currentRow].Value.ToString();
+				string key = dgv["No", currentRow].Value.ToString();
 				try
 				{
 					// The Hashtable indexer returns null for a missing key, so an existing entry
@@ -614,35 +614,35 @@ namespace KaimonoToExcel
 				}
 				try
 				{
-					if (orderUrlTable[ordersGrid["注文番号", currentRow].Value.ToString()] == null)
+					if (orderUrlTable[dgv["注文番号", currentRow].Value.ToString()] == null)
 					{
-						orderUrlTable.Add(ordersGrid["注文番号", currentRow].Value.ToString(), webView.Source.ToString());
+						orderUrlTable.Add(dgv["注文番号", currentRow].Value.ToString(), webB.Source.ToString());
 					}
 				}
 				catch
 				{
 				}
-				ordersGrid["数量", currentRow].Value = 1;
-				ordersGrid["単価", currentRow].Value = amount;
+				dgv["数量", currentRow].Value = 1;
+				dgv["単価", currentRow].Value = amount;
 				// The subtotal is the paid amount plus the coupon, i.e. the price before the
 				// discount. The billed amount is what was paid.
-				ordersGrid["小計", currentRow].Value = amount + couponDiscount;
-				ordersGrid["配送料_手数料", currentRow].Value = 0;
-				ordersGrid["消費税", currentRow].Value = 0;
-				ordersGrid["請求金額", currentRow].Value = amount;
-				ordersGrid["支払方法", currentRow].Value = paymentMethod;
+				dgv["小計", currentRow].Value = amount + couponDiscount;
+				dgv["配送料_手数料", currentRow].Value = 0;
+				dgv["消費税", currentRow].Value = 0;
+				dgv["請求金額", currentRow].Value = amount;
+				dgv["支払方法", currentRow].Value = paymentMethod;
 				if (couponDiscount > 0.0)
 				{
-					ordersGrid["割引種類", currentRow].Value = "クーポン";
-					ordersGrid["割引", currentRow].Value = couponDiscount;
+					dgv["割引種類", currentRow].Value = "クーポン";
+					dgv["割引", currentRow].Value = couponDiscount;
 				}
-				subtotalLabel.Text = (Convert.ToDouble(subtotalLabel.Text) + amount + couponDiscount).ToString("N0");
-				billedLabel.Text = (Convert.ToDouble(billedLabel.Text) + amount).ToString("N0");
-				discountLabel.Text = (Convert.ToDouble(discountLabel.Text) + couponDiscount).ToString("N0");
+				num小計.Text = (Convert.ToDouble(num小計.Text) + amount + couponDiscount).ToString("N0");
+				num請求金額.Text = (Convert.ToDouble(num請求金額.Text) + amount).ToString("N0");
+				num割引.Text = (Convert.ToDouble(num割引.Text) + couponDiscount).ToString("N0");
 				currentRow = currentRow + 1;
 				break;
 			}
-			ProcessNextRow(null, null);
+			ShowCurrentRow(null, null);
 		}
 
 		private string DecodeEntities(string text) => System.Net.WebUtility.HtmlDecode(text);

@@ -15,7 +15,7 @@ namespace KaimonoToExcel
     /// Reads an auction purchase list pasted from the clipboard and records each store item whose
     /// trade date falls in the chosen range. Sets iv when the page says there are no purchases.
     /// </summary>
-    private async Task ME()
+    private async Task ParseYahooAuctionWonListAsync()
     {
       string pageText = "";
       // Retries up to five times, because the clipboard may not yet hold the full page. It stops
@@ -23,33 +23,33 @@ namespace KaimonoToExcel
       // suggests the list was fully copied.
       for (int i = 0; i < 5; ++i)
       {
-        this.mq.Text = "";
+        this.txtHtml.Text = "";
         await Task.Delay(300);
-        await this.w();
-        this.mq.Paste();
+        await this.CopyPageTextAsync();
+        this.txtHtml.Paste();
         Application.DoEvents();
-        pageText = this.mq.Text;
+        pageText = this.txtHtml.Text;
         if (pageText.Contains("落札した商品はありません") || pageText.Contains("前へ") && pageText.Contains("次へ"))
           break;
         else
           await Task.Delay(500);
       }
       // iv is cleared before the check, so a stale true from an earlier page never survives.
-      this.iv = false;
+      this.wonListEmpty = false;
       if (pageText.Contains("落札した商品はありません"))
       {
-        this.iv = true;
+        this.wonListEmpty = true;
       }
       else
       {
-        DateTime fromDate = (DateTime) this.md.Value;
-        DateTime toDate = (DateTime) this.mf.Value;
+        DateTime fromDate = (DateTime) this.dtFrom.Value;
+        DateTime toDate = (DateTime) this.dtTo.Value;
         // The range bounds are passed by ref, so this call may adjust them before any item is
         // compared.
-        this.A(ref fromDate, ref toDate);
+        this.AdjustDateRange(ref fromDate, ref toDate);
         string[] lines = pageText.Split(new char[2]{ '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-        string address = "";
-        double shipping = 0.0;
+        string itemName = "";
+        double price = 0.0;
         string itemId = "";
         DateTime tradeDate = DateTime.MinValue;
         bool hasStore = false;
@@ -67,7 +67,7 @@ namespace KaimonoToExcel
               // Writes the previous item before its fields are overwritten below. Items without
               // the ストア marker, or with no parsed date (MinValue falls outside any real range),
               // are skipped.
-              this.A(itemId, address, shipping, tradeDate);
+              this.YahooAuctionAddWonItem(itemId, itemName, price, tradeDate);
             }
             
             string matchedId = match.Groups[1].Value;
@@ -76,24 +76,24 @@ namespace KaimonoToExcel
             // 新しいアイテムでフラグをリセット
             hasItemId = true;
             hasStore = false;
-            shipping = 0.0;
+            price = 0.0;
             tradeDate = DateTime.MinValue;
-            address = "";
+            itemName = "";
             
             // 送料・ストア・日時を上に検索
             for (int back = lineIndex - 1; back >= Math.Max(0, lineIndex - 10); --back)
             {
-              string expression = lines[back].Trim();
-              Match m4 = Regex.Match(expression, "^([0-9,]+)円$");
-              if (m4.Success && shipping == 0.0)
-                shipping = Convert.ToDouble(m4.Groups[1].Value.Replace(",", ""));
-              if (expression == "ストア")
+              string trimmedLine = lines[back].Trim();
+              Match priceMatch = Regex.Match(trimmedLine, "^([0-9,]+)円$");
+              if (priceMatch.Success && price == 0.0)
+                price = Convert.ToDouble(priceMatch.Groups[1].Value.Replace(",", ""));
+              if (trimmedLine == "ストア")
                 hasStore = true;
-              Match m5 = Regex.Match(expression, "^(\\d{1,2})/(\\d{1,2})\\s+(\\d{1,2}):(\\d{2})$");
-              if (m5.Success && tradeDate == DateTime.MinValue)
+              Match dateMatch = Regex.Match(trimmedLine, "^(\\d{1,2})/(\\d{1,2})\\s+(\\d{1,2}):(\\d{2})$");
+              if (dateMatch.Success && tradeDate == DateTime.MinValue)
               {
-                int month = Convert.ToInt32(m5.Groups[1].Value);
-                int day = Convert.ToInt32(m5.Groups[2].Value);
+                int month = Convert.ToInt32(dateMatch.Groups[1].Value);
+                int day = Convert.ToInt32(dateMatch.Groups[2].Value);
                 // The date line has no year. A month later than the current month is taken as last
                 // year. For example, 12/25 read in March gives December of the previous year.
                 int year = DateTime.Now.Year;
@@ -122,13 +122,13 @@ namespace KaimonoToExcel
               {
                 if (back <= 0)
                   break;
-                address = lines[back - 1].Trim();
+                itemName = lines[back - 1].Trim();
                 break;
               }
             }
             
             // 取引状況の行が見つからない場合の代替手段
-            if (string.IsNullOrEmpty(address))
+            if (string.IsNullOrEmpty(itemName))
             {
               // Fallback: takes the nearest line above that is longer than 5 characters and is not
               // a date, price, store marker, ID or pager text.
@@ -144,7 +144,7 @@ namespace KaimonoToExcel
                     !lineTrim.Contains("前へ") &&
                     !lineTrim.Contains("次へ"))
                 {
-                  address = lineTrim;
+                  itemName = lineTrim;
                   break;
                 }
               }
@@ -155,7 +155,7 @@ namespace KaimonoToExcel
         // 最後のデータを記録（条件を満たす場合のみ）
         if (hasItemId && hasStore && itemId != "" && tradeDate >= fromDate && tradeDate <= toDate)
         {
-          this.A(itemId, address, shipping, tradeDate);
+          this.YahooAuctionAddWonItem(itemId, itemName, price, tradeDate);
         }
       }
     }
@@ -164,10 +164,10 @@ namespace KaimonoToExcel
     /// Parses one mall order-detail page and fills the grid rows that share the order number at row
     /// hb. hb is used as a moving cursor and is reset to the row after that order group at the end.
     /// </summary>
-    private async Task MD(string doc_data, string docfl)
+    private async Task ParseRakutenDetailViewAsync(string html, string url)
     {
-      StringReader sr = new StringReader(doc_data);
-      new bd().A();
+      StringReader sr = new StringReader(html);
+      new ParseState().Reset();
       string orderNo = "";
       double couponDiscount = 0.0;
       double pointsUsed = 0.0;
@@ -181,80 +181,80 @@ namespace KaimonoToExcel
       int rowCount = 0;
       int duplicateCount = 0;
       DateTime paymentDate = new DateTime(1900, 1, 1);
-      string firstOrderNo = this.lh["注文番号", this.hb].Value.ToString();
+      string firstOrderNo = this.dgv["注文番号", this.currentRow].Value.ToString();
       // Counts the consecutive rows that carry the same 注文番号 as row hb. The count is always at
       // least 1.
       do
       {
         ++rowCount;
       }
-      while (this.hb + rowCount < this.lh.RowCount && !(this.lh["注文番号", this.hb + rowCount].Value.ToString() != firstOrderNo));
-      int startRow = this.hb;
-      int searchRow = this.hb;
-      int maxRow = this.hb;
+      while (this.currentRow + rowCount < this.dgv.RowCount && !(this.dgv["注文番号", this.currentRow + rowCount].Value.ToString() != firstOrderNo));
+      int startRow = this.currentRow;
+      int searchRow = this.currentRow;
+      int maxRow = this.currentRow;
       // For a cancelled order, only the payment cell is marked and the cursor moves on by exactly
       // one row.
-      if (doc_data.IndexOf("キャンセルされています") >= 0)
+      if (html.IndexOf("キャンセルされています") >= 0)
       {
-        this.lh["支払方法", this.hb].Value = (object) "キャンセル";
-        ++this.hb;
-        this.A((object) null, (DataGridViewCellEventArgs) null);
+        this.dgv["支払方法", this.currentRow].Value = (object) "キャンセル";
+        ++this.currentRow;
+        this.ShowCurrentRow((object) null, (DataGridViewCellEventArgs) null);
       }
       else
       {
         bool isBooks = false;
-        if (doc_data.IndexOf("楽天ブックス</a>") >= 0)
+        if (html.IndexOf("楽天ブックス</a>") >= 0)
           isBooks = true;
         // Shipping-detail lookup runs only when the option is enabled and the page is not a
         // books-store page.
-        if (this.fw && this.ni.Visible && this.ni.Checked && !isBooks)
+        if (this.fetchShippingEnabled && this.chk追跡.Visible && this.chk追跡.Checked && !isBooks)
         {
-          ForrmRakutenWait frmwait = (ForrmRakutenWait) null;
-          if (doc_data.IndexOf(">配送状況を確認する<") >= 0)
+          ForrmRakutenWait waitForm = (ForrmRakutenWait) null;
+          if (html.IndexOf(">配送状況を確認する<") >= 0)
           {
-            frmwait = new ForrmRakutenWait();
-            frmwait.Show();
-            frmwait.Top = this.Top + 20;
-            frmwait.Left = this.Left + 20;
+            waitForm = new ForrmRakutenWait();
+            waitForm.Show();
+            waitForm.Top = this.Top + 20;
+            waitForm.Left = this.Left + 20;
           }
           // Reloads the page every 500 ms while the delivery-status link is still shown. There is
           // no upper limit, so this waits until the page changes.
-          while (doc_data.IndexOf(">配送状況を確認する<") >= 0)
+          while (html.IndexOf(">配送状況を確認する<") >= 0)
           {
-            if (frmwait != null)
+            if (waitForm != null)
             {
-              frmwait.TopMost = false;
+              waitForm.TopMost = false;
             }
             await Task.Delay(500);
-            await this.l();
-            doc_data = this.hu;
+            await this.RefreshPageHtmlAsync();
+            html = this.pageHtml;
           }
-          if (frmwait != null)
-            frmwait.Close();
-          this.mq.Text = "";
+          if (waitForm != null)
+            waitForm.Close();
+          this.txtHtml.Text = "";
           await Task.Delay(300);
-          await this.w();
-          this.mq.Paste();
+          await this.CopyPageTextAsync();
+          this.txtHtml.Paste();
           Application.DoEvents();
-          StringReader stringReader = new StringReader(this.mq.Text);
-          while (stringReader.Peek() >= 0)
+          StringReader pastedTextReader = new StringReader(this.txtHtml.Text);
+          while (pastedTextReader.Peek() >= 0)
           {
-            string headerLine = stringReader.ReadLine();
+            string headerLine = pastedTextReader.ReadLine();
             // This header row anchors the delivery block. The status line is expected three lines
             // after the phone line, within the next 7 lines.
             if (headerLine.IndexOf("送付先") >= 0 && headerLine.IndexOf("商品") >= 0 && headerLine.IndexOf("単価") >= 0 && headerLine.IndexOf("個数") >= 0 && headerLine.IndexOf("税率") >= 0 && headerLine.IndexOf("送料") >= 0)
             {
               for (int index = 0; index < 7; ++index)
               {
-                headerLine = stringReader.ReadLine();
+                headerLine = pastedTextReader.ReadLine();
                 if (headerLine.IndexOf("電話：") >= 0)
                 {
-                  stringReader.ReadLine();
-                  stringReader.ReadLine();
-                  string statusLine = stringReader.ReadLine();
+                  pastedTextReader.ReadLine();
+                  pastedTextReader.ReadLine();
+                  string statusLine = pastedTextReader.ReadLine();
                   if (statusLine.IndexOf("ご注文") >= 0 || statusLine.IndexOf("発送") >= 0 || statusLine.IndexOf("配送") >= 0 || statusLine.IndexOf("配達") >= 0)
                   {
-                    this.lh["追跡番号", this.hb].Value = (object)statusLine;
+                    this.dgv["追跡番号", this.currentRow].Value = (object)statusLine;
                     break;
                   }
                   break;
@@ -265,7 +265,7 @@ namespace KaimonoToExcel
               // IndexOf or ToLower throw.
               for (int index = 0; index < 25; ++index)
               {
-                string deliveryLine = stringReader.ReadLine();
+                string deliveryLine = pastedTextReader.ReadLine();
                 if (carrier == "")
                 {
                   Match match = Regex.Match(deliveryLine.ToLower(), "配送業者([^<]*)");
@@ -274,7 +274,7 @@ namespace KaimonoToExcel
                     carrier = match.Groups[1].Value.Trim();
                     if (carrier.IndexOf("配送ステータス詳細を提供しておりません") >= 0)
                       carrier = "その他";
-                    this.lh["配送会社", this.hb].Value = (object) carrier;
+                    this.dgv["配送会社", this.currentRow].Value = (object) carrier;
                   }
                 }
                 if (trackingNo == "")
@@ -283,7 +283,7 @@ namespace KaimonoToExcel
                   if (match != Match.Empty)
                   {
                     trackingNo = match.Groups[1].Value.Trim();
-                    this.lh["追跡番号", this.hb].Value = (object) trackingNo;
+                    this.dgv["追跡番号", this.currentRow].Value = (object) trackingNo;
                     break;
                   }
                 }
@@ -294,10 +294,10 @@ namespace KaimonoToExcel
         }
         while (sr.Peek() >= 0)
         {
-          string input = sr.ReadLine();
-          if (input.IndexOf("orderID") >= 0)
+          string line = sr.ReadLine();
+          if (line.IndexOf("orderID") >= 0)
           {
-            Match match = Regex.Match(input.Trim().ToLower(), ">([^<]*)<");
+            Match match = Regex.Match(line.Trim().ToLower(), ">([^<]*)<");
             if (match != Match.Empty)
             {
               orderNo = match.Groups[1].Value;
@@ -305,31 +305,31 @@ namespace KaimonoToExcel
               {
                 // Add throws on a duplicate order number. The empty catch keeps the first file
                 // recorded for that number.
-                this.it.Add((object) orderNo, (object) docfl);
+                this.orderUrlTable.Add((object) orderNo, (object) url);
               }
               catch
               {
               }
             }
           }
-          if (input.IndexOf("order-info__number") >= 0)
+          if (line.IndexOf("order-info__number") >= 0)
           {
-            Match match = Regex.Match(input.Trim().ToLower(), "order-info__number\">([^<]*)<");
+            Match match = Regex.Match(line.Trim().ToLower(), "order-info__number\">([^<]*)<");
             if (match != Match.Empty)
             {
               orderNo = match.Groups[1].Value;
               try
               {
-                this.it.Add((object) orderNo, (object) docfl);
+                this.orderUrlTable.Add((object) orderNo, (object) url);
               }
               catch
               {
               }
             }
           }
-          if (input.Contains("【お支払い確定済み】"))
+          if (line.Contains("【お支払い確定済み】"))
           {
-            Match match = new Regex("(\\d{4})年(\\d{1,2})月(\\d{1,2})日").Match(input);
+            Match match = new Regex("(\\d{4})年(\\d{1,2})月(\\d{1,2})日").Match(line);
             if (match.Success)
             {
               int year = int.Parse(match.Groups[1].Value);
@@ -338,8 +338,8 @@ namespace KaimonoToExcel
               paymentDate = new DateTime(year, month, day);
             }
           }
-          int rowIndex = this.hb;
-          if (!isBooks && input.IndexOf("prodName") >= 0)
+          int rowIndex = this.currentRow;
+          if (!isBooks && line.IndexOf("prodName") >= 0)
           {
             string productUrl = "";
             string productName = "";
@@ -351,9 +351,9 @@ namespace KaimonoToExcel
             {
               bool found = false;
               Match match;
-              if ((match = Regex.Match(input.ToLower(), "href=\"([^<]*)\"")) != Match.Empty)
+              if ((match = Regex.Match(line.ToLower(), "href=\"([^<]*)\"")) != Match.Empty)
               {
-                productUrl = this.H(this.g(match.Groups[1].Value));
+                productUrl = this.NormalizeUrl(this.DecodeEntities(match.Groups[1].Value));
                 try
                 {
                   productUrl = productUrl.Split(new char[1]{ '?' })[0];
@@ -361,22 +361,22 @@ namespace KaimonoToExcel
                 catch
                 {
                 }
-                this.hb = searchRow;
+                this.currentRow = searchRow;
                 try
                 {
                   for (int offset = 0; offset < rowCount; ++offset)
                   {
-                    this.hb = searchRow;
+                    this.currentRow = searchRow;
                     for (int retry = 0; retry < 500; ++retry)
                     {
                       // A placeholder URL row stores this product URL in gi under the row's No
                       // value and ends the search.
-                      if (this.lh["オーダーID", this.hb].Value.ToString() == "https://www.rakuten.co.jp/")
+                      if (this.dgv["オーダーID", this.currentRow].Value.ToString() == "https://www.rakuten.co.jp/")
                       {
-                        string key = this.lh["No", this.hb].Value.ToString();
+                        string key = this.dgv["No", this.currentRow].Value.ToString();
                         try
                         {
-                          this.gi[(object) key] = (object) productUrl;
+                          this.itemUrlTable[(object) key] = (object) productUrl;
                           break;
                         }
                         catch
@@ -384,7 +384,7 @@ namespace KaimonoToExcel
                           break;
                         }
                       }
-                      else if (this.lh["オーダーID", this.hb + offset].Value.ToString() == productUrl)
+                      else if (this.dgv["オーダーID", this.currentRow + offset].Value.ToString() == productUrl)
                       {
                         found = true;
                         // The first time a URL is seen, the row found becomes the new search base.
@@ -392,34 +392,34 @@ namespace KaimonoToExcel
                         // identical products fill consecutive rows.
                         if (matchedProducts[(object) productUrl] == null)
                         {
-                          searchRow = this.hb;
+                          searchRow = this.currentRow;
                           duplicateCount = 0;
                           matchedProducts.Add((object) productUrl, (object) duplicateCount);
-                          if (this.hb > maxRow)
-                            maxRow = this.hb;
+                          if (this.currentRow > maxRow)
+                            maxRow = this.currentRow;
                           ++matchedCount;
-                          rowIndex = this.hb + offset;
+                          rowIndex = this.currentRow + offset;
                           break;
                         }
-                        this.hb = this.hb + (duplicateCount + 1);
+                        this.currentRow = this.currentRow + (duplicateCount + 1);
                         ++duplicateCount;
                         for (int retry2 = 0; retry2 < 500; ++retry2)
                         {
-                          if (this.lh["オーダーID", this.hb].Value.ToString() == productUrl)
+                          if (this.dgv["オーダーID", this.currentRow].Value.ToString() == productUrl)
                           {
-                            if (this.hb > maxRow)
-                              maxRow = this.hb;
+                            if (this.currentRow > maxRow)
+                              maxRow = this.currentRow;
                             break;
                           }
                         }
                         ++matchedCount;
-                        rowIndex = this.hb + offset;
+                        rowIndex = this.currentRow + offset;
                         break;
                       }
                     }
                     if (found)
                       break;
-                    ++this.hb;
+                    ++this.currentRow;
                   }
                 }
                 catch
@@ -431,29 +431,29 @@ namespace KaimonoToExcel
                 if (found)
                   break;
               }
-              if ((match = Regex.Match(input, ">([^<]*)</a>")) != Match.Empty || (match = Regex.Match(input, ">([^<]*)</A>")) != Match.Empty)
+              if ((match = Regex.Match(line, ">([^<]*)</a>")) != Match.Empty || (match = Regex.Match(line, ">([^<]*)</A>")) != Match.Empty)
               {
                 productName = HttpUtility.HtmlDecode(match.Groups[1].Value);
-                this.hb = searchRow;
+                this.currentRow = searchRow;
                 try
                 {
                   for (int offset = 0; offset < rowCount; ++offset)
                   {
                     for (int retry = 0; retry < 500; ++retry)
                     {
-                      if (this.lh["商品名", this.hb + offset].Value.ToString() == productName)
+                      if (this.dgv["商品名", this.currentRow + offset].Value.ToString() == productName)
                       {
-                        if (this.hb > maxRow)
-                          maxRow = this.hb;
+                        if (this.currentRow > maxRow)
+                          maxRow = this.currentRow;
                         ++matchedCount;
-                        rowIndex = this.hb + offset;
+                        rowIndex = this.currentRow + offset;
                         found = true;
                         break;
                       }
                     }
                     if (found)
                       break;
-                    ++this.hb;
+                    ++this.currentRow;
                   }
                   break;
                 }
@@ -462,34 +462,34 @@ namespace KaimonoToExcel
                   break;
                 }
               }
-              input = sr.ReadLine();
+              line = sr.ReadLine();
             }
           }
           // Later per-item cells are written starting at the matched product row.
-          this.hb = rowIndex;
-          if (input.Contains("小計"))
+          this.currentRow = rowIndex;
+          if (line.Contains("小計"))
           {
             // Each aria-label before 小計 is one item cell, read as price, quantity, then amount.
             // Each parsed item advances the row. The amount is computed as quantity times unit
             // price, for example 2 × 1,500 = 3,000.
-            int labelPos = input.IndexOf("注文日時");
+            int labelPos = line.IndexOf("注文日時");
             while (true)
             {
-              int subtotalPos = input.IndexOf("小計", labelPos);
-              labelPos = input.IndexOf("aria-label=", labelPos);
+              int subtotalPos = line.IndexOf("小計", labelPos);
+              labelPos = line.IndexOf("aria-label=", labelPos);
               if (labelPos != -1 && subtotalPos >= labelPos)
               {
                 try
                 {
                   Match itemMatch;
-                  if ((itemMatch = Regex.Match(input.Substring(labelPos).Trim().ToLower(), ">([,0-9]+)</div>.*?>([0-9]+)</div>.*?>([,0-9]+)</div>")) != Match.Empty)
+                  if ((itemMatch = Regex.Match(line.Substring(labelPos).Trim().ToLower(), ">([,0-9]+)</div>.*?>([0-9]+)</div>.*?>([,0-9]+)</div>")) != Match.Empty)
                   {
                     double unitPrice = Convert.ToDouble(itemMatch.Groups[1].Value);
                     double quantity = Convert.ToDouble(itemMatch.Groups[2].Value);
-                    this.lh["数量", this.hb].Value = (object) quantity;
-                    this.lh["単価", this.hb].Value = (object) unitPrice;
-                    this.lh["小計", this.hb].Value = (object) (quantity * unitPrice);
-                    ++this.hb;
+                    this.dgv["数量", this.currentRow].Value = (object) quantity;
+                    this.dgv["単価", this.currentRow].Value = (object) unitPrice;
+                    this.dgv["小計", this.currentRow].Value = (object) (quantity * unitPrice);
+                    ++this.currentRow;
                   }
                 }
                 catch
@@ -501,43 +501,43 @@ namespace KaimonoToExcel
                 break;
             }
             // Steps back to the last row written, so the order totals land on that row.
-            if (rowIndex < this.hb)
-              --this.hb;
+            if (rowIndex < this.currentRow)
+              --this.currentRow;
             Match totalMatch;
-            if ((totalMatch = Regex.Match(input.Trim().ToLower(), "小計.*?>([,0-9]+)</div>")) != Match.Empty)
+            if ((totalMatch = Regex.Match(line.Trim().ToLower(), "小計.*?>([,0-9]+)</div>")) != Match.Empty)
             {
               Convert.ToDouble(totalMatch.Groups[1].Value);
             }
-            if ((totalMatch = Regex.Match(input.Trim().ToLower(), "送料.*?>([^<]*)</span>")) != Match.Empty)
+            if ((totalMatch = Regex.Match(line.Trim().ToLower(), "送料.*?>([^<]*)</span>")) != Match.Empty)
             {
               shippingFee = 0.0;
               string shippingText = totalMatch.Groups[1].Value;
               // Free shipping stays 0. Otherwise the first number after 送料 is used.
               if (shippingText.Contains("送料無料"))
                 shippingFee = 0.0;
-              else if ((totalMatch = Regex.Match(input.Trim().ToLower(), "送料.*?>([,0-9]+)</div>")) != Match.Empty)
+              else if ((totalMatch = Regex.Match(line.Trim().ToLower(), "送料.*?>([,0-9]+)</div>")) != Match.Empty)
               {
                 shippingText = totalMatch.Groups[1].Value;
                 shippingFee = Convert.ToDouble(shippingText);
               }
             }
-            if ((totalMatch = Regex.Match(input.Trim().ToLower(), "クーポン利用.*?>-([,0-9]+)</div>")) != Match.Empty)
+            if ((totalMatch = Regex.Match(line.Trim().ToLower(), "クーポン利用.*?>-([,0-9]+)</div>")) != Match.Empty)
               couponDiscount = Convert.ToDouble(totalMatch.Groups[1].Value);
-            if ((totalMatch = Regex.Match(input.Trim().ToLower(), "ポイント利用.*?>-([,0-9]+)</div>")) != Match.Empty)
+            if ((totalMatch = Regex.Match(line.Trim().ToLower(), "ポイント利用.*?>-([,0-9]+)</div>")) != Match.Empty)
               pointsUsed = Convert.ToDouble(totalMatch.Groups[1].Value);
-            if ((totalMatch = Regex.Match(input.Trim().ToLower(), "支払い金額.*?>([,0-9]+)</div>")) != Match.Empty)
+            if ((totalMatch = Regex.Match(line.Trim().ToLower(), "支払い金額.*?>([,0-9]+)</div>")) != Match.Empty)
               billedAmount = Convert.ToDouble(totalMatch.Groups[1].Value);
           }
           Match paymentMatch;
-          if ((paymentMatch = Regex.Match(input.Trim(), "\"paymentMethodName\":\"([^\\\"]*)\"")) != Match.Empty)
+          if ((paymentMatch = Regex.Match(line.Trim(), "\"paymentMethodName\":\"([^\\\"]*)\"")) != Match.Empty)
             paymentMethod = paymentMatch.Groups[1].Value;
           // For card payments, the card name replaces the method text, and the last four digits
           // are kept separately.
           if (paymentMethod.Contains("クレジットカード"))
           {
-            if ((paymentMatch = Regex.Match(input.Trim(), "\"cardLast4\":\"(\\d{4})\"")) != Match.Empty)
+            if ((paymentMatch = Regex.Match(line.Trim(), "\"cardLast4\":\"(\\d{4})\"")) != Match.Empty)
               cardLast4 = paymentMatch.Groups[1].Value;
-            if ((paymentMatch = Regex.Match(input.Trim(), "\"cardName\":\"([^\\\"]*)\"")) != Match.Empty)
+            if ((paymentMatch = Regex.Match(line.Trim(), "\"cardName\":\"([^\\\"]*)\"")) != Match.Empty)
             {
               string cardName = paymentMatch.Groups[1].Value;
               paymentMethod = $"クレジットカード決済 ({cardName})";
@@ -546,43 +546,43 @@ namespace KaimonoToExcel
           // The privacy-policy footer marks the end of the order. Totals are written to the
           // current row and added to the running summary labels, which must already hold numeric
           // text.
-          if (input.Contains("個人情報保護方針"))
+          if (line.Contains("個人情報保護方針"))
           {
-            this.lh["配送料_手数料", this.hb].Value = (object) shippingFee;
-            this.lh["請求金額", this.hb].Value = (object) billedAmount;
-            this.lh["利用ポイント", this.hb].Value = (object) pointsUsed;
+            this.dgv["配送料_手数料", this.currentRow].Value = (object) shippingFee;
+            this.dgv["請求金額", this.currentRow].Value = (object) billedAmount;
+            this.dgv["利用ポイント", this.currentRow].Value = (object) pointsUsed;
             if (couponDiscount > 0.0)
             {
-              this.lh["割引種類", this.hb].Value = (object) "クーポン";
-              this.lh["割引", this.hb].Value = (object) couponDiscount;
+              this.dgv["割引種類", this.currentRow].Value = (object) "クーポン";
+              this.dgv["割引", this.currentRow].Value = (object) couponDiscount;
             }
-            this.lh["支払方法", this.hb].Value = (object) paymentMethod;
-            this.lh["カード番号の一部", this.hb].Value = (object) cardLast4;
+            this.dgv["支払方法", this.currentRow].Value = (object) paymentMethod;
+            this.dgv["カード番号の一部", this.currentRow].Value = (object) cardLast4;
             // Year 1900 is the sentinel meaning no confirmed payment date, so the order date is
             // used instead.
             if (paymentDate.Year == 1900)
-              this.lh["請求日", this.hb].Value = this.lh["注文日", this.hb].Value;
+              this.dgv["請求日", this.currentRow].Value = this.dgv["注文日", this.currentRow].Value;
             else
-              this.lh["請求日", this.hb].Value = (object) paymentDate;
-            this.ma.Text = (Convert.ToDouble(this.ma.Text) + shippingFee).ToString("N0");
-            this.lz.Text = (Convert.ToDouble(this.lz.Text) + billedAmount).ToString("N0");
-            this.ly.Text = (Convert.ToDouble(this.ly.Text) + pointsUsed).ToString("N0");
-            this.mb.Text = (Convert.ToDouble(this.mb.Text) + couponDiscount).ToString("N0");
-            this.je = this.hb;
+              this.dgv["請求日", this.currentRow].Value = (object) paymentDate;
+            this.num配送料_手数料.Text = (Convert.ToDouble(this.num配送料_手数料.Text) + shippingFee).ToString("N0");
+            this.num請求金額.Text = (Convert.ToDouble(this.num請求金額.Text) + billedAmount).ToString("N0");
+            this.num利用ポイント.Text = (Convert.ToDouble(this.num利用ポイント.Text) + pointsUsed).ToString("N0");
+            this.num割引.Text = (Convert.ToDouble(this.num割引.Text) + couponDiscount).ToString("N0");
+            this.lastOrderRow = this.currentRow;
             // Without the shipping-detail option, reading stops at the footer. With it, reading
             // continues so that later lines such as the books delivery method can still be read.
-            if (!(this.fw && this.ni.Visible && this.ni.Checked))
+            if (!(this.fetchShippingEnabled && this.chk追跡.Visible && this.chk追跡.Checked))
               break;
           }
-          if (this.fw && this.ni.Visible && this.ni.Checked && isBooks && input.IndexOf("配送方法</td>") >= 0)
+          if (this.fetchShippingEnabled && this.chk追跡.Visible && this.chk追跡.Checked && isBooks && line.IndexOf("配送方法</td>") >= 0)
           {
             for (int index = 0; index < 7; ++index)
             {
-              input = sr.ReadLine();
+              line = sr.ReadLine();
               Match match;
-              if ((match = Regex.Match(input.Trim(), ">([^<]*)</td>")) != Match.Empty)
+              if ((match = Regex.Match(line.Trim(), ">([^<]*)</td>")) != Match.Empty)
               {
-                this.lh["配送会社", this.hb].Value = (object) match.Groups[1].Value;
+                this.dgv["配送会社", this.currentRow].Value = (object) match.Groups[1].Value;
                 break;
               }
             }
@@ -591,8 +591,8 @@ namespace KaimonoToExcel
         }
         // The cursor always ends just past this order's row group, whatever rows were visited
         // above.
-        this.hb = startRow + rowCount;
-        this.A((object) null, (DataGridViewCellEventArgs) null);
+        this.currentRow = startRow + rowCount;
+        this.ShowCurrentRow((object) null, (DataGridViewCellEventArgs) null);
       }
     }
   }

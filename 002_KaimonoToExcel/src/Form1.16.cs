@@ -25,7 +25,7 @@ namespace KaimonoToExcel
   private async Task ParseRakutenOrderDetailAsync(string html, string orderType)
   {
    StringReader reader = new StringReader(html);
-   new ParsePreparation().Run();
+   new ParseState().Reset();
    double unitPrice = 0.0;
    double quantity = 0.0;
    double shippingFee = 0.0;
@@ -40,12 +40,12 @@ namespace KaimonoToExcel
    // Counts consecutive grid rows, starting at currentRow, that share this order number. The
    // double negation means "still equal", so itemCount is at least 1 and is the number of rows
    // this order owns.
-   string firstOrderNumber = orderGrid["注文番号", currentRow + itemCount].Value.ToString();
+   string firstOrderNumber = dgv["注文番号", currentRow + itemCount].Value.ToString();
    do
    {
     itemCount++;
    }
-   while (currentRow + itemCount < orderGrid.RowCount && !(orderGrid["注文番号", currentRow + itemCount].Value.ToString() != firstOrderNumber));
+   while (currentRow + itemCount < dgv.RowCount && !(dgv["注文番号", currentRow + itemCount].Value.ToString() != firstOrderNumber));
    int startRow = currentRow;
    Match match;
 
@@ -53,9 +53,9 @@ namespace KaimonoToExcel
    // totals.
    if (html.IndexOf("キャンセルされています") >= 0)
    {
-    orderGrid["支払方法", currentRow].Value = "キャンセル";
+    dgv["支払方法", currentRow].Value = "キャンセル";
     currentRow++;
-    orderGrid_CellValueChanged((object)null, (DataGridViewCellEventArgs)null);
+    ShowCurrentRow((object)null, (DataGridViewCellEventArgs)null);
     return;
    }
 
@@ -67,7 +67,7 @@ namespace KaimonoToExcel
 
    // Shipping info is read only when the feature is on and the box is visible and ticked. It is
    // not read for 楽天ブックス orders.
-   if (fetchShippingEnabled && shippingInfoCheckBox.Visible && shippingInfoCheckBox.Checked && !isBooks)
+   if (fetchShippingEnabled && chk追跡.Visible && chk追跡.Checked && !isBooks)
    {
     ForrmRakutenWait waitForm = null;
     if (html.IndexOf(">配送状況を確認する<") >= 0)
@@ -92,12 +92,12 @@ namespace KaimonoToExcel
     }
     // Clears the box first so that text left from an earlier order cannot be parsed. DoEvents lets
     // the paste land before the text is read.
-    clipboardTextBox.Text = "";
+    txtHtml.Text = "";
     await Task.Delay(300);
     await CopyPageTextAsync();
-    clipboardTextBox.Paste();
+    txtHtml.Paste();
     System.Windows.Forms.Application.DoEvents();
-    StringReader textReader = new StringReader(clipboardTextBox.Text);
+    StringReader textReader = new StringReader(txtHtml.Text);
     while (textReader.Peek() >= 0)
     {
      string text = textReader.ReadLine();
@@ -117,7 +117,7 @@ namespace KaimonoToExcel
         text = textReader.ReadLine();
         if (text.IndexOf("ご注文") >= 0 || text.IndexOf("発送") >= 0 || text.IndexOf("配送") >= 0 || text.IndexOf("配達") >= 0)
         {
-         orderGrid["追跡番号", currentRow].Value = text;
+         dgv["追跡番号", currentRow].Value = text;
         }
         break;
        }
@@ -134,12 +134,12 @@ namespace KaimonoToExcel
         {
          carrier = "その他";
         }
-        orderGrid["配送会社", currentRow].Value = carrier;
+        dgv["配送会社", currentRow].Value = carrier;
        }
        if (trackingNumber == "" && (match = Regex.Match(text.ToLower(), "伝票番号([^<]*)")) != Match.Empty)
        {
         trackingNumber = match.Groups[1].Value.Trim();
-        orderGrid["追跡番号", currentRow].Value = trackingNumber;
+        dgv["追跡番号", currentRow].Value = trackingNumber;
         break;
        }
       }
@@ -158,7 +158,7 @@ namespace KaimonoToExcel
      {
       // Dictionary.Add throws on a duplicate key. That exception is swallowed, so an order number
       // keeps the type it was first given.
-      orderTypes.Add(orderNumber, orderType);
+      orderUrlTable.Add(orderNumber, orderType);
      }
      catch
      {
@@ -177,16 +177,16 @@ namespace KaimonoToExcel
     if (line.IndexOf("item-detail__totalprice-num") >= 0 && (match = Regex.Match(line.Trim().ToLower(), "item-detail__totalprice-num\">([,0-9]+)円<")) != Match.Empty)
     {
      double itemTotal = Convert.ToDouble(match.Groups[1].Value);
-     orderGrid["数量", currentRow].Value = quantity;
-     orderGrid["単価", currentRow].Value = unitPrice;
-     orderGrid["小計", currentRow].Value = itemTotal;
-     subtotalLabel.Text = (Convert.ToDouble(subtotalLabel.Text) + itemTotal).ToString("N0");
+     dgv["数量", currentRow].Value = quantity;
+     dgv["単価", currentRow].Value = unitPrice;
+     dgv["小計", currentRow].Value = itemTotal;
+     num小計.Text = (Convert.ToDouble(num小計.Text) + itemTotal).ToString("N0");
      currentRow++;
     }
     if (line.IndexOf("item-detail__price-tax") >= 0 && (match = Regex.Match(line.Trim().ToLower(), "item-detail__price-tax\">([^<]*)<")) != Match.Empty && match.Groups[1].Value.IndexOf("税込") == -1)
     {
-     orderGrid["税別", currentRow].Value = "税別";
-     orderGrid["消費税", currentRow].Value = 10;
+     dgv["税別", currentRow].Value = "税別";
+     dgv["消費税", currentRow].Value = 10;
     }
     if (line.IndexOf("receipt-table__heading\">お支払い方法<") >= 0)
     {
@@ -255,39 +255,39 @@ namespace KaimonoToExcel
     {
      double billed = Convert.ToDouble(match.Groups[1].Value);
      currentRow--;
-     orderGrid["配送料_手数料", currentRow].Value = shippingFee;
-     orderGrid["請求金額", currentRow].Value = billed;
-     orderGrid["利用ポイント", currentRow].Value = pointsUsed;
+     dgv["配送料_手数料", currentRow].Value = shippingFee;
+     dgv["請求金額", currentRow].Value = billed;
+     dgv["利用ポイント", currentRow].Value = pointsUsed;
      if (coupon > 0.0)
      {
-      orderGrid["割引種類", currentRow].Value = "クーポン";
-      orderGrid["割引", currentRow].Value = coupon;
+      dgv["割引種類", currentRow].Value = "クーポン";
+      dgv["割引", currentRow].Value = coupon;
      }
      if (payment == "")
      {
-      orderGrid["支払方法", currentRow].Value = "クレジットカード以外";
+      dgv["支払方法", currentRow].Value = "クレジットカード以外";
      }
      else
      {
-      orderGrid["支払方法", currentRow].Value = payment;
+      dgv["支払方法", currentRow].Value = payment;
      }
-     orderGrid["カード番号の一部", currentRow].Value = cardLast4;
+     dgv["カード番号の一部", currentRow].Value = cardLast4;
      // Year 1900 is the initial value, meaning no confirmed payment date was found. In that case
      // the order date is used as the billing date.
      if (paidDate.Year == 1900)
      {
-      orderGrid["請求日", currentRow].Value = orderGrid["注文日", currentRow].Value;
+      dgv["請求日", currentRow].Value = dgv["注文日", currentRow].Value;
      }
      else
      {
-      orderGrid["請求日", currentRow].Value = paidDate;
+      dgv["請求日", currentRow].Value = paidDate;
      }
      // Totals are kept as N0-formatted label text and re-parsed on each add. For example, "1,234"
      // plus 500 gives "1,734".
-     shippingTotalLabel.Text = (Convert.ToDouble(shippingTotalLabel.Text) + shippingFee).ToString("N0");
-     billedTotalLabel.Text = (Convert.ToDouble(billedTotalLabel.Text) + billed).ToString("N0");
-     pointsTotalLabel.Text = (Convert.ToDouble(pointsTotalLabel.Text) + pointsUsed).ToString("N0");
-     discountTotalLabel.Text = (Convert.ToDouble(discountTotalLabel.Text) + coupon).ToString("N0");
+     num配送料_手数料.Text = (Convert.ToDouble(num配送料_手数料.Text) + shippingFee).ToString("N0");
+     num請求金額.Text = (Convert.ToDouble(num請求金額.Text) + billed).ToString("N0");
+     num利用ポイント.Text = (Convert.ToDouble(num利用ポイント.Text) + pointsUsed).ToString("N0");
+     num割引.Text = (Convert.ToDouble(num割引.Text) + coupon).ToString("N0");
      lastOrderRow = currentRow;
      break;
     }
@@ -295,7 +295,7 @@ namespace KaimonoToExcel
    // Always leaves currentRow just past this order's rows, however many item totals were actually
    // parsed.
    currentRow = startRow + itemCount;
-   orderGrid_CellValueChanged((object)null, (DataGridViewCellEventArgs)null);
+   ShowCurrentRow((object)null, (DataGridViewCellEventArgs)null);
   }
 
   private async Task SelectSearchYearAsync(int year)
@@ -304,7 +304,7 @@ namespace KaimonoToExcel
    {
     // Braces are doubled because the script goes through string.Format. The change event bubbles
     // so that page handlers see it.
-    await webView.ExecuteScriptAsync(string.Format("\r\n            // ドロップダウンを取得\r\n            var dropdown = document.getElementById('searchYear');\r\n\r\n            // 値を変更\r\n            dropdown.value = '{0}';\r\n\r\n            // イベントを発火させる\r\n            dropdown.dispatchEvent(new Event('change', {{ 'bubbles': true }}));\r\n\r\n            // 検索ボタンを明示的にクリック（必要に応じて）\r\n            var searchButton = document.querySelector('label.bkBtn');\r\n            if (searchButton) {{\r\n                searchButton.click();\r\n            }}\r\n        ", year));
+    await webB.ExecuteScriptAsync(string.Format("\r\n            // ドロップダウンを取得\r\n            var dropdown = document.getElementById('searchYear');\r\n\r\n            // 値を変更\r\n            dropdown.value = '{0}';\r\n\r\n            // イベントを発火させる\r\n            dropdown.dispatchEvent(new Event('change', {{ 'bubbles': true }}));\r\n\r\n            // 検索ボタンを明示的にクリック（必要に応じて）\r\n            var searchButton = document.querySelector('label.bkBtn');\r\n            if (searchButton) {{\r\n                searchButton.click();\r\n            }}\r\n        ", year));
    }
    catch (Exception ex)
    {
@@ -316,17 +316,17 @@ namespace KaimonoToExcel
 
   private async Task<bool> ShowLoginAsync()
   {
-   FormLogin loginForm = new FormLogin(loginId, loginPassword, loginSetting, siteNames[siteIndex] + " - ログイン画面");
+   FormLogin loginForm = new FormLogin(loginId, loginPassword, loginSetting, cboComp.Items[cboComp.SelectedIndex] + " - ログイン画面");
    await DialogExt.ShowDialogAsync(loginForm);
    loginForm.Dispose();
-   if (!loginForm.Accepted)
+   if (!loginForm.loginConfirmed)
    {
     return false;
    }
-   loginId = loginForm.UserId;
-   loginPassword = loginForm.Password;
+   loginId = loginForm.loginId;
+   loginPassword = loginForm.password;
    // Login details are saved only after the dialog is accepted.
-   SaveLogin(siteNameBox.Text, loginId, loginPassword);
+   SaveLogin(cboComp.Text, loginId, loginPassword);
    return true;
   }
 
@@ -346,7 +346,7 @@ namespace KaimonoToExcel
      return;
     }
     waiter.Html = "";
-    webView.CoreWebView2.Navigate(url);
+    webB.CoreWebView2.Navigate(url);
     // Wait blocks, so it runs on a pool thread to keep the UI thread free for WebView2 events.
     await Task.Run(new Action(waiter.Wait));
    }
@@ -365,7 +365,7 @@ namespace KaimonoToExcel
      MessageBox.Show("client_secrets.json が見つかりません。\n実行ファイルと同じフォルダに配置してください。", "Google Sheets エラー", MessageBoxButtons.OK, MessageBoxIcon.Hand);
      return;
     }
-    string title = siteNameBox.Text + "_" + fromDateBox.Text + "～" + toDateBox.Text;
+    string title = cboComp.Text + "_" + dtFrom.Text + "～" + dtTo.Text;
     this.Cursor = Cursors.WaitCursor;
     this.Text = "Google Sheets に出力中...";
     // The OAuth token is cached under LocalApplicationData, so later exports skip the browser
@@ -390,7 +390,7 @@ namespace KaimonoToExcel
     };
     // Every export creates a new spreadsheet titled with the site name and the date range.
     Spreadsheet spreadsheet = await service.Spreadsheets.Create(request).ExecuteAsync();
-    await WriteOrdersToSheetAsync(service, spreadsheet.SpreadsheetId);
+    await UploadGridToSheetAsync(service, spreadsheet.SpreadsheetId);
     await FormatSheetAsync(service, spreadsheet.SpreadsheetId);
     this.Cursor = Cursors.Default;
     this.Text = "KaimonoToExcel";
@@ -438,7 +438,7 @@ namespace KaimonoToExcel
     }
     folder = folderDialog.SelectedPath;
    }
-   string path = Path.Combine(folder, siteNameBox.Text + "_" + fromDateBox.Text + "～" + toDateBox.Text + extension);
+   string path = Path.Combine(folder, cboComp.Text + "_" + dtFrom.Text + "～" + dtTo.Text + extension);
    try
    {
     List<IList<object>> rows = GridRows();
@@ -451,7 +451,7 @@ namespace KaimonoToExcel
     }
     else
     {
-     DataGridViewColumn[] columns = orderGrid.Columns.Cast<DataGridViewColumn>().Where(column => column.Visible).ToArray();
+     DataGridViewColumn[] columns = dgv.Columns.Cast<DataGridViewColumn>().Where(column => column.Visible).ToArray();
      IWorkbook workbook = new XSSFWorkbook();
      ISheet sheet = workbook.CreateSheet("購入履歴");
      ICellStyle dateStyle = workbook.CreateCellStyle();
@@ -507,15 +507,15 @@ namespace KaimonoToExcel
    using (Microsoft.VisualBasic.FileIO.TextFieldParser parser = new Microsoft.VisualBasic.FileIO.TextFieldParser(openFileDialog1.FileName, Encoding.UTF8))
    {
     parser.SetDelimiters(",");
-    DataGridViewColumn[] columns = parser.ReadFields().Select(header => orderGrid.Columns.Cast<DataGridViewColumn>().First(column => column.HeaderText == header)).ToArray();
-    orderGrid.Rows.Clear();
+    DataGridViewColumn[] columns = parser.ReadFields().Select(header => dgv.Columns.Cast<DataGridViewColumn>().First(column => column.HeaderText == header)).ToArray();
+    dgv.Rows.Clear();
     while (!parser.EndOfData)
     {
      string[] fields = parser.ReadFields();
-     int row = orderGrid.Rows.Add();
+     int row = dgv.Rows.Add();
      for (int c = 0; c < columns.Length; c++)
      {
-      orderGrid[columns[c].Index, row].Value = CellValueOf(columns[c], fields[c]);
+      dgv[columns[c].Index, row].Value = CellValueOf(columns[c], fields[c]);
      }
     }
    }

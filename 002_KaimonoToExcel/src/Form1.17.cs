@@ -55,27 +55,27 @@ namespace KaimonoToExcel
       // the same hidden columns to stay aligned.
       List<IList<object>> values = new List<IList<object>>();
       List<object> header = new List<object>();
-      for (int col = 0; col < this.lh.ColumnCount; ++col)
+      for (int col = 0; col < this.dgv.ColumnCount; ++col)
       {
-        if (this.lh.Columns[col].Visible)
-          header.Add((object) this.lh.Columns[col].HeaderText);
+        if (this.dgv.Columns[col].Visible)
+          header.Add((object) this.dgv.Columns[col].HeaderText);
       }
       values.Add((IList<object>) header);
-      for (int row = 0; row < this.lh.Rows.Count; ++row)
+      for (int row = 0; row < this.dgv.Rows.Count; ++row)
       {
-        if (this.lh.Rows[row].Visible)
+        if (this.dgv.Rows[row].Visible)
         {
           List<object> rowValues = new List<object>();
-          for (int col = 0; col < this.lh.ColumnCount; ++col)
+          for (int col = 0; col < this.dgv.ColumnCount; ++col)
           {
-            if (this.lh.Columns[col].Visible)
+            if (this.dgv.Columns[col].Visible)
             {
-              object cellValue = this.lh[col, row].Value;
+              object cellValue = this.dgv[col, row].Value;
               if (cellValue == null)
               {
                 rowValues.Add((object) "");
               }
-              else if (this.lh.Columns[col].HeaderText.EndsWith("日"))
+              else if (this.dgv.Columns[col].HeaderText.EndsWith("日"))
               {
                 DateTime date = Convert.ToDateTime(cellValue);
                 rowValues.Add((object) date.ToString("yyyy/MM/dd"));
@@ -96,34 +96,34 @@ namespace KaimonoToExcel
     {
       // ExecuteScriptAsync returns the result JSON-encoded, so the HTML arrives quoted with escape
       // sequences, and Regex.Unescape below turns them back into plain characters.
-      string str = await this.lg.ExecuteScriptAsync("document.documentElement.innerHTML;");
-      this.hu = str;
-      this.hu = Regex.Unescape(this.hu);
+      string html = await this.webB.ExecuteScriptAsync("document.documentElement.innerHTML;");
+      this.pageHtml = html;
+      this.pageHtml = Regex.Unescape(this.pageHtml);
     }
 
     private async void ClickSubmitButton()
     {
-      ((Control) this.lg).Focus();
-      await this.l();
-      string ba = this.hu;
+      ((Control) this.webB).Focus();
+      await this.RefreshPageHtmlAsync();
+      string html = this.pageHtml;
       // The submit button is pressed when the HTML could not be read or when the page shows the
       // block-reason text; only the first submit input in document order is clicked.
-      if (ba == null || ba.IndexOf("ブロック理由") != -1)
+      if (html == null || html.IndexOf("ブロック理由") != -1)
       {
-        string jsj = "function ElementClick()";
-        jsj = jsj + Environment.NewLine + "{";
-        jsj = jsj + Environment.NewLine + "  let items = document.getElementsByTagName(\"INPUT\");";
-        jsj = jsj + Environment.NewLine + "  for (let i = 0; i < items.length; i++)";
-        jsj = jsj + Environment.NewLine + "  {";
-        jsj = jsj + Environment.NewLine + "    if (items[i].type == \"submit\")";
-        jsj = jsj + Environment.NewLine + "    {";
-        jsj = jsj + Environment.NewLine + "      items[i].click();";
-        jsj = jsj + Environment.NewLine + "      break;";
-        jsj = jsj + Environment.NewLine + "    }";
-        jsj = jsj + Environment.NewLine + "  }";
-        jsj = jsj + Environment.NewLine + "}";
-        jsj = jsj + Environment.NewLine + "ElementClick();";
-        await this.lg.ExecuteScriptAsync(jsj);
+        string script = "function ElementClick()";
+        script = script + Environment.NewLine + "{";
+        script = script + Environment.NewLine + "  let items = document.getElementsByTagName(\"INPUT\");";
+        script = script + Environment.NewLine + "  for (let i = 0; i < items.length; i++)";
+        script = script + Environment.NewLine + "  {";
+        script = script + Environment.NewLine + "    if (items[i].type == \"submit\")";
+        script = script + Environment.NewLine + "    {";
+        script = script + Environment.NewLine + "      items[i].click();";
+        script = script + Environment.NewLine + "      break;";
+        script = script + Environment.NewLine + "    }";
+        script = script + Environment.NewLine + "  }";
+        script = script + Environment.NewLine + "}";
+        script = script + Environment.NewLine + "ElementClick();";
+        await this.webB.ExecuteScriptAsync(script);
       }
     }
 
@@ -131,97 +131,97 @@ namespace KaimonoToExcel
     {
       // For kg equal to 1 or 4 and above, no login is attempted; the browser is only shown and
       // reported as a success.
-      if (this.kg == 1 || this.kg >= 4)
+      if (this.signInKind == 1 || this.signInKind >= 4)
       {
-        if (!this.lg.Visible)
+        if (!this.webB.Visible)
         {
-          this.lg.Visible = true;
+          this.webB.Visible = true;
           // This leaves 600 pixels of the split panel for the browser.
-          this.lf.SplitterDistance = this.lf.Width - 600;
-          this.ls.Text = "サイト情報非表示";
+          this.splitContainer.SplitterDistance = this.splitContainer.Width - 600;
+          this.btnサイト情報表示.Text = "サイト情報非表示";
         }
         return true;
       }
-      await this.l();
-      string pageSource = this.hu;
-      int cmb2_index = this.lo.SelectedIndex;
-      this.kb = this.gk[cmb2_index].uid;
-      this.kc = this.gk[cmb2_index].pass;
+      await this.RefreshPageHtmlAsync();
+      string pageSource = this.pageHtml;
+      int userIndex = this.cboComp.SelectedIndex;
+      this.loginId = this.logins[userIndex].uid;
+      this.loginPassword = this.logins[userIndex].pass;
       // Only when the stored id or password is empty does aA decide whether to go on; a false
       // result stops the login without touching the page.
-      if ((this.kb == "" || this.kc == "") && !await this.aA())
+      if ((this.loginId == "" || this.loginPassword == "") && !await this.ShowLoginAsync())
         return false;
-      if (this.lo.Text.IndexOf("Amazon") >= 0 && (pageSource.IndexOf("Eメールまたは携帯電話番号") >= 0 || pageSource.IndexOf("ap-credential-autofill-hint") >= 0))
+      if (this.cboComp.Text.IndexOf("Amazon") >= 0 && (pageSource.IndexOf("Eメールまたは携帯電話番号") >= 0 || pageSource.IndexOf("ap-credential-autofill-hint") >= 0))
       {
         // JavaScriptStringEncode keeps quotes and backslashes in the stored values from ending the
         // single-quoted script literal early.
-        await this.lg.ExecuteScriptAsync("document.getElementById('ap_email').value = '" + HttpUtility.JavaScriptStringEncode(this.kb) + "';");
-        await this.lg.ExecuteScriptAsync("document.getElementById('ap-credential-autofill-hint').value = '" + HttpUtility.JavaScriptStringEncode(this.kc) + "';");
+        await this.webB.ExecuteScriptAsync("document.getElementById('ap_email').value = '" + HttpUtility.JavaScriptStringEncode(this.loginId) + "';");
+        await this.webB.ExecuteScriptAsync("document.getElementById('ap-credential-autofill-hint').value = '" + HttpUtility.JavaScriptStringEncode(this.loginPassword) + "';");
         // The form is sent only when the page asks for no typed characters, so a page that needs
         // the user's input is left for the user to finish.
         if (pageSource.IndexOf("文字列を入力") == -1)
-          await this.lg.ExecuteScriptAsync("document.signIn.submit();");
+          await this.webB.ExecuteScriptAsync("document.signIn.submit();");
       }
-      else if (this.lo.Text.IndexOf("Amazon") >= 0 && pageSource.IndexOf("ap_password") >= 0)
+      else if (this.cboComp.Text.IndexOf("Amazon") >= 0 && pageSource.IndexOf("ap_password") >= 0)
       {
         // On the password-only page aA is always consulted first, even when both stored values are
         // filled in.
-        if (!await this.aA())
+        if (!await this.ShowLoginAsync())
           return false;
-        await this.lg.ExecuteScriptAsync("document.getElementById('ap_password').value = '" + HttpUtility.JavaScriptStringEncode(this.kc) + "';");
+        await this.webB.ExecuteScriptAsync("document.getElementById('ap_password').value = '" + HttpUtility.JavaScriptStringEncode(this.loginPassword) + "';");
         if (pageSource.IndexOf("文字列を入力") == -1)
-          await this.lg.ExecuteScriptAsync("document.signIn.submit();");
+          await this.webB.ExecuteScriptAsync("document.signIn.submit();");
       }
-      if (this.lo.Text.IndexOf("楽天") >= 0 && pageSource.IndexOf("loginInner_u") >= 0 && pageSource.IndexOf("loginInner_p") >= 0)
+      if (this.cboComp.Text.IndexOf("楽天") >= 0 && pageSource.IndexOf("loginInner_u") >= 0 && pageSource.IndexOf("loginInner_p") >= 0)
       {
-        await this.lg.ExecuteScriptAsync("document.getElementById('loginInner_u').value = '" + HttpUtility.JavaScriptStringEncode(this.kb) + "';");
-        await this.lg.ExecuteScriptAsync("document.getElementById('loginInner_p').value = '" + HttpUtility.JavaScriptStringEncode(this.kc) + "';");
+        await this.webB.ExecuteScriptAsync("document.getElementById('loginInner_u').value = '" + HttpUtility.JavaScriptStringEncode(this.loginId) + "';");
+        await this.webB.ExecuteScriptAsync("document.getElementById('loginInner_p').value = '" + HttpUtility.JavaScriptStringEncode(this.loginPassword) + "';");
         // The short pause lets the page take in the filled values before keys are sent; the TAB
         // then Enter sequence depends on where the page's focus order puts the focus.
         await Task.Delay(500);
-        ((Control) this.lg).Focus();
+        ((Control) this.webB).Focus();
         SendKeys.SendWait("{TAB}");
         SendKeys.SendWait("{Enter}");
       }
-      if (this.lo.Text.IndexOf("ヨドバシ") >= 0 && pageSource.IndexOf("ヨドバシ") >= 0 && pageSource.IndexOf("js_i_login") >= 0)
+      if (this.cboComp.Text.IndexOf("ヨドバシ") >= 0 && pageSource.IndexOf("ヨドバシ") >= 0 && pageSource.IndexOf("js_i_login") >= 0)
       {
-        await this.lg.ExecuteScriptAsync("document.getElementById('memberId').value = '" + HttpUtility.JavaScriptStringEncode(this.kb) + "';");
-        await this.lg.ExecuteScriptAsync("document.getElementById('password').value = '" + HttpUtility.JavaScriptStringEncode(this.kc) + "';");
+        await this.webB.ExecuteScriptAsync("document.getElementById('memberId').value = '" + HttpUtility.JavaScriptStringEncode(this.loginId) + "';");
+        await this.webB.ExecuteScriptAsync("document.getElementById('password').value = '" + HttpUtility.JavaScriptStringEncode(this.loginPassword) + "';");
         if (pageSource.IndexOf("js_i_login0") >= 0)
-          await this.lg.ExecuteScriptAsync("document.getElementById('js_i_login0').click();");
+          await this.webB.ExecuteScriptAsync("document.getElementById('js_i_login0').click();");
         if (pageSource.IndexOf("js_i_login1") >= 0)
-          await this.lg.ExecuteScriptAsync("document.getElementById('js_i_login1').click();");
+          await this.webB.ExecuteScriptAsync("document.getElementById('js_i_login1').click();");
         if (pageSource.IndexOf("js_i_login2") >= 0)
-          await this.lg.ExecuteScriptAsync("document.getElementById('js_i_login2').click();");
+          await this.webB.ExecuteScriptAsync("document.getElementById('js_i_login2').click();");
       }
       // SendKeys' syntax characters in the id and password go in braces, so they are typed as themselves.
       string typed(string text) => Regex.Replace(text, "[+^%~(){}\\[\\]]", "{$0}");
-      if (this.lo.Text.IndexOf("ビックカメラ") >= 0 && pageSource.IndexOf("次回からメールアドレスの入力を省略する") >= 0)
+      if (this.cboComp.Text.IndexOf("ビックカメラ") >= 0 && pageSource.IndexOf("次回からメールアドレスの入力を省略する") >= 0)
       {
-        ((Control) this.lg).Focus();
+        ((Control) this.webB).Focus();
         // These keystrokes go to whichever control has focus, so the number of TABs must match the
         // page's field order or the id and password end up in the wrong fields.
         SendKeys.SendWait("{TAB}");
         SendKeys.SendWait("{TAB}");
-        SendKeys.SendWait(typed(this.kb));
+        SendKeys.SendWait(typed(this.loginId));
         SendKeys.SendWait("{TAB}");
         SendKeys.SendWait("{TAB}");
         SendKeys.SendWait("{TAB}");
-        SendKeys.SendWait(typed(this.kc));
+        SendKeys.SendWait(typed(this.loginPassword));
         // Enter is sent only on the first pass (ig is 0); every pass still increments ig, so later
         // passes only refill the fields.
-        if (this.ig == 0)
+        if (this.signInPasses == 0)
           SendKeys.SendWait("{Enter}");
-        ++this.ig;
+        ++this.signInPasses;
       }
-      if (this.lo.Text.IndexOf("モノタロウ") >= 0 && (pageSource.IndexOf("MonotaROにログインする") >= 0 || pageSource.IndexOf("login_button") >= 0))
+      if (this.cboComp.Text.IndexOf("モノタロウ") >= 0 && (pageSource.IndexOf("MonotaROにログインする") >= 0 || pageSource.IndexOf("login_button") >= 0))
       {
-        ((Control) this.lg).Focus();
-        SendKeys.SendWait(typed(this.kb));
+        ((Control) this.webB).Focus();
+        SendKeys.SendWait(typed(this.loginId));
         SendKeys.SendWait("{TAB}");
-        SendKeys.SendWait(typed(this.kc));
+        SendKeys.SendWait(typed(this.loginPassword));
         if (pageSource.IndexOf("セキュリティコード") == -1)
-          await this.lg.ExecuteScriptAsync("document.getElementById('login_button').click();");
+          await this.webB.ExecuteScriptAsync("document.getElementById('login_button').click();");
       }
       return true;
     }

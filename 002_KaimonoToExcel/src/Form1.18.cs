@@ -66,34 +66,34 @@ namespace KaimonoToExcel
         {
             // ku is captured and written back after every await, so a change made to it while a
             // script runs cannot shift which date pair is used.
-            int index = ku;
-            ku = index;
-            await lg.ExecuteScriptAsync("document.getElementById('from_year').value = '" + kv[ku].Year.ToString() + "';");
-            ku = index;
-            await lg.ExecuteScriptAsync("document.getElementById('from_month').value = " + kv[ku].Month.ToString() + ";");
-            ku = index;
-            await lg.ExecuteScriptAsync("document.getElementById('from_day').value = " + kv[ku].Day.ToString() + ";");
-            ku = index;
-            await lg.ExecuteScriptAsync("document.getElementById('to_year').value = '" + kw[ku].Year.ToString() + "';");
-            ku = index;
-            await lg.ExecuteScriptAsync("document.getElementById('to_month').value = " + kw[ku].Month.ToString() + ";");
-            ku = index;
-            await lg.ExecuteScriptAsync("document.getElementById('to_day').value = " + kw[ku].Day.ToString() + ";");
-            ku = index;
-            await lg.ExecuteScriptAsync("document.getElementById('mymenucal_search').click();");
-            ku = index;
+            int index = periodIndex;
+            periodIndex = index;
+            await webB.ExecuteScriptAsync("document.getElementById('from_year').value = '" + periodStarts[periodIndex].Year.ToString() + "';");
+            periodIndex = index;
+            await webB.ExecuteScriptAsync("document.getElementById('from_month').value = " + periodStarts[periodIndex].Month.ToString() + ";");
+            periodIndex = index;
+            await webB.ExecuteScriptAsync("document.getElementById('from_day').value = " + periodStarts[periodIndex].Day.ToString() + ";");
+            periodIndex = index;
+            await webB.ExecuteScriptAsync("document.getElementById('to_year').value = '" + periodEnds[periodIndex].Year.ToString() + "';");
+            periodIndex = index;
+            await webB.ExecuteScriptAsync("document.getElementById('to_month').value = " + periodEnds[periodIndex].Month.ToString() + ";");
+            periodIndex = index;
+            await webB.ExecuteScriptAsync("document.getElementById('to_day').value = " + periodEnds[periodIndex].Day.ToString() + ";");
+            periodIndex = index;
+            await webB.ExecuteScriptAsync("document.getElementById('mymenucal_search').click();");
+            periodIndex = index;
         }
 
         private async Task<string> ReadNextYearAsync()
         {
-            DateTime fromDate = (DateTime)md.Value;
-            DateTime toDate = (DateTime)mf.Value;
+            DateTime fromDate = (DateTime)dtFrom.Value;
+            DateTime toDate = (DateTime)dtTo.Value;
             // kt is zero only before the first call; after that each call moves on one year until
             // it passes the year of the end date.
-            if (kt != 0)
+            if (readingYear != 0)
             {
-                kt++;
-                if (kt > toDate.Year)
+                readingYear++;
+                if (readingYear > toDate.Year)
                 {
                     // "?" tells the caller that every year in the range has been read.
                     return "?";
@@ -101,27 +101,27 @@ namespace KaimonoToExcel
             }
             else
             {
-                kt = fromDate.Year;
+                readingYear = fromDate.Year;
             }
-            Console.WriteLine(string.Format("{0}年のデータを取得します...", kt));
-            await C(kt);
+            Console.WriteLine(string.Format("{0}年のデータを取得します...", readingYear));
+            await SelectSearchYearAsync(readingYear);
             // A fixed twenty-second wait lets the results of the year search load before they are
             // read.
             await Task.Delay(20000);
-            await l();
-            km = 1;
+            await RefreshPageHtmlAsync();
+            historyPage = 1;
             return "";
         }
 
         private async void SearchAllPeriod()
         {
-            await lg.ExecuteScriptAsync("document.getElementById('selectedPeriod').selectedIndex = 1;");
-            await lg.ExecuteScriptAsync("document.getElementById('js_i_search').click();");
+            await webB.ExecuteScriptAsync("document.getElementById('selectedPeriod').selectedIndex = 1;");
+            await webB.ExecuteScriptAsync("document.getElementById('js_i_search').click();");
         }
 
         private async void ClickNextPage()
         {
-            await lg.ExecuteScriptAsync("document.getElementById('js_i_page_next_action').click();");
+            await webB.ExecuteScriptAsync("document.getElementById('js_i_page_next_action').click();");
         }
 
         /// <summary>
@@ -130,9 +130,9 @@ namespace KaimonoToExcel
         /// </summary>
         private async void SearchOrderDetail(string orderNo)
         {
-            gt += 1;
-            A(gt);
-            if (gt >= 90)
+            ordersOpened += 1;
+            LogOrderOpening(ordersOpened);
+            if (ordersOpened >= 90)
             {
                 string text = "ヨドバシ.com は、累積100注文程度で処理が止まってしまうため、";
                 text += Environment.NewLine;
@@ -145,14 +145,14 @@ namespace KaimonoToExcel
                 text += "継続して「購入履歴取得」の処理を行ってもよろしいですか？";
                 if (MessageBox.Show(this, text, "ヨドバシ.com 取得履歴の注文数オーバー", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
                 {
-                    I();
+                    FinishProcessing();
                     return;
                 }
-                am();
+                YodobashiWriteRestartBatch();
                 // Passes the current dates, the nh and ng fields and hb to the batch file as
                 // space-separated arguments, so the restarted run can pick up with the same
                 // settings.
-                string arguments = md.Text + " " + nh.Text + " " + mf.Text + " " + ng.Text + " " + hb.ToString();
+                string arguments = dtFrom.Text + " " + cboDay1.Text + " " + dtTo.Text + " " + cboDay2.Text + " " + currentRow.ToString();
                 Process.Start("Yodobashi.bat", arguments);
                 // Exits right after starting the batch file, which restarts the tool for the
                 // remaining orders.
@@ -161,8 +161,8 @@ namespace KaimonoToExcel
             }
             // The order number is JavaScript-escaped because it is placed inside a quoted script
             // string.
-            await lg.ExecuteScriptAsync("document.getElementById('orderNo').value = '" + HttpUtility.JavaScriptStringEncode(orderNo) + "';");
-            await lg.ExecuteScriptAsync("document.getElementById('js_i_detailSearch').click();");
+            await webB.ExecuteScriptAsync("document.getElementById('orderNo').value = '" + HttpUtility.JavaScriptStringEncode(orderNo) + "';");
+            await webB.ExecuteScriptAsync("document.getElementById('js_i_detailSearch').click();");
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace KaimonoToExcel
         /// EBWebView.YYYYMMDDhhmm, the name the cache screen lists) and starts the program again
         /// with the arguments it is given.
         /// </summary>
-        private void am()
+        private void YodobashiWriteRestartBatch()
         {
             string bat = "@echo off\r\n";
             bat += "timeout /t 3 > nul\r\n";

@@ -15,13 +15,13 @@ namespace KaimonoToExcel
 {
     public partial class Form1 : Form
     {
-        private void OnTextSubmit(object sender, EventArgs e)
+        private void btnURL_Click(object sender, EventArgs e)
         {
             // Blank or whitespace-only input is ignored, so B only receives text with at least one
             // visible character.
-            if (!string.IsNullOrWhiteSpace(pj.Text))
+            if (!string.IsNullOrWhiteSpace(txtURL.Text))
             {
-                B(pj.Text);
+                NavigateTo(txtURL.Text);
             }
         }
 
@@ -31,9 +31,9 @@ namespace KaimonoToExcel
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            if (disposing && (ld != null))
+            if (disposing && (components != null))
             {
-                ld.Dispose();
+                components.Dispose();
             }
 
             base.Dispose(disposing);

@@ -12,51 +12,51 @@ namespace KaimonoToExcel
         /// <summary>
         /// Selects and copies the page three times, 0.7 s per round, so about 2.1 s in total.
         /// </summary>
-        private async Task ContextMenuCopied()
+        private async Task CopyPageThreeTimesAsync()
         {
             for (int i = 0; i < 3; i++)
             {
-                await mainWebView.ExecuteScriptAsync("document.execCommand(\"SelectAll\")");
+                await webB.ExecuteScriptAsync("document.execCommand(\"SelectAll\")");
                 await Task.Delay(200);
-                await mainWebView.ExecuteScriptAsync("document.execCommand(\"Copy\")");
+                await webB.ExecuteScriptAsync("document.execCommand(\"Copy\")");
                 await Task.Delay(500);
             }
         }
 
-        private async Task Amazon_Select_Copy_GetInfo()
+        private async Task CopyPageTextAsync()
         {
-            await mainWebView.ExecuteScriptAsync("document.execCommand(\"SelectAll\")");
-            await mainWebView.ExecuteScriptAsync("document.execCommand(\"Copy\")");
+            await webB.ExecuteScriptAsync("document.execCommand(\"SelectAll\")");
+            await webB.ExecuteScriptAsync("document.execCommand(\"Copy\")");
             await Task.Delay(300);
         }
-        private async Task Amazon_Select_Copy_GetInfoNoAsync(int zanehk)
+        private async Task CopyPageTextAndSleepAsync(int sleepMilliseconds)
         {
-            await mainWebView.ExecuteScriptAsync("document.execCommand(\"SelectAll\")");
-            await mainWebView.ExecuteScriptAsync("document.execCommand(\"Copy\")");
+            await webB.ExecuteScriptAsync("document.execCommand(\"SelectAll\")");
+            await webB.ExecuteScriptAsync("document.execCommand(\"Copy\")");
             // Thread.Sleep blocks the calling thread for zanehk milliseconds after the copy,
             // unlike Task.Delay.
-            Thread.Sleep(zanehk);
+            Thread.Sleep(sleepMilliseconds);
         }
 
         private async void GotoAmazon(string url)
         {
-            navigationWebView.CoreWebView2.Navigate(url);
-            bool ck = false;
+            webB.CoreWebView2.Navigate(url);
+            bool onAmazon = false;
             await Task.Run(() =>
             {
                 // Polls up to 1000 times at 10 ms, about 10 s, on a worker thread so the UI stays
                 // responsive.
-                for (int timeout = 1; timeout <= 1000; timeout++)
+                for (int attempt = 1; attempt <= 1000; attempt++)
                 {
-                    if (mainWebView.Source.ToString().StartsWith("https://www.amazon.co.jp/"))
+                    if (webB.Source.ToString().StartsWith("https://www.amazon.co.jp/"))
                     {
-                        ck = true;
+                        onAmazon = true;
                         break;
                     }
                     Thread.Sleep(10);
                 }
             });
-            if (ck)
+            if (onAmazon)
             {
                 // The loop exits on the first pass that raises no exception. A failed zoom script
                 // is swallowed by the inner catch.
@@ -66,27 +66,27 @@ namespace KaimonoToExcel
                     {
                         Application.DoEvents();
                         try
-                        { await navigationWebView.CoreWebView2.ExecuteScriptAsync("document.body.style.zoom = 1.2;"); } catch { }
+                        { await webB.CoreWebView2.ExecuteScriptAsync("document.body.style.zoom = 1.2;"); } catch { }
                         break;
                     }
                     catch { }
                 }
             }
         }
-        private async void Btn_SD10_Click_Webwindow()
+        private async void RunAggregate()
         {
             await PrepareWebViewAsync();
             // When the page has no 注文履歴 text, the order-history option is hidden and cleared.
             if (pageHtml.IndexOf("注文履歴") == -1)
             {
-                orderHistoryCheckBox.Visible = false;
-                orderHistoryCheckBox.Checked = false;
+                chkQ.Visible = false;
+                chkQ.Checked = false;
             }
             // Only continues while the status reads 処理中. Otherwise focus returns to the start
             // button and nothing is processed.
-            if (statusLabel.Text != "処理中")
+            if (btnGetList.Text != "処理中")
             {
-                startButton.Focus();
+                btnGetList.Focus();
                 return;
             }
             stopRequested = false;
@@ -97,11 +97,11 @@ namespace KaimonoToExcel
                 return;
             }
             skipRequested = false;
-            string source = mainWebView.Source.ToString();
-            string url1 = "mypage/purchases/completed";
-            string url2 = "mypage/purchases";
+            string source = webB.Source.ToString();
+            string completedPath = "mypage/purchases/completed";
+            string purchasesPath = "mypage/purchases";
             // Both purchase-list URLs get an extra 3 s wait before the page is handled.
-            if (source.EndsWith(url1) || source.EndsWith(url2))
+            if (source.EndsWith(completedPath) || source.EndsWith(purchasesPath))
             {
                 await Task.Delay(3000);
             }
@@ -110,7 +110,7 @@ namespace KaimonoToExcel
             processingStarted = true;
             // On a sign-in page of a shop whose form AutoLoginAsync fills, the step is the sign-in;
             // the page it leads to is the next step. A declined sign-in ends the run.
-            if (pageHtml.IndexOf("type=\"password\"") >= 0 && Array.Exists(new[] { "Amazon", "楽天", "ヨドバシ", "ビックカメラ", "モノタロウ" }, shop => siteComboBox.Text.Contains(shop)))
+            if (pageHtml.IndexOf("type=\"password\"") >= 0 && Array.Exists(new[] { "Amazon", "楽天", "ヨドバシ", "ビックカメラ", "モノタロウ" }, shop => cboComp.Text.Contains(shop)))
             {
                 if (!await AutoLoginAsync())
                 {
@@ -122,100 +122,100 @@ namespace KaimonoToExcel
             // ヤフオク is tested before the general yahoo check. Names that contain both サンプル百貨店 and
             // dショッピング must be caught before the plain サンプル百貨店 branch. The short "au" test catches
             // any name containing those letters that was not matched earlier.
-            if (siteComboBox.Text.ToLower().IndexOf("amazon") >= 0)
+            if (cboComp.Text.ToLower().IndexOf("amazon") >= 0)
             {
                 await Amazon_URL_Syori();
             }
-            else if (siteComboBox.Text.ToLower().IndexOf("ヤフオク") >= 0)
+            else if (cboComp.Text.ToLower().IndexOf("ヤフオク") >= 0)
             {
                 Yahoauction_Syori();
             }
-            else if (siteComboBox.Text.ToLower().IndexOf("yahoo") >= 0 && siteComboBox.Text.ToLower().IndexOf("ショッピング") >= 0)
+            else if (cboComp.Text.ToLower().IndexOf("yahoo") >= 0 && cboComp.Text.ToLower().IndexOf("ショッピング") >= 0)
             {
                 Yahoo_Shopping_Syori();
             }
-            else if (siteComboBox.Text == "楽天市場")
+            else if (cboComp.Text == "楽天市場")
             {
                 await Rakuten_URL_Syori();
             }
-            else if (siteComboBox.Text.IndexOf("ヨドバシ") >= 0)
+            else if (cboComp.Text.IndexOf("ヨドバシ") >= 0)
             {
                 YodobashiCamera_Syori();
             }
-            else if (siteComboBox.Text.IndexOf("ポンパレ") >= 0)
+            else if (cboComp.Text.IndexOf("ポンパレ") >= 0)
             {
                 PonPare_Syori();
             }
-            else if (siteComboBox.Text.ToLower().IndexOf("au") >= 0)
+            else if (cboComp.Text.ToLower().IndexOf("au") >= 0)
             {
                 Au_PAY_Syori();
             }
-            else if (siteComboBox.Text.ToLower().IndexOf("qoo") >= 0)
+            else if (cboComp.Text.ToLower().IndexOf("qoo") >= 0)
             {
                 Qoo10_Syori();
             }
-            else if (siteComboBox.Text.ToLower().IndexOf("ntt-x") >= 0)
+            else if (cboComp.Text.ToLower().IndexOf("ntt-x") >= 0)
             {
                 NTT_X_STORE__Syori();
             }
-            else if (siteComboBox.Text.ToLower().IndexOf("くまポン") >= 0)
+            else if (cboComp.Text.ToLower().IndexOf("くまポン") >= 0)
             {
                 Kumapon_Syori();
             }
-            else if (siteComboBox.Text.ToLower().IndexOf("メルカリ") >= 0)
+            else if (cboComp.Text.ToLower().IndexOf("メルカリ") >= 0)
             {
                 await Mercari_Syori();
             }
-            else if (siteComboBox.Text.ToLower().IndexOf("ビックカメラ") >= 0)
+            else if (cboComp.Text.ToLower().IndexOf("ビックカメラ") >= 0)
             {
                 Biccamera_Syori();
             }
-            else if (siteComboBox.Text.ToLower().StartsWith("dショッピング"))
+            else if (cboComp.Text.ToLower().StartsWith("dショッピング"))
             {
                 D_shopping_Syori();
             }
-            else if (siteComboBox.Text.ToLower().IndexOf("サンプル百貨店") >= 0 &&
-               siteComboBox.Text.ToLower().IndexOf("dショッピング") >= 0)
+            else if (cboComp.Text.ToLower().IndexOf("サンプル百貨店") >= 0 &&
+               cboComp.Text.ToLower().IndexOf("dショッピング") >= 0)
             {
                 Sample_Hyakkaten_ddepartment_Syori();
             }
-            else if (siteComboBox.Text.ToLower().IndexOf("サンプル百貨店") >= 0)
+            else if (cboComp.Text.ToLower().IndexOf("サンプル百貨店") >= 0)
             {
                 Sample_Hyakkaten_Syori();
             }
-            else if (siteComboBox.Text.ToLower().IndexOf("モノタロウ") >= 0)
+            else if (cboComp.Text.ToLower().IndexOf("モノタロウ") >= 0)
             {
                 Monotaro_Syori();
             }
-            else if (siteComboBox.Text.IndexOf("ひかりTVショッピング") >= 0)
+            else if (cboComp.Text.IndexOf("ひかりTVショッピング") >= 0)
             {
                 Hikari_TV_Syori();
             }
-            else if (siteComboBox.Text.ToLower().IndexOf("ラクマ") >= 0)
+            else if (cboComp.Text.ToLower().IndexOf("ラクマ") >= 0)
             {
                 Rakuma_Syori();
             }
-            else if (siteComboBox.Text.ToLower().IndexOf("タワー") >= 0)
+            else if (cboComp.Text.ToLower().IndexOf("タワー") >= 0)
             {
                 TowerRecords_Syori();
             }
             if (autoStart)//自動起動
             {
-                startButton.Focus();
+                btnGetList.Focus();
             }
         }
         /// <summary>
         /// Polls once a second with no upper bound until the page holds 注文履歴 (the script returns
         /// the JSON literal true), then reads the whole document.
         /// </summary>
-        private async Task RotationVisibleban_Text_getbeforuCopyNoAsync()
+        private async Task WaitForOrderHistoryHtmlAsync()
         {
             bool found = false;
             while (!found)
             {
-                string haniengetme = "document.documentElement.outerHTML.indexOf('注文履歴') >= 0;";
-                string hanierT = await mainWebView.ExecuteScriptAsync(haniengetme);
-                found = hanierT == "true";
+                string script = "document.documentElement.outerHTML.indexOf('注文履歴') >= 0;";
+                string result = await webB.ExecuteScriptAsync(script);
+                found = result == "true";
                 if (!found)
                 {
                     await Task.Delay(1000);
@@ -223,21 +223,21 @@ namespace KaimonoToExcel
             }
             // The result is a JSON string literal. Regex.Unescape only undoes the escapes, so the
             // surrounding quotes stay in pageHtml.
-            string retht = await mainWebView.ExecuteScriptAsync("document.documentElement.outerHTML;");
-            pageHtml = retht;
+            string html = await webB.ExecuteScriptAsync("document.documentElement.outerHTML;");
+            pageHtml = html;
             pageHtml = Regex.Unescape(pageHtml);
         }
-        private async Task RotationVisibleban_Text_getNoAsync()
+        private async Task RefreshPageHtmlAsync()
         {
-            string retht = await mainWebView.ExecuteScriptAsync("document.documentElement.outerHTML;");
-            pageHtml = retht;
+            string html = await webB.ExecuteScriptAsync("document.documentElement.outerHTML;");
+            pageHtml = html;
             pageHtml = Regex.Unescape(pageHtml);
         }
-        private async Task<string> GetText3()
+        private async Task<string> GetBodyTextAsync()
         {
             try
             {
-                string innerText = await mainWebView.ExecuteScriptAsync("document.body.innerText");
+                string innerText = await webB.ExecuteScriptAsync("document.body.innerText");
                 // An undefined or null body comes back as the text "null", which is mapped to an
                 // empty string like any failure.
                 if (string.IsNullOrEmpty(innerText) || innerText == "null") return "";
@@ -250,9 +250,9 @@ namespace KaimonoToExcel
             }
             catch { return "";  }
         }
-        private async Task WebView2_Text_get()
+        private async Task ReadBodyHtmlAsync()
         {
-            string innerHTML = await mainWebView.ExecuteScriptAsync("document.querySelector('body').innerHTML;");
+            string innerHTML = await webB.ExecuteScriptAsync("document.querySelector('body').innerHTML;");
 
             bodyHtml = innerHTML;
             bodyHtml = Regex.Unescape(bodyHtml);

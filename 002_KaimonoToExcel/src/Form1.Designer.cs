@@ -495,7 +495,7 @@ namespace KaimonoToExcel
             this.btnClr.Text = "キャッシュ管理";
             this._ToolTip1.SetToolTip(this.btnClr, "マルチアカウント用にもお使いいただけます。\r\n全てのログイン情報やブラウザのキャッシュをクリア・管理を行います。");
             this.btnClr.UseVisualStyleBackColor = true;
-            this.btnClr.Click += new System.EventHandler(this.btnClr_Click);
+            this.btnClr.Click += new System.EventHandler(this.btnSetting_Click);
             // 
             // chk色付
             // 
@@ -693,7 +693,7 @@ namespace KaimonoToExcel
             this.button1.Text = "Setting";
             this.button1.UseVisualStyleBackColor = true;
             this.button1.Visible = false;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.button1.Click += new System.EventHandler(this.btnSetting_Click);
             // 
             // lblから
             // 
@@ -1297,9 +1297,9 @@ namespace KaimonoToExcel
             this.dtFrom.TabIndex = 1;
             this._ToolTip1.SetToolTip(this.dtFrom, "Escキーで始めの月");
             this.dtFrom.Value = new System.DateTime(2013, 9, 3, 14, 11, 56, 69);
-            this.dtFrom.CloseUp += new System.EventHandler(this.dtFrom_CloseUp);
-            this.dtFrom.ValueChanged += new System.EventHandler(this.dtFrom_ValueChanged);
-            this.dtFrom.DropDown += new System.EventHandler(this.dtFrom_DropDown);
+            this.dtFrom.CloseUp += new System.EventHandler(this.dtp_CloseUp);
+            this.dtFrom.ValueChanged += new System.EventHandler(this.dtp_ValueChanged);
+            this.dtFrom.DropDown += new System.EventHandler(this.dtp_DropDown);
             // 
             // dtTo
             // 
@@ -1314,9 +1314,9 @@ namespace KaimonoToExcel
             this.dtTo.TabIndex = 2;
             this._ToolTip1.SetToolTip(this.dtTo, "Escキーで最終月");
             this.dtTo.Value = new System.DateTime(2013, 9, 3, 14, 11, 56, 69);
-            this.dtTo.CloseUp += new System.EventHandler(this.dtFrom_CloseUp);
-            this.dtTo.ValueChanged += new System.EventHandler(this.dtFrom_ValueChanged);
-            this.dtTo.DropDown += new System.EventHandler(this.dtFrom_DropDown);
+            this.dtTo.CloseUp += new System.EventHandler(this.dtp_CloseUp);
+            this.dtTo.ValueChanged += new System.EventHandler(this.dtp_ValueChanged);
+            this.dtTo.DropDown += new System.EventHandler(this.dtp_DropDown);
             // 
             // cboDay1
             // 
@@ -1365,11 +1365,11 @@ namespace KaimonoToExcel
             // timer1
             // 
             this.timer1.Interval = 500;
-            this.timer1.Tick += new System.EventHandler(this.timer1_Tick);
+            this.timer1.Tick += new System.EventHandler(this.timerColor_Tick);
             // 
             // Timer9_2
             // 
-            this.Timer9_2.Tick += new System.EventHandler(this.Timer9_2_Tick);
+            this.Timer9_2.Tick += new System.EventHandler(this.timerDatePicker_Tick);
             // 
             // Form1
             // 

@@ -27,10 +27,10 @@ using System.Web.UI.WebControls;
 namespace KaimonoToExcel{
 	public partial class Form1:Form{
 	
-		private string f51_11(){//Qoo10	次ページがあれば開く　ページ遷移時は、iBackNavi=trueとする
+		private string Qoo10NextOrderListUrl(){//Qoo10	次ページがあれば開く　ページ遷移時は、iBackNavi=trueとする
 			DateTime fDate=System.Convert.ToDateTime(dtpFrom.Value);
 			DateTime tDate=System.Convert.ToDateTime(dtpTo.Value);
-			getOrderDate(ref fDate,ref tDate);					//対象期間の開始日/終了日を取得
+			AdjustDateRange(ref fDate,ref tDate);					//対象期間の開始日/終了日を取得
 			
 			// Page 1 is already loaded, so it is processed in place and "" means no navigation.
 			// Later pages return a URL and set iBackNavi.
@@ -40,16 +40,16 @@ namespace KaimonoToExcel{
 				iBackNavi=false;
 				return "";
 			}
-			string SaveisbnUrl="https://www.qoo10.jp/gmkt.inc/My/OrderContractList.aspx?curPage="+pageProc.ToString();
+			string url="https://www.qoo10.jp/gmkt.inc/My/OrderContractList.aspx?curPage="+pageProc.ToString();
 			pageProc++;
 			iBackNavi=true;
-			return SaveisbnUrl;
+			return url;
 		}
 
-		private string f52(){//amazon
+		private string AmazonNextOrderListUrl(){//amazon
 			System.DateTime fDate=Convert.ToDateTime(dtpFrom.Value);
 			System.DateTime tDate=Convert.ToDateTime(dtpTo.Value);
-			getOrderDate(ref fDate,ref tDate);					//対象期間の開始日/終了日を取得
+			AdjustDateRange(ref fDate,ref tDate);					//対象期間の開始日/終了日を取得
 			// The first Amazon page is not processed here; later ones are handled from the current
 			// page, and no URL is returned.
 			if(pageProc > 1){
@@ -58,19 +58,19 @@ namespace KaimonoToExcel{
 			iBackNavi=false;
 			return "";
 		}
-		private string f53_2(){//樂天市場	キャンセル以外の注文番号を探す
-			string SaveisbnNumber = "";
+		private string RakutenNextOrderPageUrl(){//樂天市場	キャンセル以外の注文番号を探す
+			string orderNo = "";
 			// w3i4 is a shared row cursor. After a break it still points at the found row, so the
 			// caller must advance it, or the same order is returned again. Rows with no number, or
 			// with a product marked cancelled, are passed over.
-			for(; w3i4<dgvOrders.Rows.Count; w3i4++){
-				object s0401 = dgvOrders["注文番号",w3i4].Value;
-				if(s0401 != null && s0401.ToString() != ""){
-					SaveisbnNumber = s0401.ToString();
-					if(!(dgvOrders["商品名",w3i4].Value?.ToString()??"").StartsWith("×キャンセル×")){
+			for(; currentRow<dgv.Rows.Count; currentRow++){
+				object orderNoValue = dgv["注文番号",currentRow].Value;
+				if(orderNoValue != null && orderNoValue.ToString() != ""){
+					orderNo = orderNoValue.ToString();
+					if(!(dgv["商品名",currentRow].Value?.ToString()??"").StartsWith("×キャンセル×")){
 						break;
 					} else{
-						SaveisbnNumber = "";
+						orderNo = "";
 						continue;
 					}
 				} else{
@@ -79,206 +79,206 @@ namespace KaimonoToExcel{
 			}
 			// The URL comes from the order-number table filled on earlier passes. An unknown
 			// number gives "".
-			if(SaveisbnNumber != ""){
-				if(m51sDokiTama[SaveisbnNumber] == null){
+			if(orderNo != ""){
+				if(orderUrlTable[orderNo] == null){
 					return "";
 				}else{
-					return m51sDokiTama[SaveisbnNumber]?.ToString()??"";
+					return orderUrlTable[orderNo]?.ToString()??"";
 				}
 			} else {
 				return "";
 			}
 		}
 		
-		private string f541(){//nttXstore（Fドコモ)自動取得ページ_1
-			string SaveisbnUrl= "https://nttxstore.jp/memberRegist/memberOrderHistory.asp";
-			m51sMokuroku = SaveisbnUrl ;
+		private string NttxOrderHistoryUrl(){//nttXstore（Fドコモ)自動取得ページ_1
+			string url= "https://nttxstore.jp/memberRegist/memberOrderHistory.asp";
+			orderListUrl = url ;
 			pageProc += 3000;
-			return SaveisbnUrl;
+			return url;
 		}
 
-		private string f542(){//nttXstore（Fドコモ)自動取得ページ_11
-			string SaveisbnNumber = "";
-			for(; w3i4<dgvOrders.Rows.Count; w3i4++){
-				if(dgvOrders["注文番号",w3i4].Value != null && dgvOrders["注文番号",w3i4].Value.ToString() != ""){
-					SaveisbnNumber = dgvOrders["注文番号",w3i4].Value.ToString() ;
+		private string NttxNextOrderMailUrl(){//nttXstore（Fドコモ)自動取得ページ_11
+			string orderNo = "";
+			for(; currentRow<dgv.Rows.Count; currentRow++){
+				if(dgv["注文番号",currentRow].Value != null && dgv["注文番号",currentRow].Value.ToString() != ""){
+					orderNo = dgv["注文番号",currentRow].Value.ToString() ;
 					break;
 				}
 			}
 
-			if (SaveisbnNumber == "") {return "";}
-			string sqidUrl;
-			sqidUrl="https://nttxstore.jp/memberRegist/memberTyumonMail.asp?OrderNo="+SaveisbnNumber ;
+			if (orderNo == "") {return "";}
+			string mailUrl;
+			mailUrl="https://nttxstore.jp/memberRegist/memberTyumonMail.asp?OrderNo="+orderNo ;
 			
 			// Add throws on a duplicate order number. The catch keeps the first URL stored for
 			// that number.
 			try{
-				m51sDokiTama.Add(SaveisbnNumber, sqidUrl);	//集計値の注文番号も
+				orderUrlTable.Add(orderNo, mailUrl);	//集計値の注文番号も
 			}catch{
 			}
 			
-			return sqidUrl;
+			return mailUrl;
 		}
 
-		private string f543(){//nttXstore（Fドコモ)　注文状況ページ
+		private string NttxNextOrderStatusUrl(){//nttXstore（Fドコモ)　注文状況ページ
 
-			string SaveisbnNumber = "";
-			for ( ; w3i4<dgvOrders.Rows.Count; w3i4++ ){
-				if ( dgvOrders["注文番号",w3i4].Value != null && dgvOrders["注文番号",w3i4].Value.ToString() != ""){
-					SaveisbnNumber = dgvOrders["注文番号",w3i4].Value.ToString() ;
+			string orderNo = "";
+			for ( ; currentRow<dgv.Rows.Count; currentRow++ ){
+				if ( dgv["注文番号",currentRow].Value != null && dgv["注文番号",currentRow].Value.ToString() != ""){
+					orderNo = dgv["注文番号",currentRow].Value.ToString() ;
 					break;
 				}
 			}
-			if (SaveisbnNumber == "") {return "";}
-				string ToNttDocomoUrl="https://nttxstore.jp/memberRegist/memberOrderStatus.asp?OrderNo="+SaveisbnNumber ;	//集計用のURL
-				return ToNttDocomoUrl;
+			if (orderNo == "") {return "";}
+				string statusUrl="https://nttxstore.jp/memberRegist/memberOrderStatus.asp?OrderNo="+orderNo ;	//集計用のURL
+				return statusUrl;
 		}
 
-		private string f55(){//KUMAPON 												ページング
-			string SaveisbnUrl= "https://kumapon.jp/member";
+		private string KumaponNextListPageUrl(){//KUMAPON 												ページング
+			string url= "https://kumapon.jp/member";
 			if (pageProc >1){
-				SaveisbnUrl = SaveisbnUrl + "&page="+pageProc.ToString();
+				url = url + "&page="+pageProc.ToString();
 			}
-			SaveisbnUrl= "https://kumapon.jp/member?l="+"1&page="+pageProc.ToString();
+			url= "https://kumapon.jp/member?l="+"1&page="+pageProc.ToString();
 			pageProc++;
-			return SaveisbnUrl;
+			return url;
 		} 
 
-		private string f56_11(){//KUMAPON 												レシートページ
-			string SaveisbnNumber = "";
+		private string KumaponNextReceiptUrl(){//KUMAPON 												レシートページ
+			string orderNo = "";
 
-			dgvOrders.Refresh();
+			dgv.Refresh();
 
-			for (; w3i4<dgvOrders.Rows.Count; w3i4++){
-				if(dgvOrders["注文番号",w3i4].Value != null && dgvOrders["注文番号",w3i4].Value.ToString() != ""){
-					SaveisbnNumber = dgvOrders["注文番号",w3i4].Value.ToString() ;
+			for (; currentRow<dgv.Rows.Count; currentRow++){
+				if(dgv["注文番号",currentRow].Value != null && dgv["注文番号",currentRow].Value.ToString() != ""){
+					orderNo = dgv["注文番号",currentRow].Value.ToString() ;
 					break;
 				}
 			}
-			if (SaveisbnNumber == "") {
+			if (orderNo == "") {
 				return "";
 			}
-			string kuReceiptUrl= "https://kumapon.jp/purchases/"+ SaveisbnNumber +"/receipt";
+			string receiptUrl= "https://kumapon.jp/purchases/"+ orderNo +"/receipt";
 			try{
-				m51sDokiTama.Add(SaveisbnNumber, kuReceiptUrl);
+				orderUrlTable.Add(orderNo, receiptUrl);
 			}catch{
 			}
-			return kuReceiptUrl;
+			return receiptUrl;
 		}
 
-		private string f561(){//Kmercari
-			string SaveisbnUrl= "https://jp.mercari.com/mypage/purchases";
-			return SaveisbnUrl;
+		private string MercariPurchaseListUrl(){//Kmercari
+			string url= "https://jp.mercari.com/mypage/purchases";
+			return url;
 		} 
 
-		private string f57(){//Kmercari
+		private string MercariPurchasesUrl(){//Kmercari
 			return "https://jp.mercari.com/mypage/purchases";
 		} 
 
-		private string f537(){//fril
-			string SaveisbnUrl= "https://fril.jp/buy";
+		private string RakumaStartPurchaseList(){//fril
+			string url= "https://fril.jp/buy";
 			frilPageProc = 1;				//最初に常時回るタイマー用
 			// Starts the fril lists fresh so indexes from an earlier run do not mix in.
 			pPurchaserId = new System.Collections.Generic.List<string>();
 			pKaimonoNo11No = new System.Collections.Hashtable();
 			pKaimonoNo11Ht = new System.Collections.Hashtable();
 			pIsKnown = new System.Collections.Generic.List<bool>();
-			return SaveisbnUrl;
+			return url;
 		}
 
-		private string f5371(int page){//fril
-			string SaveisbnUrl= "https://fril.jp/buy"+"?page="+page;
-			return SaveisbnUrl;
+		private string RakumaPurchaseListPageUrl(int page){//fril
+			string url= "https://fril.jp/buy"+"?page="+page;
+			return url;
 		}
 		
-		private string f53_1(){//bicCamera_1
+		private string BicCameraOrderHistoryUrl(){//bicCamera_1
 			// Takes the first four characters of the To picker's text as the year filter. This
 			// depends on the picker format starting with the year.
 			return "https://www.biccamera.com/bc/member/CMmOrderHistory.jsp?p=1&filterRs=ALL&filterTp=ALL&filterDm="+ dtpTo.Text.Substring(0, 4);
 		}
 
-		private string f53(){//bicCamera_11
-			ページング34 = 0;
-			string testurl2="https://www.biccamera.com/bc/member/MemOrderHistory.jsp?p="+pageProc.ToString()+"&filterDm="+年管理8.ToString()+"&filterRs=ALL&filterTp=ALL&#history";
+		private string BicCameraNextHistoryPageUrl(){//bicCamera_11
+			ページング = 0;
+			string url="https://www.biccamera.com/bc/member/MemOrderHistory.jsp?p="+pageProc.ToString()+"&filterDm="+年管理.ToString()+"&filterRs=ALL&filterTp=ALL&#history";
 			pageProc++;
-			return testurl2;
+			return url;
 		}
 		
-		private string f54(){//NTT Docomo
-			string SaveisbnUrl= "https://dshopping.docomo.ne.jp/history/purchase?page="+ pageProc.ToString();
+		private string DShoppingNextHistoryPageUrl(){//NTT Docomo
+			string url= "https://dshopping.docomo.ne.jp/history/purchase?page="+ pageProc.ToString();
 			pageProc++;
-			return SaveisbnUrl;
+			return url;
 		}
 
-		private string f532(){//NTT Docomo cs
-			string SaveisbnNumber = "";
-			for(; w3i4<dgvOrders.Rows.Count; w3i4++){
-				if(dgvOrders["注文番号",w3i4].Value != null && dgvOrders["注文番号",w3i4].Value.ToString() != ""){
-					SaveisbnNumber = dgvOrders["注文番号",w3i4].Value.ToString() ;
+		private string DShoppingNextOrderDetailUrl(){//NTT Docomo cs
+			string orderNo = "";
+			for(; currentRow<dgv.Rows.Count; currentRow++){
+				if(dgv["注文番号",currentRow].Value != null && dgv["注文番号",currentRow].Value.ToString() != ""){
+					orderNo = dgv["注文番号",currentRow].Value.ToString() ;
 					break;
 				}
 			}
-			if (SaveisbnNumber == "") {return "";}
+			if (orderNo == "") {return "";}
 
-			string sqidUrl;
-			sqidUrl="https://dshopping.docomo.ne.jp/history/purchase/detail?order_number=" + SaveisbnNumber;
+			string detailUrl;
+			detailUrl="https://dshopping.docomo.ne.jp/history/purchase/detail?order_number=" + orderNo;
 			
 			try{
-				m51sDokiTama.Add(SaveisbnNumber, sqidUrl);	//集計値の注文番号も
+				orderUrlTable.Add(orderNo, detailUrl);	//集計値の注文番号も
 			}catch{
 			}
 			
-			return sqidUrl;
+			return detailUrl;
 		}
 
-		private string f582(){//メルカリ 											明細単位
-			string SaveisbnNumber = "";
-			for(; w3i4<dgvOrders.Rows.Count; w3i4++){
-				if(dgvOrders["注文番号",w3i4].Value != null && dgvOrders["注文番号",w3i4].Value.ToString() != ""){
-					SaveisbnNumber = dgvOrders["注文番号",w3i4].Value.ToString() ;
+		private string MercariNextOrderStatusUrl(){//メルカリ 											明細単位
+			string orderNo = "";
+			for(; currentRow<dgv.Rows.Count; currentRow++){
+				if(dgv["注文番号",currentRow].Value != null && dgv["注文番号",currentRow].Value.ToString() != ""){
+					orderNo = dgv["注文番号",currentRow].Value.ToString() ;
 					break;
 				}
 			}
-			if (SaveisbnNumber == "") {return "";}
-			string SaveisbnUrl="https://www.mercari.com/jp/transaction/order_status/" + SaveisbnNumber + "/";
+			if (orderNo == "") {return "";}
+			string statusUrl="https://www.mercari.com/jp/transaction/order_status/" + orderNo + "/";
 
 			try{
-				m51sDokiTama.Add(SaveisbnNumber, SaveisbnUrl);
+				orderUrlTable.Add(orderNo, statusUrl);
 			}catch{
 			}	
 
-			return SaveisbnUrl;
+			return statusUrl;
 
 		}	
 		//////////////fril/////////////
-		private string f576(){//fril 通販
-			string SaveisbnNumber = "";
+		private string RakumaNextPurchaseDetailUrl(){//fril 通販
+			string itemId = "";
 			// This uses w3i4 directly, with no bounds check, so it must stay below the count of
 			// pPurchaserId. pIsKnown runs parallel to it. This method advances the cursor itself.
-			SaveisbnNumber = pPurchaserId[w3i4];
+			itemId = pPurchaserId[currentRow];
 			string kaimonoNoFril;
-			if (pIsKnown[w3i4] == false){
-				kaimonoNoFril = "https://web.fril.jp/v2/purchase/receipt/item?is_web=1&item_id="+SaveisbnNumber;
+			if (pIsKnown[currentRow] == false){
+				kaimonoNoFril = "https://web.fril.jp/v2/purchase/receipt/item?is_web=1&item_id="+itemId;
 			}else{
-				kaimonoNoFril = "https://web.fril.jp/v2/purchase/item?is_web=1&item_id="+SaveisbnNumber;
+				kaimonoNoFril = "https://web.fril.jp/v2/purchase/item?is_web=1&item_id="+itemId;
 			}
-			w3i4++;
+			currentRow++;
 			
 			
 			try{
-				m51sDokiTama.Add(SaveisbnNumber, kaimonoNoFril);
+				orderUrlTable.Add(itemId, kaimonoNoFril);
 			}catch{
 			}
 			
 			return kaimonoNoFril;
 		}
 
-		private string f578_1(){//bicCamera 												明細ページ　"/"を含む注文番号は除く
+		private string BicCameraNextOrderDetailUrl(){//bicCamera 												明細ページ　"/"を含む注文番号は除く
 			string SaveisbnNumber = "";
-			for(; w3i4<dgvOrders.Rows.Count; w3i4++){
+			for(; currentRow<dgv.Rows.Count; currentRow++){
 				// Order numbers containing "/" have no detail page here and are skipped.
-				if(dgvOrders["注文番号",w3i4].Value != null && dgvOrders["注文番号",w3i4].Value.ToString() != "" && dgvOrders["注文番号",w3i4].Value.ToString().IndexOf("/") == -1){ 
-					SaveisbnNumber = dgvOrders["注文番号",w3i4].Value.ToString() ;
+				if(dgv["注文番号",currentRow].Value != null && dgv["注文番号",currentRow].Value.ToString() != "" && dgv["注文番号",currentRow].Value.ToString().IndexOf("/") == -1){ 
+					SaveisbnNumber = dgv["注文番号",currentRow].Value.ToString() ;
 					break;
 				}
 			}
@@ -287,11 +287,11 @@ namespace KaimonoToExcel{
 			return ebisuyaUrl;
 		}	
 		
-		private string f553(){//mnp
+		private string SampleHyakkatenDShoppingMyPageUrl(){//mnp
 			return "https://shopping-3ple.dmkt-sp.jp/mypage/";
 		} 
 		
-		private string f55221(){//mnp	注文一覧のページ送り
+		private string SampleHyakkatenDShoppingListPageUrl(){//mnp	注文一覧のページ送り
 				return "https://shopping-3ple.dmkt-sp.jp/mypage/pagingAjax"	+"?page="+kaimonoNoFirstNumber.ToString()+"&perPage=10"	+"&type=1"+"&userId="+kaimonoNoFirstNumberHash;
 		}              
 
@@ -315,20 +315,20 @@ namespace KaimonoToExcel{
 			}
 		}
 
-		private void btnSiteInfo_Click(object sender, EventArgs e){//サイト情報の表示/非表示
-			if(siteInfoView.Visible){
-				siteInfoView.Visible=false;
+		private void btnサイト情報表示_Click(object sender, EventArgs e){//サイト情報の表示/非表示
+			if(webB.Visible){
+				webB.Visible=false;
 				// Putting the splitter past the width pushes the info pane out of view. For メルカリ
 				// the pane stays hidden even though the splitter moves.
-				splitContainerMain.SplitterDistance=splitContainerMain.Width+20;
-				btnSiteInfo.Text="サイト情報表示";
+				splitContainer.SplitterDistance=splitContainer.Width+20;
+				btnサイト情報表示.Text="サイト情報表示";
 				return;
 			}
-			if(cmbSite.Text.IndexOf("メルカリ") == -1){
-				siteInfoView.Visible=true;
+			if(cboComp.Text.IndexOf("メルカリ") == -1){
+				webB.Visible=true;
 			}
-			splitContainerMain.SplitterDistance=splitContainerMain.Width-600;
-			btnSiteInfo.Text="サイト情報非表示";
+			splitContainer.SplitterDistance=splitContainer.Width-600;
+			btnサイト情報表示.Text="サイト情報非表示";
 		}
 
 		private void menuDummy1_Click(object sender, EventArgs e){
@@ -343,8 +343,8 @@ namespace KaimonoToExcel{
 			int red=rnd.Next(0,255);
 			int green=rnd.Next(0,255);
 			int blue=rnd.Next(0,255);
-			lblStatus.ForeColor=Color.FromArgb(255, red, green, blue);
-			lblStatus.BackColor=InvertColor(lblStatus.ForeColor);
+			btnGetList.ForeColor=Color.FromArgb(255, red, green, blue);
+			btnGetList.BackColor=InvertColor(btnGetList.ForeColor);
 			if(isColorBlink){
 				RefreshHighlight();
 			}
@@ -376,13 +376,13 @@ namespace KaimonoToExcel{
 
 		private void dtp_DropDown(object sender, EventArgs e){
 			currentDatePicker=(DateTimePicker)sender;
-			timerDatePicker.Enabled=true;
+			Timer9_2.Enabled=true;
 			isDatePickerOpen=true;
 			pickerYear=currentDatePicker.Value.Year;
 		}
 
 		private void dtp_CloseUp(object sender, EventArgs e){
-			timerDatePicker.Enabled=false;
+			Timer9_2.Enabled=false;
 			isDatePickerOpen=false;
 		}
 
@@ -391,7 +391,7 @@ namespace KaimonoToExcel{
 		/// itself first.
 		/// </summary>
 		private void timerDatePicker_Tick(object sender, EventArgs e){//月選択表示に切り替える
-			timerDatePicker.Enabled=false;
+			Timer9_2.Enabled=false;
 			currentDatePicker.Select();
 			SendKeys.SendWait("^{UP}");
 		}
@@ -413,9 +413,9 @@ namespace KaimonoToExcel{
 			int days=DateTime.DaysInMonth(pickerYear, month);
 			ComboBox dayCombo;
 			if(currentDatePicker.Name.IndexOf("From") >= 0){
-				dayCombo=cmbFromDay;
+				dayCombo=cboDay1;
 			}else{
-				dayCombo=cmbToDay;
+				dayCombo=cboDay2;
 			}
 			// The day list is rebuilt for the chosen month, e.g. 29 items for February 2024. From
 			// starts on day 1 and To on the last day, which is the "no date filter" state.
@@ -433,40 +433,40 @@ namespace KaimonoToExcel{
 		private void menuDummy3_Click(object sender, EventArgs e){
 		}
 
-		private void btnFilter_Click(object sender, EventArgs e){//絞り込み
-			string filterText=txtFilter1.Text.ToLower().Replace("\u3000"," ");
+		private void btn絞り込み_Click(object sender, EventArgs e){//絞り込み
+			string filterText=cbo検索.Text.ToLower().Replace("\u3000"," ");
 			string[][] keywords=new string[2][];
 			keywords[0]=filterText.ToLower().Split(new char[]{' '});
-			filterText=txtFilter2.Text.ToLower().Replace("\u3000"," ");
+			filterText=cbo検索2.Text.ToLower().Replace("\u3000"," ");
 			keywords[1]=filterText.ToLower().Split(new char[]{' '});
 			bool[][] isMatch=new bool[2][];
-			isMatch[0]=new bool[dgvOrders.Rows.Count];
-			isMatch[1]=new bool[dgvOrders.Rows.Count];
-			for(int r=0; r<dgvOrders.Rows.Count; r++){
-				dgvOrders.Rows[r].Visible=true;
+			isMatch[0]=new bool[dgv.Rows.Count];
+			isMatch[1]=new bool[dgv.Rows.Count];
+			for(int r=0; r<dgv.Rows.Count; r++){
+				dgv.Rows[r].Visible=true;
 				isMatch[0][r]=true;
 				isMatch[1][r]=true;
 			}
 			string prevOrderNo="";
 			double subTotal=0;
-			if(dgvOrders.Rows.Count > 0){
+			if(dgv.Rows.Count > 0){
 				// The first row's order number is assumed to be non-null here.
-				prevOrderNo=dgvOrders["注文番号",0].Value.ToString();
-				subTotal=Convert.ToDouble(dgvOrders["小計",0].Value);
+				prevOrderNo=dgv["注文番号",0].Value.ToString();
+				subTotal=Convert.ToDouble(dgv["小計",0].Value);
 			}
 			// SelectedIndex is 0-based and day 1 is index 0. A day missing from the combo (index
 			// -1) would give day 0 and make DateTime throw.
-			DateTime fromDate=new DateTime(dtpFrom.Value.Year, dtpFrom.Value.Month, cmbFromDay.SelectedIndex+1);
-			DateTime toDate=new DateTime(dtpTo.Value.Year, dtpTo.Value.Month, cmbToDay.SelectedIndex+1);
+			DateTime fromDate=new DateTime(dtpFrom.Value.Year, dtpFrom.Value.Month, cboDay1.SelectedIndex+1);
+			DateTime toDate=new DateTime(dtpTo.Value.Year, dtpTo.Value.Month, cboDay2.SelectedIndex+1);
 			bool isDateFilter;
-			if(cmbFromDay.SelectedIndex == 0 && cmbToDay.SelectedIndex == cmbToDay.Items.Count-1){
+			if(cboDay1.SelectedIndex == 0 && cboDay2.SelectedIndex == cboDay2.Items.Count-1){
 				isDateFilter=false;
 			}else{
 				isDateFilter=true;
 			}
 			bool[] isCondition=new bool[2];
-			int lastRow=dgvOrders.Rows.Count-1;
-			for(int r=0; r<dgvOrders.Rows.Count; r++){
+			int lastRow=dgv.Rows.Count-1;
+			for(int r=0; r<dgv.Rows.Count; r++){
 				for(int k=0; k<keywords.Length; k++){
 					string work="";
 					isCondition[k]=false;
@@ -483,28 +483,28 @@ namespace KaimonoToExcel{
 							// give 1800. If the bill is 1800, no discount was used, so every row
 							// of that order is marked as not matching. If the bill is 1500, the
 							// rows stay.
-							if(r != lastRow && dgvOrders["注文番号",r+1].Value.ToString() == prevOrderNo){
-								subTotal+=Convert.ToDouble(dgvOrders["小計",r+1].Value);
-								prevOrderNo=dgvOrders["注文番号",r+1].Value.ToString();
+							if(r != lastRow && dgv["注文番号",r+1].Value.ToString() == prevOrderNo){
+								subTotal+=Convert.ToDouble(dgv["小計",r+1].Value);
+								prevOrderNo=dgv["注文番号",r+1].Value.ToString();
 								break;
 							}
-							double shippingFee=Convert.ToDouble(dgvOrders["配送料_手数料",r].Value);
-							double billing=Convert.ToDouble(dgvOrders["請求金額",r].Value);
+							double shippingFee=Convert.ToDouble(dgv["配送料_手数料",r].Value);
+							double billing=Convert.ToDouble(dgv["請求金額",r].Value);
 							if(subTotal+shippingFee == billing){
-								string orderNo=dgvOrders["注文番号",r].Value.ToString();
-								for(int j=r; j>=0 && orderNo == dgvOrders["注文番号",j].Value.ToString(); j--){
+								string orderNo=dgv["注文番号",r].Value.ToString();
+								for(int j=r; j>=0 && orderNo == dgv["注文番号",j].Value.ToString(); j--){
 									isMatch[k][j]=false;
 								}
 							}
 							// Resets the running sum and order number to the next row, so the next
 							// order starts its own total.
 							if(r != lastRow){
-								subTotal=Convert.ToDouble(dgvOrders["小計",r+1].Value);
-								prevOrderNo=dgvOrders["注文番号",r+1].Value.ToString();
+								subTotal=Convert.ToDouble(dgv["小計",r+1].Value);
+								prevOrderNo=dgv["注文番号",r+1].Value.ToString();
 							}
 							break;
 						case "ポイント利用で購入":
-							if(Convert.ToDouble(dgvOrders["利用ポイント",r].Value) == 0){
+							if(Convert.ToDouble(dgv["利用ポイント",r].Value) == 0){
 								isMatch[k][r]=false;
 							}
 							break;
@@ -512,63 +512,63 @@ namespace KaimonoToExcel{
 							// These Amazon-only conditions leave the whole filter part way. Rows
 							// were already made visible above, and the totals and colours are not
 							// refreshed.
-							if(cmbSite.Text.ToLower().IndexOf("amazon") == -1){
+							if(cboComp.Text.ToLower().IndexOf("amazon") == -1){
 								MessageBox.Show("Amazon製品以外でギフト券利用の絞り込みには対応しておりません。");
 								return;
 							}
-							if(Convert.ToDouble(dgvOrders["ギフト券",r].Value) == 0){
+							if(Convert.ToDouble(dgv["ギフト券",r].Value) == 0){
 								isMatch[k][r]=false;
 							}
 							break;
 						case "割引利用で購入":
-							if(Convert.ToDouble(dgvOrders["割引",r].Value) == 0){
+							if(Convert.ToDouble(dgv["割引",r].Value) == 0){
 								isMatch[k][r]=false;
 							}
 							break;
 						case "クーポン利用で購入":
-							work=Convert.ToString(dgvOrders["割引種類",r].Value);
+							work=Convert.ToString(dgv["割引種類",r].Value);
 							if(work.IndexOf("クーポン") == -1){
 								isMatch[k][r]=false;
 							}
 							break;
 						case "セール時購入":
-							work=Convert.ToString(dgvOrders["割引種類",r].Value);
+							work=Convert.ToString(dgv["割引種類",r].Value);
 							if(work.IndexOf("セール") == -1){
 								isMatch[k][r]=false;
 							}
 							break;
 						case "定期便購入":
-							if(cmbSite.Text.ToLower().IndexOf("amazon") == -1){
+							if(cboComp.Text.ToLower().IndexOf("amazon") == -1){
 								MessageBox.Show("Amazon製品以外で定期便購入の絞り込みには対応しておりません。");
 								return;
 							}
-							work=Convert.ToString(dgvOrders["割引種類",r].Value);
+							work=Convert.ToString(dgv["割引種類",r].Value);
 							if(work.IndexOf("定期便") == -1){
 								isMatch[k][r]=false;
 							}
 							break;
 						case "デジタル販売製品(kindle書籍/amazonアプリ)":
-							if(cmbSite.Text.ToLower().IndexOf("amazon") == -1){
+							if(cboComp.Text.ToLower().IndexOf("amazon") == -1){
 								MessageBox.Show("Amazon製品以外でデジタル販売製品の絞り込みには対応しておりません。");
 								return;
 							}
-							work=Convert.ToString(dgvOrders["注文番号",r].Value);
+							work=Convert.ToString(dgv["注文番号",r].Value);
 							if(!work.StartsWith("D")){
 								isMatch[k][r]=false;
 							}
 							break;
 						case "デジタル販売製品以外":
-							if(cmbSite.Text.ToLower().IndexOf("amazon") == -1){
+							if(cboComp.Text.ToLower().IndexOf("amazon") == -1){
 								MessageBox.Show("Amazon製品以外でデジタル販売製品の絞り込みには対応しておりません。");
 								return;
 							}
-							work=Convert.ToString(dgvOrders["注文番号",r].Value);
+							work=Convert.ToString(dgv["注文番号",r].Value);
 							if(work.StartsWith("D")){
 								isMatch[k][r]=false;
 							}
 							break;
 						case "追跡番号有り":
-							if(isShippingEnabled && chkShowShipping.Visible && chkShowShipping.Checked && (dgvOrders["追跡番号",r].Value == null || dgvOrders["追跡番号",r].Value.ToString() == "")){
+							if(fetchShippingEnabled && chk追跡.Visible && chk追跡.Checked && (dgv["追跡番号",r].Value == null || dgv["追跡番号",r].Value.ToString() == "")){
 								isMatch[k][r]=false;
 							}
 							break;
@@ -583,13 +583,13 @@ namespace KaimonoToExcel{
 						// box splits to one empty word, and IndexOf("") is 0, so every row
 						// matches.
 						for(int w=0; w<keywords[k].Length; w++){
-							if(dgvOrders["商品名",r].Value == null){
+							if(dgv["商品名",r].Value == null){
 								work="商品名不明";
 							}else{
-								work=dgvOrders["商品名",r].Value.ToString();
+								work=dgv["商品名",r].Value.ToString();
 							}
-							work=work+"\t"+Convert.ToString(dgvOrders["支払方法",r].Value);
-							work=work+"\t"+Convert.ToString(dgvOrders["カード番号の一部",r].Value);
+							work=work+"\t"+Convert.ToString(dgv["支払方法",r].Value);
+							work=work+"\t"+Convert.ToString(dgv["カード番号の一部",r].Value);
 							if(work.ToLower().IndexOf(keywords[k][w]) == -1){
 								isMatch[k][r]=false;
 							}
@@ -597,64 +597,64 @@ namespace KaimonoToExcel{
 					}
 				}
 			}
-			for(int r=0; r<dgvOrders.Rows.Count; r++){
+			for(int r=0; r<dgv.Rows.Count; r++){
 				// With box 2 empty, only box 1 counts, and rows already hidden stay hidden. With
 				// both filled, a row is hidden only when it fails both, so the two boxes act as
 				// OR.
 				if(keywords[1][0] == ""){
-					if(dgvOrders.Rows[r].Visible){
-						dgvOrders.Rows[r].Visible=isMatch[0][r];
+					if(dgv.Rows[r].Visible){
+						dgv.Rows[r].Visible=isMatch[0][r];
 					}
 				}else if(!isMatch[0][r] && !isMatch[1][r]){
-					dgvOrders.Rows[r].Visible=false;
+					dgv.Rows[r].Visible=false;
 				}
-				string freeFilter=cmbFreeFilter.Text;
+				string freeFilter=cbo無料.Text;
 				// An order whose bill is "0" is hidden as a whole. The scan runs back and forward
 				// from this row until the order number changes, so the order's rows must be
 				// adjacent.
-				if(freeFilter == "無料以外" && Convert.ToString(dgvOrders["請求金額",r].Value) == "0"){
+				if(freeFilter == "無料以外" && Convert.ToString(dgv["請求金額",r].Value) == "0"){
 					for(int j=r; j>=0; j--){
-						if(dgvOrders["注文番号",j].Value.ToString() != dgvOrders["注文番号",r].Value.ToString()){
+						if(dgv["注文番号",j].Value.ToString() != dgv["注文番号",r].Value.ToString()){
 							break;
 						}
-						dgvOrders.Rows[j].Visible=false;
+						dgv.Rows[j].Visible=false;
 					}
-					for(int j=r; j<dgvOrders.RowCount; j++){
-						if(dgvOrders["注文番号",j].Value.ToString() != dgvOrders["注文番号",r].Value.ToString()){
+					for(int j=r; j<dgv.RowCount; j++){
+						if(dgv["注文番号",j].Value.ToString() != dgv["注文番号",r].Value.ToString()){
 							break;
 						}
-						dgvOrders.Rows[j].Visible=false;
+						dgv.Rows[j].Visible=false;
 					}
-				}else if(freeFilter == "無料のみ" && Convert.ToDouble(dgvOrders["請求金額",r].Value) != 0){
+				}else if(freeFilter == "無料のみ" && Convert.ToDouble(dgv["請求金額",r].Value) != 0){
 					for(int j=r; j>=0; j--){
-						if(dgvOrders["注文番号",j].Value.ToString() != dgvOrders["注文番号",r].Value.ToString()){
+						if(dgv["注文番号",j].Value.ToString() != dgv["注文番号",r].Value.ToString()){
 							break;
 						}
-						dgvOrders.Rows[j].Visible=false;
+						dgv.Rows[j].Visible=false;
 					}
-					for(int j=r; j<dgvOrders.RowCount; j++){
-						if(dgvOrders["注文番号",j].Value.ToString() != dgvOrders["注文番号",r].Value.ToString()){
+					for(int j=r; j<dgv.RowCount; j++){
+						if(dgv["注文番号",j].Value.ToString() != dgv["注文番号",r].Value.ToString()){
 							break;
 						}
-						dgvOrders.Rows[j].Visible=false;
+						dgv.Rows[j].Visible=false;
 					}
 				}
 			}
-			if(cmbSite.Text.IndexOf("メルカリ") >= 0){
-				for(int r=0; r<dgvOrders.RowCount; r++){
-					if(dgvOrders["注文日",r].Value == null || dgvOrders["注文日",r].Value.ToString() == ""){
-						dgvOrders.Rows[r].Visible=false;
+			if(cboComp.Text.IndexOf("メルカリ") >= 0){
+				for(int r=0; r<dgv.RowCount; r++){
+					if(dgv["注文日",r].Value == null || dgv["注文日",r].Value.ToString() == ""){
+						dgv.Rows[r].Visible=false;
 					}
 				}
-				dgvOrders.Refresh();
+				dgv.Refresh();
 			}
-			for(int r=0; r<dgvOrders.Rows.Count; r++){
+			for(int r=0; r<dgv.Rows.Count; r++){
 				// The date filter is skipped when the day lists cover the whole month range. Rows
 				// whose date text is shorter than 10 characters are never hidden by date.
-				if(isDateFilter && dgvOrders.Rows[r].Visible && dgvOrders["注文日",r].Value != null && dgvOrders["注文日",r].Value.ToString().Length >= 10){
-					DateTime orderDate=Convert.ToDateTime(dgvOrders["注文日",r].Value);
+				if(isDateFilter && dgv.Rows[r].Visible && dgv["注文日",r].Value != null && dgv["注文日",r].Value.ToString().Length >= 10){
+					DateTime orderDate=Convert.ToDateTime(dgv["注文日",r].Value);
 					if(!(orderDate >= fromDate) || !(orderDate <= toDate)){
-						dgvOrders.Rows[r].Visible=false;
+						dgv.Rows[r].Visible=false;
 					}
 				}
 			}
@@ -662,16 +662,16 @@ namespace KaimonoToExcel{
 			ColorRowsByOrder();
 		}
 
-		private void btnFilterReset_Click(object sender, EventArgs e){//絞り込み解除
+		private void btn全表示_Click(object sender, EventArgs e){//絞り込み解除
 			// Both day lists go back to the first and the last day, which turns the date filter off.
-			cmbFromDay.SelectedIndex=0;
-			cmbToDay.SelectedIndex=cmbToDay.Items.Count-1;
-			for(int r=0; r<dgvOrders.Rows.Count; r++){
-				dgvOrders.Rows[r].Visible=true;
+			cboDay1.SelectedIndex=0;
+			cboDay2.SelectedIndex=cboDay2.Items.Count-1;
+			for(int r=0; r<dgv.Rows.Count; r++){
+				dgv.Rows[r].Visible=true;
 			}
-			txtFilter1.Text="";
-			txtFilter2.Text="";
-			cmbFreeFilter.SelectedIndex=0;
+			cbo検索.Text="";
+			cbo検索2.Text="";
+			cbo無料.SelectedIndex=0;
 			UpdateTotals();
 			ColorRowsByOrder();
 		}
@@ -681,20 +681,20 @@ namespace KaimonoToExcel{
 			Color colorB=chk色付.Checked ? Color.FromArgb(211, 237, 251) : Color.White;
 			bool isColorA=false;
 			string prevOrderNo="";
-			for(int r=0; r<dgvOrders.Rows.Count; r++){
-				if(dgvOrders.Rows[r].Visible){
+			for(int r=0; r<dgv.Rows.Count; r++){
+				if(dgv.Rows[r].Visible){
 					// The colour flips only when the order number changes among visible rows, so
 					// hidden rows do not break the alternation. The first visible order gets
 					// colorA.
-					string orderNo=dgvOrders["注文番号",r].Value.ToString();
+					string orderNo=dgv["注文番号",r].Value.ToString();
 					if(orderNo != prevOrderNo){
 						isColorA=!isColorA;
 					}
 					prevOrderNo=orderNo;
 					if(isColorA){
-						dgvOrders.Rows[r].DefaultCellStyle.BackColor=colorA;
+						dgv.Rows[r].DefaultCellStyle.BackColor=colorA;
 					}else{
-						dgvOrders.Rows[r].DefaultCellStyle.BackColor=colorB;
+						dgv.Rows[r].DefaultCellStyle.BackColor=colorB;
 					}
 				}
 			}
@@ -793,17 +793,17 @@ namespace KaimonoToExcel{
 			}
 		}
 
-		private void txtFilter_KeyPress(object sender, KeyPressEventArgs e){//Enterで絞り込み
+		private void cbo検索_KeyPress(object sender, KeyPressEventArgs e){//Enterで絞り込み
 			if(e.KeyChar == '\r'){
 				// Marking the key handled keeps Enter from reaching the text box.
 				e.Handled=true;
-				btnFilter_Click(null, null);
+				btn絞り込み_Click(null, null);
 			}
 		}
 
-		private void btnRun_Click(object sender, EventArgs e){
-			lblStatus.Text="処理中";
-			lblStatus.Refresh();
+		private void btnGetList_Click(object sender, EventArgs e){
+			btnGetList.Text="処理中";
+			btnGetList.Refresh();
 			RunAggregate();
 		}
 
@@ -839,25 +839,25 @@ namespace KaimonoToExcel{
 			}
 		}
 
-		private void chkShowShipping_CheckedChanged(object sender, EventArgs e){//配送情報列の表示切替
-			if(chkShowShipping.Checked){
-				dgvOrders.Columns["配送会社"].Visible=true;
-				dgvOrders.Columns["追跡番号"].Visible=true;
-				dgvOrders.Columns["到着日"].Visible=true;
-				dgvOrders.Columns["発送先"].Visible=true;
+		private void chk追跡_CheckedChanged(object sender, EventArgs e){//配送情報列の表示切替
+			if(chk追跡.Checked){
+				dgv.Columns["配送会社"].Visible=true;
+				dgv.Columns["追跡番号"].Visible=true;
+				dgv.Columns["到着日"].Visible=true;
+				dgv.Columns["発送先"].Visible=true;
 				return;
 			}
-			dgvOrders.Columns["配送会社"].Visible=false;
-			dgvOrders.Columns["追跡番号"].Visible=false;
-			dgvOrders.Columns["到着日"].Visible=false;
-			dgvOrders.Columns["発送先"].Visible=false;
+			dgv.Columns["配送会社"].Visible=false;
+			dgv.Columns["追跡番号"].Visible=false;
+			dgv.Columns["到着日"].Visible=false;
+			dgv.Columns["発送先"].Visible=false;
 		}
 
 		private void btnDisplaySetting_Click(object sender, EventArgs e){
 			Process.Start("ms-settings:easeofaccess-display");
 		}
 
-		private void richText_LinkClicked(object sender, LinkClickedEventArgs e){
+		private void txtContinue_LinkClicked(object sender, LinkClickedEventArgs e){
 			Process.Start(e.LinkText);
 		}
 
@@ -869,7 +869,7 @@ namespace KaimonoToExcel{
 			MenuActionB();
 		}
 
-		private void btnCredit_Click(object sender, EventArgs e){//ライセンスモジュールのクレジット画面を開く
+		private void btnクレジットカード_Click(object sender, EventArgs e){//ライセンスモジュールのクレジット画面を開く
 			Cursor.Current=Cursors.WaitCursor;
 			string licensePath="";
 			if(File.Exists(appDirectory+"Pelrira.License.exe")){
@@ -894,12 +894,12 @@ namespace KaimonoToExcel{
 			Cursor.Current=Cursors.Default;
 		}
 
-		private void chkShowStore_CheckedChanged(object sender, EventArgs e){//店頭列の表示切替
-			if(chkShowStore.Checked){
-				dgvOrders.Columns["店頭"].Visible=true;
+		private void cbo店頭_CheckedChanged(object sender, EventArgs e){//店頭列の表示切替
+			if(cbo店頭.Checked){
+				dgv.Columns["店頭"].Visible=true;
 				return;
 			}
-			dgvOrders.Columns["店頭"].Visible=false;
+			dgv.Columns["店頭"].Visible=false;
 		}
 	}
 }

@@ -16,9 +16,6 @@ namespace KaimonoToExcel
 	  internal string  password;
 	  internal string  rememberMeValue;
 	  internal  bool loginConfirmed;
-	  internal bool Accepted => loginConfirmed;
-	  internal string UserId => loginId;
-	  internal string Password => password;
 	  private System.ComponentModel.IContainer components;
       private System.Windows.Forms.Button cmdログイン;
       private System.Windows.Forms.Button cmdキャンセル;
@@ -35,11 +32,11 @@ namespace KaimonoToExcel
           InitializeComponent();
           // Any running process whose main window title equals pCaption leads to the message and
           // exit.
-          foreach (Process processList in System.Diagnostics.Process.GetProcesses())
+          foreach (Process process in System.Diagnostics.Process.GetProcesses())
           {
-              if (processList.MainWindowTitle.Length != 0)
+              if (process.MainWindowTitle.Length != 0)
               {
-                  if (processList.MainWindowTitle == pCaption)
+                  if (process.MainWindowTitle == pCaption)
                   {
                       MessageBox.Show(pCaption + "から、通常のログインでなくセキュリティ強化ログインを求められています。" + Environment.NewLine +
                           "アプリを起動しなおせば、通常のログインが行える可能性が大きいです。" + Environment.NewLine +

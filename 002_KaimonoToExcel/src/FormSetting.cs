@@ -104,10 +104,10 @@ namespace KaimonoToExcel
             if (Directory.Exists("./KaimonoToExcel.exe.WebView2/EBWebView"))
             {
                 //起動コマンド                 
-                string togo = this.dgv["path", this.dgv.SelectedRows[0].Index].Value.ToString()+" " + this.dgv["k2e", this.dgv.SelectedRows[0].Index].Value.ToString();
+                string arguments = this.dgv["path", this.dgv.SelectedRows[0].Index].Value.ToString()+" " + this.dgv["k2e", this.dgv.SelectedRows[0].Index].Value.ToString();
                 
                 //プロセスを起動する
-                Process.Start("ChangeCache.bat",togo);
+                Process.Start("ChangeCache.bat",arguments);
 
                 //一回アプリケーションを終了する
                 Application.Exit();
@@ -120,45 +120,45 @@ namespace KaimonoToExcel
             if (!Directory.Exists("./KaimonoToExcel.exe.WebView2/"))
                 return;
             //フォルダ、ファイルを含めた一覧を取得する
-            foreach (string d in Directory.GetDirectories("./KaimonoToExcel.exe.WebView2/", "EBWebView.*"))
+            foreach (string folder in Directory.GetDirectories("./KaimonoToExcel.exe.WebView2/", "EBWebView.*"))
             {
               
                 // EBWebView itself also matches EBWebView.*, since Windows lets a trailing .*
                 // match a name with no extension, and its suffix here is empty. The prefix must
                 // match the form GetDirectories returns, which is the search path plus the folder
                 // name.
-                string cname = d.Replace("./KaimonoToExcel.exe.WebView2/EBWebView", "");
+                string clearDate = folder.Replace("./KaimonoToExcel.exe.WebView2/EBWebView", "");
                 // The suffix .YYYYMMDDhhmm gives k2e.dll.YYYYMMDDhhmm, and the folder in use gives
                 // k2e.dll.
-                string kname = "k2e.dll" + cname;
-                if (cname == "")
-                    cname = "現在のキャッシュ";
+                string k2eName = "k2e.dll" + clearDate;
+                if (clearDate == "")
+                    clearDate = "現在のキャッシュ";
                 else
                 {
                     // With the dots removed, the suffix needs at least 12 characters or Substring
                     // throws. YYYYMMDDhhmm becomes YYYY/MM/DD hh:mm.
-                    cname = cname.Replace(".", "");
-                    string y = cname.Substring(0, 4);
-                    string m = cname.Substring(4, 2);
-                    string dd = cname.Substring(6, 2);
-                    string h = cname.Substring(8, 2);
-                    string mi = cname.Substring(10, 2);
-                    cname = y + "/" + m + "/" + dd + " " + h + ":" + mi;
+                    clearDate = clearDate.Replace(".", "");
+                    string y = clearDate.Substring(0, 4);
+                    string m = clearDate.Substring(4, 2);
+                    string dd = clearDate.Substring(6, 2);
+                    string h = clearDate.Substring(8, 2);
+                    string mi = clearDate.Substring(10, 2);
+                    clearDate = y + "/" + m + "/" + dd + " " + h + ":" + mi;
                 }
 
                 //row add
                 int index = dgv.Rows.Add();
-                dgv["k2e", index].Value = kname;                
-                dgv["キャッシュクリア日", index].Value = cname;                  
+                dgv["k2e", index].Value = k2eName;                
+                dgv["キャッシュクリア日", index].Value = clearDate;                  
                 // pao.txt is read and written as Shift_JIS. The line break that WriteLine adds in
                 // button2_Click is dropped.
-                if (File.Exists(d + "/pao.txt"))
+                if (File.Exists(folder + "/pao.txt"))
                 {
                     //キャッシュ名をpao.txt から取ってくる
-                    StreamReader sr = new System.IO.StreamReader(d + "/pao.txt", Encoding.GetEncoding("Shift_JIS"));
-                    string name2 = sr.ReadToEnd().TrimEnd('\r', '\n');
+                    StreamReader sr = new System.IO.StreamReader(folder + "/pao.txt", Encoding.GetEncoding("Shift_JIS"));
+                    string cacheName = sr.ReadToEnd().TrimEnd('\r', '\n');
                     sr.Close();
-                    dgv["キャッシュ名", index].Value = name2;
+                    dgv["キャッシュ名", index].Value = cacheName;
                 }
                 else
                 {
@@ -166,7 +166,7 @@ namespace KaimonoToExcel
                 }
                 // The hidden path cell is what change, rename and delete use to find this row's
                 // folder.
-                dgv["path", index].Value = d;
+                dgv["path", index].Value = folder;
             }
             
         }
@@ -227,11 +227,11 @@ namespace KaimonoToExcel
                 }
             }
             //kaimonoファイルの削除（同じ名前だけど拡張子消して）
-            string KaimonoFile = this.dgv["k2e", this.dgv.SelectedRows[0].Index].Value.ToString();
+            string kaimonoFile = this.dgv["k2e", this.dgv.SelectedRows[0].Index].Value.ToString();
             try
             {
                 // The k2e name is relative, so it resolves against the current working directory.
-                System.IO.File.Delete(KaimonoFile);
+                System.IO.File.Delete(kaimonoFile);
             }
             catch
             {

@@ -50,7 +50,7 @@ namespace KaimonoToExcel
 			}
       	
 			//パオの選択しているテキストボックスを取得
-			InputControls.NumericTextBox pctrl = null;
+			InputControls.NumericTextBox selectedBox = null;
 			foreach(Control ctl in this.TextControls)
 			{
 				if( ctl is InputControls.NumericTextBox)
@@ -58,101 +58,101 @@ namespace KaimonoToExcel
 					InputControls.NumericTextBox txt = (InputControls.NumericTextBox)ctl;
 					if( txt.Highlighted )
 					{
-						pctrl = txt;
+						selectedBox = txt;
 						break;
 					}
 				}
 			}
 			//パオの選択しているコントロールを取得できない場合は処理を抜ける
-			if( pctrl == null )
+			if( selectedBox == null )
 			{
 				return;
 			}
 			//パオの選択しているテキストコントロールのテキスト情報を抽出
-			int pos = pctrl.SelectionStart ;
-			string botton = this.Text;
+			int pos = selectedBox.SelectionStart ;
+			string keyText = this.Text;
 			//選択しているテキストらの選択開始位置前のテキスト取得
-			string before = pctrl.Text.Substring(0,pos) ;
+			string before = selectedBox.Text.Substring(0,pos) ;
 			//選択しているテキストの選択開始位置,選択位置threetウラムテキスト
-			string after = pctrl.Text.Substring(pos + pctrl.SelectionLength ,
-				pctrl.Text.Length - (pos + pctrl.SelectionLength)) ;
+			string after = selectedBox.Text.Substring(pos + selectedBox.SelectionLength ,
+				selectedBox.Text.Length - (pos + selectedBox.SelectionLength)) ;
 
 			// A one-character key replaces the selection. It is dropped when the result would
 			// exceed MaxLength, so with MaxLength 4 and text 1234 a fifth digit is ignored.
-			if (botton.Length ==1)
+			if (keyText.Length ==1)
 			{
-				if( (( before + botton + after).Length <= pctrl.MaxLength  )) //修正20060530最大桁数だけ入力できるように
+				if( (( before + keyText + after).Length <= selectedBox.MaxLength  )) //修正20060530最大桁数だけ入力できるように
 				{
-					pctrl.Text = before + botton + after;
-					pctrl.SelectionStart = (before + botton ).Length;
+					selectedBox.Text = before + keyText + after;
+					selectedBox.SelectionStart = (before + keyText ).Length;
 				}
 			}
-			else if (botton.ToLower ().IndexOf("docomo")>=0)
+			else if (keyText.ToLower ().IndexOf("docomo")>=0)
 			{
 				//cell phone
-				botton = "@docomo.ne.jp" ;
-				pctrl.Text = before + after + botton ;
-				pctrl.SelectionStart = (before +after).Length ;
-				pctrl.SelectionLength = botton.Length ;
+				keyText = "@docomo.ne.jp" ;
+				selectedBox.Text = before + after + keyText ;
+				selectedBox.SelectionStart = (before +after).Length ;
+				selectedBox.SelectionLength = keyText.Length ;
 			}
-			else if (botton.ToLower ().IndexOf("softbank")>=0)
+			else if (keyText.ToLower ().IndexOf("softbank")>=0)
 			{
 				//cell phone
-				botton = "@softbank.ne.jp" ;
-				pctrl.Text = before + after + botton ;
-				pctrl.SelectionStart = (before +after).Length ;
-				pctrl.SelectionLength = botton.Length ;
+				keyText = "@softbank.ne.jp" ;
+				selectedBox.Text = before + after + keyText ;
+				selectedBox.SelectionStart = (before +after).Length ;
+				selectedBox.SelectionLength = keyText.Length ;
 			}
-			else if (botton.ToLower ().IndexOf("au")>=0)
+			else if (keyText.ToLower ().IndexOf("au")>=0)
 			{
 				//cell phone
-				botton = "@ezweb.ne.jp" ;
-				pctrl.Text = before + after + botton ;
-				pctrl.SelectionStart = (before +after).Length ;
-				pctrl.SelectionLength = botton.Length ;
+				keyText = "@ezweb.ne.jp" ;
+				selectedBox.Text = before + after + keyText ;
+				selectedBox.SelectionStart = (before +after).Length ;
+				selectedBox.SelectionLength = keyText.Length ;
 			}
-			else if (botton.ToLower ().IndexOf("back")>=0) //BACK
+			else if (keyText.ToLower ().IndexOf("back")>=0) //BACK
 			{
 				// With no selection, this deletes the character before the caret. At the start of
 				// the text nothing changes.
-				if (pctrl.SelectionLength == 0)
+				if (selectedBox.SelectionLength == 0)
 				{
 					if (before.Length > 0 )
 					{
-						pctrl.Text = before.Substring(0,before.Length-1)  + after;
-						pctrl.SelectionStart = before.Length -1;
+						selectedBox.Text = before.Substring(0,before.Length-1)  + after;
+						selectedBox.SelectionStart = before.Length -1;
 					}
 				}
 				else
 				{
-					pctrl.Text = before  + after;
-					pctrl.SelectionStart = before.Length;
+					selectedBox.Text = before  + after;
+					selectedBox.SelectionStart = before.Length;
 				}
 			}
-			else if (botton.ToLower ().IndexOf("del")>=0) //DEL
+			else if (keyText.ToLower ().IndexOf("del")>=0) //DEL
 			{
-				if (pctrl.SelectionLength == 0)
+				if (selectedBox.SelectionLength == 0)
 				{
 					if (after.Length > 0 )
 					{
-						pctrl.Text = before  + after.Substring(1, after.Length-1);
+						selectedBox.Text = before  + after.Substring(1, after.Length-1);
 					}
 				}
 				else
 				{
-					pctrl.Text = before  + after;
+					selectedBox.Text = before  + after;
 				}
-					pctrl.SelectionStart = before.Length;
+					selectedBox.SelectionStart = before.Length;
 			}
 			// This is a separate test, not else-if. FormatString 0000 turns 12 into 0012, and text
 			// that fails to parse stays.
-			if (botton.ToLower ().IndexOf("enter")>=0)
+			if (keyText.ToLower ().IndexOf("enter")>=0)
 			{
 				if (this.FormatString!= "")
 				{
 					try
 					{
-						pctrl.Text = Int32.Parse(pctrl.Text).ToString(this.FormatString) ;
+						selectedBox.Text = Int32.Parse(selectedBox.Text).ToString(this.FormatString) ;
 					}
 					catch
 					{

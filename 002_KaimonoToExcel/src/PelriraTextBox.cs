@@ -72,15 +72,15 @@ namespace KaimonoToExcel
                 return;
             }
 
-            foreach (Control _Control in TextControls)
+            foreach (Control control in TextControls)
             {
-                if (_Control is PelriraTextBox)
+                if (control is PelriraTextBox)
                 {
-                    PelriraTextBox tmp = (PelriraTextBox)_Control;
-                    if (tmp.PelriraFocused)
+                    PelriraTextBox box = (PelriraTextBox)control;
+                    if (box.PelriraFocused)
                     {
-                        tmp.PelriraFocused = false;
-                        tmp.BackColor = Color.White;
+                        box.PelriraFocused = false;
+                        box.BackColor = Color.White;
                     }
                 }
             }

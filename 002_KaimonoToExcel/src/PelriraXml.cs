@@ -64,26 +64,26 @@ namespace KaimonoToExcel
                 xtw.WriteStartDocument();
                 xtw.WriteStartElement("setting");
 
-                foreach (Control cnt in _Controls)
+                foreach (Control control in _Controls)
                 {
                     // Element names are control names with "txt", "chk" or "cbo" removed
                     // everywhere in the name, so names must stay valid XML names after removal and
                     // unique per kind.
-                    if (cnt is TextBox || cnt is PelriraTextBox)
+                    if (control is TextBox || control is PelriraTextBox)
                     {
-                        TextBox txt = ((TextBox)cnt);
+                        TextBox txt = ((TextBox)control);
                         xtw.WriteElementString(txt.Name.Replace("txt", ""), txt.Text);
                     }
-                    if (cnt is CheckBox)
+                    if (control is CheckBox)
                     {
-                        CheckBox chk = ((CheckBox)cnt);
+                        CheckBox chk = ((CheckBox)control);
                         xtw.WriteElementString(chk.Name.Replace("chk", ""), chk.Checked.ToString());
                     }
                     // A ComboBox-derived control such as the percent box is saved by its text, not
                     // its selected index.
-                    if (cnt is ComboBox)
+                    if (control is ComboBox)
                     {
-                        ComboBox cbo = ((ComboBox)cnt);
+                        ComboBox cbo = ((ComboBox)control);
                         xtw.WriteElementString(cbo.Name.Replace("cbo", ""), cbo.Text);
                     }
                 }
@@ -111,11 +111,11 @@ namespace KaimonoToExcel
             {
                 if (xtr.NodeType == XmlNodeType.Element)
                 {
-                    foreach (Control cnt in _Controls)
+                    foreach (Control control in _Controls)
                     {
-                        if (cnt is TextBox || cnt is PelriraTextBox)
+                        if (control is TextBox || control is PelriraTextBox)
                         {
-                            TextBox txt = ((TextBox)cnt);
+                            TextBox txt = ((TextBox)control);
                             // Text boxes need an exact "txt" + element match, while check and
                             // combo boxes match any name containing the element name, so short
                             // element names can hit the wrong control.
@@ -127,9 +127,9 @@ namespace KaimonoToExcel
                                 break;
                             }
                         }
-                        if (cnt is CheckBox)
+                        if (control is CheckBox)
                         {
-                            CheckBox chk = ((CheckBox)cnt);
+                            CheckBox chk = ((CheckBox)control);
                             if (chk.Name.IndexOf(xtr.LocalName) >= 0)
                             {
                                 // Convert.ToBoolean throws on anything but "True"/"False" and
@@ -138,9 +138,9 @@ namespace KaimonoToExcel
                                 break;
                             }
                         }
-                        if (cnt is ComboBox)
+                        if (control is ComboBox)
                         {
-                            ComboBox cbo = ((ComboBox)cnt);
+                            ComboBox cbo = ((ComboBox)control);
                             if (cbo.Name.IndexOf(xtr.LocalName) >= 0)
                             {
                                 cbo.Text = xtr.ReadString();
@@ -186,7 +186,7 @@ namespace KaimonoToExcel
 
             using XmlTextReader xtr = new XmlTextReader(FNAME_SHOPS_XML);
             xtr.XmlResolver = null;
-            bool bInvokeThisShops = false;
+            bool shopFound = false;
             while (xtr.Read())
             {
                 if (xtr.NodeType == XmlNodeType.Element)
@@ -196,13 +196,13 @@ namespace KaimonoToExcel
                     if (xtr.LocalName == "shop")
                     {
                         if (xtr.ReadString() == sShop)
-                            bInvokeThisShops = true;
+                            shopFound = true;
                     }
-                    else if (bInvokeThisShops && xtr.LocalName == "l")
+                    else if (shopFound && xtr.LocalName == "l")
                     {
                         l = xtr.ReadString();
                     }
-                    else if (bInvokeThisShops && xtr.LocalName == "q")
+                    else if (shopFound && xtr.LocalName == "q")
                     {
                         q = xtr.ReadString();
                         // The read stops at q; the using closes the reader on every way out,
@@ -230,8 +230,8 @@ namespace KaimonoToExcel
                 if (xtr.NodeType == XmlNodeType.Element)
                 {
                     // Names compare case-insensitively, so "maxwidth" and "MaxWidth" both match.
-                    string loc = xtr.LocalName.ToLower();
-                    if (words[0] == loc)
+                    string elementName = xtr.LocalName.ToLower();
+                    if (words[0] == elementName)
                     {
                         try
                         {
@@ -243,7 +243,7 @@ namespace KaimonoToExcel
                         {
                         }
                     }
-                    else if (words[1] == loc)
+                    else if (words[1] == elementName)
                     {
                         try
                         {
@@ -253,7 +253,7 @@ namespace KaimonoToExcel
                         {
                         }
                     }
-                    else if (words[2] == loc)
+                    else if (words[2] == elementName)
                     {
                         try
                         {
@@ -270,16 +270,16 @@ namespace KaimonoToExcel
 
         internal void SavePicno(string dir, DataGridView dgv)
         {
-            string fsname = dir + "\\Temp\\picindex.ini";
+            string iniPath = dir + "\\Temp\\picindex.ini";
 
             // Deleting first stops numbered sections from an earlier save remaining after a
             // shorter list; a missing file is no error, but a missing Temp folder throws outside
             // the try.
-            File.Delete(fsname);
+            File.Delete(iniPath);
 
             try
             {
-                int ii = 0;
+                int section = 0;
                 for (int i = 0; i < dgv.Rows.Count; i++)
                 {
                     // Rows whose "sel" cell is null throw here and end the save, keeping only the
@@ -288,9 +288,9 @@ namespace KaimonoToExcel
                     {
                         // Sections are renumbered pics0, pics1, … over selected rows only, so
                         // section numbers need not match grid row indexes.
-                        WritePrivateProfileString("pics" + ii.ToString(), "no", dgv["no", i].Value.ToString(), fsname);
-                        WritePrivateProfileString("pics" + ii.ToString(), "img", dgv["ImageFileName", i].Value.ToString(), fsname);
-                        ii++;
+                        WritePrivateProfileString("pics" + section.ToString(), "no", dgv["no", i].Value.ToString(), iniPath);
+                        WritePrivateProfileString("pics" + section.ToString(), "img", dgv["ImageFileName", i].Value.ToString(), iniPath);
+                        section++;
                     }
                 }
             }
@@ -307,17 +307,17 @@ namespace KaimonoToExcel
         /// <returns>指定したコントロール以下のすべてのコントロール</returns>
         private Control[] GetAllControls(Control top)
         {
-            ArrayList confs = new ArrayList();
+            ArrayList allControls = new ArrayList();
             // Depth-first: each control comes before its children.
             foreach (Control control in top.Controls)
             {
                 //コントロールを配列に追加する
-                confs.Add(control);
+                allControls.Add(control);
 
                 //コントロール内のコントロールも追加する
-                confs.AddRange(GetAllControls(control));
+                allControls.AddRange(GetAllControls(control));
             }
-            return (Control[])confs.ToArray(typeof(Control));
+            return (Control[])allControls.ToArray(typeof(Control));
         }
         #endregion
     }

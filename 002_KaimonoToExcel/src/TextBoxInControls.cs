@@ -7,9 +7,9 @@ namespace  KaimonoToExcel
 	//引数に与えられたコントロールの全Textコントロールを返す
 	public class TextBoxInControls
 	{
-		private ArrayList _objArray;
+		private ArrayList _paoTextBoxes;
 		//コントロールコレクションを列挙
-		private void getCSInControl(Control top)
+		private void CollectPaoTextBoxControls(Control top)
 		{
 	    
 			// Every child is visited, so boxes inside panels or group boxes are found too.
@@ -17,17 +17,17 @@ namespace  KaimonoToExcel
 			{
 				if (ctl is NumericTextBox)
 				{
-					this._objArray.Add(ctl);
+					this._paoTextBoxes.Add(ctl);
 				}
-				this.getCSInControl(ctl);
+				this.CollectPaoTextBoxControls(ctl);
 			}
 		}
         //キャストオ書けーしてるやつ(PaoTextBox)全てを配列に格納して戻す
 		public Control[] GetPaoTextBoxControls(Control top)
 		{
-			this._objArray= new ArrayList();
-			this.getCSInControl(top)	;
-			return (Control[])this._objArray.ToArray(typeof(Control));
+			this._paoTextBoxes= new ArrayList();
+			this.CollectPaoTextBoxControls(top)	;
+			return (Control[])this._paoTextBoxes.ToArray(typeof(Control));
 		}
 	}
 

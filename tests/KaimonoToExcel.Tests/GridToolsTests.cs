@@ -113,7 +113,7 @@ namespace KaimonoToExcel.Tests
                 Fill(window);
                 var grid = window.Grid;
                 string Orders() => MainWindow.Ui(() => string.Join(" ", grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["No"].Value)));
-                void Sort(SortOrder order) => MainWindow.Ui(() => grid.Sort((IComparer)Activator.CreateInstance(window.Form.GetType().GetNestedType("be", BindingFlags.NonPublic), order)));
+                void Sort(SortOrder order) => MainWindow.Ui(() => grid.Sort((IComparer)Activator.CreateInstance(window.Form.GetType().GetNestedType("RowComparer", BindingFlags.NonPublic), order)));
                 Sort(SortOrder.Descending);
                 Assert.Equal("00000003 00000001 00000002", Orders());
                 Sort(SortOrder.Ascending);
