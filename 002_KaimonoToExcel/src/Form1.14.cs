@@ -253,7 +253,7 @@ namespace KaimonoToExcel
 					string paymentLine = lines[index + 1];
 					if ((valueMatch = Regex.Match(paymentLine, "([^<]*)下4桁\\s*(\\d{4})")) != Match.Empty)
 					{
-						dgv["支払方法", lastRow].Value = NormalizePaymentMethod(valueMatch.Groups[1].Value.Trim());
+						dgv["支払方法", lastRow].Value = AmazonNormalizeCardName(valueMatch.Groups[1].Value.Trim());
 						dgv["カード番号の一部", lastRow].Value = valueMatch.Groups[2].Value;
 					}
 					else if (paymentLine.Contains("最後の4桁:"))
@@ -525,7 +525,7 @@ namespace KaimonoToExcel
 		/// This handles one history entry per call. The loop ends at the first "お問い合わせ番号" line,
 		/// writes the current row, and hands off to the next row.
 		/// </summary>
-		private async void ParseHistoryPage(string html)
+		private async void PonPareReadDetail(string html)
 		{
 			DateTime from = (DateTime)dtFrom.Value;
 			DateTime to = (DateTime)dtTo.Value;

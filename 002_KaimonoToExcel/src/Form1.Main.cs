@@ -81,14 +81,14 @@ namespace KaimonoToExcel
         private string yahooAuthCode = "";
 
         // State of the f5xx URL builders (Form1.cs).
-        private int frilPageProc;
-        private List<string> pPurchaserId = new List<string>();
-        private List<bool> pIsKnown = new List<bool>();
+        private int RakumaListPage;
+        private List<string> RakumaItemIds = new List<string>();
+        private List<bool> RakumaNoReceipt = new List<bool>();
         private Hashtable pKaimonoNo11No = new Hashtable();
         private Hashtable pKaimonoNo11Ht = new Hashtable();
         private int 年管理;                     // year filter of the ビックカメラ history
         private int ページング;
-        private int kaimonoNoFirstNumber;        // page of the サンプル百貨店(dショッピング) list
+        private int SampleHyakkatenDShoppingListPage;        // page of the サンプル百貨店(dショッピング) list
         private string kaimonoNoFirstNumberHash = "";
 
         public Form1()

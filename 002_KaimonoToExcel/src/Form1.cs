@@ -177,12 +177,12 @@ namespace KaimonoToExcel{
 
 		private string RakumaStartPurchaseList(){//fril
 			string url= "https://fril.jp/buy";
-			frilPageProc = 1;				//最初に常時回るタイマー用
+			RakumaListPage = 1;				//最初に常時回るタイマー用
 			// Starts the fril lists fresh so indexes from an earlier run do not mix in.
-			pPurchaserId = new System.Collections.Generic.List<string>();
+			RakumaItemIds = new System.Collections.Generic.List<string>();
 			pKaimonoNo11No = new System.Collections.Hashtable();
 			pKaimonoNo11Ht = new System.Collections.Hashtable();
-			pIsKnown = new System.Collections.Generic.List<bool>();
+			RakumaNoReceipt = new System.Collections.Generic.List<bool>();
 			return url;
 		}
 
@@ -255,9 +255,9 @@ namespace KaimonoToExcel{
 			string itemId = "";
 			// This uses w3i4 directly, with no bounds check, so it must stay below the count of
 			// pPurchaserId. pIsKnown runs parallel to it. This method advances the cursor itself.
-			itemId = pPurchaserId[currentRow];
+			itemId = RakumaItemIds[currentRow];
 			string kaimonoNoFril;
-			if (pIsKnown[currentRow] == false){
+			if (RakumaNoReceipt[currentRow] == false){
 				kaimonoNoFril = "https://web.fril.jp/v2/purchase/receipt/item?is_web=1&item_id="+itemId;
 			}else{
 				kaimonoNoFril = "https://web.fril.jp/v2/purchase/item?is_web=1&item_id="+itemId;
@@ -292,7 +292,7 @@ namespace KaimonoToExcel{
 		} 
 		
 		private string SampleHyakkatenDShoppingListPageUrl(){//mnp	注文一覧のページ送り
-				return "https://shopping-3ple.dmkt-sp.jp/mypage/pagingAjax"	+"?page="+kaimonoNoFirstNumber.ToString()+"&perPage=10"	+"&type=1"+"&userId="+kaimonoNoFirstNumberHash;
+				return "https://shopping-3ple.dmkt-sp.jp/mypage/pagingAjax"	+"?page="+SampleHyakkatenDShoppingListPage.ToString()+"&perPage=10"	+"&type=1"+"&userId="+kaimonoNoFirstNumberHash;
 		}              
 
 		private void GetAuctionItemInfo(string auctionId, ref string imageUrl, ref string itemUrl){//ヤフオク商品情報取得
