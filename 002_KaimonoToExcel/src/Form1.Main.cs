@@ -20,12 +20,12 @@ namespace KaimonoToExcel
     /// </summary>
     public partial class Form1 : Form
     {
-        // The designer's controls under the names the other parts use for them.
+        // The date pickers as plain DateTimePickers (the base class's Value).
         private DateTimePicker dtpFrom => dtFrom;
         private DateTimePicker dtpTo => dtTo;
 
         // State of a run, shared by the shops' handlers.
-        private int currentRow;                         // row cursor: the grid row the detail pages are read into
+        private int currentRow;                 // row cursor: the grid row the detail pages are read into
         private string pageHtml = "";                 // HTML of the current page
         private string bodyHtml = "";
         private string pageUrl = "";                 // URL read from the page by GetCurrentUrl
@@ -35,37 +35,37 @@ namespace KaimonoToExcel
         private string lastPageUrl = "";                 // URL of the page handled last, to tell a reload of the same page
         private string orderListUrl = "";       // order list URL
         private string currentUrl = "";
-        private int strayPageCount;                         // pages in a row that were not history pages
-        private int navigationCount;                         // steps that went on to navigate
-        private int historyPage;                         // history pages requested so far
-        private int listYear;                         // year of the history list being read, from To's year down
-        private int signInVisits;                         // visits of the sign-in page
-        private int pageProc = 1;               // list page number of the f5xx builders
-        private bool firstPass;                        // first pass of a run
+        private int strayPageCount;             // pages in a row that were not history pages
+        private int navigationCount;            // steps that went on to navigate
+        private int historyPage;                // history pages requested so far
+        private int listYear;                   // year of the history list being read, from To's year down
+        private int signInVisits;               // visits of the sign-in page
+        private int pageProc = 1;               // list page number of the URL builders
+        private bool firstPass;                 // first pass of a run
         private bool detailPageNext;
-        private bool navigationPending;                        // a navigation is pending; handling waits for it
+        private bool navigationPending;         // a navigation is pending; handling waits for it
         private bool historyPageRead;
         private bool iBackNavi;
-        private bool fetchShippingEnabled = true;                 // the shop's shipping information is fetched
+        private bool fetchShippingEnabled = true; // the shop's shipping information is fetched
         private string detailItemId = "";                 // item id of the detail link
-        private int lastReadRow = -1;                    // row read last, to tell a second read of the same row
+        private int lastReadRow = -1;           // row read last, to tell a second read of the same row
         private readonly List<object[]> queuedRows = new List<object[]>();
-        private Hashtable itemUrlTable = new Hashtable();  // item URL by row number
-        private Hashtable orderUrlTable = new Hashtable();  // order URL by order number
+        private Hashtable itemUrlTable = new Hashtable(); // item URL by row number
+        private Hashtable orderUrlTable = new Hashtable(); // order URL by order number
         private string loginId = "";                 // login id
         private string loginPassword = "";                 // login password
         private IList<userinfo> logins = new List<userinfo>();
         private string loginSetting = "";        // the sign-in dialog's remember-me state
-        private int signInKind;                          // sign-in kind: 1 and 4 up leave the sign-in to the user
-        private int signInPasses;                          // sign-in passes (ビックカメラ)
-        private List<DateTime> periodStarts = new List<DateTime>();  // period starts (Qoo10)
-        private List<DateTime> periodEnds = new List<DateTime>();  // period ends
-        private int periodIndex;                          // index into kv/kw
-        private int readingYear;                          // year being read
-        private int ordersOpened;                          // orders opened in this session (ヨドバシ.com)
-        private int lastOrderRow;                          // last row of the last order read
+        private int signInKind;                 // sign-in kind: 1 and 4 up leave the sign-in to the user
+        private int signInPasses;               // sign-in passes (ビックカメラ)
+        private List<DateTime> periodStarts = new List<DateTime>(); // period starts (Qoo10)
+        private List<DateTime> periodEnds = new List<DateTime>(); // period ends
+        private int periodIndex;                // index into periodStarts/periodEnds
+        private int readingYear;                // year being read
+        private int ordersOpened;               // orders opened in this session (ヨドバシ.com)
+        private int lastOrderRow;               // last row of the last order read
         private bool webViewReady;
-        private bool wonListEmpty;                         // the won list is empty (ヤフオク)
+        private bool wonListEmpty;              // the won list is empty (ヤフオク)
         private bool isNavigating;
         private bool processingStarted;
         private bool stopRequested;
@@ -80,15 +80,15 @@ namespace KaimonoToExcel
         private string helpFilePath = "";
         private string yahooAuthCode = "";
 
-        // State of the f5xx URL builders (Form1.cs).
+        // State of the URL builders (Form1.cs).
         private int RakumaListPage;
         private List<string> RakumaItemIds = new List<string>();
         private List<bool> RakumaNoReceipt = new List<bool>();
         private Hashtable pKaimonoNo11No = new Hashtable();
         private Hashtable pKaimonoNo11Ht = new Hashtable();
-        private int 年管理;                     // year filter of the ビックカメラ history
+        private int 年管理;                        // year filter of the ビックカメラ history
         private int ページング;
-        private int SampleHyakkatenDShoppingListPage;        // page of the サンプル百貨店(dショッピング) list
+        private int SampleHyakkatenDShoppingListPage; // page of the サンプル百貨店(dショッピング) list
         private string kaimonoNoFirstNumberHash = "";
 
         public Form1()
@@ -152,8 +152,6 @@ namespace KaimonoToExcel
             }
         }
 
-        // Designer handlers whose bodies stand under other names.
-
         // Designer handlers whose jobs come with later work, or that the files give no job.
         private void Form1_FormClosing(object sender, FormClosingEventArgs e) { }
         private void button2_Click(object sender, EventArgs e) { }
@@ -182,7 +180,7 @@ namespace KaimonoToExcel
         }
 
         /// <summary>
-        /// The row's picture: the picture browser loads ImageUrl and shows itself once loaded (a); a row
+        /// The row's picture: the picture browser loads ImageUrl and shows itself once loaded (webPic_NavigationCompleted); a row
         /// without one hides it.
         /// </summary>
         private void dgv_RowEnter(object sender, DataGridViewCellEventArgs e)
@@ -198,8 +196,7 @@ namespace KaimonoToExcel
         private void lbl請求金額_Click(object sender, EventArgs e) { }
         private void num請求金額_TextChanged(object sender, EventArgs e) { }
 
-
-        // Each shop's step on the current page (the dispatcher Btn_SD10_Click_Webwindow picks one).
+        // Each shop's step on the current page (the dispatcher RunAggregate picks one).
         private Task Amazon_URL_Syori() => ProcessAmazonPage();
         private void NTT_X_STORE__Syori() => NttxNavigationCompleted(null, null);
         private void Yahoauction_Syori() => HandleYahooAuctionPage(null, (KeyPressEventArgs)null);
@@ -219,7 +216,6 @@ namespace KaimonoToExcel
         private void Hikari_TV_Syori() => ProcessOrderHistoryPage();
         private void Rakuma_Syori() => TimerRakuten_Tick(null, null);
         private void TowerRecords_Syori() => CollectDayOrders();
-
 
         /// <summary>
         /// Keeps the entered id and password for the shop, for the rest of the program's run.
@@ -308,7 +304,6 @@ namespace KaimonoToExcel
             }
         }
 
-
         /// <summary>
         /// Navigates the main browser; false when the URL cannot be loaded.
         /// </summary>
@@ -325,8 +320,6 @@ namespace KaimonoToExcel
                 return false;
             }
         }
-
-
 
         private async Task PrepareWebViewAsync()
         {
@@ -381,7 +374,7 @@ namespace KaimonoToExcel
             pageProc = 1;
             if (cboComp.Text == "ポンパレモール")
             {
-                historyPage = 11;                         // the first list page counts its orders from 1 (OnHistoryPageLoaded)
+                historyPage = 11;               // the first list page counts its orders from 1 (OnHistoryPageLoaded)
             }
             nextUrl = "";
             lastStatusUrl = "";
@@ -389,20 +382,20 @@ namespace KaimonoToExcel
             firstPass = true;
             navigationPending = false;
             // Qoo10 starts with its first period; 楽天市場 with the list of the period's first month;
-            // au PAY マーケット is on page 1 of this year's list (its start page), ao goes on from page 2.
+            // au PAY マーケット is on page 1 of this year's list (its start page), WowmaListUrl goes on from page 2.
             if (cboComp.Text == "Qoo10") { periodIndex = 0; historyPage = 1; lastPageUrl = ""; }
             if (cboComp.Text == "楽天市場") { historyPage = 1; rakutenListMonth = (DateTime)dtFrom.Value; nextUrl = RakutenListUrl(rakutenListMonth); }
             if (cboComp.Text == "au PAY マーケット") { listYear = DateTime.Today.Year; historyPage = 2; }
-            yahooAuctionWonPage = 1;                              // ヤフオク: the won list starts on its first page
-            if (cboComp.Text == "Yahoo!ショッピング") historyPage = 1;   // ag() asks for list page km of year ga
-            if (cboComp.Text == "dショッピング") pageProc = 2;   // the start page is list page 1
+            yahooAuctionWonPage = 1;            // ヤフオク: the won list starts on its first page
+            if (cboComp.Text == "Yahoo!ショッピング") historyPage = 1; // YahooShoppingListUrl asks for list page historyPage of year listYear
+            if (cboComp.Text == "dショッピング") pageProc = 2; // the start page is list page 1
             if (cboComp.Text == "モノタロウ") { monotaroDetailRow = -1; monotaroPendingUrl = ""; }
             if (cboComp.Text == "ヨドバシ.com") { yodobashiDetailPass = false; lastPageUrl = ""; }
             if (cboComp.Text == "ラクマ") { RakumaStartPurchaseList(); }
             towerRecordsEmptyTries = 0;
             if (cboComp.Text == "ビックカメラ")
             {
-                listYear = DateTime.Today.Year;       // the start page is page 1 of this year's list
+                listYear = DateTime.Today.Year; // the start page is page 1 of this year's list
                 pageProc = 2;
             }
             foreach (NumericTextBox total in new[] { num小計, num配送料_手数料, num利用ポイント, num割引, numギフト券, num消費税, num決済手数料, num請求金額 })
@@ -428,7 +421,6 @@ namespace KaimonoToExcel
                 ColorRowsByOrder();
             }
         }
-
 
         /// <summary>
         /// Sums the visible rows into the totals boxes.
@@ -464,8 +456,6 @@ namespace KaimonoToExcel
             fromDate = new DateTime(fromDate.Year, fromDate.Month, cboDay1.SelectedIndex + 1);
             toDate = new DateTime(toDate.Year, toDate.Month, cboDay2.SelectedIndex + 1);
         }
-
-
 
         /// <summary>
         /// Reads the page that is already loaded, for the builders that handle their first page in
@@ -511,13 +501,11 @@ namespace KaimonoToExcel
             }
         }
 
-
         // One instance is made and reset before an order page is read.
         private class ParseState
         {
             public void Reset() { }
         }
-
 
     }
 
