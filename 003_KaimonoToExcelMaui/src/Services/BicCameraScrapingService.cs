@@ -57,7 +57,7 @@ public class BicCameraScrapingService : IWebScrapingService
         string currentOrderId = "";
         // This holds the store name from the 購入店舗 row. It is also reused later as the payment
         // method text.
-        string BilledAmountStr = "";
+        string storeName = "";
         decimal BilledAmount = 0;
         // Used to give BilledAmount only to the first item of each order, because later items
         // carry the same order id.
@@ -110,7 +110,7 @@ public class BicCameraScrapingService : IWebScrapingService
                     if (match.Success)
                     {
                         currentOrderId = match.Groups[1].Value;
-                        BilledAmountStr = ""; BilledAmount = 0; // nothing carries over from the previous order
+                        storeName = ""; BilledAmount = 0; // nothing carries over from the previous order
                     }
                 }
             }
@@ -126,9 +126,9 @@ public class BicCameraScrapingService : IWebScrapingService
                     {
                         // An empty <dd> gives an empty string. That also turns off the
                         // payment-method branch further down.
-                        BilledAmountStr = match.Groups[1].Value;
+                        storeName = match.Groups[1].Value;
                         // If not "ビックカメラ.com", read the payment total of this order
-                        if (!BilledAmountStr.Contains("ビックカメラ.com"))
+                        if (!storeName.Contains("ビックカメラ.com"))
                         {
                             // Search ahead for <dt>お支払い総額</dt> within 20 lines
                             int lookAhead = 0;
@@ -145,12 +145,12 @@ public class BicCameraScrapingService : IWebScrapingService
                                     next = ahead.ReadLine();
                                     if (next != null)
                                     {
-                                        var utilAmountMatch = Regex.Match(next, @"([,\d]+)円");
-                                        if (utilAmountMatch.Success)
+                                        var totalMatch = Regex.Match(next, @"([,\d]+)円");
+                                        if (totalMatch.Success)
                                         {
                                             // A failed parse leaves BilledAmount at 0, as does a
                                             // missing total line (it is reset at each 注文番号).
-                                            decimal.TryParse(utilAmountMatch.Groups[1].Value.Replace(",", ""), out BilledAmount);
+                                            decimal.TryParse(totalMatch.Groups[1].Value.Replace(",", ""), out BilledAmount);
                                         }
                                     }
                                     break;
@@ -222,9 +222,9 @@ public class BicCameraScrapingService : IWebScrapingService
 
                     // Only non-.com orders get a payment method here, taken from the store name
                     // with the ビックカメラ prefix removed.
-                    if (!BilledAmountStr.Contains("ビックカメラ.com") && !string.IsNullOrEmpty(BilledAmountStr))
+                    if (!storeName.Contains("ビックカメラ.com") && !string.IsNullOrEmpty(storeName))
                     {
-                        orderItem.PaymentMethod = BilledAmountStr.Replace("ビックカメラ", "").Trim();
+                        orderItem.PaymentMethod = storeName.Replace("ビックカメラ", "").Trim();
                         // Billed amount is set only on the first item of an order
                         if (previousOrderId != currentOrderId)
                         {
@@ -275,7 +275,7 @@ public class BicCameraScrapingService : IWebScrapingService
         decimal UnitPrice = 0, Quantity = 0, CalcTotal = 0;
         decimal ProductsTotal = 0, ShippingFee = 0, UsedPoints = 0, BilledAmount = 0;
         string paymentMethod = "";
-        DateTime billingDate = new(1900, 1, 1);
+        DateTime shippedDate = new(1900, 1, 1);
         // The price and total checks below run only after the 注文番号 table cell has been read.
         string confirmedOrderId = "";
 
@@ -305,7 +305,7 @@ public class BicCameraScrapingService : IWebScrapingService
                     if (m.Success)
                     {
                         int y = int.Parse(m.Groups[1].Value), mo = int.Parse(m.Groups[2].Value), d = int.Parse(m.Groups[3].Value);
-                        billingDate = new DateTime(y, mo, d);
+                        shippedDate = new DateTime(y, mo, d);
                         break;
                     }
                 }
@@ -432,20 +432,20 @@ public class BicCameraScrapingService : IWebScrapingService
                 {
                     if (targetItems.Any())
                     {
-                        var last = targetItems.First();
+                        var firstItem = targetItems.First();
                         // Only overwrite if paymentMethod is empty or it is a store name
-                        if (string.IsNullOrEmpty(last.PaymentMethod) || last.PaymentMethod.Contains("ビックカメラ"))
+                        if (string.IsNullOrEmpty(firstItem.PaymentMethod) || firstItem.PaymentMethod.Contains("ビックカメラ"))
                         {
-                             last.ShippingFee = ShippingFee;
-                             last.BilledAmount = BilledAmount;
-                             last.UsedPoints = UsedPoints;
-                             last.PaymentMethod = paymentMethod;
+                             firstItem.ShippingFee = ShippingFee;
+                             firstItem.BilledAmount = BilledAmount;
+                             firstItem.UsedPoints = UsedPoints;
+                             firstItem.PaymentMethod = paymentMethod;
                              // BillingDate always takes the order date. The shipping date is set
                              // only if a 出荷完了日時 date was actually found.
-                             last.BillingDate = last.OrderDate;
-                             if (billingDate != new DateTime(1900, 1, 1))
+                             firstItem.BillingDate = firstItem.OrderDate;
+                             if (shippedDate != new DateTime(1900, 1, 1))
                              {
-                                 last.ShippingDate = billingDate;
+                                 firstItem.ShippingDate = shippedDate;
                              }
                         }
                     }
