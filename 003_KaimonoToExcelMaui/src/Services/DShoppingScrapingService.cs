@@ -166,9 +166,8 @@ public class DShoppingScrapingService : IWebScrapingService
         string? line;
 
         var date = orderItems.FirstOrDefault()?.OrderDate ?? DateTime.MinValue;
-        // This value is an order ID despite its name. It is the fallback ID when the page gives
-        // none.
-        var receiptUrl = orderItems.FirstOrDefault()?.OrderId ?? "";
+        // The incoming item's order ID, the fallback ID when the page gives none.
+        var fallbackOrderId = orderItems.FirstOrDefault()?.OrderId ?? "";
 
         while ((line = reader.ReadLine()) != null)
         {
@@ -318,7 +317,7 @@ public class DShoppingScrapingService : IWebScrapingService
                 {
                     // orderId is never empty inside this block, so the fallback value is not
                     // reached here.
-                    var foundOrderId = string.IsNullOrEmpty(orderId) ? receiptUrl : orderId;
+                    var foundOrderId = string.IsNullOrEmpty(orderId) ? fallbackOrderId : orderId;
                     
                     newOrderItems.Add(new OrderItem
                     {
