@@ -105,10 +105,10 @@ public class TowerRecordsScrapingService : IWebScrapingService
                             // A date that fails to parse leaves OrderDate at DateTime.MinValue,
                             // which drops the order at the range check unless fromDate is that
                             // low.
-                            if (DateTime.TryParse(storeMatch.Groups[2].Value.Trim(), out var d)) order.OrderDate = d;
+                            if (DateTime.TryParse(storeMatch.Groups[2].Value.Trim(), out var date)) order.OrderDate = date;
                             // Thousands separators are removed before parsing, so "1,980" becomes
                             // 1980.
-                            if (decimal.TryParse(storeMatch.Groups[4].Value.Replace(",", ""), out var t)) order.TotalAmount = t;
+                            if (decimal.TryParse(storeMatch.Groups[4].Value.Replace(",", ""), out var total)) order.TotalAmount = total;
                         }
 
                         var paymentMatch = Regex.Match(b, @"<span class=""deliverySt"">(.*?) にて購入</span>", RegexOptions.Singleline);
@@ -117,15 +117,15 @@ public class TowerRecordsScrapingService : IWebScrapingService
                     else // 2. EC注文の場合
                     {
                         // 注文番号と注文日を取得
-                        var initialMatch = Regex.Match(b, @"<td class=""ttl"">注文番号</td><td>：(.*?)(?:<span|</td>)", RegexOptions.Singleline);
-                        if (initialMatch.Success) order.OrderId = initialMatch.Groups[1].Value.Trim();
+                        var orderIdMatch = Regex.Match(b, @"<td class=""ttl"">注文番号</td><td>：(.*?)(?:<span|</td>)", RegexOptions.Singleline);
+                        if (orderIdMatch.Success) order.OrderId = orderIdMatch.Groups[1].Value.Trim();
 
-                        var dateMatchTower = Regex.Match(b, @"<td class=""ttl"">注文日</td><td>：(.*?)</td>", RegexOptions.Singleline);
-                        if (dateMatchTower.Success && DateTime.TryParse(dateMatchTower.Groups[1].Value.Trim(), out var dt)) order.OrderDate = dt;
+                        var orderDateMatch = Regex.Match(b, @"<td class=""ttl"">注文日</td><td>：(.*?)</td>", RegexOptions.Singleline);
+                        if (orderDateMatch.Success && DateTime.TryParse(orderDateMatch.Groups[1].Value.Trim(), out var date)) order.OrderDate = date;
 
                         // 合計金額
                         var totalMatch = Regex.Match(b, @"<td class=""ttl"">(注文合計|支払合計)</td><td[^>]*>：?￥?([\d,]+)</td>", RegexOptions.Singleline);
-                        if (totalMatch.Success && decimal.TryParse(totalMatch.Groups[2].Value.Replace(",", ""), out var te)) order.TotalAmount = te;
+                        if (totalMatch.Success && decimal.TryParse(totalMatch.Groups[2].Value.Replace(",", ""), out var total)) order.TotalAmount = total;
 
                         // 支払方法
                         var payMatch = Regex.Match(b, @"<td class=""ttl"">お支払い</td><td class=""flexCentered"">：(.*?)</td>", RegexOptions.Singleline);
@@ -133,20 +133,20 @@ public class TowerRecordsScrapingService : IWebScrapingService
 
                         // 送料
                         var shippingMatch = Regex.Match(b, @"<td class=""ttl"">送料</td><td class=""result"">￥(.*?)</td>", RegexOptions.Singleline);
-                        if (shippingMatch.Success && decimal.TryParse(shippingMatch.Groups[1].Value.Replace(",", ""), out var s1)) order.ShippingFee = s1;
+                        if (shippingMatch.Success && decimal.TryParse(shippingMatch.Groups[1].Value.Replace(",", ""), out var shipping)) order.ShippingFee = shipping;
 
                         // 別途手数料
                         var feeMatch = Regex.Match(b, @"<td class=""ttl"">別途手数料</td><td class=""result"">￥(.*?)</td>", RegexOptions.Singleline);
-                        if (feeMatch.Success && decimal.TryParse(feeMatch.Groups[1].Value.Replace(",", ""), out var f1)) order.Fee = f1;
+                        if (feeMatch.Success && decimal.TryParse(feeMatch.Groups[1].Value.Replace(",", ""), out var fee)) order.Fee = fee;
                     }
 
                     // ポイント利用（実店舗・EC共通）
                     var pointMatch = Regex.Match(b, @"<td class=""ttl"">ポイント利用</td><td class=""result"">(.*?)pt</td>", RegexOptions.Singleline);
-                    if (pointMatch.Success && decimal.TryParse(pointMatch.Groups[1].Value.Replace(",", ""), out var p)) order.PointsUsed = p;
+                    if (pointMatch.Success && decimal.TryParse(pointMatch.Groups[1].Value.Replace(",", ""), out var points)) order.PointsUsed = points;
 
                     // クーポン・割引分（実店舗・EC共通）
                     var couponMatch = Regex.Match(b, @"<td class=""ttl"">クーポン・割引分</td><td class=""result"">￥(.*?)</td>", RegexOptions.Singleline);
-                    if (couponMatch.Success && decimal.TryParse(couponMatch.Groups[1].Value.Replace(",", ""), out var c)) order.CouponUsed = c;
+                    if (couponMatch.Success && decimal.TryParse(couponMatch.Groups[1].Value.Replace(",", ""), out var coupon)) order.CouponUsed = coupon;
 
                     // 商品解析
                     ParseProducts(b, order);
@@ -198,15 +198,15 @@ public class TowerRecordsScrapingService : IWebScrapingService
             var priceMatch = Regex.Match(itemBoxHtml, @"<p class=""pDetail"">￥([,\d]+)　数量：(\d+)</p>", RegexOptions.Singleline);
             if (priceMatch.Success)
             {
-                if (decimal.TryParse(priceMatch.Groups[1].Value.Replace(",", ""), out var p2)) product.UnitPrice = p2;
-                if (int.TryParse(priceMatch.Groups[2].Value, out var q2)) product.Quantity = q2;
+                if (decimal.TryParse(priceMatch.Groups[1].Value.Replace(",", ""), out var price)) product.UnitPrice = price;
+                if (int.TryParse(priceMatch.Groups[2].Value, out var quantity)) product.Quantity = quantity;
             }
             else
             {
                 // 実店舗などで価格が0円表示の場合
                 var quantityMatch = Regex.Match(itemBoxHtml, @"<p class=""pDetail"">数量：(\d+)</p>", RegexOptions.Singleline);
-                if (quantityMatch.Success && int.TryParse(quantityMatch.Groups[1].Value, out var q3)) 
-                    product.Quantity = q3;
+                if (quantityMatch.Success && int.TryParse(quantityMatch.Groups[1].Value, out var quantity)) 
+                    product.Quantity = quantity;
                 else
                     product.Quantity = 1;
             }
