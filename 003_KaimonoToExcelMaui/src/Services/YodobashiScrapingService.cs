@@ -166,9 +166,9 @@ public class YodobashiScrapingService : IWebScrapingService
                     hpLine = reader.ReadLine();
                     if (hpLine == null) break;
 
-                    var m2 = Regex.Match(hpLine, @"href=""([^""]+)index\.html""", RegexOptions.IgnoreCase);
-                    if (m2.Success)
-                        itemUrl = m2.Groups[1].Value.Trim();
+                    var hrefMatch = Regex.Match(hpLine, @"href=""([^""]+)index\.html""", RegexOptions.IgnoreCase);
+                    if (hrefMatch.Success)
+                        itemUrl = hrefMatch.Groups[1].Value.Trim();
 
                     // <span>商品名</span> の形式を正しくキャプチャ（複数行対応）
                     var spanMatches = Regex.Matches(hpLine, @"<span>([^<]*)</span>", RegexOptions.IgnoreCase);
