@@ -56,10 +56,10 @@ namespace KaimonoToExcel.Maui
         {
             try
             {
-                string exePath = AppContext.BaseDirectory;
-                string exeName = Path.Combine(exePath, "KaimonoToExcel.Maui.exe");
-                string batPath = Path.Combine(exePath, "Yodobashi.bat");
-                string ebDir = Path.Combine(exePath, "KaimonoToExcel.Maui.exe.WebView2");
+                string appDir = AppContext.BaseDirectory;
+                string exePath = Path.Combine(appDir, "KaimonoToExcel.Maui.exe");
+                string batPath = Path.Combine(appDir, "Yodobashi.bat");
+                string ebDir = Path.Combine(appDir, "KaimonoToExcel.Maui.exe.WebView2");
                 string fromStr = ViewModel.FromDate.ToString("yyyy/MM/dd");
                 string toStr = ViewModel.ToDate.ToString("yyyy/MM/dd");
                 // バッチ内でバッチファイル自身のファイルをDELETEしない
@@ -72,7 +72,7 @@ namespace KaimonoToExcel.Maui
                     $"    move \"{ebDir}\\EBWebView\" \"{ebDir}\\EBWebView.%date:~0,4%%date:~5,2%%date:~8,2%.%time2:~0,2%%time2:~3,2%%time2:~6,2%\"\r\n"+
                     ")\r\n"+
                     "timeout /t 2 > nul\r\n"+
-                    $"start \"\" \"{exeName}\" --auto --shop=yodobashi --from={fromStr} --to={toStr} --continue\r\n"+
+                    $"start \"\" \"{exePath}\" --auto --shop=yodobashi --from={fromStr} --to={toStr} --continue\r\n"+
                     "exit 0\r\n";
 
                 await File.WriteAllTextAsync(batPath, batContent, new UTF8Encoding(false));
@@ -134,7 +134,7 @@ namespace KaimonoToExcel.Maui
                     WriteLog($"[AuPayMarket] SPA描画待機中... ({i + 1}/15) len={detailText.Length}");
                 }
                 // ページ内の商品画像URLを取得
-                var imageHtmlList = new List<string>();
+                var imageUrlList = new List<string>();
                 try
                 {
                     for (int imgAttempt = 0; imgAttempt < 3; imgAttempt++)
@@ -148,12 +148,12 @@ namespace KaimonoToExcel.Maui
                             foreach (var img in imgStr.Split('|'))
                             {
                                 var trimmed = img.Trim();
-                                if (trimmed.Length > 10) imageHtmlList.Add(trimmed);
+                                if (trimmed.Length > 10) imageUrlList.Add(trimmed);
                             }
                         }
-                        if (imageHtmlList.Count > 0)
+                        if (imageUrlList.Count > 0)
                         {
-                            WriteLog($"[AuPayMarket] 画像{imageHtmlList.Count}件取得 (imgAttempt={imgAttempt})");
+                            WriteLog($"[AuPayMarket] 画像{imageUrlList.Count}件取得 (imgAttempt={imgAttempt})");
                             break;
                         }
                     }
@@ -169,11 +169,11 @@ namespace KaimonoToExcel.Maui
                 int afterIdx = ViewModel.OrderItems.Count;
                 int added = afterIdx - beforeIdx;
                 // 新規追加商品に画像URLをセット
-                if (added > 0 && imageHtmlList.Count > 0)
+                if (added > 0 && imageUrlList.Count > 0)
                 {
-                    for (int i = 0; i < added && i < imageHtmlList.Count; i++)
+                    for (int i = 0; i < added && i < imageUrlList.Count; i++)
                     {
-                        ViewModel.OrderItems[beforeIdx + i].ImageUrl = imageHtmlList[i];
+                        ViewModel.OrderItems[beforeIdx + i].ImageUrl = imageUrlList[i];
                     }
                 }
                 for (int i = beforeIdx; i < afterIdx; i++)
