@@ -186,10 +186,9 @@ namespace KaimonoToExcel
         {
             //キャッシュ名をpao.txt に保存する
             string namePath = this.dgv["path", this.dgv.SelectedRows[0].Index].Value.ToString() + "/pao.txt";
-            Encoding enc = Encoding.GetEncoding("Shift_JIS");
             // append is false, so pao.txt is replaced. Characters Shift_JIS cannot encode do not
             // survive the save.
-            StreamWriter sw = new System.IO.StreamWriter(namePath, false, enc);
+            StreamWriter sw = new System.IO.StreamWriter(namePath, false, Encoding.GetEncoding("Shift_JIS"));
             sw.WriteLine(txtName.Text);
             sw.Close();
             this.dgv["キャッシュ名", this.dgv.SelectedRows[0].Index].Value = txtName.Text;

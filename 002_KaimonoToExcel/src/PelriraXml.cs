@@ -55,7 +55,6 @@ namespace KaimonoToExcel
 
         internal void SaveSetting()
         {
-            string[] paragraph = { "\r\n" };
             XmlTextWriter xtw = null;
             try
             {
@@ -155,7 +154,6 @@ namespace KaimonoToExcel
 
         internal void SaveQ(string sShop, string l, string q)
         {
-            string[] paragraph = { "\r\n" };
             try
             {
                 XmlTextWriter xtw = new XmlTextWriter(FNAME_SHOPS_XML, Encoding.Default);
