@@ -13,7 +13,7 @@ namespace KaimonoToExcel
   {
     /// <summary>
     /// Reads an auction purchase list pasted from the clipboard and records each store item whose
-    /// trade date falls in the chosen range. Sets iv when the page says there are no purchases.
+    /// trade date falls in the chosen range. Sets wonListEmpty when the page shows no purchases.
     /// </summary>
     private async Task ParseYahooAuctionWonListAsync()
     {
@@ -34,7 +34,7 @@ namespace KaimonoToExcel
         else
           await Task.Delay(500);
       }
-      // iv is cleared before the check, so a stale true from an earlier page never survives.
+      // wonListEmpty is cleared before the check, so a stale true from an earlier page never survives.
       this.wonListEmpty = false;
       if (pageText.Contains("落札した商品はありません"))
       {
@@ -70,8 +70,7 @@ namespace KaimonoToExcel
               this.YahooAuctionAddWonItem(itemId, itemName, price, tradeDate);
             }
             
-            string matchedId = match.Groups[1].Value;
-            itemId = matchedId;
+            itemId = match.Groups[1].Value;
             
             // 新しいアイテムでフラグをリセット
             hasItemId = true;
@@ -162,7 +161,7 @@ namespace KaimonoToExcel
 
     /// <summary>
     /// Parses one mall order-detail page and fills the grid rows that share the order number at row
-    /// hb. hb is used as a moving cursor and is reset to the row after that order group at the end.
+    /// currentRow, which moves as a cursor and is reset to the row after that order group at the end.
     /// </summary>
     private async Task ParseRakutenDetailViewAsync(string html, string url)
     {
@@ -182,8 +181,8 @@ namespace KaimonoToExcel
       int duplicateCount = 0;
       DateTime paymentDate = new DateTime(1900, 1, 1);
       string firstOrderNo = this.dgv["注文番号", this.currentRow].Value.ToString();
-      // Counts the consecutive rows that carry the same 注文番号 as row hb. The count is always at
-      // least 1.
+      // Counts the consecutive rows that carry the same 注文番号 as row currentRow. The count is
+      // always at least 1.
       do
       {
         ++rowCount;
@@ -196,9 +195,9 @@ namespace KaimonoToExcel
       // one row.
       if (html.IndexOf("キャンセルされています") >= 0)
       {
-        this.dgv["支払方法", this.currentRow].Value = (object) "キャンセル";
+        this.dgv["支払方法", this.currentRow].Value = "キャンセル";
         ++this.currentRow;
-        this.ShowCurrentRow((object) null, (DataGridViewCellEventArgs) null);
+        this.ShowCurrentRow(null, null);
       }
       else
       {
@@ -209,7 +208,7 @@ namespace KaimonoToExcel
         // books-store page.
         if (this.fetchShippingEnabled && this.chk追跡.Visible && this.chk追跡.Checked && !isBooks)
         {
-          ForrmRakutenWait waitForm = (ForrmRakutenWait) null;
+          ForrmRakutenWait waitForm = null;
           if (html.IndexOf(">配送状況を確認する<") >= 0)
           {
             waitForm = new ForrmRakutenWait();
@@ -254,7 +253,7 @@ namespace KaimonoToExcel
                   string statusLine = pastedTextReader.ReadLine();
                   if (statusLine.IndexOf("ご注文") >= 0 || statusLine.IndexOf("発送") >= 0 || statusLine.IndexOf("配送") >= 0 || statusLine.IndexOf("配達") >= 0)
                   {
-                    this.dgv["追跡番号", this.currentRow].Value = (object)statusLine;
+                    this.dgv["追跡番号", this.currentRow].Value = statusLine;
                     break;
                   }
                   break;
@@ -274,7 +273,7 @@ namespace KaimonoToExcel
                     carrier = match.Groups[1].Value.Trim();
                     if (carrier.IndexOf("配送ステータス詳細を提供しておりません") >= 0)
                       carrier = "その他";
-                    this.dgv["配送会社", this.currentRow].Value = (object) carrier;
+                    this.dgv["配送会社", this.currentRow].Value = carrier;
                   }
                 }
                 if (trackingNo == "")
@@ -283,7 +282,7 @@ namespace KaimonoToExcel
                   if (match != Match.Empty)
                   {
                     trackingNo = match.Groups[1].Value.Trim();
-                    this.dgv["追跡番号", this.currentRow].Value = (object) trackingNo;
+                    this.dgv["追跡番号", this.currentRow].Value = trackingNo;
                     break;
                   }
                 }
@@ -303,9 +302,9 @@ namespace KaimonoToExcel
               orderNo = match.Groups[1].Value;
               try
               {
-                // Add throws on a duplicate order number. The empty catch keeps the first file
+                // Add throws on a duplicate order number. The empty catch keeps the first URL
                 // recorded for that number.
-                this.orderUrlTable.Add((object) orderNo, (object) url);
+                this.orderUrlTable.Add(orderNo, url);
               }
               catch
               {
@@ -320,7 +319,7 @@ namespace KaimonoToExcel
               orderNo = match.Groups[1].Value;
               try
               {
-                this.orderUrlTable.Add((object) orderNo, (object) url);
+                this.orderUrlTable.Add(orderNo, url);
               }
               catch
               {
@@ -369,14 +368,14 @@ namespace KaimonoToExcel
                     this.currentRow = searchRow;
                     for (int retry = 0; retry < 500; ++retry)
                     {
-                      // A placeholder URL row stores this product URL in gi under the row's No
-                      // value and ends the search.
+                      // A placeholder URL row stores this product URL in itemUrlTable under the
+                      // row's No value and ends the search.
                       if (this.dgv["オーダーID", this.currentRow].Value.ToString() == "https://www.rakuten.co.jp/")
                       {
                         string key = this.dgv["No", this.currentRow].Value.ToString();
                         try
                         {
-                          this.itemUrlTable[(object) key] = (object) productUrl;
+                          this.itemUrlTable[key] = productUrl;
                           break;
                         }
                         catch
@@ -390,11 +389,11 @@ namespace KaimonoToExcel
                         // The first time a URL is seen, the row found becomes the new search base.
                         // A repeated URL moves on past earlier matches using duplicateCount, so
                         // identical products fill consecutive rows.
-                        if (matchedProducts[(object) productUrl] == null)
+                        if (matchedProducts[productUrl] == null)
                         {
                           searchRow = this.currentRow;
                           duplicateCount = 0;
-                          matchedProducts.Add((object) productUrl, (object) duplicateCount);
+                          matchedProducts.Add(productUrl, duplicateCount);
                           if (this.currentRow > maxRow)
                             maxRow = this.currentRow;
                           ++matchedCount;
@@ -486,9 +485,9 @@ namespace KaimonoToExcel
                   {
                     double unitPrice = Convert.ToDouble(itemMatch.Groups[1].Value);
                     double quantity = Convert.ToDouble(itemMatch.Groups[2].Value);
-                    this.dgv["数量", this.currentRow].Value = (object) quantity;
-                    this.dgv["単価", this.currentRow].Value = (object) unitPrice;
-                    this.dgv["小計", this.currentRow].Value = (object) (quantity * unitPrice);
+                    this.dgv["数量", this.currentRow].Value = quantity;
+                    this.dgv["単価", this.currentRow].Value = unitPrice;
+                    this.dgv["小計", this.currentRow].Value = quantity * unitPrice;
                     ++this.currentRow;
                   }
                 }
@@ -548,22 +547,22 @@ namespace KaimonoToExcel
           // text.
           if (line.Contains("個人情報保護方針"))
           {
-            this.dgv["配送料_手数料", this.currentRow].Value = (object) shippingFee;
-            this.dgv["請求金額", this.currentRow].Value = (object) billedAmount;
-            this.dgv["利用ポイント", this.currentRow].Value = (object) pointsUsed;
+            this.dgv["配送料_手数料", this.currentRow].Value = shippingFee;
+            this.dgv["請求金額", this.currentRow].Value = billedAmount;
+            this.dgv["利用ポイント", this.currentRow].Value = pointsUsed;
             if (couponDiscount > 0.0)
             {
-              this.dgv["割引種類", this.currentRow].Value = (object) "クーポン";
-              this.dgv["割引", this.currentRow].Value = (object) couponDiscount;
+              this.dgv["割引種類", this.currentRow].Value = "クーポン";
+              this.dgv["割引", this.currentRow].Value = couponDiscount;
             }
-            this.dgv["支払方法", this.currentRow].Value = (object) paymentMethod;
-            this.dgv["カード番号の一部", this.currentRow].Value = (object) cardLast4;
+            this.dgv["支払方法", this.currentRow].Value = paymentMethod;
+            this.dgv["カード番号の一部", this.currentRow].Value = cardLast4;
             // Year 1900 is the sentinel meaning no confirmed payment date, so the order date is
             // used instead.
             if (paymentDate.Year == 1900)
               this.dgv["請求日", this.currentRow].Value = this.dgv["注文日", this.currentRow].Value;
             else
-              this.dgv["請求日", this.currentRow].Value = (object) paymentDate;
+              this.dgv["請求日", this.currentRow].Value = paymentDate;
             this.num配送料_手数料.Text = (Convert.ToDouble(this.num配送料_手数料.Text) + shippingFee).ToString("N0");
             this.num請求金額.Text = (Convert.ToDouble(this.num請求金額.Text) + billedAmount).ToString("N0");
             this.num利用ポイント.Text = (Convert.ToDouble(this.num利用ポイント.Text) + pointsUsed).ToString("N0");
@@ -582,7 +581,7 @@ namespace KaimonoToExcel
               Match match;
               if ((match = Regex.Match(line.Trim(), ">([^<]*)</td>")) != Match.Empty)
               {
-                this.dgv["配送会社", this.currentRow].Value = (object) match.Groups[1].Value;
+                this.dgv["配送会社", this.currentRow].Value = match.Groups[1].Value;
                 break;
               }
             }
@@ -592,7 +591,7 @@ namespace KaimonoToExcel
         // The cursor always ends just past this order's row group, whatever rows were visited
         // above.
         this.currentRow = startRow + rowCount;
-        this.ShowCurrentRow((object) null, (DataGridViewCellEventArgs) null);
+        this.ShowCurrentRow(null, null);
       }
     }
   }
