@@ -15,8 +15,8 @@ namespace KaimonoToExcel
 		{
 			void IAsyncStateMachine.MoveNext()
 			{
-				int entryState = this.A;
-				Form1 form = xd;
+				int entryState = this.state;
+				Form1 form = owner;
 				try
 				{
 					TaskAwaiter awaiter;
@@ -27,23 +27,23 @@ namespace KaimonoToExcel
 						// written "&amp;" or "&".
 						if (form.fetchShippingEnabled && form.chk追跡.Visible && form.chk追跡.Checked)
 						{
-							int itemIdPosition = xe.IndexOf("itemId=");
+							int itemIdPosition = detailLink.IndexOf("itemId=");
 							if (itemIdPosition == -1)
 							{
 								form.detailItemId = "";
 							}
 							else
 							{
-								int orderIdPosition = xe.IndexOf("&amp;orderId=", itemIdPosition + 7);
+								int orderIdPosition = detailLink.IndexOf("&amp;orderId=", itemIdPosition + 7);
 								if (orderIdPosition == -1)
 								{
-									orderIdPosition = xe.IndexOf("&orderId=", itemIdPosition + 7);
+									orderIdPosition = detailLink.IndexOf("&orderId=", itemIdPosition + 7);
 								}
 								try
 								{
 									// If no orderId parameter follows, the length is negative,
 									// Substring throws and the id becomes empty.
-									form.detailItemId = xe.Substring(itemIdPosition + "itemId=".Length, orderIdPosition - itemIdPosition - "itemId=".Length);
+									form.detailItemId = detailLink.Substring(itemIdPosition + "itemId=".Length, orderIdPosition - itemIdPosition - "itemId=".Length);
 								}
 								catch
 								{
@@ -57,17 +57,17 @@ namespace KaimonoToExcel
 						awaiter = form.CopyPageTextAsync().GetAwaiter();
 						if (!awaiter.IsCompleted)
 						{
-							this.A = 0;
-							xf = awaiter;
-							xc.AwaitUnsafeOnCompleted(ref awaiter, ref this);
+							this.state = 0;
+							pendingAwaiter = awaiter;
+							builder.AwaitUnsafeOnCompleted(ref awaiter, ref this);
 							return;
 						}
 					}
 					else
 					{
-						awaiter = xf;
-						xf = default(TaskAwaiter);
-						this.A = -1;
+						awaiter = pendingAwaiter;
+						pendingAwaiter = default(TaskAwaiter);
+						this.state = -1;
 					}
 					awaiter.GetResult();
 					form.txtHtml.Paste();
@@ -528,23 +528,23 @@ namespace KaimonoToExcel
 						form.currentRow++;
 						break;
 					}
-					form.AmazonKeepItemUrl(xe);
+					form.AmazonKeepItemUrl(detailLink);
 					form.ShowCurrentRow(null, (DataGridViewCellEventArgs)null);
 				}
 				catch (Exception exception)
 				{
-					this.A = -2;
-					xc.SetException(exception);
+					this.state = -2;
+					builder.SetException(exception);
 					return;
 				}
-				this.A = -2;
-				xc.SetResult();
+				this.state = -2;
+				builder.SetResult();
 			}
 
 			[DebuggerHidden]
 			void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
 			{
-				xc.SetStateMachine(stateMachine);
+				builder.SetStateMachine(stateMachine);
 			}
 		}
 
