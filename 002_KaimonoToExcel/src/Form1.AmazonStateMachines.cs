@@ -52,7 +52,7 @@ namespace KaimonoToExcel
 							}
 						}
 						form.txtHtml.Text = "";
-						// The text is pasted only after w's task completes. State 0 means
+						// The text is pasted only after CopyPageTextAsync completes. State 0 means
 						// execution resumes here after that wait.
 						awaiter = form.CopyPageTextAsync().GetAwaiter();
 						if (!awaiter.IsCompleted)
@@ -164,17 +164,17 @@ namespace KaimonoToExcel
 								{
 									if (form.dgv["注文番号", i].Value.ToString() != orderNumber)
 									{
-										// hb is set to the last row whose 注文番号 still matches,
-										// scanning from hb. Example: rows 4 to 6 hold the order
-										// and row 7 holds another, so hb becomes 6.
+										// currentRow is set to the last row whose 注文番号 still
+										// matches, scanning from currentRow. Example: rows 4 to 6
+										// hold the order and row 7 another, so currentRow becomes 6.
 										form.currentRow = i - 1;
 										break;
 									}
 								}
 								if (i >= form.dgv.Rows.Count)
 								{
-									// If every row to the end matches, hb becomes the last grid
-									// row.
+									// If every row to the end matches, currentRow becomes the
+									// last grid row.
 									form.currentRow = form.dgv.Rows.Count - 1;
 								}
 							}
@@ -440,7 +440,7 @@ namespace KaimonoToExcel
 							{
 								break;
 							}
-							// Item rows past hb are inserted as sub-rows numbered from hb's No.
+							// Item rows past currentRow are inserted as sub-rows numbered from its No.
 							// Example: No "12" with two extra items gives "12-1" and "12-2".
 							if (row > form.currentRow)
 							{
@@ -454,7 +454,7 @@ namespace KaimonoToExcel
 								{
 									form.dgv["商品名", row].Value = itemName;
 								}
-								// hb moves to the last inserted sub-row, so the order-level values
+								// currentRow moves to the last inserted sub-row, so the order-level values
 								// below land on that row.
 								form.currentRow = row;
 							}
@@ -523,13 +523,13 @@ namespace KaimonoToExcel
 						{
 							form.num割引.Text = (Convert.ToDouble(form.num割引.Text) + discounts[discounts.Count - 1]).ToString("N0");
 						}
-						// hb moves past this order, and the outer loop ends after the first
+						// currentRow moves past this order, and the outer loop ends after the first
 						// complete order.
 						form.currentRow++;
 						break;
 					}
 					form.AmazonKeepItemUrl(detailLink);
-					form.ShowCurrentRow(null, (DataGridViewCellEventArgs)null);
+					form.ShowCurrentRow(null, null);
 				}
 				catch (Exception exception)
 				{
@@ -794,12 +794,12 @@ namespace KaimonoToExcel
 							{
 								continue;
 							}
-							// The key is hb + 1 padded to eight digits. Example: hb 4 gives
-							// "00000005".
+							// The key is currentRow + 1 padded to eight digits. Example:
+							// currentRow 4 gives "00000005".
 							string rowKey = (form.currentRow + 1).ToString("00000000");
 							if (form.itemUrlTable[rowKey] == null || form.itemUrlTable[rowKey].ToString() == "")
 							{
-								// The first product link found in xi is stored, with its trailing
+								// The first product link found in html is stored, with its trailing
 								// quote and bracket removed. An existing non-empty value is kept.
 								if ((match = Regex.Match(html, "https://www.amazon.co.jp/dp/([^<]+)/([^<]+)\">")) != Match.Empty)
 								{
@@ -819,7 +819,7 @@ namespace KaimonoToExcel
 							break;
 						}
 					}
-					form.ShowCurrentRow(null, (DataGridViewCellEventArgs)null);
+					form.ShowCurrentRow(null, null);
 				}
 				catch (Exception exception)
 				{
