@@ -47,7 +47,7 @@ namespace KaimonoToExcel
             // ログインしていて、画面に注文履歴が表示されているのが見えているとしたうえで、
 
             // AmazonからのUrl取得
-            if (topLinkMode && chTopLink.Visible && chTopLink.Checked)
+            if (fetchShippingEnabled && chk追跡.Visible && chk追跡.Checked)
             {
                 // Takes the text between "itemId=" and "&orderId=", accepting either the
                 // HTML-escaped or the plain ampersand. If orderId is missing, n2 is -1, Substring
@@ -55,7 +55,7 @@ namespace KaimonoToExcel
                 itemIdPosition = url.IndexOf("itemId=");
                 if (itemIdPosition == -1)
                 {
-                    topLinkItemId = "";
+                    detailItemId = "";
                 }
                 else
                 {
@@ -67,36 +67,36 @@ namespace KaimonoToExcel
 
                     try
                     {
-                        topLinkItemId = url.Substring(itemIdPosition + "itemId=".Length, orderIdPosition - itemIdPosition - "itemId=".Length);
+                        detailItemId = url.Substring(itemIdPosition + "itemId=".Length, orderIdPosition - itemIdPosition - "itemId=".Length);
                     }
                     catch
                     {
-                        topLinkItemId = "";
+                        detailItemId = "";
                     }
                 }
             }
 
             // ***************************************
-            textBox1.Text = "";
+            txtHtml.Text = "";
             // 現在のデータをクリップボードにコピー
-            await CopyPageToClipboardAsync();
+            await CopyPageTextAsync();
 
             // 宅配などの注文コードの修正
-            if (dataGridView1["注文番号", currentRow].Value.ToString() == "123-4567890-1234567")
+            if (dgv["注文番号", currentRow].Value.ToString() == "123-4567890-1234567")
             {
-                dataGridView1["注文番号", currentRow].Value = "123-4567890-1234567";
+                dgv["注文番号", currentRow].Value = "123-4567890-1234567";
             }
-            if (dataGridView1["注文番号", currentRow].Value.ToString() == "987-6543210-9876543")
+            if (dgv["注文番号", currentRow].Value.ToString() == "987-6543210-9876543")
             {
-                dataGridView1["注文番号", currentRow].Value = "987-6543210-9876543";
+                dgv["注文番号", currentRow].Value = "987-6543210-9876543";
             }
 
             // 以下データをコピー＆貼付でデータを作り表とデータを合わせる
-            textBox1.Paste();
+            txtHtml.Paste();
 
 
             string text;
-            text = this.textBox1.Text;
+            text = this.txtHtml.Text;
 
 
 
@@ -105,7 +105,7 @@ namespace KaimonoToExcel
 
 
             // Resets the shared page state before parsing.
-            new OrderPageInfo().Initialize();
+            new ParseState().Reset();
 
             DateTime orderDate;
             orderDate = DateTime.Now;
@@ -267,18 +267,18 @@ namespace KaimonoToExcel
                         int scanRow;
                         // currentRow moves to the last row still holding this order number. If the
                         // grid ends first, it moves to the last grid row.
-                        for (scanRow = currentRow; scanRow < dataGridView1.Rows.Count; scanRow++)
+                        for (scanRow = currentRow; scanRow < dgv.Rows.Count; scanRow++)
                         {
-                            if (dataGridView1["注文番号", scanRow].Value.ToString() != orderNumber)
+                            if (dgv["注文番号", scanRow].Value.ToString() != orderNumber)
                             {
                                 // 新規
                                 currentRow = scanRow - 1;
                                 break;
                             }
                         }
-                        if (scanRow >= dataGridView1.Rows.Count)
+                        if (scanRow >= dgv.Rows.Count)
                         {
-                            currentRow = dataGridView1.Rows.Count - 1;
+                            currentRow = dgv.Rows.Count - 1;
                         }
 
                     }
@@ -350,10 +350,10 @@ namespace KaimonoToExcel
                         // 後半、下4桁にあたるもので、かつ、「****」が含まれない場合…クレカ以外
                         if (tender == "")
                         {
-                            tender = GetSingleMatch(text, 5);
+                            tender = AmazonToHalfWidthWords(text, 5);
                             if ((m = Regex.Match(tender, "([^<]*)下4桁 ([0-9]+)")) != Match.Empty)
                             {
-                                tender = ToHybridBracketString(m.Groups[1].Value.Trim());
+                                tender = AmazonNormalizeCardName(m.Groups[1].Value.Trim());
                                 cardLastDigits = m.Groups[2].Value;
                             }
                         }
@@ -390,11 +390,11 @@ namespace KaimonoToExcel
                             string NonSind;
                             NonSind = text;
                             string paymentText;
-                            paymentText = GetSingleMatch(NonSind, 5);
+                            paymentText = AmazonToHalfWidthWords(NonSind, 5);
 
                             if ((m = Regex.Match(paymentText, "([^<]*)下4桁 ([0-9]+)")) != Match.Empty)
                             {
-                                tender += ToHybridBracketString(m.Groups[1].Value.Trim());
+                                tender += AmazonNormalizeCardName(m.Groups[1].Value.Trim());
                                 cardLastDigits = m.Groups[2].Value;
                                 continue;
                             }
@@ -507,7 +507,7 @@ namespace KaimonoToExcel
 
 
                 //割引-クーポン
-                if (dataGridView1["割引", currentRow].Value == null)
+                if (dgv["割引", currentRow].Value == null)
                 {
                     if (text.IndexOf("割引：") >= 0 || text.IndexOf("割引:") >= 0)
                     {
@@ -539,16 +539,16 @@ namespace KaimonoToExcel
 
                     // Gift card rows keep a quantity of 1 and skip the search for image quantity
                     // labels.
-                    if (dataGridView1["商品名", currentRow].Value != null && ((string)dataGridView1["商品名", currentRow].Value).Contains("Amazonギフト"))
+                    if (dgv["商品名", currentRow].Value != null && ((string)dgv["商品名", currentRow].Value).Contains("Amazonギフト"))
                     {
                         imageQuantity = 1;
                     }
 
 
-                    else if (imageQuantity < 2 && dataGridView1["商品名", currentRow].Value != null)
+                    else if (imageQuantity < 2 && dgv["商品名", currentRow].Value != null)
                     {
                         string gridItemName;
-                        gridItemName = dataGridView1["商品名", currentRow].Value.ToString();
+                        gridItemName = dgv["商品名", currentRow].Value.ToString();
 
                         if (gridItemName.Contains("U2C-JE30BK"))
                         {
@@ -650,7 +650,7 @@ namespace KaimonoToExcel
                         {
                             // Stops at the first row whose order number differs from s3. This
                             // keeps item lines from spilling into the next order's rows.
-                            if (dataGridView1["注文番号", itemRow].Value.ToString() != orderNumber)
+                            if (dgv["注文番号", itemRow].Value.ToString() != orderNumber)
                             {
                                 break;
                             }
@@ -664,7 +664,7 @@ namespace KaimonoToExcel
                             // An empty item name marks a continuation row for the same order. Once
                             // continuation rows have started, the next named row ends the scan,
                             // because it belongs to another block.
-                            if (dataGridView1["商品名", itemRow].Value == null)
+                            if (dgv["商品名", itemRow].Value == null)
                             {
                                 continuationRow = true;
                             }
@@ -737,9 +737,9 @@ namespace KaimonoToExcel
                                     }
                                 }
 
-                                if (dataGridView1["商品名", itemRow].Value == null || !((string)dataGridView1["商品名", itemRow].Value).Contains("Amazonギフト"))
+                                if (dgv["商品名", itemRow].Value == null || !((string)dgv["商品名", itemRow].Value).Contains("Amazonギフト"))
                                 {
-                                    dataGridView1["商品名", itemRow].Value = itemName;
+                                    dgv["商品名", itemRow].Value = itemName;
                                 }
 
                                 itemQuantity = 1;
@@ -787,12 +787,12 @@ namespace KaimonoToExcel
 
                                 if (product_price != -1)
                                 {
-                                    dataGridView1["単価", itemRow].Value = product_price;
+                                    dgv["単価", itemRow].Value = product_price;
                                     // GiftCardNum of -1 means no quantity came from the image
                                     // label, so the "数量:" value is used instead. For example,
                                     // price 1,200 with 数量:2 gives a subtotal of 2,400.
-                                    dataGridView1["数量", itemRow].Value = (imageQuantity == -1) ? itemQuantity : imageQuantity;
-                                    dataGridView1["小計", itemRow].Value = product_price * ((imageQuantity == -1) ? itemQuantity : imageQuantity);
+                                    dgv["数量", itemRow].Value = (imageQuantity == -1) ? itemQuantity : imageQuantity;
+                                    dgv["小計", itemRow].Value = product_price * ((imageQuantity == -1) ? itemQuantity : imageQuantity);
                                 }
                                 else
                                 {
@@ -801,17 +801,17 @@ namespace KaimonoToExcel
                                     // that the subtotal comes out at the same amount.
                                     if (product_price_sum0 >= 0)
                                     {
-                                        dataGridView1["単価", itemRow].Value = product_price_sum0;
+                                        dgv["単価", itemRow].Value = product_price_sum0;
                                     }
-                                    unit_product_price = Convert.ToInt32(dataGridView1["単価", itemRow].Value);
-                                    product_price = Convert.ToInt32(dataGridView1["単価", itemRow].Value) / itemQuantity;
-                                    dataGridView1["数量", itemRow].Value = (imageQuantity == -1) ? itemQuantity : imageQuantity;
-                                    dataGridView1["小計", itemRow].Value = product_price * ((imageQuantity == -1) ? itemQuantity : imageQuantity);
+                                    unit_product_price = Convert.ToInt32(dgv["単価", itemRow].Value);
+                                    product_price = Convert.ToInt32(dgv["単価", itemRow].Value) / itemQuantity;
+                                    dgv["数量", itemRow].Value = (imageQuantity == -1) ? itemQuantity : imageQuantity;
+                                    dgv["小計", itemRow].Value = product_price * ((imageQuantity == -1) ? itemQuantity : imageQuantity);
                                 }
 
                                 // Moves down only while the next row is an empty continuation row
                                 // of this order. Otherwise the item loop ends.
-                                if (continuationRow && dataGridView1.RowCount > itemRow + 1 && dataGridView1["商品名", itemRow + 1].Value == null)
+                                if (continuationRow && dgv.RowCount > itemRow + 1 && dgv["商品名", itemRow + 1].Value == null)
                                 {
                                     itemRow++;
                                 }
@@ -831,7 +831,7 @@ namespace KaimonoToExcel
 
                         // Ends the outer loop once the row belongs to another order or no item
                         // name was found.
-                        if (dataGridView1["注文番号", itemRow].Value.ToString() != orderNumber || itemName == "")
+                        if (dgv["注文番号", itemRow].Value.ToString() != orderNumber || itemName == "")
                         {
                             break;
                         }
@@ -841,9 +841,9 @@ namespace KaimonoToExcel
                         // is inserted.
                         if (itemRow == currentRow)
                         {
-                            dataGridView1["単価", itemRow].Value = product_price;
-                            dataGridView1["数量", itemRow].Value = (imageQuantity == -1) ? itemQuantity : imageQuantity;
-                            dataGridView1["小計", itemRow].Value = product_price * ((imageQuantity == -1) ? itemQuantity : imageQuantity);
+                            dgv["単価", itemRow].Value = product_price;
+                            dgv["数量", itemRow].Value = (imageQuantity == -1) ? itemQuantity : imageQuantity;
+                            dgv["小計", itemRow].Value = product_price * ((imageQuantity == -1) ? itemQuantity : imageQuantity);
                             imageQuantity = -1;
 
                             break;
@@ -856,14 +856,14 @@ namespace KaimonoToExcel
                             // For each extra item a row is inserted, numbered from the first row's
                             // No plus "-1", "-2" and so on. The order number and date are copied
                             // onto it.
-                            dataGridView1.Rows.Insert(itemRow, 1);
-                            string rowNo = dataGridView1["No", currentRow].Value.ToString() + "-" + nSeq.ToString();
-                            dataGridView1["No", itemRow].Value = rowNo;
-                            dataGridView1["注文番号", itemRow].Value = orderNumber;
-                            dataGridView1["注文日", itemRow].Value = orderDate;
-                            if (dataGridView1["商品名", itemRow].Value == null || !((string)dataGridView1["商品名", itemRow].Value).Contains("Amazonギフト"))
+                            dgv.Rows.Insert(itemRow, 1);
+                            string rowNo = dgv["No", currentRow].Value.ToString() + "-" + nSeq.ToString();
+                            dgv["No", itemRow].Value = rowNo;
+                            dgv["注文番号", itemRow].Value = orderNumber;
+                            dgv["注文日", itemRow].Value = orderDate;
+                            if (dgv["商品名", itemRow].Value == null || !((string)dgv["商品名", itemRow].Value).Contains("Amazonギフト"))
                             {
-                                dataGridView1["商品名", itemRow].Value = itemName;
+                                dgv["商品名", itemRow].Value = itemName;
                             }
 
 
@@ -872,25 +872,25 @@ namespace KaimonoToExcel
                             // earlier. Items not in the table count as 1.
                             if (imageQuantity > 1)
                             {
-                                if (labelQuantities[dataGridView1["商品名", itemRow].Value.ToString()] == null)
+                                if (labelQuantities[dgv["商品名", itemRow].Value.ToString()] == null)
                                 {
                                     imageQuantity = 1;
                                 }
                                 else
                                 {
-                                    imageQuantity = (double)labelQuantities[dataGridView1["商品名", itemRow].Value];
+                                    imageQuantity = (double)labelQuantities[dgv["商品名", itemRow].Value];
                                 }
                             }
 
 
                             if (product_price >= 0)
                             {
-                                dataGridView1["単価", itemRow].Value = product_price;
+                                dgv["単価", itemRow].Value = product_price;
                             }
 
 
-                            dataGridView1["数量", itemRow].Value = (imageQuantity == -1) ? itemQuantity : imageQuantity;
-                            dataGridView1["小計", itemRow].Value = product_price * ((imageQuantity == -1) ? itemQuantity : imageQuantity);
+                            dgv["数量", itemRow].Value = (imageQuantity == -1) ? itemQuantity : imageQuantity;
+                            dgv["小計", itemRow].Value = product_price * ((imageQuantity == -1) ? itemQuantity : imageQuantity);
 
                             imageQuantity = -1;
 
@@ -908,13 +908,13 @@ namespace KaimonoToExcel
                     // at the subtotal.
                     if (product_price == -1)
                     {
-                        dataGridView1["単価", currentRow].Value = product_price_sum0;
-                        dataGridView1["数量", currentRow].Value = 1;
-                        dataGridView1["小計", currentRow].Value = product_price_sum0;
+                        dgv["単価", currentRow].Value = product_price_sum0;
+                        dgv["数量", currentRow].Value = 1;
+                        dgv["小計", currentRow].Value = product_price_sum0;
                     }
 
                     //送料・手数料
-                    dataGridView1["配送料_手数料", currentRow].Value = shippingFee;
+                    dgv["配送料_手数料", currentRow].Value = shippingFee;
                     fee_list.Add(shippingFee);
 
                     // Partner points and the other points are added together into one used-points
@@ -923,7 +923,7 @@ namespace KaimonoToExcel
                     {
                         double pointsUsed;
                         pointsUsed = amazonPoints + partnerPoints;
-                        dataGridView1["利用ポイント", currentRow].Value = pointsUsed;
+                        dgv["利用ポイント", currentRow].Value = pointsUsed;
                         point_list.Add(pointsUsed);
                     }
 
@@ -931,7 +931,7 @@ namespace KaimonoToExcel
                     //ギフト券
                     if (giftCardAmount > 0)
                     {
-                        dataGridView1["ギフト券", currentRow].Value = giftCardAmount;
+                        dgv["ギフト券", currentRow].Value = giftCardAmount;
                         gifts_list.Add(giftCardAmount);
                     }
 
@@ -940,35 +940,35 @@ namespace KaimonoToExcel
                     //クーポン割引
                     if (dDiscount > 0)
                     {
-                        dataGridView1["割引", currentRow].Value = dDiscount;
+                        dgv["割引", currentRow].Value = dDiscount;
                         // Subscription orders label the discount as a subscription discount. A row
                         // already marked as a sale gets the discount added back onto its unit
                         // price and subtotal. Anything else is labelled a coupon.
                         if (bTeiki)
                         {
-                            dataGridView1["割引種類", currentRow].Value = "定期便";
+                            dgv["割引種類", currentRow].Value = "定期便";
                         }
-                        else if (Convert.ToString(dataGridView1["割引種類", currentRow].Value) == "セール")
+                        else if (Convert.ToString(dgv["割引種類", currentRow].Value) == "セール")
                         {
                             double unitPrice;
-                            unitPrice = Convert.ToDouble(dataGridView1["単価", currentRow].Value);
+                            unitPrice = Convert.ToDouble(dgv["単価", currentRow].Value);
                             double quantity;
-                            quantity = Convert.ToDouble(dataGridView1["数量", currentRow].Value);
-                            dataGridView1["単価", currentRow].Value = unitPrice + dDiscount;
-                            dataGridView1["小計", currentRow].Value = (unitPrice + dDiscount) * quantity;
+                            quantity = Convert.ToDouble(dgv["数量", currentRow].Value);
+                            dgv["単価", currentRow].Value = unitPrice + dDiscount;
+                            dgv["小計", currentRow].Value = (unitPrice + dDiscount) * quantity;
                         }
                         else
                         {
-                            dataGridView1["割引種類", currentRow].Value = "クーポン";
+                            dgv["割引種類", currentRow].Value = "クーポン";
                         }
 
                         coupon_list.Add(dDiscount);
                     }
 
-                    dataGridView1["請求金額", currentRow].Value = billedAmount;
+                    dgv["請求金額", currentRow].Value = billedAmount;
                     billedList.Add(billedAmount);
 
-                    dataGridView1["カード番号の一部", currentRow].Value = cardLastDigits;
+                    dgv["カード番号の一部", currentRow].Value = cardLastDigits;
 
                     // Drops a trailing comma left when a payment line was reduced to nothing.
                     if (tender.EndsWith(","))
@@ -982,27 +982,27 @@ namespace KaimonoToExcel
                             ;
                         }
                     }
-                    dataGridView1["支払方法", currentRow].Value = tender;
-                    dataGridView1["領収証URL", currentRow].Value = "https://www.amazon.co.jp/gp/css/summary/print.html/ref=oh_aui_ajax_invoice?ie=UTF8&orderID=" + orderNumber;
+                    dgv["支払方法", currentRow].Value = tender;
+                    dgv["領収証URL", currentRow].Value = "https://www.amazon.co.jp/gp/css/summary/print.html/ref=oh_aui_ajax_invoice?ie=UTF8&orderID=" + orderNumber;
 
                     // The running totals add only this order's values. Each list holds at most one
                     // entry per call, because the method exits right after.
-                    tbSubtotal.Text = (Convert.ToDouble(tbSubtotal.Text) + billedList[0]).ToString("N0");
+                    num請求金額.Text = (Convert.ToDouble(num請求金額.Text) + billedList[0]).ToString("N0");
                     if (fee_list.Count > 0)
                     {
-                        tb_fee.Text = (Convert.ToDouble(tb_fee.Text) + fee_list[fee_list.Count - 1]).ToString("N0");
+                        num配送料_手数料.Text = (Convert.ToDouble(num配送料_手数料.Text) + fee_list[fee_list.Count - 1]).ToString("N0");
                     }
                     if (point_list.Count > 0)
                     {
-                        tbPoints.Text = (Convert.ToDouble(tbPoints.Text) + point_list[point_list.Count - 1]).ToString("N0");
+                        num利用ポイント.Text = (Convert.ToDouble(num利用ポイント.Text) + point_list[point_list.Count - 1]).ToString("N0");
                     }
                     if (gifts_list.Count > 0)
                     {
-                        tbGift.Text = (Convert.ToDouble(tbGift.Text) + gifts_list[gifts_list.Count - 1]).ToString("N0");
+                        numギフト券.Text = (Convert.ToDouble(numギフト券.Text) + gifts_list[gifts_list.Count - 1]).ToString("N0");
                     }
                     if (coupon_list.Count > 0)
                     {
-                        tbDiscount.Text = (Convert.ToDouble(tbDiscount.Text) + coupon_list[coupon_list.Count - 1]).ToString("N0");
+                        num割引.Text = (Convert.ToDouble(num割引.Text) + coupon_list[coupon_list.Count - 1]).ToString("N0");
                     }
                     // Moves on to the next grid row, ready for the next order page, and stops
                     // reading this page.
@@ -1013,8 +1013,8 @@ namespace KaimonoToExcel
 
             // Runs after the grid update so the saved data and the selection refresh both see the
             // new rows.
-            Xml(url);
-            SelectionChanged(null, null);
+            AmazonKeepItemUrl(url);
+            ShowCurrentRow(null, null);
 
         }
 
