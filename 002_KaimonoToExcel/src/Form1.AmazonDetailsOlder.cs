@@ -50,8 +50,8 @@ namespace KaimonoToExcel
             if (fetchShippingEnabled && chk追跡.Visible && chk追跡.Checked)
             {
                 // Takes the text between "itemId=" and "&orderId=", accepting either the
-                // HTML-escaped or the plain ampersand. If orderId is missing, n2 is -1, Substring
-                // throws, and the id is cleared.
+                // HTML-escaped or the plain ampersand. If orderId is missing, orderIdPosition is -1,
+                // Substring throws, and the id is cleared.
                 itemIdPosition = url.IndexOf("itemId=");
                 if (itemIdPosition == -1)
                 {
@@ -387,10 +387,8 @@ namespace KaimonoToExcel
                             }
 
 
-                            string NonSind;
-                            NonSind = text;
                             string paymentText;
-                            paymentText = AmazonToHalfWidthWords(NonSind, 5);
+                            paymentText = AmazonToHalfWidthWords(text, 5);
 
                             if ((m = Regex.Match(paymentText, "([^<]*)下4桁 ([0-9]+)")) != Match.Empty)
                             {
@@ -648,8 +646,8 @@ namespace KaimonoToExcel
                         nLine = 0;
                         for (; nLine < 10000; nLine++)
                         {
-                            // Stops at the first row whose order number differs from s3. This
-                            // keeps item lines from spilling into the next order's rows.
+                            // Stops at the first row whose order number differs from orderNumber.
+                            // This keeps item lines from spilling into the next order's rows.
                             if (dgv["注文番号", itemRow].Value.ToString() != orderNumber)
                             {
                                 break;
@@ -714,7 +712,7 @@ namespace KaimonoToExcel
                                         }
                                         int qty;
                                         // A quantity of 0 or 1, or a non-numeric line, gives 1.
-                                        // For example, "3" above the name sets GiftCardNum to 3
+                                        // For example, "3" above the name sets imageQuantity to 3
                                         // and leaves the loop.
                                         if (int.TryParse(lineBefore, out qty))
                                         {
@@ -788,7 +786,7 @@ namespace KaimonoToExcel
                                 if (product_price != -1)
                                 {
                                     dgv["単価", itemRow].Value = product_price;
-                                    // GiftCardNum of -1 means no quantity came from the image
+                                    // imageQuantity of -1 means no quantity came from the image
                                     // label, so the "数量:" value is used instead. For example,
                                     // price 1,200 with 数量:2 gives a subtotal of 2,400.
                                     dgv["数量", itemRow].Value = (imageQuantity == -1) ? itemQuantity : imageQuantity;
@@ -797,8 +795,8 @@ namespace KaimonoToExcel
                                 else
                                 {
                                     // No price was found next to the item, so the subtotal read
-                                    // earlier stands in as the unit price. It is divided by num so
-                                    // that the subtotal comes out at the same amount.
+                                    // earlier stands in as the unit price. It is divided by itemQuantity
+                                    // so that the subtotal comes out at the same amount.
                                     if (product_price_sum0 >= 0)
                                     {
                                         dgv["単価", itemRow].Value = product_price_sum0;
