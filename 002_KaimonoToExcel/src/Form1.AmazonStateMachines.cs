@@ -15,8 +15,8 @@ namespace KaimonoToExcel
 		{
 			void IAsyncStateMachine.MoveNext()
 			{
-				int entryState = this.A;
-				Form1 form = xd;
+				int entryState = this.state;
+				Form1 form = owner;
 				try
 				{
 					TaskAwaiter awaiter;
@@ -27,23 +27,23 @@ namespace KaimonoToExcel
 						// written "&amp;" or "&".
 						if (form.fetchShippingEnabled && form.chk追跡.Visible && form.chk追跡.Checked)
 						{
-							int itemIdPosition = xe.IndexOf("itemId=");
+							int itemIdPosition = detailLink.IndexOf("itemId=");
 							if (itemIdPosition == -1)
 							{
 								form.detailItemId = "";
 							}
 							else
 							{
-								int orderIdPosition = xe.IndexOf("&amp;orderId=", itemIdPosition + 7);
+								int orderIdPosition = detailLink.IndexOf("&amp;orderId=", itemIdPosition + 7);
 								if (orderIdPosition == -1)
 								{
-									orderIdPosition = xe.IndexOf("&orderId=", itemIdPosition + 7);
+									orderIdPosition = detailLink.IndexOf("&orderId=", itemIdPosition + 7);
 								}
 								try
 								{
 									// If no orderId parameter follows, the length is negative,
 									// Substring throws and the id becomes empty.
-									form.detailItemId = xe.Substring(itemIdPosition + "itemId=".Length, orderIdPosition - itemIdPosition - "itemId=".Length);
+									form.detailItemId = detailLink.Substring(itemIdPosition + "itemId=".Length, orderIdPosition - itemIdPosition - "itemId=".Length);
 								}
 								catch
 								{
@@ -52,22 +52,22 @@ namespace KaimonoToExcel
 							}
 						}
 						form.txtHtml.Text = "";
-						// The text is pasted only after w's task completes. State 0 means
+						// The text is pasted only after CopyPageTextAsync completes. State 0 means
 						// execution resumes here after that wait.
 						awaiter = form.CopyPageTextAsync().GetAwaiter();
 						if (!awaiter.IsCompleted)
 						{
-							this.A = 0;
-							xf = awaiter;
-							xc.AwaitUnsafeOnCompleted(ref awaiter, ref this);
+							this.state = 0;
+							pendingAwaiter = awaiter;
+							builder.AwaitUnsafeOnCompleted(ref awaiter, ref this);
 							return;
 						}
 					}
 					else
 					{
-						awaiter = xf;
-						xf = default(TaskAwaiter);
-						this.A = -1;
+						awaiter = pendingAwaiter;
+						pendingAwaiter = default(TaskAwaiter);
+						this.state = -1;
 					}
 					awaiter.GetResult();
 					form.txtHtml.Paste();
@@ -164,17 +164,17 @@ namespace KaimonoToExcel
 								{
 									if (form.dgv["注文番号", i].Value.ToString() != orderNumber)
 									{
-										// hb is set to the last row whose 注文番号 still matches,
-										// scanning from hb. Example: rows 4 to 6 hold the order
-										// and row 7 holds another, so hb becomes 6.
+										// currentRow is set to the last row whose 注文番号 still
+										// matches, scanning from currentRow. Example: rows 4 to 6
+										// hold the order and row 7 another, so currentRow becomes 6.
 										form.currentRow = i - 1;
 										break;
 									}
 								}
 								if (i >= form.dgv.Rows.Count)
 								{
-									// If every row to the end matches, hb becomes the last grid
-									// row.
+									// If every row to the end matches, currentRow becomes the
+									// last grid row.
 									form.currentRow = form.dgv.Rows.Count - 1;
 								}
 							}
@@ -440,7 +440,7 @@ namespace KaimonoToExcel
 							{
 								break;
 							}
-							// Item rows past hb are inserted as sub-rows numbered from hb's No.
+							// Item rows past currentRow are inserted as sub-rows numbered from its No.
 							// Example: No "12" with two extra items gives "12-1" and "12-2".
 							if (row > form.currentRow)
 							{
@@ -454,7 +454,7 @@ namespace KaimonoToExcel
 								{
 									form.dgv["商品名", row].Value = itemName;
 								}
-								// hb moves to the last inserted sub-row, so the order-level values
+								// currentRow moves to the last inserted sub-row, so the order-level values
 								// below land on that row.
 								form.currentRow = row;
 							}
@@ -523,28 +523,28 @@ namespace KaimonoToExcel
 						{
 							form.num割引.Text = (Convert.ToDouble(form.num割引.Text) + discounts[discounts.Count - 1]).ToString("N0");
 						}
-						// hb moves past this order, and the outer loop ends after the first
+						// currentRow moves past this order, and the outer loop ends after the first
 						// complete order.
 						form.currentRow++;
 						break;
 					}
-					form.AmazonKeepItemUrl(xe);
-					form.ShowCurrentRow(null, (DataGridViewCellEventArgs)null);
+					form.AmazonKeepItemUrl(detailLink);
+					form.ShowCurrentRow(null, null);
 				}
 				catch (Exception exception)
 				{
-					this.A = -2;
-					xc.SetException(exception);
+					this.state = -2;
+					builder.SetException(exception);
 					return;
 				}
-				this.A = -2;
-				xc.SetResult();
+				this.state = -2;
+				builder.SetResult();
 			}
 
 			[DebuggerHidden]
 			void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
 			{
-				xc.SetStateMachine(stateMachine);
+				builder.SetStateMachine(stateMachine);
 			}
 		}
 
@@ -794,12 +794,12 @@ namespace KaimonoToExcel
 							{
 								continue;
 							}
-							// The key is hb + 1 padded to eight digits. Example: hb 4 gives
-							// "00000005".
+							// The key is currentRow + 1 padded to eight digits. Example:
+							// currentRow 4 gives "00000005".
 							string rowKey = (form.currentRow + 1).ToString("00000000");
 							if (form.itemUrlTable[rowKey] == null || form.itemUrlTable[rowKey].ToString() == "")
 							{
-								// The first product link found in xi is stored, with its trailing
+								// The first product link found in html is stored, with its trailing
 								// quote and bracket removed. An existing non-empty value is kept.
 								if ((match = Regex.Match(html, "https://www.amazon.co.jp/dp/([^<]+)/([^<]+)\">")) != Match.Empty)
 								{
@@ -819,7 +819,7 @@ namespace KaimonoToExcel
 							break;
 						}
 					}
-					form.ShowCurrentRow(null, (DataGridViewCellEventArgs)null);
+					form.ShowCurrentRow(null, null);
 				}
 				catch (Exception exception)
 				{
