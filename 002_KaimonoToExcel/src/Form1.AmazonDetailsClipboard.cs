@@ -23,8 +23,8 @@ namespace KaimonoToExcel
             {
                 // HTMLを取得
                 await this.RefreshPageHtmlAsync();
-                // this.l() is expected to refresh hu with the current page HTML. An empty result
-                // stops paging rather than clicking blindly.
+                // RefreshPageHtmlAsync is expected to refresh pageHtml with the current page HTML.
+                // An empty result stops paging rather than clicking blindly.
                 if (string.IsNullOrEmpty(pageHtml))
                 {
                     Console.WriteLine("HTML取得に失敗しました");
@@ -105,14 +105,14 @@ namespace KaimonoToExcel
         }
 
         /// <summary>
-        /// Reads one order's detail text through mq and writes its amounts into the lh row at
-        /// this.hb, then moves hb forward. Running totals in lz, ma, ly, mk and mb are updated once
-        /// per order.
+        /// Reads one order's detail text through txtHtml and writes its amounts into the dgv row at
+        /// this.currentRow, then moves currentRow forward. Running totals in num請求金額,
+        /// num配送料_手数料, num利用ポイント, numギフト券 and num割引 are updated once per order.
         /// </summary>
         private async Task ReadOrderDetailsAsync(string detailLink)
         {
-            // jy is set only when fw holds and ni is both visible and checked. Otherwise it keeps
-            // its previous value.
+            // detailItemId is set only when fetchShippingEnabled holds and chk追跡 is both visible
+            // and checked. Otherwise it keeps its previous value.
             if (this.fetchShippingEnabled && this.chk追跡.Visible && this.chk追跡.Checked)
             {
                 int indexItem = detailLink.IndexOf("itemId=");
@@ -134,7 +134,7 @@ namespace KaimonoToExcel
                     try
                     {
                         // If neither separator is found, indexOrder is -1, the length turns
-                        // negative and Substring throws, so jy is cleared. For
+                        // negative and Substring throws, so detailItemId is cleared. For
                         // "itemId=ABC&orderId=…", this extracts "ABC".
                         this.detailItemId = detailLink.Substring(indexItem + "itemId=".Length, (indexOrder - indexItem - "itemId=".Length));
                     }
@@ -145,8 +145,9 @@ namespace KaimonoToExcel
                 }
             }
 
-            // When hb has not moved since the last read, the same row is being read again. The
-            // path waits 3 seconds and uses x() instead of w() before pasting.
+            // When currentRow has not moved since the last read, the same row is being read again.
+            // The path waits 3 seconds and uses CopyPageThreeTimesAsync instead of
+            // CopyPageTextAsync before pasting.
             if (this.currentRow == this.lastReadRow)
             {
                 await Task.Delay(3000);
@@ -162,7 +163,7 @@ namespace KaimonoToExcel
             }
 
 
-            // Recording hb here is what lets the next call detect a repeat of the same row.
+            // Recording currentRow here is what lets the next call detect a repeat of the same row.
             this.lastReadRow = this.currentRow;
             string content = this.txtHtml.Text;
             // キャンセル注文かどうかを判定
@@ -173,7 +174,7 @@ namespace KaimonoToExcel
                 this.dgv["小計", this.currentRow].Value = 0;
                 this.dgv["支払方法", this.currentRow].Value = "キャンセル済み";
                 this.currentRow += 1;
-                this.ShowCurrentRow(null, (DataGridViewCellEventArgs)null);
+                this.ShowCurrentRow(null, null);
             }
             else
             {
@@ -250,8 +251,8 @@ namespace KaimonoToExcel
                     paymentMethod = paymentMethod + "Amazonポイント";
                 }
 
-                // basePoint keeps the first row of this order. Unit prices are later written to
-                // every row from basePoint up to the row hb settles on.
+                // firstRow keeps the first row of this order. Unit prices are later written to
+                // every row from firstRow up to the row currentRow settles on.
                 var firstRow = this.currentRow;
                 while (reader.Peek() >= 0)
                 {
@@ -267,9 +268,9 @@ namespace KaimonoToExcel
                     if (line.IndexOf("注文 #") >= 0 || line.IndexOf("注文番号") >= 0)
                     {
                         // The pattern expects 3-7-7 digit groups with an optional leading D. The
-                        // grid is then scanned from hb, and hb is moved to the last consecutive
-                        // row carrying this order number. Example: rows 4, 5 and 6 share the
-                        // number and row 7 differs, so hb becomes 6.
+                        // grid is then scanned from currentRow, and currentRow is moved to the
+                        // last consecutive row carrying this order number. Example: rows 4, 5 and
+                        // 6 share the number and row 7 differs, so currentRow becomes 6.
                         numberMatch = Regex.Match(line, "([D0-9]{3}-[0-9]{7}-[0-9]{7})");
                         if (numberMatch != Match.Empty)
                         {
@@ -286,7 +287,7 @@ namespace KaimonoToExcel
                                 }
                             }
 
-                            // If every remaining row matches, the last grid row becomes hb.
+                            // If every remaining row matches, the last grid row becomes currentRow.
                             if (i >= this.dgv.Rows.Count)
                             {
                                 this.currentRow = (this.dgv.Rows.Count - 1);
@@ -362,10 +363,10 @@ namespace KaimonoToExcel
                                         }
                                     }
 
-                                    // When no method was collected yet, b(line, 5) supplies the
-                                    // text. A "•" split gives the name before the first bullet and
-                                    // the digits after the last one. A "下4桁 NNNN" form is the
-                                    // other accepted layout.
+                                    // When no method was collected yet, AmazonToHalfWidthWords(line, 5)
+                                    // supplies the text. A "•" split gives the name before the first
+                                    // bullet and the digits after the last one. A "下4桁 NNNN" form is
+                                    // the other accepted layout.
                                     if (paymentMethod == "")
                                     {
                                         paymentMethod = AmazonToHalfWidthWords(line, 5);
@@ -676,26 +677,26 @@ namespace KaimonoToExcel
                     }
                 }
 
-                // No billed total means the detail could not be parsed. The row is marked, hb
-                // advances one, and no totals change.
+                // No billed total means the detail could not be parsed. The row is marked,
+                // currentRow advances one, and no totals change.
                 if (chargeAmount == -1)
                 {
                     // 詳細情報取得失敗の場合の処理
                     this.dgv["支払方法", this.currentRow].Value = "詳細取得失敗";
                     this.currentRow = this.currentRow + 1;
-                    this.ShowCurrentRow(null, (DataGridViewCellEventArgs)null);
+                    this.ShowCurrentRow(null, null);
                 }
                 else
                 {
-                    // aE runs only for orders that were parsed successfully.
+                    // AmazonKeepItemUrl runs only for orders that were parsed successfully.
                     this.AmazonKeepItemUrl(detailLink);
-                    this.ShowCurrentRow(null, (DataGridViewCellEventArgs)null);
+                    this.ShowCurrentRow(null, null);
                 }
             }
         }
         /// <summary>
         /// Clicks the receipt link next to the ご提供可能です text, falling back to any link whose href
-        /// has both itemId and invoice.html. It then refreshes mq in the same way as
+        /// has both itemId and invoice.html. It then refreshes txtHtml in the same way as
         /// ReadOrderDetailsAsync.
         /// </summary>
         private async Task ClickAvailableReceiptLinkAsync(string receiptLink)
@@ -812,8 +813,8 @@ namespace KaimonoToExcel
                 }
             }
 
-            // This uses the same repeat-row check as ReadOrderDetailsAsync. jz is updated
-            // afterward, but this method never moves hb.
+            // This uses the same repeat-row check as ReadOrderDetailsAsync. lastReadRow is
+            // updated afterward, but this method never moves currentRow.
             if (this.currentRow == this.lastReadRow)
             {
                 await Task.Delay(3000);
