@@ -28,8 +28,9 @@ namespace KaimonoToExcel
     {
         /// <summary>
         /// Reads one order's detail page text and fills the grid rows that share the order number
-        /// at row hb. The grid rows from firstRow through lastRow form that order's group. Every
-        /// exit sets hb past the group and calls A, so the walk moves on to the next order.
+        /// at row currentRow. The grid rows from firstRow through lastRow form that order's group.
+        /// Every exit sets currentRow past the group and calls ShowCurrentRow, so the walk moves on
+        /// to the next order.
         /// </summary>
         private async Task LoadOrderDetailsAsync(string html)
         {
@@ -83,16 +84,15 @@ namespace KaimonoToExcel
                 string json = await this.webB.ExecuteScriptAsync("document.body.innerText");
                 if (!string.IsNullOrEmpty(json) && json != "null")
                 {
-                    string innerText = JsonConvert.DeserializeObject<string>(json);
-                    pageText = ((innerText != null) ? innerText : "");
+                    pageText = JsonConvert.DeserializeObject<string>(json) ?? "";
                 }
             }
             catch (Exception)
             {
             }
             // If the script route fails or returns nothing, the page text is taken through the
-            // clipboard instead. mq is cleared first so stale text is not read back when the paste
-            // brings nothing.
+            // clipboard instead. txtHtml is cleared first so stale text is not read back when the
+            // paste brings nothing.
             if (string.IsNullOrEmpty(pageText))
             {
                 this.txtHtml.Text = "";
@@ -116,7 +116,7 @@ namespace KaimonoToExcel
                     this.dgv["支払方法", row].Value = "キャンセル済み";
                 }
                 this.currentRow = lastRow + 1;
-                this.ShowCurrentRow(null, (DataGridViewCellEventArgs)null);
+                this.ShowCurrentRow(null, null);
                 return;
             }
 
@@ -410,21 +410,21 @@ namespace KaimonoToExcel
             {
                 this.dgv["支払方法", this.currentRow].Value = "詳細取得失敗";
                 this.currentRow = lastRow + 1;
-                this.ShowCurrentRow(null, (DataGridViewCellEventArgs)null);
+                this.ShowCurrentRow(null, null);
                 return;
             }
 
             object firstName = this.dgv["商品名", firstRow].Value;
             bool isPending = firstName != null && firstName.ToString().Contains("詳細取得待ち");
             // A placeholder group has one row. It takes the first parsed item, and the rest are
-            // queued in ja with order number and date for later insertion as new rows.
+            // queued in queuedRows with order number and date for later insertion as new rows.
             if (isPending && itemNames.Count > 0)
             {
                 this.dgv["商品名", firstRow].Value = itemNames[0];
                 this.dgv["単価", firstRow].Value = ((itemPrices.Count > 0) ? itemPrices[0] : 0.0);
                 int firstQuantity = (itemQuantities.Count > 0) ? itemQuantities[0] : 1;
                 this.dgv["数量", firstRow].Value = firstQuantity;
-                this.dgv["小計", firstRow].Value = ((itemPrices.Count > 0) ? itemPrices[0] : 0.0) * (double)firstQuantity;
+                this.dgv["小計", firstRow].Value = ((itemPrices.Count > 0) ? itemPrices[0] : 0.0) * firstQuantity;
                 for (int idx = 1; idx < itemNames.Count; idx++)
                 {
                     double price = (idx < itemPrices.Count) ? itemPrices[idx] : 0.0;
@@ -487,12 +487,12 @@ namespace KaimonoToExcel
                         }
                         // A blank quantity cell counts as 1, and so does zero or a negative value,
                         // so the subtotal is never zero or negative from quantity alone.
-                        int quantity = Convert.ToInt32(this.dgv["数量", row].Value ?? ((object)1));
+                        int quantity = Convert.ToInt32(this.dgv["数量", row].Value ?? 1);
                         if (quantity <= 0)
                         {
                             quantity = 1;
                         }
-                        this.dgv["小計", row].Value = itemPrices[bestIndex] * (double)quantity;
+                        this.dgv["小計", row].Value = itemPrices[bestIndex] * quantity;
                     }
                 }
                 if (lastRow > firstRow)
@@ -530,12 +530,12 @@ namespace KaimonoToExcel
                         }
                         if (matchedRows.Contains(row))
                         {
-                            int quantity = Convert.ToInt32(this.dgv["数量", row].Value ?? ((object)1));
+                            int quantity = Convert.ToInt32(this.dgv["数量", row].Value ?? 1);
                             if (quantity <= 0)
                             {
                                 quantity = 1;
                             }
-                            matchedTotal += Convert.ToDouble(this.dgv["単価", row].Value ?? ((object)0)) * (double)quantity;
+                            matchedTotal += Convert.ToDouble(this.dgv["単価", row].Value ?? 0) * quantity;
                         }
                     }
                     // If exactly one named row stayed unmatched, its price is inferred as billed
@@ -611,7 +611,7 @@ namespace KaimonoToExcel
                 this.num割引.Text = (Convert.ToDouble(this.num割引.Text) + discount).ToString("N0");
             }
             this.currentRow = lastRow + 1;
-            this.ShowCurrentRow(null, (DataGridViewCellEventArgs)null);
+            this.ShowCurrentRow(null, null);
         }
     }
 }
