@@ -33,7 +33,7 @@ namespace KaimonoToExcel
         {
             await webB.ExecuteScriptAsync("document.execCommand(\"SelectAll\")");
             await webB.ExecuteScriptAsync("document.execCommand(\"Copy\")");
-            // Thread.Sleep blocks the calling thread for zanehk milliseconds after the copy,
+            // Thread.Sleep blocks the calling thread for sleepMilliseconds after the copy,
             // unlike Task.Delay.
             Thread.Sleep(sleepMilliseconds);
         }

@@ -59,12 +59,12 @@ namespace KaimonoToExcel
         }
 
         /// <summary>
-        /// Copies the start and end dates at position ku into the site's date form, then submits
+        /// Copies the start and end dates at position periodIndex into the site's date form, then submits
         /// it. Each script is awaited so the fields are set before the search click fires.
         /// </summary>
         private async void SetOrderPeriod()
         {
-            // ku is captured and written back after every await, so a change made to it while a
+            // periodIndex is captured and written back after every await, so a change made to it while a
             // script runs cannot shift which date pair is used.
             int index = periodIndex;
             periodIndex = index;
@@ -88,7 +88,7 @@ namespace KaimonoToExcel
         {
             DateTime fromDate = (DateTime)dtFrom.Value;
             DateTime toDate = (DateTime)dtTo.Value;
-            // kt is zero only before the first call; after that each call moves on one year until
+            // readingYear is zero only before the first call; after that each call moves on one year until
             // it passes the year of the end date.
             if (readingYear != 0)
             {
@@ -149,7 +149,7 @@ namespace KaimonoToExcel
                     return;
                 }
                 YodobashiWriteRestartBatch();
-                // Passes the current dates, the nh and ng fields and hb to the batch file as
+                // Passes the current dates, the two day boxes and currentRow to the batch file as
                 // space-separated arguments, so the restarted run can pick up with the same
                 // settings.
                 string arguments = dtFrom.Text + " " + cboDay1.Text + " " + dtTo.Text + " " + cboDay2.Text + " " + currentRow.ToString();

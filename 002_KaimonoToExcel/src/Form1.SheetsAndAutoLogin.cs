@@ -129,7 +129,7 @@ namespace KaimonoToExcel
 
     private async Task<bool> AutoLoginAsync()
     {
-      // For kg equal to 1 or 4 and above, no login is attempted; the browser is only shown and
+      // For signInKind equal to 1 or 4 and above, no login is attempted; the browser is only shown and
       // reported as a success.
       if (this.signInKind == 1 || this.signInKind >= 4)
       {
@@ -147,7 +147,7 @@ namespace KaimonoToExcel
       int userIndex = this.cboComp.SelectedIndex;
       this.loginId = this.logins[userIndex].uid;
       this.loginPassword = this.logins[userIndex].pass;
-      // Only when the stored id or password is empty does aA decide whether to go on; a false
+      // Only when the stored id or password is empty does ShowLoginAsync decide whether to go on; a false
       // result stops the login without touching the page.
       if ((this.loginId == "" || this.loginPassword == "") && !await this.ShowLoginAsync())
         return false;
@@ -164,7 +164,7 @@ namespace KaimonoToExcel
       }
       else if (this.cboComp.Text.IndexOf("Amazon") >= 0 && pageSource.IndexOf("ap_password") >= 0)
       {
-        // On the password-only page aA is always consulted first, even when both stored values are
+        // On the password-only page ShowLoginAsync is always consulted first, even when both stored values are
         // filled in.
         if (!await this.ShowLoginAsync())
           return false;
@@ -208,7 +208,7 @@ namespace KaimonoToExcel
         SendKeys.SendWait("{TAB}");
         SendKeys.SendWait("{TAB}");
         SendKeys.SendWait(typed(this.loginPassword));
-        // Enter is sent only on the first pass (ig is 0); every pass still increments ig, so later
+        // Enter is sent only on the first pass (signInPasses is 0); every pass still increments signInPasses, so later
         // passes only refill the fields.
         if (this.signInPasses == 0)
           SendKeys.SendWait("{Enter}");

@@ -17,7 +17,7 @@ namespace KaimonoToExcel
     {
         private void btnURL_Click(object sender, EventArgs e)
         {
-            // Blank or whitespace-only input is ignored, so B only receives text with at least one
+            // Blank or whitespace-only input is ignored, so NavigateTo only receives text with at least one
             // visible character.
             if (!string.IsNullOrWhiteSpace(txtURL.Text))
             {
@@ -26,7 +26,7 @@ namespace KaimonoToExcel
         }
 
         /// <summary>
-        /// Releases ld only when disposing is true, since a finalizer call must not touch other
+        /// Releases components only when disposing is true, since a finalizer call must not touch other
         /// managed objects; base.Dispose still runs on both paths.
         /// </summary>
         protected override void Dispose(bool disposing)

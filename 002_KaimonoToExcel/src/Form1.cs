@@ -60,7 +60,7 @@ namespace KaimonoToExcel{
 		}
 		private string RakutenNextOrderPageUrl(){//樂天市場	キャンセル以外の注文番号を探す
 			string orderNo = "";
-			// w3i4 is a shared row cursor. After a break it still points at the found row, so the
+			// currentRow is a shared row cursor. After a break it still points at the found row, so the
 			// caller must advance it, or the same order is returned again. Rows with no number, or
 			// with a product marked cancelled, are passed over.
 			for(; currentRow<dgv.Rows.Count; currentRow++){
@@ -253,8 +253,8 @@ namespace KaimonoToExcel{
 		//////////////fril/////////////
 		private string RakumaNextPurchaseDetailUrl(){//fril 通販
 			string itemId = "";
-			// This uses w3i4 directly, with no bounds check, so it must stay below the count of
-			// pPurchaserId. pIsKnown runs parallel to it. This method advances the cursor itself.
+			// This uses currentRow directly, with no bounds check, so it must stay below the count of
+			// RakumaItemIds. RakumaNoReceipt runs parallel to it. This method advances the cursor itself.
 			itemId = RakumaItemIds[currentRow];
 			string kaimonoNoFril;
 			if (RakumaNoReceipt[currentRow] == false){
@@ -274,16 +274,16 @@ namespace KaimonoToExcel{
 		}
 
 		private string BicCameraNextOrderDetailUrl(){//bicCamera 												明細ページ　"/"を含む注文番号は除く
-			string SaveisbnNumber = "";
+			string orderNo = "";
 			for(; currentRow<dgv.Rows.Count; currentRow++){
 				// Order numbers containing "/" have no detail page here and are skipped.
 				if(dgv["注文番号",currentRow].Value != null && dgv["注文番号",currentRow].Value.ToString() != "" && dgv["注文番号",currentRow].Value.ToString().IndexOf("/") == -1){ 
-					SaveisbnNumber = dgv["注文番号",currentRow].Value.ToString() ;
+					orderNo = dgv["注文番号",currentRow].Value.ToString() ;
 					break;
 				}
 			}
-			if (SaveisbnNumber == "") {return "";}
-			string ebisuyaUrl="https://www.biccamera.com/bc/member/MemBcOrderHistoryDtl.jsp?ordno=" + SaveisbnNumber;
+			if (orderNo == "") {return "";}
+			string ebisuyaUrl="https://www.biccamera.com/bc/member/MemBcOrderHistoryDtl.jsp?ordno=" + orderNo;
 			return ebisuyaUrl;
 		}	
 		
