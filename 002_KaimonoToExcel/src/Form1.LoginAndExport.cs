@@ -55,7 +55,7 @@ namespace KaimonoToExcel
    {
     dgv["支払方法", currentRow].Value = "キャンセル";
     currentRow++;
-    ShowCurrentRow((object)null, (DataGridViewCellEventArgs)null);
+    ShowCurrentRow(null, null);
     return;
    }
 
@@ -295,7 +295,7 @@ namespace KaimonoToExcel
    // Always leaves currentRow just past this order's rows, however many item totals were actually
    // parsed.
    currentRow = startRow + itemCount;
-   ShowCurrentRow((object)null, (DataGridViewCellEventArgs)null);
+   ShowCurrentRow(null, null);
   }
 
   private async Task SelectSearchYearAsync(int year)

@@ -15,14 +15,14 @@ namespace KaimonoToExcel
     {
       ValueRange body = new ValueRange()
       {
-        Values = (IList<IList<object>>) this.GridRows()
+        Values = this.GridRows()
       };
       // Writing starts at A1 and overwrites cells in place; cells beyond the new data keep their
       // old values.
       SpreadsheetsResource.ValuesResource.UpdateRequest request = service.Spreadsheets.Values.Update(body, spreadsheetId, "A1");
       // USER_ENTERED makes Sheets parse the text as typed, so a cell such as 2024/01/05 becomes a
       // date value.
-      request.ValueInputOption = new SpreadsheetsResource.ValuesResource.UpdateRequest.ValueInputOptionEnum?(SpreadsheetsResource.ValuesResource.UpdateRequest.ValueInputOptionEnum.USERENTERED);
+      request.ValueInputOption = SpreadsheetsResource.ValuesResource.UpdateRequest.ValueInputOptionEnum.USERENTERED;
       await request.ExecuteAsync();
     }
 
@@ -31,7 +31,7 @@ namespace KaimonoToExcel
       // The header row stays in view while the orders scroll.
       BatchUpdateSpreadsheetRequest body = new BatchUpdateSpreadsheetRequest()
       {
-        Requests = (IList<Request>) new List<Request>()
+        Requests = new List<Request>()
         {
           new Request()
           {
@@ -58,9 +58,9 @@ namespace KaimonoToExcel
       for (int col = 0; col < this.dgv.ColumnCount; ++col)
       {
         if (this.dgv.Columns[col].Visible)
-          header.Add((object) this.dgv.Columns[col].HeaderText);
+          header.Add(this.dgv.Columns[col].HeaderText);
       }
-      values.Add((IList<object>) header);
+      values.Add(header);
       for (int row = 0; row < this.dgv.Rows.Count; ++row)
       {
         if (this.dgv.Rows[row].Visible)
@@ -73,20 +73,20 @@ namespace KaimonoToExcel
               object cellValue = this.dgv[col, row].Value;
               if (cellValue == null)
               {
-                rowValues.Add((object) "");
+                rowValues.Add("");
               }
               else if (this.dgv.Columns[col].HeaderText.EndsWith("日"))
               {
                 DateTime date = Convert.ToDateTime(cellValue);
-                rowValues.Add((object) date.ToString("yyyy/MM/dd"));
+                rowValues.Add(date.ToString("yyyy/MM/dd"));
               }
               else
               {
-                rowValues.Add((object) cellValue.ToString());
+                rowValues.Add(cellValue.ToString());
               }
             }
           }
-          values.Add((IList<object>) rowValues);
+          values.Add(rowValues);
         }
       }
       return values;
@@ -103,7 +103,7 @@ namespace KaimonoToExcel
 
     private async void ClickSubmitButton()
     {
-      ((Control) this.webB).Focus();
+      this.webB.Focus();
       await this.RefreshPageHtmlAsync();
       string html = this.pageHtml;
       // The submit button is pressed when the HTML could not be read or when the page shows the
@@ -179,7 +179,7 @@ namespace KaimonoToExcel
         // The short pause lets the page take in the filled values before keys are sent; the TAB
         // then Enter sequence depends on where the page's focus order puts the focus.
         await Task.Delay(500);
-        ((Control) this.webB).Focus();
+        this.webB.Focus();
         SendKeys.SendWait("{TAB}");
         SendKeys.SendWait("{Enter}");
       }
@@ -198,7 +198,7 @@ namespace KaimonoToExcel
       string typed(string text) => Regex.Replace(text, "[+^%~(){}\\[\\]]", "{$0}");
       if (this.cboComp.Text.IndexOf("ビックカメラ") >= 0 && pageSource.IndexOf("次回からメールアドレスの入力を省略する") >= 0)
       {
-        ((Control) this.webB).Focus();
+        this.webB.Focus();
         // These keystrokes go to whichever control has focus, so the number of TABs must match the
         // page's field order or the id and password end up in the wrong fields.
         SendKeys.SendWait("{TAB}");
@@ -216,7 +216,7 @@ namespace KaimonoToExcel
       }
       if (this.cboComp.Text.IndexOf("モノタロウ") >= 0 && (pageSource.IndexOf("MonotaROにログインする") >= 0 || pageSource.IndexOf("login_button") >= 0))
       {
-        ((Control) this.webB).Focus();
+        this.webB.Focus();
         SendKeys.SendWait(typed(this.loginId));
         SendKeys.SendWait("{TAB}");
         SendKeys.SendWait(typed(this.loginPassword));
