@@ -213,9 +213,7 @@ namespace KaimonoToExcel
             bool found = false;
             while (!found)
             {
-                string script = "document.documentElement.outerHTML.indexOf('注文履歴') >= 0;";
-                string result = await webB.ExecuteScriptAsync(script);
-                found = result == "true";
+                found = await webB.ExecuteScriptAsync("document.documentElement.outerHTML.indexOf('注文履歴') >= 0;") == "true";
                 if (!found)
                 {
                     await Task.Delay(1000);
@@ -223,14 +221,12 @@ namespace KaimonoToExcel
             }
             // The result is a JSON string literal. Regex.Unescape only undoes the escapes, so the
             // surrounding quotes stay in pageHtml.
-            string html = await webB.ExecuteScriptAsync("document.documentElement.outerHTML;");
-            pageHtml = html;
+            pageHtml = await webB.ExecuteScriptAsync("document.documentElement.outerHTML;");
             pageHtml = Regex.Unescape(pageHtml);
         }
         private async Task RefreshPageHtmlAsync()
         {
-            string html = await webB.ExecuteScriptAsync("document.documentElement.outerHTML;");
-            pageHtml = html;
+            pageHtml = await webB.ExecuteScriptAsync("document.documentElement.outerHTML;");
             pageHtml = Regex.Unescape(pageHtml);
         }
         private async Task<string> GetBodyTextAsync()
@@ -252,9 +248,7 @@ namespace KaimonoToExcel
         }
         private async Task ReadBodyHtmlAsync()
         {
-            string innerHTML = await webB.ExecuteScriptAsync("document.querySelector('body').innerHTML;");
-
-            bodyHtml = innerHTML;
+            bodyHtml = await webB.ExecuteScriptAsync("document.querySelector('body').innerHTML;");
             bodyHtml = Regex.Unescape(bodyHtml);
         }
     }

@@ -96,8 +96,7 @@ namespace KaimonoToExcel
     {
       // ExecuteScriptAsync returns the result JSON-encoded, so the HTML arrives quoted with escape
       // sequences, and Regex.Unescape below turns them back into plain characters.
-      string html = await this.webB.ExecuteScriptAsync("document.documentElement.innerHTML;");
-      this.pageHtml = html;
+      this.pageHtml = await this.webB.ExecuteScriptAsync("document.documentElement.innerHTML;");
       this.pageHtml = Regex.Unescape(this.pageHtml);
     }
 

@@ -130,8 +130,7 @@ namespace KaimonoToExcel{
 				}
 			}
 			if (orderNo == "") {return "";}
-				string statusUrl="https://nttxstore.jp/memberRegist/memberOrderStatus.asp?OrderNo="+orderNo ;	//集計用のURL
-				return statusUrl;
+				return "https://nttxstore.jp/memberRegist/memberOrderStatus.asp?OrderNo="+orderNo ;	//集計用のURL
 		}
 
 		private string KumaponNextListPageUrl(){//KUMAPON 												ページング
@@ -167,8 +166,7 @@ namespace KaimonoToExcel{
 		}
 
 		private string MercariPurchaseListUrl(){//Kmercari
-			string url= "https://jp.mercari.com/mypage/purchases";
-			return url;
+			return "https://jp.mercari.com/mypage/purchases";
 		} 
 
 		private string MercariPurchasesUrl(){//Kmercari
@@ -187,8 +185,7 @@ namespace KaimonoToExcel{
 		}
 
 		private string RakumaPurchaseListPageUrl(int page){//fril
-			string url= "https://fril.jp/buy"+"?page="+page;
-			return url;
+			return "https://fril.jp/buy"+"?page="+page;
 		}
 		
 		private string BicCameraOrderHistoryUrl(){//bicCamera_1
@@ -283,8 +280,7 @@ namespace KaimonoToExcel{
 				}
 			}
 			if (orderNo == "") {return "";}
-			string ebisuyaUrl="https://www.biccamera.com/bc/member/MemBcOrderHistoryDtl.jsp?ordno=" + orderNo;
-			return ebisuyaUrl;
+			return "https://www.biccamera.com/bc/member/MemBcOrderHistoryDtl.jsp?ordno=" + orderNo;
 		}	
 		
 		private string SampleHyakkatenDShoppingMyPageUrl(){//mnp
