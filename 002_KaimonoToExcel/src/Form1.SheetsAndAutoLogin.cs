@@ -15,14 +15,14 @@ namespace KaimonoToExcel
     {
       ValueRange body = new ValueRange()
       {
-        Values = (IList<IList<object>>) this.GridRows()
+        Values = this.GridRows()
       };
       // Writing starts at A1 and overwrites cells in place; cells beyond the new data keep their
       // old values.
       SpreadsheetsResource.ValuesResource.UpdateRequest request = service.Spreadsheets.Values.Update(body, spreadsheetId, "A1");
       // USER_ENTERED makes Sheets parse the text as typed, so a cell such as 2024/01/05 becomes a
       // date value.
-      request.ValueInputOption = new SpreadsheetsResource.ValuesResource.UpdateRequest.ValueInputOptionEnum?(SpreadsheetsResource.ValuesResource.UpdateRequest.ValueInputOptionEnum.USERENTERED);
+      request.ValueInputOption = SpreadsheetsResource.ValuesResource.UpdateRequest.ValueInputOptionEnum.USERENTERED;
       await request.ExecuteAsync();
     }
 
@@ -31,7 +31,7 @@ namespace KaimonoToExcel
       // The header row stays in view while the orders scroll.
       BatchUpdateSpreadsheetRequest body = new BatchUpdateSpreadsheetRequest()
       {
-        Requests = (IList<Request>) new List<Request>()
+        Requests = new List<Request>()
         {
           new Request()
           {
@@ -58,9 +58,9 @@ namespace KaimonoToExcel
       for (int col = 0; col < this.dgv.ColumnCount; ++col)
       {
         if (this.dgv.Columns[col].Visible)
-          header.Add((object) this.dgv.Columns[col].HeaderText);
+          header.Add(this.dgv.Columns[col].HeaderText);
       }
-      values.Add((IList<object>) header);
+      values.Add(header);
       for (int row = 0; row < this.dgv.Rows.Count; ++row)
       {
         if (this.dgv.Rows[row].Visible)
@@ -73,20 +73,20 @@ namespace KaimonoToExcel
               object cellValue = this.dgv[col, row].Value;
               if (cellValue == null)
               {
-                rowValues.Add((object) "");
+                rowValues.Add("");
               }
               else if (this.dgv.Columns[col].HeaderText.EndsWith("日"))
               {
                 DateTime date = Convert.ToDateTime(cellValue);
-                rowValues.Add((object) date.ToString("yyyy/MM/dd"));
+                rowValues.Add(date.ToString("yyyy/MM/dd"));
               }
               else
               {
-                rowValues.Add((object) cellValue.ToString());
+                rowValues.Add(cellValue.ToString());
               }
             }
           }
-          values.Add((IList<object>) rowValues);
+          values.Add(rowValues);
         }
       }
       return values;
@@ -96,14 +96,13 @@ namespace KaimonoToExcel
     {
       // ExecuteScriptAsync returns the result JSON-encoded, so the HTML arrives quoted with escape
       // sequences, and Regex.Unescape below turns them back into plain characters.
-      string html = await this.webB.ExecuteScriptAsync("document.documentElement.innerHTML;");
-      this.pageHtml = html;
+      this.pageHtml = await this.webB.ExecuteScriptAsync("document.documentElement.innerHTML;");
       this.pageHtml = Regex.Unescape(this.pageHtml);
     }
 
     private async void ClickSubmitButton()
     {
-      ((Control) this.webB).Focus();
+      this.webB.Focus();
       await this.RefreshPageHtmlAsync();
       string html = this.pageHtml;
       // The submit button is pressed when the HTML could not be read or when the page shows the
@@ -129,7 +128,7 @@ namespace KaimonoToExcel
 
     private async Task<bool> AutoLoginAsync()
     {
-      // For kg equal to 1 or 4 and above, no login is attempted; the browser is only shown and
+      // For signInKind equal to 1 or 4 and above, no login is attempted; the browser is only shown and
       // reported as a success.
       if (this.signInKind == 1 || this.signInKind >= 4)
       {
@@ -147,7 +146,7 @@ namespace KaimonoToExcel
       int userIndex = this.cboComp.SelectedIndex;
       this.loginId = this.logins[userIndex].uid;
       this.loginPassword = this.logins[userIndex].pass;
-      // Only when the stored id or password is empty does aA decide whether to go on; a false
+      // Only when the stored id or password is empty does ShowLoginAsync decide whether to go on; a false
       // result stops the login without touching the page.
       if ((this.loginId == "" || this.loginPassword == "") && !await this.ShowLoginAsync())
         return false;
@@ -164,7 +163,7 @@ namespace KaimonoToExcel
       }
       else if (this.cboComp.Text.IndexOf("Amazon") >= 0 && pageSource.IndexOf("ap_password") >= 0)
       {
-        // On the password-only page aA is always consulted first, even when both stored values are
+        // On the password-only page ShowLoginAsync is always consulted first, even when both stored values are
         // filled in.
         if (!await this.ShowLoginAsync())
           return false;
@@ -179,7 +178,7 @@ namespace KaimonoToExcel
         // The short pause lets the page take in the filled values before keys are sent; the TAB
         // then Enter sequence depends on where the page's focus order puts the focus.
         await Task.Delay(500);
-        ((Control) this.webB).Focus();
+        this.webB.Focus();
         SendKeys.SendWait("{TAB}");
         SendKeys.SendWait("{Enter}");
       }
@@ -198,7 +197,7 @@ namespace KaimonoToExcel
       string typed(string text) => Regex.Replace(text, "[+^%~(){}\\[\\]]", "{$0}");
       if (this.cboComp.Text.IndexOf("ビックカメラ") >= 0 && pageSource.IndexOf("次回からメールアドレスの入力を省略する") >= 0)
       {
-        ((Control) this.webB).Focus();
+        this.webB.Focus();
         // These keystrokes go to whichever control has focus, so the number of TABs must match the
         // page's field order or the id and password end up in the wrong fields.
         SendKeys.SendWait("{TAB}");
@@ -208,7 +207,7 @@ namespace KaimonoToExcel
         SendKeys.SendWait("{TAB}");
         SendKeys.SendWait("{TAB}");
         SendKeys.SendWait(typed(this.loginPassword));
-        // Enter is sent only on the first pass (ig is 0); every pass still increments ig, so later
+        // Enter is sent only on the first pass (signInPasses is 0); every pass still increments signInPasses, so later
         // passes only refill the fields.
         if (this.signInPasses == 0)
           SendKeys.SendWait("{Enter}");
@@ -216,7 +215,7 @@ namespace KaimonoToExcel
       }
       if (this.cboComp.Text.IndexOf("モノタロウ") >= 0 && (pageSource.IndexOf("MonotaROにログインする") >= 0 || pageSource.IndexOf("login_button") >= 0))
       {
-        ((Control) this.webB).Focus();
+        this.webB.Focus();
         SendKeys.SendWait(typed(this.loginId));
         SendKeys.SendWait("{TAB}");
         SendKeys.SendWait(typed(this.loginPassword));

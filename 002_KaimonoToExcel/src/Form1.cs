@@ -60,7 +60,7 @@ namespace KaimonoToExcel{
 		}
 		private string RakutenNextOrderPageUrl(){//樂天市場	キャンセル以外の注文番号を探す
 			string orderNo = "";
-			// w3i4 is a shared row cursor. After a break it still points at the found row, so the
+			// currentRow is a shared row cursor. After a break it still points at the found row, so the
 			// caller must advance it, or the same order is returned again. Rows with no number, or
 			// with a product marked cancelled, are passed over.
 			for(; currentRow<dgv.Rows.Count; currentRow++){
@@ -130,16 +130,11 @@ namespace KaimonoToExcel{
 				}
 			}
 			if (orderNo == "") {return "";}
-				string statusUrl="https://nttxstore.jp/memberRegist/memberOrderStatus.asp?OrderNo="+orderNo ;	//集計用のURL
-				return statusUrl;
+				return "https://nttxstore.jp/memberRegist/memberOrderStatus.asp?OrderNo="+orderNo ;	//集計用のURL
 		}
 
 		private string KumaponNextListPageUrl(){//KUMAPON 												ページング
-			string url= "https://kumapon.jp/member";
-			if (pageProc >1){
-				url = url + "&page="+pageProc.ToString();
-			}
-			url= "https://kumapon.jp/member?l="+"1&page="+pageProc.ToString();
+			string url= "https://kumapon.jp/member?l="+"1&page="+pageProc.ToString();
 			pageProc++;
 			return url;
 		} 
@@ -167,8 +162,7 @@ namespace KaimonoToExcel{
 		}
 
 		private string MercariPurchaseListUrl(){//Kmercari
-			string url= "https://jp.mercari.com/mypage/purchases";
-			return url;
+			return "https://jp.mercari.com/mypage/purchases";
 		} 
 
 		private string MercariPurchasesUrl(){//Kmercari
@@ -187,8 +181,7 @@ namespace KaimonoToExcel{
 		}
 
 		private string RakumaPurchaseListPageUrl(int page){//fril
-			string url= "https://fril.jp/buy"+"?page="+page;
-			return url;
+			return "https://fril.jp/buy"+"?page="+page;
 		}
 		
 		private string BicCameraOrderHistoryUrl(){//bicCamera_1
@@ -253,8 +246,8 @@ namespace KaimonoToExcel{
 		//////////////fril/////////////
 		private string RakumaNextPurchaseDetailUrl(){//fril 通販
 			string itemId = "";
-			// This uses w3i4 directly, with no bounds check, so it must stay below the count of
-			// pPurchaserId. pIsKnown runs parallel to it. This method advances the cursor itself.
+			// This uses currentRow directly, with no bounds check, so it must stay below the count of
+			// RakumaItemIds. RakumaNoReceipt runs parallel to it. This method advances the cursor itself.
 			itemId = RakumaItemIds[currentRow];
 			string kaimonoNoFril;
 			if (RakumaNoReceipt[currentRow] == false){
@@ -274,17 +267,16 @@ namespace KaimonoToExcel{
 		}
 
 		private string BicCameraNextOrderDetailUrl(){//bicCamera 												明細ページ　"/"を含む注文番号は除く
-			string SaveisbnNumber = "";
+			string orderNo = "";
 			for(; currentRow<dgv.Rows.Count; currentRow++){
 				// Order numbers containing "/" have no detail page here and are skipped.
 				if(dgv["注文番号",currentRow].Value != null && dgv["注文番号",currentRow].Value.ToString() != "" && dgv["注文番号",currentRow].Value.ToString().IndexOf("/") == -1){ 
-					SaveisbnNumber = dgv["注文番号",currentRow].Value.ToString() ;
+					orderNo = dgv["注文番号",currentRow].Value.ToString() ;
 					break;
 				}
 			}
-			if (SaveisbnNumber == "") {return "";}
-			string ebisuyaUrl="https://www.biccamera.com/bc/member/MemBcOrderHistoryDtl.jsp?ordno=" + SaveisbnNumber;
-			return ebisuyaUrl;
+			if (orderNo == "") {return "";}
+			return "https://www.biccamera.com/bc/member/MemBcOrderHistoryDtl.jsp?ordno=" + orderNo;
 		}	
 		
 		private string SampleHyakkatenDShoppingMyPageUrl(){//mnp
