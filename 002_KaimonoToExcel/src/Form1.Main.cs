@@ -81,15 +81,15 @@ namespace KaimonoToExcel
         private string yahooAuthCode = "";
 
         // State of the URL builders (Form1.cs).
-        private int RakumaListPage;
-        private List<string> RakumaItemIds = new List<string>();
-        private List<bool> RakumaNoReceipt = new List<bool>();
+        private int rakumaListPage;
+        private List<string> rakumaItemIds = new List<string>();
+        private List<bool> rakumaNoReceipt = new List<bool>();
         private Hashtable pKaimonoNo11No = new Hashtable();
         private Hashtable pKaimonoNo11Ht = new Hashtable();
         private int 年管理;                        // year filter of the ビックカメラ history
         private int ページング;
-        private int SampleHyakkatenDShoppingListPage; // page of the サンプル百貨店(dショッピング) list
-        private string kaimonoNoFirstNumberHash = "";
+        private int sampleHyakkatenDShoppingListPage; // page of the サンプル百貨店(dショッピング) list
+        private string sampleHyakkatenDShoppingUserId = "";
 
         public Form1()
         {
@@ -199,8 +199,8 @@ namespace KaimonoToExcel
         // Each shop's step on the current page (the dispatcher RunAggregate picks one).
         private Task Amazon_URL_Syori() => ProcessAmazonPage();
         private void NTT_X_STORE__Syori() => NttxNavigationCompleted(null, null);
-        private void Yahoauction_Syori() => HandleYahooAuctionPage(null, (KeyPressEventArgs)null);
-        private void Yahoo_Shopping_Syori() => HandleYahooShoppingPage(null, (KeyPressEventArgs)null);
+        private void Yahoauction_Syori() => HandleYahooAuctionPage(null, null);
+        private void Yahoo_Shopping_Syori() => HandleYahooShoppingPage(null, null);
         private Task Rakuten_URL_Syori() => HandleOrderHistoryPageAsync();
         private void YodobashiCamera_Syori() => TimerYodobashi_Tick(null, null);
         private void PonPare_Syori() => OnHistoryPageLoaded();
@@ -209,7 +209,7 @@ namespace KaimonoToExcel
         private void Kumapon_Syori() => ProcessKumaponPage();
         private Task Mercari_Syori() => RunPendingStepAsync();
         private void Biccamera_Syori() => ProcessJspOrderHistoryPage();
-        private void D_shopping_Syori() => HandleDShoppingPage(null, (KeyPressEventArgs)null);
+        private void D_shopping_Syori() => HandleDShoppingPage(null, null);
         private void Sample_Hyakkaten_ddepartment_Syori() => ProcessDocomoShoppingPage();
         private void Sample_Hyakkaten_Syori() => ProcessThreepleOrderPage();
         private void Monotaro_Syori() => TimerMonotaro_Tick(null, null);

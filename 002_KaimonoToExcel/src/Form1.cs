@@ -171,12 +171,12 @@ namespace KaimonoToExcel{
 
 		private string RakumaStartPurchaseList(){//fril
 			string url= "https://fril.jp/buy";
-			RakumaListPage = 1;				//最初に常時回るタイマー用
+			rakumaListPage = 1;				//最初に常時回るタイマー用
 			// Starts the fril lists fresh so indexes from an earlier run do not mix in.
-			RakumaItemIds = new System.Collections.Generic.List<string>();
+			rakumaItemIds = new System.Collections.Generic.List<string>();
 			pKaimonoNo11No = new System.Collections.Hashtable();
 			pKaimonoNo11Ht = new System.Collections.Hashtable();
-			RakumaNoReceipt = new System.Collections.Generic.List<bool>();
+			rakumaNoReceipt = new System.Collections.Generic.List<bool>();
 			return url;
 		}
 
@@ -247,10 +247,10 @@ namespace KaimonoToExcel{
 		private string RakumaNextPurchaseDetailUrl(){//fril 通販
 			string itemId = "";
 			// This uses currentRow directly, with no bounds check, so it must stay below the count of
-			// RakumaItemIds. RakumaNoReceipt runs parallel to it. This method advances the cursor itself.
-			itemId = RakumaItemIds[currentRow];
+			// rakumaItemIds. rakumaNoReceipt runs parallel to it. This method advances the cursor itself.
+			itemId = rakumaItemIds[currentRow];
 			string kaimonoNoFril;
-			if (RakumaNoReceipt[currentRow] == false){
+			if (rakumaNoReceipt[currentRow] == false){
 				kaimonoNoFril = "https://web.fril.jp/v2/purchase/receipt/item?is_web=1&item_id="+itemId;
 			}else{
 				kaimonoNoFril = "https://web.fril.jp/v2/purchase/item?is_web=1&item_id="+itemId;
@@ -284,7 +284,7 @@ namespace KaimonoToExcel{
 		} 
 		
 		private string SampleHyakkatenDShoppingListPageUrl(){//mnp	注文一覧のページ送り
-				return "https://shopping-3ple.dmkt-sp.jp/mypage/pagingAjax"	+"?page="+SampleHyakkatenDShoppingListPage.ToString()+"&perPage=10"	+"&type=1"+"&userId="+kaimonoNoFirstNumberHash;
+				return "https://shopping-3ple.dmkt-sp.jp/mypage/pagingAjax"	+"?page="+sampleHyakkatenDShoppingListPage.ToString()+"&perPage=10"	+"&type=1"+"&userId="+sampleHyakkatenDShoppingUserId;
 		}              
 
 		private void GetAuctionItemInfo(string auctionId, ref string imageUrl, ref string itemUrl){//ヤフオク商品情報取得
