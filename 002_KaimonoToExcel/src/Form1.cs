@@ -134,7 +134,11 @@ namespace KaimonoToExcel{
 		}
 
 		private string KumaponNextListPageUrl(){//KUMAPON 												ページング
-			string url= "https://kumapon.jp/member?l="+"1&page="+pageProc.ToString();
+			string url= "https://kumapon.jp/member";
+			if (pageProc >1){
+				url = url + "&page="+pageProc.ToString();
+			}
+			url= "https://kumapon.jp/member?l="+"1&page="+pageProc.ToString();
 			pageProc++;
 			return url;
 		} 
