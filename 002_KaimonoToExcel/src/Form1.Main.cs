@@ -26,13 +26,13 @@ namespace KaimonoToExcel
 
         // State of a run, shared by the shops' handlers.
         private int currentRow;                 // row cursor: the grid row the detail pages are read into
-        private string pageHtml = "";                 // HTML of the current page
+        private string pageHtml = "";           // HTML of the current page
         private string bodyHtml = "";
-        private string pageUrl = "";                 // URL read from the page by GetCurrentUrl
-        private string nextUrl = "";                 // next URL of the run
-        private string startUrl = "";                 // the shop's start page, loaded again on a busy or stray page
-        private string lastStatusUrl = "";                 // last status URL (NTT-Xストア)
-        private string lastPageUrl = "";                 // URL of the page handled last, to tell a reload of the same page
+        private string pageUrl = "";            // URL read from the page by GetCurrentUrl
+        private string nextUrl = "";            // next URL of the run
+        private string startUrl = "";           // the shop's start page, loaded again on a busy or stray page
+        private string lastStatusUrl = "";      // last status URL (NTT-Xストア)
+        private string lastPageUrl = "";        // URL of the page handled last, to tell a reload of the same page
         private string orderListUrl = "";       // order list URL
         private string currentUrl = "";
         private int strayPageCount;             // pages in a row that were not history pages
@@ -47,15 +47,15 @@ namespace KaimonoToExcel
         private bool historyPageRead;
         private bool iBackNavi;
         private bool fetchShippingEnabled = true; // the shop's shipping information is fetched
-        private string detailItemId = "";                 // item id of the detail link
+        private string detailItemId = "";       // item id of the detail link
         private int lastReadRow = -1;           // row read last, to tell a second read of the same row
         private readonly List<object[]> queuedRows = new List<object[]>();
         private Hashtable itemUrlTable = new Hashtable(); // item URL by row number
         private Hashtable orderUrlTable = new Hashtable(); // order URL by order number
-        private string loginId = "";                 // login id
-        private string loginPassword = "";                 // login password
+        private string loginId = "";            // login id
+        private string loginPassword = "";      // login password
         private IList<userinfo> logins = new List<userinfo>();
-        private string loginSetting = "";        // the sign-in dialog's remember-me state
+        private string loginSetting = "";       // the sign-in dialog's remember-me state
         private int signInKind;                 // sign-in kind: 1 and 4 up leave the sign-in to the user
         private int signInPasses;               // sign-in passes (ビックカメラ)
         private List<DateTime> periodStarts = new List<DateTime>(); // period starts (Qoo10)
